@@ -1,0 +1,116 @@
+using System;
+using System.Collections.Generic;
+
+using Android.App;
+using Android.Content;
+using Android.Runtime;
+using Android.Views;
+using Android.Widget;
+using Android.OS;
+using Android.Graphics;
+using System.Threading;
+using GalriVel;
+using GalriVel.Filters;
+using PivotalCore;
+using Android.Views.Animations;
+using Android.Media;
+
+using System.Timers;
+using ImageLoaderApp;
+
+namespace DalveTia
+{
+	public class TeamMembersFragment : Fragment
+	{
+		List<UserGoalMiniStat> populationMembers = new List<UserGoalMiniStat>();
+		public int groupId;
+		public int userStatus;
+		public bool isPublic;
+
+		ListView listView;
+		List<FriendsTableItem> items = null;
+
+		#region " Auto reload "
+
+		int _countSeconds = 0;
+		System.Timers.Timer _timer = null;
+
+		#endregion
+
+		public static TeamMembersFragment NewInstance (int _groupId, int _userStatus, bool _isPublic)
+		{
+			var fragment5 = new TeamMembersFragment () { groupId = _groupId, userStatus = _userStatus, isPublic = _isPublic };
+			fragment5.InitializeComponents ();
+			return fragment5;
+		}
+		
+		public void InitializeComponents ()
+		{
+			// Members load only when the group is public or the user's status is Public, Admin or
+			// Connected; otherwise the list stays empty.
+			if (isPublic || userStatus == (int)ConnectionStatus.Public || userStatus == (int)ConnectionStatus.Admin || userStatus == (int)ConnectionStatus.Connected) {
+				var thread = new System.Threading.Thread (delegate () {
+					try {
+						populationMembers = ServiceHandler.Instance.GetPopulationMembersAvgScored (GlobalBundle.session.SessionId, groupId.ToString ());
+
+					} catch (Exception ex) {
+
+					}
+					return;
+
+				});
+				// The fetch needs a session id, so without a session the thread is never started.
+				// It is started here, before the view exists, and fills populationMembers in the
+				// background.
+				if (GlobalBundle.session != null)
+					thread.Start ();
+			}
+		}
+
+		#region Fragment
+
+		public override void OnCreate (Bundle savedInstanceState)
+		{
+			base.OnCreate (savedInstanceState);
+		}
+
+		public override View OnCreateView (LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
+		{
+			View view = inflater.Inflate (Resource.Layout.TeamMemberView, null);
+			return view;
+		}
+
+		public override void OnActivityCreated (Bundle savedInstanceState)
+		{
+			base.OnActivityCreated (savedInstanceState);
+
+			//Friends UI: Load data
+
+			items = new List<FriendsTableItem> ();
+
+			listView = View.FindViewById<ListView> (Resource.Id.listView1);
+
+			// If the list is null or empty, no adapter is set and the list view stays blank.
+			if (populationMembers != null && populationMembers.Count > 0) {
+
+				foreach (var member in populationMembers) {
+					// AverageScoreDay is a fraction, so 0.756 is shown as "76%".
+					items.Add (new FriendsTableItem () {
+						Heading = member.User.ProfileName,
+						SubHeading = member.User.About,
+						ImageResource = member.User.UserPicThumbnail,
+						Percent = Math.Round (member.AverageScoreDay * 100).ToString () + "%"
+
+					});
+				}
+
+				listView.Adapter = new FriendsFragmentAdapter (Activity, items); 
+
+
+			}
+
+		}
+		#endregion
+
+	}
+}
