@@ -8,7 +8,7 @@ using System.Text;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
-using GalriVel.Filters;
+using static GalriVel.Filters;
 
 namespace GalriVel
 {

@@ -11,7 +11,7 @@ using Android.Widget;
 using Android.Graphics.Drawables;
 using Android.Views.Animations;
 
-using GalriVel.Filters;
+using static GalriVel.Filters;
 
 namespace DalveTia
 {

@@ -11,7 +11,7 @@ using Android.Views;
 using Android.Widget;
 using GalriVel;
 using Android.Content;
-using GalriVel.Filters;
+using static GalriVel.Filters;
 using DalveTia.Activities;
 using AndroidHUD;
 

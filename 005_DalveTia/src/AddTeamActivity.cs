@@ -12,7 +12,7 @@ using Android.Views;
 using Android.Views.Animations;
 using Android.Widget;
 using GalriVel;
-using GalriVel.Filters;
+using static GalriVel.Filters;
 using DalveTia.Activities;
 using AndroidHUD;
 

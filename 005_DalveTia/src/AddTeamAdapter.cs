@@ -6,7 +6,7 @@ using Android.Graphics;
 using Android.Views;
 using Android.Widget;
 using GalriVel;
-using GalriVel.Filters;
+using static GalriVel.Filters;
 using System.Threading.Tasks;
 using Android.Content;
 using AndroidHUD;

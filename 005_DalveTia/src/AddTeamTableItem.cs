@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 
 using GalriVel;
-using GalriVel.Filters;
+using static GalriVel.Filters;
 
 namespace DalveTia
 {

@@ -11,7 +11,7 @@ using Android.Widget;
 
 using AndroidHUD;
 
-using GalriVel.Filters;
+using static GalriVel.Filters;
 
 using DalveTia;
 using DalveTia.Activities;

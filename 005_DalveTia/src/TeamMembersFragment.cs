@@ -10,7 +10,7 @@ using Android.OS;
 using Android.Graphics;
 using System.Threading;
 using GalriVel;
-using GalriVel.Filters;
+using static GalriVel.Filters;
 using PivotalCore;
 using Android.Views.Animations;
 using Android.Media;

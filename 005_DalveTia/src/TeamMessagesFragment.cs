@@ -10,7 +10,7 @@ using Android.Widget;
 using Android.OS;
 using Android.Graphics;
 using GalriVel;
-using GalriVel.Filters;
+using static GalriVel.Filters;
 using PivotalCore;
 using AndroidHUD;
 using UniversalImageLoader;
