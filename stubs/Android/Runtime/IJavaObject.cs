@@ -1,0 +1,17 @@
+// Stand-in for Android.Runtime's IJavaObject and JniHandleOwnership (Xamarin.Android).
+using System;
+
+namespace Android.Runtime
+{
+	public partial interface IJavaObject : IDisposable
+	{
+		IntPtr Handle { get; }
+	}
+
+	public enum JniHandleOwnership
+	{
+		DoNotTransfer = 0,
+		TransferLocalRef = 1,
+		TransferGlobalRef = 2,
+	}
+}

@@ -1,0 +1,7 @@
+// Stand-in for Android.Views.ContextThemeWrapper (Xamarin.Android).
+namespace Android.Views
+{
+	public partial class ContextThemeWrapper : Android.Content.ContextWrapper
+	{
+	}
+}
