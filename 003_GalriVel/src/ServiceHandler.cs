@@ -35,10 +35,11 @@ namespace GalriVel
         }
 
         /// <summary>
-        /// Every relative path below is resolved against this base. It must keep its trailing
-        /// slash, or Uri resolution drops the last segment ("secure").
+        /// Every relative path below is resolved against this base; the environment variable
+        /// PIVOTAL_SERVICE_URL, when set, replaces it. It must keep its trailing slash, or Uri
+        /// resolution drops the last segment ("secure").
         /// </summary>
-        public string endpoint = "https://api.service.example/PivotalService/PivotalService.svc/secure/";
+        public string endpoint = Environment.GetEnvironmentVariable("PIVOTAL_SERVICE_URL") ?? "https://api.service.example/PivotalService/PivotalService.svc/secure/";
 
         /// <summary>
         /// This flag is set at the start of Login and cleared on every exit path, including the
