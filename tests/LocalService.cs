@@ -1,0 +1,20 @@
+using System;
+using System.Net;
+using System.Net.Sockets;
+
+/// <summary>Starts the service replacement once, on a free local port, and points PIVOTAL_SERVICE_URL at it
+/// before ServiceHandler.Instance is first made.</summary>
+public static class LocalService
+{
+	static LocalService()
+	{
+		var probe = new TcpListener(IPAddress.Loopback, 0);
+		probe.Start();
+		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+		probe.Stop();
+		PivotalService.Server.Build(new[] { "--port", port.ToString() }).StartAsync().Wait();
+		Environment.SetEnvironmentVariable("PIVOTAL_SERVICE_URL", "http://127.0.0.1:" + port + PivotalService.Server.Root + "/");
+	}
+
+	public static void Start() { }
+}
