@@ -567,8 +567,9 @@ namespace PivotalService
 
         IEnumerable<NotificationMessage> NotesSince(int uid, string since)
         {
-            DateTime from = ParseDate(since) ?? DateTime.MinValue;
-            return notes.Where(n => n.TargetUserID == uid && ParseDate(n.AddedOn) >= from.AddSeconds(-1)).ToList();
+            // AddedOn keeps whole seconds, so the second of the last sync is taken in again.
+            DateTime from = ParseDate(since)?.AddSeconds(-1) ?? DateTime.MinValue;
+            return notes.Where(n => n.TargetUserID == uid && ParseDate(n.AddedOn) >= from).ToList();
         }
 
         string Picture(JObject b)
