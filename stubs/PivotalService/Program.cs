@@ -28,12 +28,17 @@ namespace PivotalService
         public static WebApplication Build(string[] args)
         {
             var builder = WebApplication.CreateBuilder(args);
-            if (builder.Configuration["urls"] == null)
-                builder.WebHost.UseUrls("http://127.0.0.1:" + (builder.Configuration["port"] ?? "5000"));
+            int at = Array.IndexOf(args, "--port");
+            string port = at >= 0 && at + 1 < args.Length ? args[at + 1] : null;
+            if (port != null || builder.Configuration["urls"] == null)
+                builder.WebHost.UseUrls("http://127.0.0.1:" + (port ?? "5000"));
             builder.Logging.AddFilter("Microsoft", LogLevel.Warning);
             var app = builder.Build();
             var store = new Store(app.Logger);
             app.MapMethods(Root + "/{**path}", new[] { "GET", "POST" }, (HttpContext ctx) => Handle(store, ctx));
+            // The pictures that setProfilePicture and groups/setPicture stored, by the name they returned ("<guid>.jpg").
+            app.MapGet("/PivotalService/pictures/{name}", (string name) => store.PictureBytes(Path.GetFileNameWithoutExtension(name)) is byte[] p ? Results.File(p, "image/jpeg") : Results.NotFound());
+            app.Lifetime.ApplicationStarted.Register(() => app.Logger.LogInformation("Listening on {Urls}{Root}/", string.Join(" ", app.Urls), Root));
             return app;
         }
 

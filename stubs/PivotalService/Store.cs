@@ -579,6 +579,12 @@ namespace PivotalService
             return guid;
         }
 
+        public byte[] PictureBytes(string guid)
+        {
+            lock (gate)
+                return pictures.GetValueOrDefault(guid);
+        }
+
         User UserView(Account acc, int viewer)
         {
             int uid = acc.User.UserId.Value;
