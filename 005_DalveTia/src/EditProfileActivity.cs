@@ -327,7 +327,16 @@ namespace DalveTia
             editedUser.Gender = maleRadioButton.Checked;
             editedUser.IsPublic = publicSwitch.Checked;
 
-            bool isProfileChanged = !editedUser.IsEqualEditProfile(GlobalBundle.localUser);
+            // IsEqualEditProfile parses the birth dates in the current culture and throws when it
+            // cannot; the profile then counts as changed.
+            bool isProfileChanged = true;
+            try
+            {
+                isProfileChanged = !editedUser.IsEqualEditProfile(GlobalBundle.localUser);
+            }
+            catch (FormatException)
+            {
+            }
             byte[] pictureBytes = profileImageBytes;
             if (!isProfileChanged && pictureBytes == null)
             {
