@@ -863,7 +863,7 @@ namespace Pivotal.Core.Droid
 		/// Any earlier timer is disposed first, so only one timeout is ever pending. IsFound is
 		/// reset as well.
 		/// </summary>
-		private void StartTimerToHandelTimedOut(int timeout){
+		public void StartTimerToHandelTimedOut(int timeout){
 			isTimedOut = false;
 			IsFound = false;
 			if(timerHandelTimedOut !=null ){

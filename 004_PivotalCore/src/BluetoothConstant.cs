@@ -8,7 +8,13 @@ namespace Pivotal.Core
 			SUCCESS,
 			FAILED,
 			BLUETOOTH_OFF,
-			VALUE_CHANGE 
+			VALUE_CHANGE,
+			// The names 005 uses. 004 reports a device not found as FAILED, so NotFound and its
+			// aliases never arrive.
+			Success = SUCCESS, Successful = SUCCESS, Done = SUCCESS, Connected = SUCCESS, Found = SUCCESS,
+			Failed = FAILED, Fail = FAILED, Failure = FAILED, Error = FAILED, TurnOnBluetooth = BLUETOOTH_OFF,
+			InProgress = STATE_CHANGE, ReadingData = STATE_CHANGE, Progress = VALUE_CHANGE,
+			NotFound = VALUE_CHANGE + 1, Timeout = NotFound, NoDeviceFound = NotFound, DeviceNotFound = NotFound
 		}
 
 		public enum BluetoothTask
@@ -22,7 +28,9 @@ namespace Pivotal.Core
 			SEARCH_AND_KEEP_CONNECTION,
 			READ_WEIGHT_VALUE,
 			SEARCH_SCALE_AND_KEEP_CONNECTION,
-			NONE
+			NONE,
+			ConfirmDevice = SCAN_FOR_DEVICE, Fishing = SEARCH_AND_KEEP_CONNECTION, DownloadData = READ_MEASUREMENT,
+			ReadWeight = READ_WEIGHT_VALUE, WriteSetting = WRITE_DATA_TO_DEVICE
 		}
 
 		public enum BluetoothProgress
@@ -33,6 +41,7 @@ namespace Pivotal.Core
 			REGISTRATION,
 			READ_WEIGHT_VALUE,
 			REPLACE_DEVICE,
+			ReadWeight = READ_WEIGHT_VALUE
 		}
 
 		/// <summary>
@@ -43,7 +52,9 @@ namespace Pivotal.Core
 			INVALID,
 			BAND,
 			SCALE,
-			ALL
+			ALL,
+			Band = BAND, Scale = SCALE, All = ALL, DEVICE_TYPE_NONE = INVALID, DEVICE_TYPE_BAND = BAND, DEVICE_TYPE_SCALE = SCALE,
+			DaysmartWristBand = BAND, Pivotal = BAND, PivotalExtraBand = BAND
 		}
 	}
 }
