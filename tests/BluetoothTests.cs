@@ -11,6 +11,7 @@ using static Pivotal.Core.BluetoothConstant;
 
 // BandBluetoothManager over DroidDeviceBluetooth, as 005's BluetoothHelper.GlobalBandBluetoothManager builds it,
 // against the simulated band and scale of the Android stand-in.
+[Collection("Android host")]
 public class BluetoothTests
 {
 	private readonly BluetoothAdapter adapter = BluetoothAdapter.DefaultAdapter;

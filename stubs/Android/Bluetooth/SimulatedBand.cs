@@ -57,21 +57,31 @@ namespace Android.Bluetooth
 
 		internal override void Write(UUID characteristic, byte[] command, Action<UUID, byte[]> notify)
 		{
-			if (!characteristic.Equals(CommunicationCharacteristic) || command == null || command.Length != 20
-				|| command[0] != 0xAA || command[19] != Checksum(command)) {
-				return;
+			byte[] reply = characteristic.Equals(CommunicationCharacteristic) ? Answer(command) : null;
+			if (reply != null) {
+				notify(CommunicationCharacteristic, reply);
+			}
+		}
+
+		/// <summary>
+		/// Takes one command written to 0xFFF1 and returns the notification it gets (the epoch frame), or null.
+		/// Also a seam for the band library's stand-in; the band must be in range and Bluetooth on.
+		/// </summary>
+		public byte[] Answer(byte[] command)
+		{
+			if (command == null || command.Length != 20 || command[0] != 0xAA || command[19] != Checksum(command)) {
+				return null;
 			}
 			switch (command[1]) {
 			case 0xA1:
-				notify(CommunicationCharacteristic, Epoch(command[2]));
-				break;
+				return Epoch(command[2]);
 			case 0x00:
 			case 0x01:
 				try {
 					var time = new DateTime(2000 + command[2], command[3], command[4], command[5], command[6], 0);
 					clockOffset = time - DateTime.Now;
 				} catch (ArgumentOutOfRangeException) {
-					return;
+					return null;
 				}
 				if (command[1] == 0x01) {
 					WornSince = Clock;
@@ -82,6 +92,7 @@ namespace Android.Bluetooth
 				UnitSettings = command;
 				break;
 			}
+			return null;
 		}
 
 		/// <summary>
