@@ -1,8 +1,6 @@
 using System;
 using Android.Runtime;
 using Android.Views;
-using Android.Webkit;
-using Android.Widget;
 using Java.Interop;
 
 namespace Java.Interop {

@@ -6,18 +6,12 @@ using Android.Content;
 using Android.OS;
 using Android.Runtime;
 using Android.Views;
-using Android.Widget;
 using System.Xml.XPath;
 
 #region JavaInterfaces
-using Javax.Security.Cert;
-using Android.Graphics;
 using Java.Lang;
 using Java.IO;
-using Java.Net;
 using Java.Util;
-using Android.Provider;
-using Android.Net;
 using Android.Bluetooth;
 
 namespace Com.Obbetec.Android.Ble
@@ -113,6 +107,20 @@ namespace Com.Obbetec.Android.Ble
 #pragma warning restore 0169
 
 		IntPtr id_NotifyReadingEpochDataCompleted_arrayarrayB;
+		public void NotifyReadingEpochDataCompleted (byte[][] p0)
+		{
+			if (id_NotifyReadingEpochDataCompleted_arrayarrayB == IntPtr.Zero)
+				id_NotifyReadingEpochDataCompleted_arrayarrayB = JNIEnv.GetMethodID (class_ref, "NotifyReadingEpochDataCompleted", "([[B)V");
+			IntPtr native_p0 = JNIEnv.NewArray (p0);
+			JValue[] __args = new JValue [1];
+			__args [0] = new JValue (native_p0);
+			JNIEnv.CallVoidMethod  (((global::Java.Lang.Object) this).Handle, id_NotifyReadingEpochDataCompleted_arrayarrayB, __args);
+			if (p0 != null) {
+				JNIEnv.CopyArray (native_p0, p0);
+				JNIEnv.DeleteLocalRef (native_p0);
+			}
+		}
+
 		static Delegate cb_NotifyReadingEpochDataFail_I;
 		#pragma warning disable 0169
 		static Delegate GetNotifyReadingEpochDataFail_IHandler ()
@@ -133,6 +141,15 @@ namespace Com.Obbetec.Android.Ble
 #pragma warning restore 0169
 
 		IntPtr id_NotifyReadingEpochDataFail_I;
+		public void NotifyReadingEpochDataFail (int p0)
+		{
+			if (id_NotifyReadingEpochDataFail_I == IntPtr.Zero)
+				id_NotifyReadingEpochDataFail_I = JNIEnv.GetMethodID (class_ref, "NotifyReadingEpochDataFail", "(I)V");
+			JValue[] __args = new JValue [1];
+			__args [0] = new JValue (p0);
+			JNIEnv.CallVoidMethod  (((global::Java.Lang.Object) this).Handle, id_NotifyReadingEpochDataFail_I, __args);
+		}
+
 		static Delegate cb_ScanTimedOut;
 		#pragma warning disable 0169
 		static Delegate GetScanTimedOutHandler ()
@@ -261,6 +278,22 @@ namespace Com.Obbetec.Android.Ble
 		}
 
 		IntPtr id_NotifyIdentifierFound_Ljava_lang_String_arrayB;
+		public void NotifyIdentifierFound (string p0, byte[] p1)
+		{
+			if (id_NotifyIdentifierFound_Ljava_lang_String_arrayB == IntPtr.Zero)
+				id_NotifyIdentifierFound_Ljava_lang_String_arrayB = JNIEnv.GetMethodID (class_ref, "NotifyIdentifierFound", "(Ljava/lang/String;[B)V");
+			IntPtr native_p0 = JNIEnv.NewString (p0);
+			IntPtr native_p1 = JNIEnv.NewArray (p1);
+			JValue[] __args = new JValue [2];
+			__args [0] = new JValue (native_p0);
+			__args [1] = new JValue (native_p1);
+			JNIEnv.CallVoidMethod  (((global::Java.Lang.Object) this).Handle, id_NotifyIdentifierFound_Ljava_lang_String_arrayB, __args);
+			JNIEnv.DeleteLocalRef (native_p0);
+			if (p1 != null) {
+				JNIEnv.CopyArray (native_p1, p1);
+				JNIEnv.DeleteLocalRef (native_p1);
+			}
+		}
 
 	}
 
@@ -332,6 +365,22 @@ namespace Com.Obbetec.Android.Ble
 		}
 
 		IntPtr id_NotifyIdentifierFound_Ljava_lang_String_arrayB;
+		public void NotifyIdentifierFound (string p0, byte[] p1)
+		{
+			if (id_NotifyIdentifierFound_Ljava_lang_String_arrayB == IntPtr.Zero)
+				id_NotifyIdentifierFound_Ljava_lang_String_arrayB = JNIEnv.GetMethodID (class_ref, "NotifyIdentifierFound", "(Ljava/lang/String;[B)V");
+			IntPtr native_p0 = JNIEnv.NewString (p0);
+			IntPtr native_p1 = JNIEnv.NewArray (p1);
+			JValue[] __args = new JValue [2];
+			__args [0] = new JValue (native_p0);
+			__args [1] = new JValue (native_p1);
+			JNIEnv.CallVoidMethod  (((global::Java.Lang.Object) this).Handle, id_NotifyIdentifierFound_Ljava_lang_String_arrayB, __args);
+			JNIEnv.DeleteLocalRef (native_p0);
+			if (p1 != null) {
+				JNIEnv.CopyArray (native_p1, p1);
+				JNIEnv.DeleteLocalRef (native_p1);
+			}
+		}
 
 		static Delegate cb_NotifySettingsCompleted;
 		#pragma warning disable 0169

@@ -45,8 +45,58 @@ namespace Com.Obbetec.Android.Ble
 		{
 		}
 
+		static IntPtr id_ctor_Landroid_app_Activity_Lcom_obbetec_android_ble_IPivotalTrackerIdentifierCallback_;
+		[Register (".ctor", "(Landroid/app/Activity;Lcom/obbetec/android/ble/IPivotalTrackerIdentifierCallback;)V", "")]
+		public PivotalTrackerIdentifier (global::Android.App.Activity p0, global::Com.Obbetec.Android.Ble.IPivotalTrackerIdentifierCallback p1)
+			: base (IntPtr.Zero, JniHandleOwnership.DoNotTransfer)
+		{
+			if (Handle != IntPtr.Zero)
+				return;
+			try {
+				JValue[] __args = new JValue [2];
+				__args [0] = new JValue (p0);
+				__args [1] = new JValue (p1);
+				if (GetType () != typeof (PivotalTrackerIdentifier)) {
+					SetHandle (JNIEnv.StartCreateInstance (GetType (), "(Landroid/app/Activity;Lcom/obbetec/android/ble/IPivotalTrackerIdentifierCallback;)V", __args), JniHandleOwnership.TransferLocalRef);
+					JNIEnv.FinishCreateInstance (Handle, "(Landroid/app/Activity;Lcom/obbetec/android/ble/IPivotalTrackerIdentifierCallback;)V", __args);
+					return;
+				}
+				if (id_ctor_Landroid_app_Activity_Lcom_obbetec_android_ble_IPivotalTrackerIdentifierCallback_ == IntPtr.Zero)
+					id_ctor_Landroid_app_Activity_Lcom_obbetec_android_ble_IPivotalTrackerIdentifierCallback_ = JNIEnv.GetMethodID (class_ref, "<init>", "(Landroid/app/Activity;Lcom/obbetec/android/ble/IPivotalTrackerIdentifierCallback;)V");
+				SetHandle (JNIEnv.StartCreateInstance (class_ref, id_ctor_Landroid_app_Activity_Lcom_obbetec_android_ble_IPivotalTrackerIdentifierCallback_, __args), JniHandleOwnership.TransferLocalRef);
+				JNIEnv.FinishCreateInstance (Handle, class_ref, id_ctor_Landroid_app_Activity_Lcom_obbetec_android_ble_IPivotalTrackerIdentifierCallback_, __args);
+			} finally {
+			}
+		}
+
 		// Metadata.xml XPath constructor reference: path="/api/package[@name='com.obbetec.android.ble']/class[@name='PivotalTrackerIdentifier']/constructor[@name='PivotalTrackerIdentifier' and count(parameter)=3 and parameter[1][@type='android.app.Activity'] and parameter[2][@type='com.obbetec.android.ble.IPivotalTrackerIdentifierCallback'] and parameter[3][@type='java.lang.String']]"
 		static IntPtr id_ctor_Landroid_app_Activity_Lcom_obbetec_android_ble_IPivotalTrackerIdentifierCallback_Ljava_lang_String_;
+		[Register (".ctor", "(Landroid/app/Activity;Lcom/obbetec/android/ble/IPivotalTrackerIdentifierCallback;Ljava/lang/String;)V", "")]
+		public PivotalTrackerIdentifier (global::Android.App.Activity p0, global::Com.Obbetec.Android.Ble.IPivotalTrackerIdentifierCallback p1, string p2)
+			: base (IntPtr.Zero, JniHandleOwnership.DoNotTransfer)
+		{
+			if (Handle != IntPtr.Zero)
+				return;
+			IntPtr native_p2 = JNIEnv.NewString (p2);
+			try {
+				JValue[] __args = new JValue [3];
+				__args [0] = new JValue (p0);
+				__args [1] = new JValue (p1);
+				__args [2] = new JValue (native_p2);
+				if (GetType () != typeof (PivotalTrackerIdentifier)) {
+					SetHandle (JNIEnv.StartCreateInstance (GetType (), "(Landroid/app/Activity;Lcom/obbetec/android/ble/IPivotalTrackerIdentifierCallback;Ljava/lang/String;)V", __args), JniHandleOwnership.TransferLocalRef);
+					JNIEnv.FinishCreateInstance (Handle, "(Landroid/app/Activity;Lcom/obbetec/android/ble/IPivotalTrackerIdentifierCallback;Ljava/lang/String;)V", __args);
+					return;
+				}
+				if (id_ctor_Landroid_app_Activity_Lcom_obbetec_android_ble_IPivotalTrackerIdentifierCallback_Ljava_lang_String_ == IntPtr.Zero)
+					id_ctor_Landroid_app_Activity_Lcom_obbetec_android_ble_IPivotalTrackerIdentifierCallback_Ljava_lang_String_ = JNIEnv.GetMethodID (class_ref, "<init>", "(Landroid/app/Activity;Lcom/obbetec/android/ble/IPivotalTrackerIdentifierCallback;Ljava/lang/String;)V");
+				SetHandle (JNIEnv.StartCreateInstance (class_ref, id_ctor_Landroid_app_Activity_Lcom_obbetec_android_ble_IPivotalTrackerIdentifierCallback_Ljava_lang_String_, __args), JniHandleOwnership.TransferLocalRef);
+				JNIEnv.FinishCreateInstance (Handle, class_ref, id_ctor_Landroid_app_Activity_Lcom_obbetec_android_ble_IPivotalTrackerIdentifierCallback_Ljava_lang_String_, __args);
+			} finally {
+				JNIEnv.DeleteLocalRef (native_p2);
+			}
+		}
+
 		#pragma warning disable 0169
 		static Delegate cb_getAddress;
 		#pragma warning restore 0169
@@ -271,6 +321,23 @@ namespace Com.Obbetec.Android.Ble
 			__this.SetAutoDisconnect (p0);
 		}
 
+		[Register ("SetAutoDisconnect", "(Z)V", "GetSetAutoDisconnect_ZHandler")]
+		public virtual void SetAutoDisconnect (bool p0)
+		{
+			if (id_SetAutoDisconnect_Z == IntPtr.Zero)
+				id_SetAutoDisconnect_Z = JNIEnv.GetMethodID (class_ref, "SetAutoDisconnect", "(Z)V");
+			try {
+				JValue[] __args = new JValue [1];
+				__args [0] = new JValue (p0);
+
+				if (GetType () == ThresholdType)
+					JNIEnv.CallVoidMethod (Handle, id_SetAutoDisconnect_Z, __args);
+				else
+					JNIEnv.CallNonvirtualVoidMethod (Handle, ThresholdClass, JNIEnv.GetMethodID (ThresholdClass, "SetAutoDisconnect", "(Z)V"), __args);
+			} finally {
+			}
+		}
+
 		#pragma warning disable 0169
 		static Delegate cb_StartScanning;
 		#pragma warning restore 0169
@@ -399,6 +466,25 @@ namespace Com.Obbetec.Android.Ble
 			return __ret;
 		}
 
+		[Register ("connect", "(Ljava/lang/String;)Z", "GetConnect_Ljava_lang_String_Handler")]
+		public virtual bool Connect (string p0)
+		{
+			if (id_connect_Ljava_lang_String_ == IntPtr.Zero)
+				id_connect_Ljava_lang_String_ = JNIEnv.GetMethodID (class_ref, "connect", "(Ljava/lang/String;)Z");
+			IntPtr native_p0 = JNIEnv.NewString (p0);
+			try {
+				JValue[] __args = new JValue [1];
+				__args [0] = new JValue (native_p0);
+
+				if (GetType () == ThresholdType)
+					return JNIEnv.CallBooleanMethod (Handle, id_connect_Ljava_lang_String_, __args);
+				else
+					return JNIEnv.CallNonvirtualBooleanMethod (Handle, ThresholdClass, JNIEnv.GetMethodID (ThresholdClass, "connect", "(Ljava/lang/String;)Z"), __args);
+			} finally {
+				JNIEnv.DeleteLocalRef (native_p0);
+			}
+		}
+
 		#pragma warning disable 0169
 		static Delegate cb_disconnect;
 		#pragma warning restore 0169
@@ -488,6 +574,23 @@ namespace Com.Obbetec.Android.Ble
 			__this.ReadCharacteristic (p0);
 		}
 
+		[Register ("readCharacteristic", "(Landroid/bluetooth/BluetoothGattCharacteristic;)V", "GetReadCharacteristic_Landroid_bluetooth_BluetoothGattCharacteristic_Handler")]
+		public virtual void ReadCharacteristic (global::Android.Bluetooth.BluetoothGattCharacteristic p0)
+		{
+			if (id_readCharacteristic_Landroid_bluetooth_BluetoothGattCharacteristic_ == IntPtr.Zero)
+				id_readCharacteristic_Landroid_bluetooth_BluetoothGattCharacteristic_ = JNIEnv.GetMethodID (class_ref, "readCharacteristic", "(Landroid/bluetooth/BluetoothGattCharacteristic;)V");
+			try {
+				JValue[] __args = new JValue [1];
+				__args [0] = new JValue (p0);
+
+				if (GetType () == ThresholdType)
+					JNIEnv.CallVoidMethod (Handle, id_readCharacteristic_Landroid_bluetooth_BluetoothGattCharacteristic_, __args);
+				else
+					JNIEnv.CallNonvirtualVoidMethod (Handle, ThresholdClass, JNIEnv.GetMethodID (ThresholdClass, "readCharacteristic", "(Landroid/bluetooth/BluetoothGattCharacteristic;)V"), __args);
+			} finally {
+			}
+		}
+
 		#pragma warning disable 0169
 		static Delegate cb_readCharacteristic_Ljava_util_UUID_Ljava_util_UUID_;
 		#pragma warning restore 0169
@@ -509,6 +612,24 @@ namespace Com.Obbetec.Android.Ble
 			__this.ReadCharacteristic (p0, p1);
 		}
 
+		[Register ("readCharacteristic", "(Ljava/util/UUID;Ljava/util/UUID;)V", "GetReadCharacteristic_Ljava_util_UUID_Ljava_util_UUID_Handler")]
+		public virtual void ReadCharacteristic (global::Java.Util.UUID p0, global::Java.Util.UUID p1)
+		{
+			if (id_readCharacteristic_Ljava_util_UUID_Ljava_util_UUID_ == IntPtr.Zero)
+				id_readCharacteristic_Ljava_util_UUID_Ljava_util_UUID_ = JNIEnv.GetMethodID (class_ref, "readCharacteristic", "(Ljava/util/UUID;Ljava/util/UUID;)V");
+			try {
+				JValue[] __args = new JValue [2];
+				__args [0] = new JValue (p0);
+				__args [1] = new JValue (p1);
+
+				if (GetType () == ThresholdType)
+					JNIEnv.CallVoidMethod (Handle, id_readCharacteristic_Ljava_util_UUID_Ljava_util_UUID_, __args);
+				else
+					JNIEnv.CallNonvirtualVoidMethod (Handle, ThresholdClass, JNIEnv.GetMethodID (ThresholdClass, "readCharacteristic", "(Ljava/util/UUID;Ljava/util/UUID;)V"), __args);
+			} finally {
+			}
+		}
+
 		#pragma warning disable 0169
 		static Delegate cb_scan_Z;
 		#pragma warning restore 0169
@@ -527,6 +648,23 @@ namespace Com.Obbetec.Android.Ble
 		{
 			Com.Obbetec.Android.Ble.PivotalTrackerIdentifier __this = global::Java.Lang.Object.GetObject<Com.Obbetec.Android.Ble.PivotalTrackerIdentifier> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
 			__this.Scan (p0);
+		}
+
+		[Register ("scan", "(Z)V", "GetScan_ZHandler")]
+		public virtual void Scan (bool p0)
+		{
+			if (id_scan_Z == IntPtr.Zero)
+				id_scan_Z = JNIEnv.GetMethodID (class_ref, "scan", "(Z)V");
+			try {
+				JValue[] __args = new JValue [1];
+				__args [0] = new JValue (p0);
+
+				if (GetType () == ThresholdType)
+					JNIEnv.CallVoidMethod (Handle, id_scan_Z, __args);
+				else
+					JNIEnv.CallNonvirtualVoidMethod (Handle, ThresholdClass, JNIEnv.GetMethodID (ThresholdClass, "scan", "(Z)V"), __args);
+			} finally {
+			}
 		}
 
 	}

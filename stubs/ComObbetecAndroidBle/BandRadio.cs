@@ -1,0 +1,43 @@
+// Part of the stand-in for the Java library com.obbetec.android.ble: the seam through which the library
+// reaches the band over Bluetooth. The Android.Bluetooth stand-in (its simulated band) sets Current;
+// until then the library scans on a radio that finds no band.
+using System;
+
+namespace ComObbetecAndroidBle
+{
+	public interface IBandRadio
+	{
+		/// <summary>Starts a scan for bands; found gets the address of each band seen.</summary>
+		void StartScan(Action<string> found);
+
+		void StopScan();
+
+		/// <summary>Connects to the band at the address; false when it can't.</summary>
+		bool Connect(string address);
+
+		void Disconnect(string address);
+
+		/// <summary>Reads a characteristic (service and characteristic as UUID strings) of the band;
+		/// null when the read fails.</summary>
+		byte[] Read(string address, string service, string characteristic);
+
+		/// <summary>Reads a characteristic given as the app's BluetoothGattCharacteristic; null when the read fails.</summary>
+		byte[] Read(string address, Android.Bluetooth.BluetoothGattCharacteristic characteristic);
+	}
+
+	public static class BandRadio
+	{
+		/// <summary>The radio the library works on; null when the device has no Bluetooth.</summary>
+		public static IBandRadio Current { get; set; } = new NoBand();
+
+		sealed class NoBand : IBandRadio
+		{
+			public void StartScan(Action<string> found) { }
+			public void StopScan() { }
+			public bool Connect(string address) => false;
+			public void Disconnect(string address) { }
+			public byte[] Read(string address, string service, string characteristic) => null;
+			public byte[] Read(string address, Android.Bluetooth.BluetoothGattCharacteristic characteristic) => null;
+		}
+	}
+}
