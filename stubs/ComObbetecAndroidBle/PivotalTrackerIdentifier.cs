@@ -7,7 +7,7 @@ using Android.Runtime;
 
 namespace ComObbetecAndroidBle
 {
-	public class PivotalTrackerIdentifier
+	internal class PivotalTrackerIdentifier
 	{
 		internal const string DeviceInformationService = "0000180a-0000-1000-8000-00805f9b34fb";
 		internal const string SystemIdCharacteristic = "00002a23-0000-1000-8000-00805f9b34fb";
