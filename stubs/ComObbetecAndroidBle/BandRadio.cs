@@ -7,7 +7,8 @@ namespace ComObbetecAndroidBle
 {
 	public interface IBandRadio
 	{
-		/// <summary>Starts a scan for bands; found gets the address of each band seen.</summary>
+		/// <summary>Starts a scan for bands; found gets the address of each band seen (the app may stop
+		/// the scan, connect and read from within found).</summary>
 		void StartScan(Action<string> found);
 
 		void StopScan();

@@ -44,16 +44,16 @@ namespace ComObbetecAndroidBle
 
 		internal void SetAutoDisconnect(bool value) => autoDisconnect = value;
 
-		/// <summary>Starts (true) or stops (false) the scan; each band is reported once a scan.</summary>
+		/// <summary>Starts (true) or stops (false) the scan; each band is reported once from one start.</summary>
 		internal void Scan(bool enable)
 		{
 			var radio = Radio;
 			lock (gate) {
+				if (enable)
+					seen.Clear();
 				if (enable == scanning || radio == null)
 					return;
 				scanning = enable;
-				if (enable)
-					seen.Clear();
 			}
 			if (enable)
 				radio.StartScan(Found);
