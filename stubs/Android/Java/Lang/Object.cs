@@ -39,9 +39,11 @@ namespace Java.Lang
 				JNIEnv.AttachWrapper(this, handle);
 		}
 
+		static IntPtr java_lang_Object;
+
 		/// <summary>The Java class a bound member calls nonvirtually from a C# subclass.</summary>
 		protected virtual IntPtr ThresholdClass {
-			get { return JNIEnv.FindClass("java/lang/Object"); }
+			get { return JNIEnv.FindClass("java/lang/Object", ref java_lang_Object); }
 		}
 
 		protected virtual Type ThresholdType {
