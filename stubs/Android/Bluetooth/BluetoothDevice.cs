@@ -25,7 +25,7 @@ namespace Android.Bluetooth
 			return gatt;
 		}
 
-		public override bool Equals(object obj)
+		public override bool Equals(Java.Lang.Object obj)
 		{
 			return obj is BluetoothDevice other && other.Address == Address;
 		}

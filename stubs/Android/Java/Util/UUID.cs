@@ -17,7 +17,7 @@ namespace Java.Util
 			return new UUID(Guid.Parse(name));
 		}
 
-		public override bool Equals(object obj)
+		public override bool Equals(Java.Lang.Object obj)
 		{
 			return obj is UUID other && other.value == value;
 		}
