@@ -8,7 +8,7 @@ using Android.Runtime;
 using Android.Views;
 using Android.Widget;
 
-namespace DalveTia.Resources.layout
+namespace DalveTia
 {
 	/// <summary>
 	/// Picker dialog for weight or height. Each row is a preformatted label, and the chosen row is
