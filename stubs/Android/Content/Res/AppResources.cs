@@ -58,7 +58,8 @@ namespace Android.Content.Res
 		}
 
 		// Android.Resource's C# names are Xamarin's spelling of Android's: SimpleListItem2 is
-		// simple_list_item_2, Text1 is text1, IcDialogAlert is ic_dialog_alert.
+		// simple_list_item_2, Text1 is text1, IcDialogAlert is ic_dialog_alert, SimpleSpinnerDropDownItem is
+		// simple_spinner_dropdown_item.
 		static string XmlName(string name)
 		{
 			var words = new List<string> ();
@@ -73,7 +74,7 @@ namespace Android.Content.Res
 			words.Add (word.ToString ());
 			if (words.Count == 2 && char.IsDigit (words [1] [0]))
 				return words [0] + words [1];
-			return string.Join ("_", words);
+			return string.Join ("_", words).Replace ("drop_down", "dropdown");
 		}
 
 		static void ReadValues(XDocument doc)
