@@ -1,0 +1,7 @@
+// Stand-in for Android.Content.Res.Configuration (Xamarin.Android): the device configuration.
+namespace Android.Content.Res
+{
+	public partial class Configuration : Java.Lang.Object
+	{
+	}
+}
