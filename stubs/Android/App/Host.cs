@@ -89,7 +89,13 @@ namespace Android.App
 		public static void FastForward (TimeSpan span) => Looper.MainLooper.FastForward (span);
 
 		/// <summary>Exceptions thrown on the UI thread by posted work (a crash on Android).</summary>
-		public static IReadOnlyList<Exception> Crashes => Looper.MainLooper.Errors;
+		public static IReadOnlyList<Exception> Crashes {
+			get {
+				var errors = Looper.MainLooper.Errors;
+				lock (errors)
+					return errors.ToArray ();
+			}
+		}
 
 		/// <summary>Log lines (Android.Util.Log and the host's own notes).</summary>
 		public static IReadOnlyList<string> Log { get { lock (log) return log.ToArray (); } }

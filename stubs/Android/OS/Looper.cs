@@ -82,7 +82,7 @@ namespace Android.OS
 				try {
 					run ();
 				} catch (Exception e) {
-					lock (looper.gate)
+					lock (looper.Errors)
 						looper.Errors.Add (e);
 					Android.Util.Log.Error ("AndroidRuntime", "FATAL EXCEPTION: " + e);
 				}

@@ -1,4 +1,4 @@
-// Stand-in for Android.Support.V4.App.FragmentActivity and FragmentManager (Xamarin.Android.Support.v4).
+// Stand-in for Android.Support.V4.App.FragmentActivity, FragmentManager and FragmentTransaction (Xamarin.Android.Support.v4).
 using Android.App;
 
 namespace Android.Support.V4.App
@@ -27,5 +27,9 @@ namespace Android.Support.V4.App
 			Host.Enqueue (new System.Collections.Generic.List<FragmentHost.Op> { new FragmentHost.Op { Kind = 'a', ContainerId = containerId, Fragment = fragment, Tag = tag } });
 			Host.ExecutePending ();
 		}
+	}
+
+	public abstract partial class FragmentTransaction : Java.Lang.Object
+	{
 	}
 }
