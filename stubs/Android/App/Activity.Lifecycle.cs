@@ -37,6 +37,9 @@ namespace Android.App
 			}
 		}
 
+		/// <summary>A view of the action bar's custom view (part of the window, so FindViewById finds it too).</summary>
+		internal Android.Views.View FindInActionBar (int id) => actionBar?.CustomView?.FindViewById (id);
+
 		public FragmentManager FragmentManager => fragmentManager ??= new FragmentManager (this);
 
 		protected internal virtual void OnCreate (Bundle savedInstanceState)

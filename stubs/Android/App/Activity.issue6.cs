@@ -10,6 +10,6 @@ namespace Android.App
 
 		public LayoutInflater LayoutInflater => LayoutInflater.From (this);
 
-		public View FindViewById (int id) => ContentView?.FindViewById (id);
+		public View FindViewById (int id) => ContentView?.FindViewById (id) ?? FindInActionBar (id);
 	}
 }

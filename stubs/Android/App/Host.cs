@@ -460,16 +460,17 @@ namespace Android.App
 		static Service ServiceFor (Intent intent, bool create)
 		{
 			var type = intent.Component ?? throw new InvalidOperationException ("Service Intent must be explicit: " + intent);
+			Service service;
 			lock (services) {
-				var service = services.FirstOrDefault (s => s.GetType () == type);
+				service = services.FirstOrDefault (s => s.GetType () == type);
 				if (service != null || !create)
 					return service;
 				service = (Service)Activator.CreateInstance (type, true);
 				service.BaseContext = Application;
 				services.Add (service);
-				service.OnCreate ();
-				return service;
 			}
+			service.OnCreate ();
+			return service;
 		}
 
 		/// <summary>Context.StartService: on the UI thread after the call, OnCreate (once) then OnStartCommand.</summary>
@@ -484,16 +485,25 @@ namespace Android.App
 			return new ComponentName (intent.Component);
 		}
 
-		/// <summary>Context.BindService: on the UI thread after the call, OnCreate (with AutoCreate), OnBind,
-		/// then the connection's OnServiceConnected with the binder.</summary>
+		/// <summary>Context.BindService: on the UI thread after the call (unless unbound before), OnCreate (with
+		/// AutoCreate), OnBind, then the connection's OnServiceConnected with the binder.</summary>
 		internal static bool BindService (Intent intent, IServiceConnection connection, Bind flags)
 		{
+			lock (services)
+				bindings.Add ((connection, null));
 			Post (() => {
+				lock (services)
+					if (!bindings.Contains ((connection, null)))
+						return;
 				var service = ServiceFor (intent, (flags & Bind.AutoCreate) != 0);
 				if (service == null)
 					return;
-				lock (services)
-					bindings.Add ((connection, service));
+				lock (services) {
+					int i = bindings.IndexOf ((connection, null));
+					if (i < 0)
+						return;
+					bindings [i] = (connection, service);
+				}
 				connection.OnServiceConnected (new ComponentName (service.GetType ()), service.OnBind (intent));
 			});
 			return true;
@@ -509,7 +519,8 @@ namespace Android.App
 				service = bindings [i].Service;
 				bindings.RemoveAt (i);
 			}
-			Post (() => StopIfUnused (service));
+			if (service != null)
+				Post (() => StopIfUnused (service));
 		}
 
 		internal static void StopService (Service service)
