@@ -50,10 +50,6 @@ namespace Android.App
 		{
 		}
 
-		protected internal virtual void OnRestart ()
-		{
-		}
-
 		protected internal virtual void OnResume ()
 		{
 		}

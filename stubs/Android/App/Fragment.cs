@@ -17,7 +17,6 @@ namespace Android.App
 		public int Id { get; internal set; }
 		public bool IsHidden { get; internal set; }
 		public bool IsAdded => Activity != null && FragmentManager != null && state >= FragmentHost.Created;
-		public bool IsResumed => state == FragmentHost.Resumed;
 		public bool RetainInstance { get; set; }
 		public Android.Content.Res.Resources Resources => Activity.Resources;
 
@@ -47,15 +46,7 @@ namespace Android.App
 		{
 		}
 
-		public virtual void OnPause ()
-		{
-		}
-
 		public virtual void OnStop ()
-		{
-		}
-
-		public virtual void OnDestroyView ()
 		{
 		}
 
@@ -113,13 +104,11 @@ namespace Android.App
 				OnStep (state, false);
 				switch (state) {
 				case FragmentHost.Resumed:
-					OnPause ();
 					break;
 				case FragmentHost.Started:
 					OnStop ();
 					break;
 				case FragmentHost.ActivityCreated:
-					OnDestroyView ();
 					host.DetachView (this);
 					View = null;
 					break;

@@ -292,7 +292,6 @@ namespace Android.App
 		static void Resume (Activity activity)
 		{
 			if (activity.State == Activity.LifeState.Stopped) {
-				activity.OnRestart ();
 				activity.OnStart ();
 				SetState (activity, Activity.LifeState.Started);
 			}

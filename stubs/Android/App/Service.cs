@@ -15,8 +15,6 @@ namespace Android.App
 
 		public abstract IBinder OnBind (Intent intent);
 
-		public virtual bool OnUnbind (Intent intent) => false;
-
 		public virtual void OnDestroy ()
 		{
 		}
