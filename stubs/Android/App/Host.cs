@@ -57,6 +57,44 @@ namespace Android.App
 			});
 		}
 
+		/// <summary>Back to a fresh device (between tests): activities destroyed, services stopped, and no
+		/// dialogs, receivers, notifications, alarms, browser or picker requests, log lines or crashes left.</summary>
+		public static void Reset () => RunOnUi (() => {
+			foreach (var activity in Activities.Reverse ())
+				Destroy (activity);
+			foreach (var service in Services) {
+				lock (services)
+					services.Remove (service);
+				service.OnDestroy ();
+			}
+			lock (services) {
+				started.Clear ();
+				bindings.Clear ();
+			}
+			lock (workers) {
+				foreach (var worker in workers.Values)
+					worker.Looper.Quit ();
+				workers.Clear ();
+			}
+			lock (dialogs)
+				dialogs.Clear ();
+			lock (receivers)
+				receivers.Clear ();
+			foreach (var n in Notifications)
+				NotificationManager.Instance.Cancel (n.Id);
+			foreach (var alarm in Alarms)
+				AlarmManager.Instance.Cancel (alarm.Operation);
+			PendingIntent.CancelAll ();
+			PendingPick = null;
+			lock (browser)
+				browser.Clear ();
+			lock (log)
+				log.Clear ();
+			var errors = Looper.MainLooper.Errors;
+			lock (errors)
+				errors.Clear ();
+		});
+
 		internal static ActivityAttribute ActivityInfo (Type type) => type.GetCustomAttribute<ActivityAttribute> ();
 
 		// ---- the UI thread ----
@@ -278,7 +316,7 @@ namespace Android.App
 
 		static void Stop (Activity activity)
 		{
-			if (activity == null || (activity.State != Activity.LifeState.Paused && activity.State != Activity.LifeState.Started && activity.State != Activity.LifeState.Created))
+			if (activity == null || activity.State == Activity.LifeState.Initialized || activity.State >= Activity.LifeState.Stopped)
 				return;
 			Pause (activity);
 			if (activity.State != Activity.LifeState.Created) {

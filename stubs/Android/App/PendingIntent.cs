@@ -54,6 +54,15 @@ namespace Android.App
 			Canceled = true;
 		}
 
+		internal static void CancelAll ()
+		{
+			lock (kept) {
+				foreach (var p in kept)
+					p.Canceled = true;
+				kept.Clear ();
+			}
+		}
+
 		/// <summary>Performs the kept intent on the UI thread: starts the activity, sends the broadcast or starts the service.</summary>
 		public void Send ()
 		{
