@@ -449,6 +449,9 @@ namespace Android.App
 		/// <summary>Fires the alarm at that index of Alarms.</summary>
 		public static void FireAlarm (int index) => RunOnUi (() => AlarmManager.Instance.Fire (Alarms [index]));
 
+		/// <summary>The user walks that many steps: the phone's step counter and step detector report them.</summary>
+		public static void Walk (int steps) => RunOnUi (() => Android.Hardware.SensorManager.Instance.Walk (steps));
+
 		// ---- broadcasts ----
 
 		/// <summary>The system sends a broadcast (e.g. BOOT_COMPLETED, a Bluetooth state change).</summary>

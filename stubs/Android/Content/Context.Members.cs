@@ -16,6 +16,7 @@ namespace Android.Content
 		public const string LayoutInflaterService = "layout_inflater";
 		public const string NotificationService = "notification";
 		public const string PowerService = "power";
+		public const string SensorService = "sensor";
 
 		public virtual Resources Resources => Resources.System;
 		public virtual AssetManager Assets => AssetManager.Instance;
@@ -62,6 +63,7 @@ namespace Android.Content
 			case LayoutInflaterService: return Android.Views.LayoutInflater.From (this);
 			case NotificationService: return NotificationManager.Instance;
 			case PowerService: return new Android.OS.PowerManager ();
+			case SensorService: return Android.Hardware.SensorManager.Instance;
 			case BluetoothService:
 				// The Bluetooth stand-in is another part of this assembly; it is found by name.
 				var type = typeof (Context).Assembly.GetType ("Android.Bluetooth.BluetoothManager");
