@@ -24,6 +24,7 @@ public class BandBindingTests
 
 	static PivotalTrackerIdentifier Scan(Callback callback, bool autoDisconnect)
 	{
+		AppHost.Start();
 		BluetoothAdapter.DefaultAdapter.Enable();
 		SpinWait.SpinUntil(() => BluetoothAdapter.DefaultAdapter.IsEnabled, 1000);
 		var identifier = new PivotalTrackerIdentifier(new Android.App.Activity(), callback, null);

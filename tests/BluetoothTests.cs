@@ -17,10 +17,12 @@ public class BluetoothTests
 	private readonly BluetoothAdapter adapter = BluetoothAdapter.DefaultAdapter;
 	private readonly SimulatedBand band = new SimulatedBand();
 	private readonly SimulatedScale scale = new SimulatedScale();
-	private readonly BandBluetoothManager manager = new BandBluetoothManager(new DroidDeviceBluetooth());
+	private readonly BandBluetoothManager manager;
 
 	public BluetoothTests()
 	{
+		AppHost.Start();
+		manager = new BandBluetoothManager(new DroidDeviceBluetooth());
 		adapter.Enable();
 		SpinWait.SpinUntil(() => adapter.IsEnabled, 1000);
 		adapter.SetDevicesInRange(band, scale);

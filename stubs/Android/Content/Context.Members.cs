@@ -64,10 +64,7 @@ namespace Android.Content
 			case NotificationService: return NotificationManager.Instance;
 			case PowerService: return new Android.OS.PowerManager ();
 			case SensorService: return Android.Hardware.SensorManager.Instance;
-			case BluetoothService:
-				// The Bluetooth stand-in is another part of this assembly; it is found by name.
-				var type = typeof (Context).Assembly.GetType ("Android.Bluetooth.BluetoothManager");
-				return type == null ? null : (Java.Lang.Object)Activator.CreateInstance (type, true);
+			case BluetoothService: return new Android.Bluetooth.BluetoothManager ();
 			}
 			return null;
 		}
