@@ -23,6 +23,14 @@ namespace GalriVel
         /// never goes to or comes from the service.
         /// </summary>
         public string bluetoothAddress { get; set; }
+
+        /// <summary>
+        /// The kind of device the app runs on (Login.AppAccessDeviceType).
+        /// </summary>
+        public enum DeviceAccessType : byte
+        {
+            Android = 2
+        }
     }
 
     [DataContract]

@@ -63,5 +63,35 @@ namespace GalriVel
         /// </summary>
         [DataMember]
         public Int16? Timezone { get; set; }
+
+        /// <summary>
+        /// MeasurementTypeId values; they share their numbers with the app's measurement types.
+        /// </summary>
+        public enum MeasurementTypeEnum : byte
+        {
+            Water = 2,
+            SleepTime = 3,
+            Steps = 4,
+            Calories = 6,
+            Fat = 9,
+            BPSystolic = 11,
+            BPPulse = 12
+        }
+
+        /// <summary>
+        /// MeasurementSubtypeId values: the source of a reading.
+        /// </summary>
+        public enum MeasurementSubtypeEnum : byte
+        {
+            AAC = 1,
+            BP = 2,
+            Bioelectric = 3,
+            Eatino = 4,
+            Fitness = 5,
+            Manual = 6,
+            MiCoach = 7,
+            Omron = 8,
+            SPO2 = 9
+        }
     }
 }

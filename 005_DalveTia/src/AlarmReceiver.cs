@@ -38,17 +38,17 @@ namespace DalveTia
 			// posted.
 			if (notificationId > 0) {
 				switch (notificationId) {
-				case (int)AlarmType.BackToAppNotification:
+				case (int)GlobalStrings.NotificationOption.Both:
 					title = "Notification";					
 					message = "Don't forget to track your weight!";
 					
 					break;
-				case (int)AlarmType.HydrationNotification:
+				case (int)GlobalStrings.NotificationOption.Hydration:
 					title = "Hydration Notification";
 					message = "Don't forget to track your weight!";
 					
 					break;
-				case (int)AlarmType.WeightNotification:	
+				case (int)GlobalStrings.NotificationOption.Weight:	
 					title = "Weight Notification";					
 					message = "Don't forget to track your weight!";
 					

@@ -1,5 +1,4 @@
 using Android.Content;
-using Android.Database;
 using GalriVel;
 using SQLite;
 using Android.Util;

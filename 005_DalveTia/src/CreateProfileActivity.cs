@@ -139,7 +139,7 @@ namespace DalveTia {
 			// through RunOnUiThread.
 			Task.Factory.StartNew(()=> {
 				try {
-					bool emailTaken = ServiceHandler.Instance.IsEmailTaken(email, CallerApps.Android);
+					bool emailTaken = ServiceHandler.Instance.IsEmailTaken(email, CallerApps.ObbeTec);
 					if(emailTaken) {
 						RunOnUiThread(()=> {
 							AndHUD.Shared.Dismiss();

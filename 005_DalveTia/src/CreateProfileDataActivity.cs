@@ -513,7 +513,7 @@ namespace DalveTia
             {
                 try
                 {
-                    var isUsernameTaken = ServiceHandler.Instance.IsUsernameTaken(username, CallerApps.SmartCare);
+                    var isUsernameTaken = ServiceHandler.Instance.IsUsernameTaken(username, CallerApps.ObbeTec);
                     if (isUsernameTaken)
                     {
                         RunOnUiThread(() =>
@@ -565,7 +565,7 @@ namespace DalveTia
                     }
                     try
                     {
-                        loginReturn = ServiceHandler.Instance.RegisterUserDevice(GlobalBundle.newUser, CallerApps.SmartCare);
+                        loginReturn = ServiceHandler.Instance.RegisterUserDevice(GlobalBundle.newUser, CallerApps.ObbeTec);
                         if (loginReturn == null)
                         {
                             AndHUD.Shared.Dismiss();

@@ -7,7 +7,6 @@ using SQLite;
 using ObbeTec;
 using Newtonsoft.Json;
 using System.IO;
-using UniversalImageLoader.Core;
 
 namespace DalveTia
 {
@@ -30,8 +29,8 @@ namespace DalveTia
 				if(dbconn == null)
 				{
 					// Config must run before any connection is opened in the process, or SQLite
-					// ignores it.
-					SQLite3.Config(SQLite3.ConfigOption.Serialized);
+					// ignores it. The connection class's static constructor loads SQLite first.
+					System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(SQLiteConnection).TypeHandle); SQLitePCL.raw.sqlite3_config(SQLitePCL.raw.SQLITE_CONFIG_SERIALIZED);
 					// Dates are stored as ticks here. Connections opened elsewhere use the library
 					// default, so date columns are read and written with different encodings.
 					dbconn = new SQLiteConnection(connectionString, SQLiteOpenFlags.ReadWrite| SQLiteOpenFlags.Create | SQLiteOpenFlags.FullMutex, storeDateTimeAsTicks: true);
@@ -1140,7 +1139,7 @@ namespace DalveTia
 			}
 		}
 
-		public static void SetDailyTotalForTimeSpan(DateTime startDate, DateTime endDate, DBEnums.MeasurementType[] measureTypes)
+		public static void SetDailyTotalForTimeSpan(DateTime startDate, DateTime endDate, params DBEnums.MeasurementType[] measureTypes)
 		{
 			try
 			{
@@ -1381,7 +1380,7 @@ namespace DalveTia
 						continue;
 					}
 
-					var newMeasurementSteps = new DbMeasurement() { MeasurementTypeId = (byte)DBEnums.MeasurementType.Steps, SynchronizationTime = DateTime.Now, Value = item.Steps, MeasurementUnit = (byte)DBEnums.MeasurementUnit.Steps, MeasurementStart = item.Start, MeasurementEnd = item.End, DeviceCode = item.Identifier };
+					var newMeasurementSteps = new DbMeasurement() { MeasurementTypeId = (byte)DBEnums.MeasurementType.Steps, SynchronizationTime = DateTime.Now, Value = item.Steps, MeasurementUnit = (byte)MeasureUnit.Step, MeasurementStart = item.Start, MeasurementEnd = item.End, DeviceCode = item.Identifier };
 
 					if (measurementsSteps.Count == 0) 
 					{
@@ -1410,19 +1409,19 @@ namespace DalveTia
 					}
 
 					// Sleep is written only for 0 to 254, since 255 means no data. Subtype by
-					// value: below 10 is Light, 10 to 49 is Steady, and anything from 50 up keeps
-					// subtype 1.
+					// value: below 10 is Deep, 10 to 49 is Medium, and anything from 50 up keeps
+					// subtype 1 (Light).
 					if (item.Sleep >= 0 && item.Sleep < 255)
 					{
 						var subType = 1;
 						if (item.Sleep < 10) {
-							subType = (int)DBEnums.MeasurementSubType.Light;
+							subType = (int)DBEnums.MeasureSubtype.Deep;
 						} else if (item.Sleep >= 10 &&
 						           item.Sleep < 50) {
-							subType = (int)DBEnums.MeasurementSubType.Steady;
+							subType = (int)DBEnums.MeasureSubtype.Medium;
 						}
 
-						newMeasurementSteps = new DbMeasurement() { MeasurementTypeId = (byte)DBEnums.MeasurementType.Sleep, MeasurementSubtypeId = (short)subType, SynchronizationTime = DateTime.Now, Value = item.Sleep, MeasurementUnit = (byte)DBEnums.MeasurementUnit.Sleep, MeasurementStart = item.Start, MeasurementEnd = item.End, DeviceCode = item.Identifier };
+						newMeasurementSteps = new DbMeasurement() { MeasurementTypeId = (byte)DBEnums.MeasurementType.Sleep, MeasurementSubtypeId = (short)subType, SynchronizationTime = DateTime.Now, Value = item.Sleep, MeasurementUnit = (byte)MeasureUnit.Number, MeasurementStart = item.Start, MeasurementEnd = item.End, DeviceCode = item.Identifier };
 						if (measurementsSleep.Count == 0) {
 							db.Insert (newMeasurementSteps, typeof(DbMeasurement));
 						} else {
@@ -1438,7 +1437,7 @@ namespace DalveTia
 						SetDailyTotal (newMeasurementSteps.MeasurementEnd, (DBEnums.MeasurementType)(byte)newMeasurementSteps.MeasurementTypeId, db);					
 					}
 
-					newMeasurementSteps = new DbMeasurement() { MeasurementTypeId = (byte)DBEnums.MeasurementType.Calories, SynchronizationTime = DateTime.Now, MeasurementUnit = (byte)DBEnums.MeasurementUnit.Calories, Value = item.Calories, MeasurementStart = item.Start, MeasurementEnd = item.End, DeviceCode = item.Identifier };
+					newMeasurementSteps = new DbMeasurement() { MeasurementTypeId = (byte)DBEnums.MeasurementType.Calories, SynchronizationTime = DateTime.Now, MeasurementUnit = (byte)MeasureUnit.Number, Value = item.Calories, MeasurementStart = item.Start, MeasurementEnd = item.End, DeviceCode = item.Identifier };
 
 					if (measurementsCalories.Count == 0)
 					{

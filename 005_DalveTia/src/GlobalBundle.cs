@@ -50,21 +50,21 @@ namespace DalveTia
         public static DbGoalSettings dbAllGoalSettings;
 
 		/// <summary>
-		/// Ten fixed hourly sleep values, Hour 0 to 9, all typed SleepMeasurement. The values fall
+		/// Ten fixed hourly sleep values, Hour 0 to 9, all typed SleepMovement. The values fall
 		/// from 100 to 2 at hour 7 and then rise to 30.
 		/// </summary>
 		public static List<DbDailyMeasurement> sleepMoves = new List<DbDailyMeasurement>
 		{				
-			new DbDailyMeasurement { Hour=0, Value= 100, MeasurementType= (int)DBEnums.MeasurementType.SleepMeasurement},
-			new DbDailyMeasurement { Hour=1, Value= 70, MeasurementType= (int)DBEnums.MeasurementType.SleepMeasurement},
-			new DbDailyMeasurement { Hour=2, Value= 50, MeasurementType= (int)DBEnums.MeasurementType.SleepMeasurement},
-			new DbDailyMeasurement { Hour=3, Value= 40, MeasurementType= (int)DBEnums.MeasurementType.SleepMeasurement},
-			new DbDailyMeasurement { Hour=4, Value= 20, MeasurementType= (int)DBEnums.MeasurementType.SleepMeasurement},
-			new DbDailyMeasurement { Hour=5, Value= 10, MeasurementType= (int)DBEnums.MeasurementType.SleepMeasurement},
-			new DbDailyMeasurement { Hour=6, Value= 5, MeasurementType= (int)DBEnums.MeasurementType.SleepMeasurement},
-			new DbDailyMeasurement { Hour=7, Value= 2, MeasurementType= (int)DBEnums.MeasurementType.SleepMeasurement},
-			new DbDailyMeasurement { Hour=8, Value= 15, MeasurementType= (int)DBEnums.MeasurementType.SleepMeasurement},
-			new DbDailyMeasurement { Hour=9, Value= 30, MeasurementType= (int)DBEnums.MeasurementType.SleepMeasurement}
+			new DbDailyMeasurement { Hour=0, Value= 100, MeasurementType= (int)DBEnums.MeasurementType.SleepMovement},
+			new DbDailyMeasurement { Hour=1, Value= 70, MeasurementType= (int)DBEnums.MeasurementType.SleepMovement},
+			new DbDailyMeasurement { Hour=2, Value= 50, MeasurementType= (int)DBEnums.MeasurementType.SleepMovement},
+			new DbDailyMeasurement { Hour=3, Value= 40, MeasurementType= (int)DBEnums.MeasurementType.SleepMovement},
+			new DbDailyMeasurement { Hour=4, Value= 20, MeasurementType= (int)DBEnums.MeasurementType.SleepMovement},
+			new DbDailyMeasurement { Hour=5, Value= 10, MeasurementType= (int)DBEnums.MeasurementType.SleepMovement},
+			new DbDailyMeasurement { Hour=6, Value= 5, MeasurementType= (int)DBEnums.MeasurementType.SleepMovement},
+			new DbDailyMeasurement { Hour=7, Value= 2, MeasurementType= (int)DBEnums.MeasurementType.SleepMovement},
+			new DbDailyMeasurement { Hour=8, Value= 15, MeasurementType= (int)DBEnums.MeasurementType.SleepMovement},
+			new DbDailyMeasurement { Hour=9, Value= 30, MeasurementType= (int)DBEnums.MeasurementType.SleepMovement}
 		};
 
 		public static bool shouldBeRefreshed = false;

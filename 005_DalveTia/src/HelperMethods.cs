@@ -17,8 +17,6 @@ using Android.OS;
 using Android.Net;
 using Android.Views;
 
-using Android.Preferences;
-using DalveTia.Activities;
 
 namespace DalveTia
 {
@@ -616,13 +614,13 @@ namespace DalveTia
             // These device checks need a completed login, because loginReturn and its devices are
             // read without null checks.
             var devices = GlobalBundle.loginReturn.User.Devices;
-            return devices.Any(device => device.DeviceTypeId == (int)DeviceType.Lifeband);
+            return devices.Any(device => device.DeviceTypeId == (int)DBEnums.DeviceType.Band);
         }
 
         public static bool IsHasScale()
         {
             var devices = GlobalBundle.loginReturn.User.Devices;
-            return devices.Any(device => device.DeviceTypeId == (int)DeviceType.Scale);
+            return devices.Any(device => device.DeviceTypeId == (int)DBEnums.DeviceType.Scale);
         }
 
         public static float ConvertDpToPixels(int dpValue, Context context)

@@ -47,14 +47,14 @@ namespace DalveTia
                 return;
             }
 
-			int sleepSubTypeId = (int)DBEnums.MeasureSubtype.SleepingState1;
+			int sleepSubTypeId = (int)DBEnums.MeasureSubtype.Light;
 			if (sleepMovement < 10)
 			{
-				sleepSubTypeId = (int)DBEnums.MeasureSubtype.SleepingState3;
+				sleepSubTypeId = (int)DBEnums.MeasureSubtype.Deep;
 			}
 			else if(sleepMovement >= 10 && sleepMovement < 50)
 			{
-				sleepSubTypeId = (int)DBEnums.MeasureSubtype.SleepingState2;
+				sleepSubTypeId = (int)DBEnums.MeasureSubtype.Medium;
 			}
 
 			var m = new DbMeasurement 
@@ -108,7 +108,7 @@ namespace DalveTia
 			{
 				var m = new DbMeasurement 
 				{
-					MeasurementTypeId = (int)DBEnums.MeasurementType.BodyFat,
+					MeasurementTypeId = (int)DBEnums.MeasurementType.Fat,
 					SynchronizationTime = DateTime.Now,
 					Value = (decimal)fat,
 					MeasurementStart = start, MeasurementEnd = end
@@ -182,7 +182,7 @@ namespace DalveTia
 				var m = new DbMeasurement 
 				{
 					MeasurementTypeId = (int)DBEnums.MeasurementType.Nutrition,
-					MeasurementSubtypeId = (short)DBEnums.MeasureSubtype.Grain,
+					MeasurementSubtypeId = (short)DBEnums.MeasureSubtype.Grains,
 					SynchronizationTime = DateTime.Now,
 					Value = grain,
 					MeasurementStart = start,
@@ -201,7 +201,7 @@ namespace DalveTia
 				var m = new DbMeasurement 
 				{
 					MeasurementTypeId = (int)DBEnums.MeasurementType.Nutrition,
-					MeasurementSubtypeId = (short)DBEnums.MeasureSubtype.Fruit,
+					MeasurementSubtypeId = (short)DBEnums.MeasureSubtype.Fruits,
 					SynchronizationTime = DateTime.Now,
 					Value = fruit,
 					MeasurementStart = start,
@@ -235,7 +235,7 @@ namespace DalveTia
 				var m = new DbMeasurement 
 				{
 					MeasurementTypeId = (int)DBEnums.MeasurementType.Nutrition,
-					MeasurementSubtypeId = (short)DBEnums.MeasureSubtype.Vegetable,
+					MeasurementSubtypeId = (short)DBEnums.MeasureSubtype.Vegetables,
 					SynchronizationTime = DateTime.Now,
 					Value = veggy,
 					MeasurementStart = start,
@@ -252,7 +252,7 @@ namespace DalveTia
 				var m = new DbMeasurement 
 				{
 					MeasurementTypeId = (int)DBEnums.MeasurementType.Nutrition,
-					MeasurementSubtypeId = (short)DBEnums.MeasureSubtype.Protein,
+					MeasurementSubtypeId = (short)DBEnums.MeasureSubtype.Proteins,
 					SynchronizationTime = DateTime.Now,
 					Value = protein,
 					MeasurementStart = start,
@@ -418,8 +418,8 @@ namespace DalveTia
 						var login = new Login {
 							Email = user.Email,
 							OtherTruth = user.Password,
-							CallerApp = ((int)AppSource.ObbeTec).ToString (),
-							AppAccessDeviceType = (byte)DeviceType.Android
+							CallerApp = ((int)CallerApps.ObbeTec).ToString (),
+							AppAccessDeviceType = (byte)Device.DeviceAccessType.Android
 						};
 						var tokenReceived = UserDefaultsHelper.GetDeviceToken ();
 						if (tokenReceived != string.Empty) {
@@ -532,8 +532,8 @@ namespace DalveTia
 						var login = new Login {
 							Email = user.Email,
 							OtherTruth = user.Password,
-							CallerApp = ((int)AppSource.ObbeTec).ToString (),
-							AppAccessDeviceType = (byte)DeviceType.Android
+							CallerApp = ((int)CallerApps.ObbeTec).ToString (),
+							AppAccessDeviceType = (byte)Device.DeviceAccessType.Android
 						};
 						var tokenReceived = UserDefaultsHelper.GetDeviceToken ();
 						if (tokenReceived != string.Empty) {
@@ -1176,7 +1176,7 @@ namespace DalveTia
 					if (GlobalBundle.session == null)
 					{
 						// login
-						var login = new Login(user.Email, user.Password, ((int)AppSource.ObbeTec).ToString(), (byte)DeviceType.Android);
+						var login = new Login(user.Email, user.Password, ((int)CallerApps.ObbeTec).ToString(), (byte)Device.DeviceAccessType.Android);
 						var tokenReceived = UserDefaultsHelper.GetDeviceToken ();
 						if (tokenReceived != string.Empty) {
 							login.AppAccessDeviceToken = tokenReceived;
@@ -1349,7 +1349,7 @@ namespace DalveTia
 
 							dgSettings.IsActivityGoalOn = true;
 							activityGoal.GoalTrackingStart = HelperMethods.StringToDateTime (goalSetting.GoalTrackingStart);
-							activityGoal.GoalTypeId = (int)GoalType.Activity;
+							activityGoal.GoalTypeId = (int)DBEnums.GoalType.Activity;
 	                        DatabaseHelper.InsertOrUpdateGoal(activityGoal);
 	                        break;
 	                    case 1:
@@ -1366,7 +1366,7 @@ namespace DalveTia
 							}
 							dgSettings.IsCaloriesGoalOn = true;
 							caloriesGoal.GoalTrackingStart = HelperMethods.StringToDateTime (goalSetting.GoalTrackingStart);
-							caloriesGoal.GoalTypeId = (int)GoalType.Calories;
+							caloriesGoal.GoalTypeId = (int)DBEnums.GoalType.CalorieBurn;
 							DatabaseHelper.InsertOrUpdateGoal (caloriesGoal);
 	                        break;
 	                    case 2:
@@ -1383,7 +1383,7 @@ namespace DalveTia
 							}
 							dgSettings.IsHydrationGoalOn = true;
 							hydrationGoal.GoalTrackingStart = HelperMethods.StringToDateTime (goalSetting.GoalTrackingStart);
-							hydrationGoal.GoalTypeId = (int)GoalType.Hydration;
+							hydrationGoal.GoalTypeId = (int)DBEnums.GoalType.Hydration;
 	                        DatabaseHelper.InsertOrUpdateGoal (hydrationGoal);
 	                        break;
 	                    case 3:
@@ -1400,14 +1400,14 @@ namespace DalveTia
 							}
 							dgSettings.IsSleepGoalOn = true;
 							sleepGoal.GoalTrackingStart = HelperMethods.StringToDateTime (goalSetting.GoalTrackingStart);
-							sleepGoal.GoalTypeId = (int)GoalType.Sleep;
+							sleepGoal.GoalTypeId = (int)DBEnums.GoalType.Sleep;
 	                        DatabaseHelper.InsertOrUpdateGoal(sleepGoal);
 	                        break;
 	                    case 5:
 							decimal weightGoalValue = goalSetting.ValMetric[0];
 							DbGoal weightGoal = new DbGoal ((float)weightGoalValue);
 							weightGoal.GoalTrackingStart = HelperMethods.StringToDateTime (goalSetting.GoalTrackingStart);
-							weightGoal.GoalTypeId = (int)GoalType.Weight;
+							weightGoal.GoalTypeId = (int)DBEnums.GoalType.Weight;
 							// Weight has one value, copied to every weekday.
 							weightGoal.TuesdayValue = (float)goalSetting.ValMetric [0];
 							weightGoal.WednesdayValue = (float)goalSetting.ValMetric [0];
@@ -1432,7 +1432,7 @@ namespace DalveTia
 							}
 							dgSettings.IsStepsGoalOn = true;
 							stepsGoal.GoalTrackingStart = HelperMethods.StringToDateTime (goalSetting.GoalTrackingStart);
-							stepsGoal.GoalTypeId = (int)GoalType.Steps;
+							stepsGoal.GoalTypeId = (int)DBEnums.GoalType.Steps;
 							DatabaseHelper.InsertOrUpdateGoal (stepsGoal);
 	                        break;
 	                    case 7:
@@ -1441,7 +1441,7 @@ namespace DalveTia
 							// Any nutrition goal present sets the shared nutrition flag.
 							GlobalBundle.IsNutritionGoalsSet = true;
 							grainGoal.GoalTrackingStart = HelperMethods.StringToDateTime (goalSetting.GoalTrackingStart);
-							grainGoal.GoalTypeId = (int)GoalType.Grain;
+							grainGoal.GoalTypeId = (int)DBEnums.GoalType.NutritionGrain;
 							DatabaseHelper.InsertOrUpdateGoal (grainGoal);
 	                        break;
 	                    case 10:
@@ -1449,7 +1449,7 @@ namespace DalveTia
 							DbGoal vegatableGoal = new DbGoal((float)vegatableGoalValue);
 							GlobalBundle.IsNutritionGoalsSet = true;
 							vegatableGoal.GoalTrackingStart = HelperMethods.StringToDateTime (goalSetting.GoalTrackingStart);
-							vegatableGoal.GoalTypeId = (int)GoalType.Vegetables;
+							vegatableGoal.GoalTypeId = (int)DBEnums.GoalType.NutritionVegetable;
 							DatabaseHelper.InsertOrUpdateGoal (vegatableGoal);
 	                        break;
 	                    case 8:
@@ -1457,7 +1457,7 @@ namespace DalveTia
 							DbGoal fruitGoal = new DbGoal ((float)fruitGoalValue);
 							GlobalBundle.IsNutritionGoalsSet = true;
 							fruitGoal.GoalTrackingStart = HelperMethods.StringToDateTime (goalSetting.GoalTrackingStart);
-							fruitGoal.GoalTypeId = (int)GoalType.Fruit;
+							fruitGoal.GoalTypeId = (int)DBEnums.GoalType.NutritionFruit;
 							DatabaseHelper.InsertOrUpdateGoal (fruitGoal);
 	                        break;
 	                    case 9:
@@ -1465,7 +1465,7 @@ namespace DalveTia
 							DbGoal dairyGoal = new DbGoal ((float)dairyGoalValue);
 							GlobalBundle.IsNutritionGoalsSet = true;
 							dairyGoal.GoalTrackingStart = HelperMethods.StringToDateTime (goalSetting.GoalTrackingStart);
-							dairyGoal.GoalTypeId = (int)GoalType.Dairy;
+							dairyGoal.GoalTypeId = (int)DBEnums.GoalType.NutritionDairy;
 							DatabaseHelper.InsertOrUpdateGoal(dairyGoal);
 	                        break;
 	                    case 11:
@@ -1473,7 +1473,7 @@ namespace DalveTia
 							DbGoal proteinGoal = new DbGoal ((float)proteinGoalValue);
 							GlobalBundle.IsNutritionGoalsSet = true;
 							proteinGoal.GoalTrackingStart = HelperMethods.StringToDateTime (goalSetting.GoalTrackingStart);
-							proteinGoal.GoalTypeId = (int)GoalType.Protein;
+							proteinGoal.GoalTypeId = (int)DBEnums.GoalType.NutritionProtein;
 							DatabaseHelper.InsertOrUpdateGoal (proteinGoal);
 	                        break;
 					}
@@ -1487,14 +1487,14 @@ namespace DalveTia
 		public static DbMeasurement CreateSleepMovements(int sleepMovement, DateTime start, DateTime end, int userId = 0, string identifier = null, int? deviceId = null)
 		{
 			if (sleepMovement >= 0 && sleepMovement < 255) { 
-				int sleepSubTypeId = (int)DBEnums.MeasureSubtype.SleepingState1;
+				int sleepSubTypeId = (int)DBEnums.MeasureSubtype.Light;
 				if (sleepMovement < 10)
 				{
-					sleepSubTypeId = (int)DBEnums.MeasureSubtype.SleepingState3;
+					sleepSubTypeId = (int)DBEnums.MeasureSubtype.Deep;
 				}
 				else if (sleepMovement >= 10 && sleepMovement < 50)
 				{
-					sleepSubTypeId = (int)DBEnums.MeasureSubtype.SleepingState2;
+					sleepSubTypeId = (int)DBEnums.MeasureSubtype.Medium;
 				}
 				var m = new DbMeasurement
 				{
@@ -1580,7 +1580,7 @@ namespace DalveTia
 		{
 			var m = new DbMeasurement 
 			{
-				MeasurementTypeId = (int)DBEnums.MeasurementType.BodyFat,
+				MeasurementTypeId = (int)DBEnums.MeasurementType.Fat,
 				SynchronizationTime = DateTime.Now,
 				Value = (decimal)fat,
 				MeasurementStart = start,

@@ -329,7 +329,7 @@ namespace DalveTia
 			var device = new Device () {
 				DeviceId = 0,				
 				DeviceCode = _deviceCode,
-				DeviceTypeId = (int)DBEnums.DeviceType.ObbeTec
+				DeviceTypeId = (int)DBEnums.DeviceType.Band
 			};
 
 			GlobalBundle.newUser = new User () {

@@ -185,7 +185,7 @@ namespace DalveTia
             if (notificationSettings != null)
             {
                 // The server uses 1 for imperial; any other value is stored as metric.
-                UserDefaultsHelper.SetMeasurementUnit(notificationSettings.UnitSystemType == 1 ? "Imperial" : "Metric");
+                UserDefaultsHelper.SetMeasurementUnit(notificationSettings.UnitSystemType == (int)DBEnums.MeasurementUnit.Imperial ? "Imperial" : "Metric");
                 UserDefaultsHelper.SetIsDailyHydrationNotification(notificationSettings.IsHydration ? "true" : "false");
                 UserDefaultsHelper.SetIsDailyWeightNotification(notificationSettings.IsWeight ? "true" : "false");
                 UserDefaultsHelper.SetIsSyncSaveNotification(notificationSettings.IsSyncNSave ? "true" : "false");
@@ -214,7 +214,7 @@ namespace DalveTia
                 {
                     foreach (Device device in devices)
                     {
-                        if (device != null && device.DeviceTypeId == DBEnums.DeviceType.DaysmartScale.GetHashCode())
+                        if (device != null && device.DeviceTypeId == DBEnums.DeviceType.Scale.GetHashCode())
                         {
                             
                             User localUser = GlobalBundle.localUser;
@@ -278,11 +278,11 @@ namespace DalveTia
             NotificationSetting notificationSettings = new NotificationSetting();
             if (imperialRadioButton.Checked)
             {
-                notificationSettings.UnitSystemType = (int)DBEnums.UnitSystemType.Imperial;
+                notificationSettings.UnitSystemType = (int)DBEnums.MeasurementUnit.Imperial;
             }
             else
             {
-                notificationSettings.UnitSystemType = (int)DBEnums.UnitSystemType.Metric;
+                notificationSettings.UnitSystemType = (int)DBEnums.MeasurementUnit.Metric;
             }
             notificationSettings.IsHydration = isDailyNotificationSwitch.Checked;
             notificationSettings.IsWeight = isDailyWeightNotificationSwitch.Checked;
@@ -317,7 +317,7 @@ namespace DalveTia
                     else if (UserDefaultsHelper.GetIsDailyHydrationNotification() == "false"
                         && UserDefaultsHelper.GetIsDailyWeightNotification() == "true")
                     {
-                        UserDefaultsHelper.SetNotificationOption(((int)Notification.DailyWeightNotification).ToString());
+                        UserDefaultsHelper.SetNotificationOption(((int)GlobalStrings.NotificationOption.Weight).ToString());
                         MainScreenActivity.UpdatePendingIntent ();
 
                         // Once the first notification has been shown, the next trigger moves to
@@ -335,7 +335,7 @@ namespace DalveTia
                     else if (UserDefaultsHelper.GetIsDailyHydrationNotification() == "true"
                         && UserDefaultsHelper.GetIsDailyWeightNotification() == "false")
                     {
-                        UserDefaultsHelper.SetNotificationOption(((int)Notification.DailyHydrationNotification).ToString());
+                        UserDefaultsHelper.SetNotificationOption(((int)GlobalStrings.NotificationOption.Hydration).ToString());
                         MainScreenActivity.UpdatePendingIntent ();
 
                         if (UserDefaultsHelper.GetIsFirstNotification() == "false")
@@ -351,7 +351,7 @@ namespace DalveTia
                     else if (UserDefaultsHelper.GetIsDailyHydrationNotification() == "true"
                         && UserDefaultsHelper.GetIsDailyWeightNotification() == "true")
                     {
-                        UserDefaultsHelper.SetNotificationOption(((int)Notification.DailyCombinationNotification).ToString());
+                        UserDefaultsHelper.SetNotificationOption(((int)GlobalStrings.NotificationOption.Both).ToString());
                         MainScreenActivity.UpdatePendingIntent ();
 
                         if (UserDefaultsHelper.GetIsFirstNotification() == "false")
@@ -445,11 +445,11 @@ namespace DalveTia
                     // The scale code goes into the variable named for the wristband, so the
                     // replace button is enabled by a scale and the reset time button by a
                     // wristband.
-                    if (device.DeviceTypeId == DBEnums.DeviceType.DaysmartScale.GetHashCode())
+                    if (device.DeviceTypeId == DBEnums.DeviceType.Scale.GetHashCode())
                     {
                         strDeviceWristBandCode = device.DeviceCode;
                     }
-                    if (device.DeviceTypeId == DBEnums.DeviceType.DaysmartWristBand.GetHashCode())
+                    if (device.DeviceTypeId == DBEnums.DeviceType.Band.GetHashCode())
                     {
                         bluetoothAddress = device.DeviceCode;
                     }
@@ -635,7 +635,7 @@ namespace DalveTia
             {
                 foreach (Device device in devices)
                 {
-                    if (device.DeviceTypeId == DBEnums.DeviceType.DaysmartWristBand.GetHashCode())
+                    if (device.DeviceTypeId == DBEnums.DeviceType.Band.GetHashCode())
                     {
                         ownDeviceCode = device.DeviceCode;
                         deviceMac = device.bluetoothAddress;
@@ -825,7 +825,7 @@ namespace DalveTia
             if (devices != null && devices.Count > 0)
             {
                 // The last wristband in the list is the one excluded from the search.
-                Device device = devices.LastOrDefault(i => i.DeviceTypeId == DBEnums.DeviceType.DaysmartWristBand.GetHashCode());
+                Device device = devices.LastOrDefault(i => i.DeviceTypeId == DBEnums.DeviceType.Band.GetHashCode());
                 if (device != null)
                 {
                     ownDeviceCode = device.DeviceCode;
@@ -1135,7 +1135,7 @@ namespace DalveTia
             {
                 foreach (Device device in devices)
                 {
-                    if (device.DeviceTypeId == DBEnums.DeviceType.DaysmartScale.GetHashCode())
+                    if (device.DeviceTypeId == DBEnums.DeviceType.Scale.GetHashCode())
                     {
                         ownDeviceCode = device.DeviceCode;
                         strDeviceWristBandCode = device.DeviceCode;

@@ -223,7 +223,7 @@ namespace DalveTia
             // only when the user has no band device and the setting still reads "true".
             if (Activity != null && !Activity.IsFinishing)
             {
-                var band = GlobalBundle.loginReturn.User.Devices.FirstOrDefault(i => i.DeviceTypeId == (int)DBEnums.MeasurementType.WatchCollarPedometer);
+                var band = GlobalBundle.loginReturn.User.Devices.FirstOrDefault(i => i.DeviceTypeId == (int)DBEnums.DeviceType.Band);
                 if (band == null && UserDefaultsHelper.GetStringForKey(UserDefaultsHelper.NeedToShowSleepDialog).Equals("true"))
                 {
                     dialog.Show();

@@ -373,7 +373,7 @@ namespace DalveTia
                 chartProgressBarMain.SetProgress(GetArcPercentage(progress));
 
                 // Manual entries are drawn with a different bar paint width than synced ones.
-                if (DatabaseHelper.GetLastWeightForDate(selectedDate).MeasurementSubtypeId == (int?)TypeofMeasurement.Manual)
+                if (DatabaseHelper.GetLastWeightForDate(selectedDate).MeasurementSubtypeId == (int?)DBEnums.MeasureSubtype.Manual)
                 {
                     chartProgressBarMain.SetMainColor(Resources.GetColor(Resource.Color.weightcolor));
                     chartProgressBarMain.SetBarPaintWidthForManualWeight(false);

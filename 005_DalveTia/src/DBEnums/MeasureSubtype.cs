@@ -5,10 +5,12 @@ using Newtonsoft.Json.Converters;
 namespace DBEnums
 {
 	/// <summary>
-	/// Sleep depth values come first, then nutrition food groups; the numbers are persisted.
+	/// Sleep depth values come first, then nutrition food groups, then how a weight was taken;
+	/// the numbers are persisted. NotEstablished (0) goes to the server as no subtype.
 	/// </summary>
 	public enum MeasureSubtype : byte
 	{
+		NotEstablished = 0,
 		Light = 1,
 		Medium = 2,
 		Deep = 3,
@@ -17,6 +19,8 @@ namespace DBEnums
 		Fruits = 6,
 		Dairy = 7,
 		Vegetables = 8,
-		Proteins = 9
+		Proteins = 9,
+		Manual = 10,
+		Body_Fat = 11
 	};
 }
