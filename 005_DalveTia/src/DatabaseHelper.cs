@@ -14,7 +14,8 @@ namespace DalveTia
 	{
 		private static string dbName = "pivotal.db";
 		private static string documents = System.Environment.GetFolderPath (System.Environment.SpecialFolder.Personal);
-		private static string connectionString = Path.Combine(documents, dbName);
+		// Dates are stored as text, as the queries that match days with strftime need.
+		private static SQLiteConnectionString connectionString = new SQLiteConnectionString(Path.Combine(documents, dbName), false);
 
 		/// <summary>
 		/// One lazily created shared connection, opened with full mutex and serialized mode so
@@ -31,9 +32,9 @@ namespace DalveTia
 					// Config must run before any connection is opened in the process, or SQLite
 					// ignores it. The connection class's static constructor loads SQLite first.
 					System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(SQLiteConnection).TypeHandle); SQLitePCL.raw.sqlite3_config(SQLitePCL.raw.SQLITE_CONFIG_SERIALIZED);
-					// Dates are stored as ticks here. Connections opened elsewhere use the library
-					// default, so date columns are read and written with different encodings.
-					dbconn = new SQLiteConnection(connectionString, SQLiteOpenFlags.ReadWrite| SQLiteOpenFlags.Create | SQLiteOpenFlags.FullMutex, storeDateTimeAsTicks: true);
+					// Dates are stored as ticks here. Connections opened elsewhere store them as
+					// text, so date columns are read and written with different encodings.
+					dbconn = new SQLiteConnection(connectionString.DatabasePath, SQLiteOpenFlags.ReadWrite| SQLiteOpenFlags.Create | SQLiteOpenFlags.FullMutex, storeDateTimeAsTicks: true);
 				}
 				return dbconn;
 			}
@@ -3724,7 +3725,7 @@ namespace DalveTia
 			try
 			{
 				// Returns null, not an empty list, when the database file does not exist yet.
-				if(!File.Exists(connectionString))
+				if(!File.Exists(connectionString.DatabasePath))
 				{
 					return null;
 				}
