@@ -4,11 +4,9 @@ using Android.OS;
 using Android.Views;
 using Android.Widget;
 using System.Linq;
-using DalveTia.Components;
 using DalveTia.Activities;
 using GalriVel;
 using Android.Content;
-using DalveTia.Utils;
 using Java.Lang;
 using Android.Text;
 

@@ -4,7 +4,6 @@ using Android.Views;
 using Android.Widget;
 using Java.Lang;
 using Pivotal.Core;
-using Pivotal.Core.Services.AccountServices;
 using String = System.String;
 
 using Android.Graphics;

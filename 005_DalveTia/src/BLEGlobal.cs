@@ -1,7 +1,6 @@
 using Android.Content;
 using Android.Support.V4.Content;
 using Android.Content.PM;
-using Native.UserDefaults;
 
 namespace DalveTia
 {

@@ -1,7 +1,5 @@
 using Android.App;
-using Com.Db.Chart.View;
 using Android.Content;
-using Com.Db.Chart.Model;
 using Android.Graphics;
 using Android.OS;
 using Android.Views;

@@ -5,7 +5,6 @@ using GalriVel;
 using Android.Widget;
 using System.Linq;
 using AndroidHUD;
-using GalriVel.DataAccessLayer;
 using Pivotal.Core.Droid;
 using Pivotal.Core;
 

@@ -1,7 +1,6 @@
 using Android.Widget;
 using Android.Views;
 using Android.Graphics;
-using Pivotal.iOS.Droid.PivotalPortableProject.Code;
 
 namespace DalveTia
 {

@@ -14,7 +14,6 @@ using Android.Views.Animations;
 using Android.Graphics.Drawables;
 using Android.Views.InputMethods;
 using Android.Graphics;
-using Mindscape.Raygun4Net;
 
 namespace DalveTia
 {
@@ -134,7 +133,7 @@ namespace DalveTia
 			if (Activity != null && !Activity.IsFinishing) {
 				// Assumes the login data with its device list is already loaded; a null user here
 				// throws.
-				var activityBand = GlobalBundle.loginReturn.User.Devices.FirstOrDefault(i => i.DeviceTypeId == (int) DeviceTypes.Activity);
+				var activityBand = GlobalBundle.loginReturn.User.Devices.FirstOrDefault(i => i.DeviceTypeId == (int)DBEnums.DeviceType.Band);
 				if (activityBand == null && UserDefaultsHelper.GetStringForKey (UserDefaultsHelper.NeedToShowActivityDialog).Equals ("true")) {
 					dialog.Show ();
 				}

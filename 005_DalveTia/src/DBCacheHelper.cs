@@ -4,7 +4,6 @@ using System.Linq;
 using SQLite;
 using System.IO;
 using GalriVel;
-using PivotalService;
 
 namespace DalveTia
 {

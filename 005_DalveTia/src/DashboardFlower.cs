@@ -6,9 +6,6 @@ using Android.Widget;
 using Android.Graphics;
 using Android.Content;
 using DalveTia.Activities;
-using Pivotal.Discover.Share;
-using Pivotal.Discover.SHealth;
-using Pivotal.Discover.SShealth;
 using DalveTia.Activities;
 using Android.Graphics.Drawables;
 

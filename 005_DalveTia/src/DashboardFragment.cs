@@ -15,7 +15,6 @@ using Android.Widget;
 using GalriVel;
 using DalveTia.Views;
 using Android.Views.InputMethods;
-using DalveTia.Utils;
 
 namespace DalveTia
 {

@@ -10,7 +10,6 @@ using System.Threading.Tasks;
 using System.Threading;
 using System.Globalization;
 using Android.Util;
-using Pivotal.Core.Infrustructure.Enums;
 using DalveTia.Helpers;
 
 

@@ -5,8 +5,6 @@ using Android.Views;
 using Android.Widget;
 using Android.OS;
 using DalveTia;
-using GalriVel.DAL;
-using DalveTia.DAL;
 using Java.Interop;
 using Android.Media;
 using System.Xml.Serialization;

@@ -13,7 +13,6 @@ using GalriVel;
 using DalveTia.Activities;
 using AndroidHUD;
 using Com.Nostra13.Universalimageloader.Core;
-using DalveTia.CustomControls;
 using System.IO;
 using Java.Lang;
 using Debug = System.Diagnostics.Debug;

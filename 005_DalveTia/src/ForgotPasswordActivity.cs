@@ -4,18 +4,14 @@ using Android.OS;
 using System;
 using DalveTia.Activities;
 using GalriVel;
-using GalriVel.DAL;
 using System.Threading.Tasks;
 using Android.Content;
 using Android.Widget;
 using AndroidHUD;
 using Android.Views.InputMethods;
 using Android.Views;
-using DalveTia.DAL;
-using FortySevenDeg.Android.Widget;
 using Java.Text;
 using Java.Util;
-using PCL.Android.Helpers;
 
 namespace DalveTia
 {

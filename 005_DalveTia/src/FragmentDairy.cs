@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using Xamarin.Android;
 using Android.Support.V4.App;
 using FragmentManager = Android.Support.V4.App.FragmentManager;
 using FragmentTransaction = Android.Support.V4.App.FragmentTransaction;
@@ -14,7 +13,6 @@ using Android.Preferences;
 using System.Threading.Tasks;
 using DalveTia;
 using Android.Graphics;
-using ObbeTec.Helpers;
 using DalveTia.Activities;
 using DalveTia.Helpers;
 using GalriVel;

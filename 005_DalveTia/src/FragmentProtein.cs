@@ -10,7 +10,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Globalization;
 using Android.Provider;
-using Pivotal.Core.Infrustructure.Enums;
 using DalveTia.Fragments;
 using DalveTia.Helpers;
 

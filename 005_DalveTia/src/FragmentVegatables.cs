@@ -8,7 +8,6 @@ using Android.Util;
 using Android.Views;
 using Android.Widget;
 using GalriVel;
-using Pivotal.Core.Infrustructure.Enums;
 using DalveTia.Fragments;
 using DalveTia.Helpers;
 using System.Threading.Tasks;

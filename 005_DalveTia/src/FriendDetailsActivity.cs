@@ -15,7 +15,6 @@ using Android.Widget;
 using Android.Gms.Analytics;
 using Com.Nostra13.Universalimageloader.Core;
 using Com.Nostra13.Universalimageloader.Core.Assist;
-using Com.Nostra13.Universalimageloader.Core.Display;
 using Java.Util;
 using GalriVel;
 

@@ -6,10 +6,8 @@ using Android.App;
 using Android.OS;
 using Android.Views;
 using Android.Widget;
-using DalveTia.Components;
 using GalriVel;
 using Android.Content;
-using DalveTia.Utils;
 
 namespace DalveTia
 {

@@ -5,9 +5,7 @@ using Android.OS;
 using Android.Widget;
 using Android.Content;
 using GalriVel;
-using GalriVel.Helpers;
 using DalveTia;
-using Mindscape.Raygun4Net;
 
 namespace DalveTia
 {

@@ -6,7 +6,6 @@ using Android.OS;
 using Android.Views;
 using Android.Widget;
 using System.Threading.Tasks;
-using Pivotal.DataProvider;
 using GalriVel;
 using Pivotal.Core;
 using DalveTia;
@@ -89,7 +88,7 @@ namespace DalveTia
             myScrollView.SetVariables();
         }
 
-        public void SetFlowerProgress(GalriVel.FlowerProgress progress)
+        public void SetFlowerProgress(FlowerProgress progress)
         {
         	this.progress = progress;
         }

@@ -662,8 +662,8 @@ namespace DalveTia
 				{
 					Email = currentUser.Email,
 					OtherTruth = currentUser.Password,
-					CallerApp = ((int)ApplicationType.DalveTia).ToString(),
-					AppAccessDeviceType = (byte)AppAccessDeviceType.andoid,
+					CallerApp = ((int)CallerApps.ObbeTec).ToString(),
+					AppAccessDeviceType = (byte)Device.DeviceAccessType.Android,
 				};
 
 				if (UserDefaultsHelper.GetDeviceToken() != string.Empty)

@@ -6,7 +6,6 @@ using Android.Content;
 using Android.OS;
 using Android.Views;
 using Android.Widget;
-using Mindscape.Raygun4Net;
 using GalriVel;
 
 namespace DalveTia
@@ -46,7 +45,7 @@ namespace DalveTia
 			parent = context;
 			dyOfWeek = day;
 			progress = prog;
-			dailyBasedMeasurements = DatabaseHelper.GetDailyBasedMeasurements(DeviceTypes.Bed, dyOfWeek);
+			dailyBasedMeasurements = DatabaseHelper.GetDailyBasedMeasurements((int)DBEnums.MeasurementType.Sleep, dyOfWeek);
 			// The chart view exists only after OnCreateView has run; before that the new
 			// measurements are stored and drawn when the view is built.
 			if (sleepChartView != null) {
@@ -80,7 +79,7 @@ namespace DalveTia
 			// Daily sleep chart
 			daySleepChart = view.FindViewById<FrameLayout>(Resource.Id.sleepChartSmall);
 			// Get the data to display for the selected day
-			dailyBasedMeasurements = DatabaseHelper.GetDailyBasedMeasurements(DeviceTypes.Bed, dyOfWeek);
+			dailyBasedMeasurements = DatabaseHelper.GetDailyBasedMeasurements((int)DBEnums.MeasurementType.Sleep, dyOfWeek);
 			// Create the chart and add it to the parent layout
 			sleepChartView = new SleepChartView(parent, dailyBasedMeasurements, dyOfWeek);
 			daySleepChart.AddView(sleepChartView);

@@ -4,16 +4,12 @@ using Android.App;
 using Android.Views;
 using Android.OS;                                 
 using Android.Widget;
-using Pivotal.DataProvider;
 using Android.Content;
 using Android.Graphics;
-using FortySevenDeg.SwipeListViewExample;
 using System.Collections.Generic;
-using GalriVel.Helpers;
 using DalveTia;
 using Java.Net;
 using System.Globalization;
-using Xamarin;
 using GalriVel;
 using System.Threading.Tasks;
 using Pivotal.Core;
@@ -206,8 +202,8 @@ namespace DalveTia
             // Timestamped separately from the local entry made in SetNewWeightValue.
             DbMeasurement measurement = MeasurementsHelper.CreateWeightMeasurement(weightValue, DateTime.Now, DateTime.Now, DBEnums.MeasureSubtype.Manual);
 
-			System.Collections.Generic.List<Pivotal.DataProvider.DbMeasurement> measurementsList =
-                new System.Collections.Generic.List<Pivotal.DataProvider.DbMeasurement>();
+			System.Collections.Generic.List<DbMeasurement> measurementsList =
+                new System.Collections.Generic.List<DbMeasurement>();
 
 			if (measurement != null)
 			{
@@ -215,7 +211,7 @@ namespace DalveTia
 			}
 			System.Collections.Generic.List<GalriVel.Measurement> measurementList =
                  new System.Collections.Generic.List<GalriVel.Measurement>();
-			foreach (Pivotal.DataProvider.DbMeasurement m in measurementsList)
+			foreach (DbMeasurement m in measurementsList)
 			{
 				GalriVel.Measurement measure = Converter.ToServiceContract(m);
 			    measure.UserId = (int) GlobalBundle.localUser.UserId;

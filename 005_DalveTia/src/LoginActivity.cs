@@ -178,8 +178,8 @@ namespace DalveTia
             var login = new Login {
                 Email = emailEditText.Text.Trim().ToLower(),
                 OtherTruth = passwordEditText.Text,
-                CallerApp = ((int)CallerApp.LivingApp).ToString (),
-                AppAccessDeviceType = (byte)DeviceTypes.Android
+                CallerApp = ((int)CallerApps.ObbeTec).ToString (),
+                AppAccessDeviceType = (byte)Device.DeviceAccessType.Android
             };
 
             string deviceToken = UserDefaultsHelper.GetDeviceToken();

@@ -21,7 +21,6 @@ using Java.IO;
 using Xamarin;
 using DalveTia;
 using DalveTia.Activities;
-using LivingApp.Core.Managers;
 using Android.Gms.Analytics;
 using Newtonsoft.Json;
 using Environment = Android.OS.Environment;

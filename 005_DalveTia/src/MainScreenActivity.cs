@@ -18,9 +18,6 @@ using System.ComponentModel;
 using Android.Util;
 using DalveTia.CustomViews;
 using Android.Provider;
-using PivotalAndroidJavaBindings;
-using Pivotal.Core.Droid.Data;
-using Pivotal.Core.DataLibrary;
 using Android.Net;
 using Android.Gms.Analytics;
 using System.Globalization;
@@ -296,7 +293,7 @@ namespace DalveTia
 			GoogleAnalyticsHelper.SendAppView (this);
 
 			//Check whether auto sync slience is failed
-			string autoServiceSyncDateString = Helpers.UserDefaultsHelper.GetAutoServiceSyncDate();
+			string autoServiceSyncDateString = UserDefaultsHelper.GetAutoServiceSyncDate();
 
 			// A non-empty stored auto-sync date means an earlier automatic upload did not finish,
 			// so it is retried silently here.
@@ -479,7 +476,7 @@ namespace DalveTia
 				isViewVisible = true;
 				// The sync button is disabled when the logged-in user has no devices; otherwise
 				// the device code is taken from the last device with type id 1.
-				if (Helpers.GlobalBundle.loginReturn == null || Helpers.GlobalBundle.loginReturn.User == null || Helpers.GlobalBundle.loginReturn.User.Devices == null || Helpers.GlobalBundle.loginReturn.User.Devices.Count <= 0) 
+				if (GlobalBundle.loginReturn == null || GlobalBundle.loginReturn.User == null || GlobalBundle.loginReturn.User.Devices == null || GlobalBundle.loginReturn.User.Devices.Count <= 0) 
 				{
 					dashboardFragment.syncDeviceBtn.Enabled = false;
 					dashboardFragment.syncDeviceBtn.SetTextColor (Color.Gray);
@@ -487,7 +484,7 @@ namespace DalveTia
 					dashboardFragment.syncDeviceBtn.Enabled = true;
 					dashboardFragment.syncDeviceBtn.SetTextColor (Color.White);
 
-					var device = Helpers.GlobalBundle.loginReturn.User.Devices.LastOrDefault (i => i.DeviceTypeId == 1);
+					var device = GlobalBundle.loginReturn.User.Devices.LastOrDefault (i => i.DeviceTypeId == 1);
 					if (device != null)
 						ownDeviceCode = device.DeviceCode;
 				}
@@ -495,13 +492,13 @@ namespace DalveTia
 			DateTime registrationDate;
 			// The registration date is parsed with the server format first and falls back to the
 			// general parser; either way it is converted to local time.
-			if (DateTime.TryParseExact(Helpers.GlobalBundle.localUser.RegistrationDate, UserDefaultsHelper.DATE_FORMAT_FROM_SERVER, CultureInfo.InvariantCulture, DateTimeStyles.None, out registrationDate))
+			if (DateTime.TryParseExact(GlobalBundle.localUser.RegistrationDate, UserDefaultsHelper.DATE_FORMAT_FROM_SERVER, CultureInfo.InvariantCulture, DateTimeStyles.None, out registrationDate))
 			{
 				registrationDate = registrationDate.ToLocalTime();
 			}
 			else
 			{
-				registrationDate = Converter.parseDateTimeFromString (Helpers.GlobalBundle.localUser.RegistrationDate);
+				registrationDate = Converter.parseDateTimeFromString (GlobalBundle.localUser.RegistrationDate);
 				registrationDate = registrationDate.ToLocalTime ();
 			}
 
@@ -868,9 +865,9 @@ namespace DalveTia
 			progressBarMyProgress.SetProgress(myResultAngle);
 			progressBarMyProgress.SetCircleAnimation (myResultAngle, true);
 
-			if (Helpers.GlobalBundle.localUser != null)
+			if (GlobalBundle.localUser != null)
 			{
-				HelperMethods.DisplayImage (Helpers.GlobalBundle.localUser.UserPic,profileImage,false);
+				HelperMethods.DisplayImage (GlobalBundle.localUser.UserPic,profileImage,false);
 			}
 
 			string lastSyncDate = String.Empty;
@@ -885,11 +882,11 @@ namespace DalveTia
 				}
 			}
 			desc.Text = lastSyncDate == string.Empty ? "Last synced: N/A" : "Last synced: " + lastSyncDate;
-			Android.Util.Log.Debug ("test", "expired: " + Convert.ToDateTime (Helpers.GlobalBundle.localUser.SubscriptionExpiration).Millisecond + "  -now: " + DateTime.Now.Millisecond);
+			Android.Util.Log.Debug ("test", "expired: " + Convert.ToDateTime (GlobalBundle.localUser.SubscriptionExpiration).Millisecond + "  -now: " + DateTime.Now.Millisecond);
 			// Membership days are the time until expiration converted to whole days, rounded
 			// toward zero: 36 hours left gives 1 day, and an expired membership gives zero or a
 			// negative number.
-			subscriptionField.Text = "Membership: "+TimeUnit.Days.Convert((long)(Convert.ToDateTime (Helpers.GlobalBundle.localUser.SubscriptionExpiration) - DateTime.Now).TotalMilliseconds,TimeUnit.Milliseconds)+" days";
+			subscriptionField.Text = "Membership: "+TimeUnit.Days.Convert((long)(Convert.ToDateTime (GlobalBundle.localUser.SubscriptionExpiration) - DateTime.Now).TotalMilliseconds,TimeUnit.Milliseconds)+" days";
 			versionNumberInProfile.Text = UserDefaultsHelper.GetVersionNumber ();
 		}
 

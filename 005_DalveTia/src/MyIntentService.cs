@@ -3,7 +3,6 @@ using Android.App;
 using Android.Content;
 using Android.Util;
 using Android.OS;
-using Android.Test;
 using Newtonsoft.Json.Linq;
 using Java.IO;
 using DalveTia.Models;

@@ -131,7 +131,7 @@ namespace DalveTia
             // nothing.
             if(isFriendFragmentActive == false)
             {
-                Intent createTeamActivity = new Intent(this.Activity, typeof(DalveTia.Activities.CreateTeamActivity));
+                Intent createTeamActivity = new Intent(this.Activity, typeof(DalveTia.CreateTeamActivity));
                 this.StartActivity(createTeamActivity);
             }
 
@@ -142,7 +142,7 @@ namespace DalveTia
         {
             AndHUD.Shared.Show(this.Activity, "Loading...", -1, MaskType.Clear);
 
-            var notificationsActivity = new Intent(this.Activity, typeof(DalveTia.Activities.NotificationsActivity));
+            var notificationsActivity = new Intent(this.Activity, typeof(DalveTia.NotificationsActivity));
           
             Task.Factory.StartNew(() =>
                 {

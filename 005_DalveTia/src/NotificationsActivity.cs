@@ -156,9 +156,9 @@ namespace DalveTia
 					itemsCurrent.Add (new NotificationTableItem { 
 						Heading = notification.Text, 
 						SubSubHeading = dateTime, 
-						IsFriendAcceptanceNotification = notification.NotificationTypeID == GalriVel.Action.FriendAcceptsMyFriendRequest.GetHashCode (),//this notification will have text with link that opens profile
-						IsTeamAcceptanceNotification = notification.NotificationTypeID == GalriVel.Action.TeamLeaderAcceptsMyJoinRequest.GetHashCode (),//this notification will have text with link that opens profile
-						IsConfirmMembershipNotification = notification.NotificationTypeID == GalriVel.Action.TeamMemberInvitesMe.GetHashCode (),
+						IsFriendAcceptanceNotification = notification.NotificationTypeID == GalriVel.NotificationAction.FriendAcceptsMyFriendRequest.GetHashCode (),//this notification will have text with link that opens profile
+						IsTeamAcceptanceNotification = notification.NotificationTypeID == GalriVel.NotificationAction.TeamLeaderAcceptsMyJoinRequest.GetHashCode (),//this notification will have text with link that opens profile
+						IsConfirmMembershipNotification = notification.NotificationTypeID == GalriVel.NotificationAction.TeamMemberInvitesMe.GetHashCode (),
 						ImageResource = notification.Thumbnail});
 				}
 			}

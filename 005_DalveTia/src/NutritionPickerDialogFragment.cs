@@ -5,7 +5,6 @@ using Android.OS;
 using Android.Runtime;
 using Android.Views;
 using Android.Widget;
-using DalveTia.Services; 
 using DalveTia.Activities;
 
 namespace DalveTia

@@ -5,8 +5,6 @@ using Android.OS;
 using Android.Runtime;
 using Android.Views;
 using Android.Widget;
-using DalveTia.Views.Wellness;
-using DalveTia.Utils;
 using DalveTia.Activities;
 using GalriVel;
 using AndroidHUD;

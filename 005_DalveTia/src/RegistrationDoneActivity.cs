@@ -3,8 +3,6 @@ using Android.OS;
 using Android.Gms.Analytics;
 using DalveTia.Activities;
 using Android.Widget;
-using GalriVel.APILayer;
-using GalriVel.DataAccessLayer;
 using Android.Views;
 using Android.Content;
 

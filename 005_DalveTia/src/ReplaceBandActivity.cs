@@ -13,10 +13,8 @@ using Android.Widget;
 using Android.OS;
 using Android.Graphics;
 
-using DalveTia.Common;
 using GalriVel;
 
-using DatabaseWrapper;
 using Android.Gms.Analytics;
 using Com.Obbetec.Android.Ble;
 using DalveTia.Activities;

@@ -11,7 +11,6 @@ using Android.Widget;
 using Android.OS;
 using GalriVel;
 using Pivotal.Core;
-using Xamarin;
 using DalveTia.Activities;
 using Android.Bluetooth;
 using Android.Media;
@@ -19,7 +18,6 @@ using DalveTia.Bluetooth;
 using Pivotal;
 using Android.Content.PM;
 using Android.Util;
-using Pivotal.Fitness;
 
 namespace DalveTia
 {
@@ -248,7 +246,7 @@ namespace DalveTia
                                 userWeight = (int)(GlobalBundle.loginReturn.User.WeightMetric * 100);
                             }
 
-                            Pivotal.Core.CoreLibrary.DB.DBUser dbUser = DatabaseHelper.GetCurrentUser();
+                            DBUser dbUser = DatabaseHelper.GetCurrentUser();
 
                             // A stored height above zero replaces the height from the local user.
                             if (dbUser != null){

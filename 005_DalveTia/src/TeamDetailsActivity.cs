@@ -7,7 +7,6 @@ using Android.OS;
 using Android.Views;
 using Android.Widget;
 using AndroidHUD;
-using Pivotal.Core.Services.AccountServices;
 using DalveTia.Activities;
 
 namespace DalveTia
@@ -272,14 +271,14 @@ namespace DalveTia
                     ActionBar.GetTabAt(2).SetIcon(Resource.Drawable.TeamsDetails_MessagesBoard);
                 }
                 else
-                    if (tab.Position == 1 && (isPublic || userStatus == (int)TeamUserStatuses.approved || userStatus == (int)TeamUserStatuses.pendingfrm || userStatus == (int)TeamUserStatuses.manager))
+                    if (tab.Position == 1 && (isPublic || userStatus == (int)DBEnums.MembershipStatus.Confirmed || userStatus == (int)DBEnums.MembershipStatus.Requested || userStatus == (int)DBEnums.MembershipStatus.Admin))
                 {
                     ActionBar.GetTabAt(0).SetIcon(Resource.Drawable.TeamsDetails_MyTeamNotSelected);
                     ActionBar.GetTabAt(1).SetIcon(Resource.Drawable.TeamsDetails_MembersSelected);
                     ActionBar.GetTabAt(2).SetIcon(Resource.Drawable.TeamsDetails_MessagesBoard);
                 }
                 else
-                    if (tab.Position == 2 && (isPublic || userStatus == (int)TeamUserStatuses.approved || userStatus == (int)TeamUserStatuses.pendingfrm || userStatus == (int)TeamUserStatuses.manager))
+                    if (tab.Position == 2 && (isPublic || userStatus == (int)DBEnums.MembershipStatus.Confirmed || userStatus == (int)DBEnums.MembershipStatus.Requested || userStatus == (int)DBEnums.MembershipStatus.Admin))
                 {
                     ActionBar.GetTabAt(0).SetIcon(Resource.Drawable.TeamsDetails_MyTeamNotSelected);
                     ActionBar.GetTabAt(1).SetIcon(Resource.Drawable.TeamsDetails_Members);
@@ -290,8 +289,8 @@ namespace DalveTia
             // The details tab is always shown on the first selection, so a user without access
             // still sees the team. The members and messages tabs need the same access rule as the
             // icons.
-            if ((tab.Position == 0 && (isFirstTime || userStatus == (int)TeamUserStatuses.manager || userStatus == (int)TeamUserStatuses.pendingfrm || userStatus == (int)TeamUserStatuses.approved || isPublic)) ||  // when first time pass already loaded fragment with values
-                (tab.Position == 1 || tab.Position == 2) && (isPublic || userStatus == (int)TeamUserStatuses.manager || userStatus == (int)TeamUserStatuses.pendingfrm || userStatus == (int)TeamUserStatuses.approved))
+            if ((tab.Position == 0 && (isFirstTime || userStatus == (int)DBEnums.MembershipStatus.Admin || userStatus == (int)DBEnums.MembershipStatus.Requested || userStatus == (int)DBEnums.MembershipStatus.Confirmed || isPublic)) ||  // when first time pass already loaded fragment with values
+                (tab.Position == 1 || tab.Position == 2) && (isPublic || userStatus == (int)DBEnums.MembershipStatus.Admin || userStatus == (int)DBEnums.MembershipStatus.Requested || userStatus == (int)DBEnums.MembershipStatus.Confirmed))
                 tabEventArgs.FragmentTransaction.Replace(Resource.Id.frameLayout, fragment);
 
             // After the first selection, the details tab also requires access.

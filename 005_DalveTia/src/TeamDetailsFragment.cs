@@ -91,7 +91,7 @@ namespace DalveTia
 					// Goals are fetched only when the team is public or the user is admin,
 					// approved member or approved from a suggestion; otherwise B stays null and
 					// goals stays an empty list.
-					if (isPublic || (byte)userStatus == (byte)MembershipStatus.Admin || userStatus == (int)MembershipStatus.MemberApproved || userStatus == (int)MembershipStatus.SuggestionToMemberApproved) {
+					if (isPublic || (byte)userStatus == (byte)DBEnums.MembershipStatus.Admin || userStatus == (int)DBEnums.MembershipStatus.Confirmed || userStatus == (int)DBEnums.MembershipStatus.Creator) {
 						// A failed goals fetch sets dontWait so OnCreate skips waiting on B; the
 						// flag is written on a pool thread and read without synchronization, so it
 						// is only seen if the fetch has already failed.
@@ -114,7 +114,7 @@ namespace DalveTia
 
 			// This member-status test leaves out the isPublic case used in InitializeComponents,
 			// so for a public team viewed by a non-member B can exist but is not waited on here.
-			if ((byte)userStatus == (byte)MembershipStatus.Admin || userStatus == (int)MembershipStatus.MemberApproved || userStatus == (int)MembershipStatus.SuggestionToMemberApproved)
+			if ((byte)userStatus == (byte)DBEnums.MembershipStatus.Admin || userStatus == (int)DBEnums.MembershipStatus.Confirmed || userStatus == (int)DBEnums.MembershipStatus.Creator)
 			{
 				// Members are loaded in the background and never awaited; OnInviteFriendsClick
 				// reads whatever list is present at click time, which may still be the empty
@@ -170,7 +170,7 @@ namespace DalveTia
 
 			// Viewers who are neither on a public team nor admin or approved members lose the
 			// goals, invite and notification rows with their divider lines.
-			if (!isPublic && (byte)userStatus != (byte)MembershipStatus.Admin && userStatus != (int)MembershipStatus.MemberApproved && userStatus != (int)MembershipStatus.SuggestionToMemberApproved)
+			if (!isPublic && (byte)userStatus != (byte)DBEnums.MembershipStatus.Admin && userStatus != (int)DBEnums.MembershipStatus.Confirmed && userStatus != (int)DBEnums.MembershipStatus.Creator)
 			{
 				view.FindViewById<RelativeLayout>(Resource.Id.useTeamGoalsLayout).Visibility = ViewStates.Gone;
 				view.FindViewById<RelativeLayout>(Resource.Id.inviteFriendsLayout).Visibility = ViewStates.Gone;
@@ -378,10 +378,10 @@ namespace DalveTia
 		{
 			// Each branch adds its own click handler; the accept and join handlers later swap in
 			// OnLeaveGroupClick by removing the handler they added.
-			if ((byte)userStatus == (byte)MembershipStatus.Admin || userStatus == (int)MembershipStatus.MemberApproved || userStatus == (int)MembershipStatus.SuggestionToMemberApproved) {
+			if ((byte)userStatus == (byte)DBEnums.MembershipStatus.Admin || userStatus == (int)DBEnums.MembershipStatus.Confirmed || userStatus == (int)DBEnums.MembershipStatus.Creator) {
 				leaveGroup.SetColorFilter (new Color (255, 0, 0));
 				leaveGroup.Click += OnLeaveGroupClick;
-			} else if (userStatus == (int)MembershipStatus.MemberWaitingForApprove) {
+			} else if (userStatus == (int)DBEnums.MembershipStatus.Requested) {
 				leaveGroupText.Text = "Request to join sent";
 				leaveGroupText.SetTextColor (new Color (189, 189, 195));
 				leaveGroup.SetImageResource (Resource.Drawable.ic_clock);
@@ -389,7 +389,7 @@ namespace DalveTia
 				leaveGroup.Click += (sender, e) => {
 					return;
 				};
-			} else if (userStatus == (int)MembershipStatus.SuggestedToJoin) {
+			} else if (userStatus == (int)DBEnums.MembershipStatus.Invited) {
 				leaveGroupText.Text = "Accept invitation";
 				leaveGroup.SetImageResource (Resource.Drawable.add_icon);
 				leaveGroup.SetColorFilter (new Color (61, 216, 76));
@@ -408,7 +408,7 @@ namespace DalveTia
 		{
 			// This compares the server's UsersStatus from group, not the userStatus passed in, so
 			// the admin block depends on the loaded team data.
-			if (group.UsersStatus == (byte)MembershipStatus.Admin)
+			if (group.UsersStatus == (byte)DBEnums.MembershipStatus.Admin)
 			{
 				AlertDialog.Builder alert = new AlertDialog.Builder (Activity);
 				alert.SetTitle ("Can not leave the team");

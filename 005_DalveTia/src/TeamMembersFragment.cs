@@ -11,12 +11,10 @@ using Android.Graphics;
 using System.Threading;
 using GalriVel;
 using static GalriVel.Filters;
-using PivotalCore;
 using Android.Views.Animations;
 using Android.Media;
 
 using System.Timers;
-using ImageLoaderApp;
 
 namespace DalveTia
 {
@@ -48,7 +46,7 @@ namespace DalveTia
 		{
 			// Members load only when the group is public or the user's status is Public, Admin or
 			// Connected; otherwise the list stays empty.
-			if (isPublic || userStatus == (int)ConnectionStatus.Public || userStatus == (int)ConnectionStatus.Admin || userStatus == (int)ConnectionStatus.Connected) {
+			if (isPublic || userStatus == (int)DBEnums.MembershipStatus.Public || userStatus == (int)DBEnums.MembershipStatus.Admin || userStatus == (int)DBEnums.MembershipStatus.Confirmed) {
 				var thread = new System.Threading.Thread (delegate () {
 					try {
 						populationMembers = ServiceHandler.Instance.GetPopulationMembersAvgScored (GlobalBundle.session.SessionId, groupId.ToString ());

@@ -11,11 +11,8 @@ using Android.OS;
 using Android.Graphics;
 using GalriVel;
 using static GalriVel.Filters;
-using PivotalCore;
 using AndroidHUD;
-using UniversalImageLoader;
 using System.Threading;
-using ImageLoaderApp;
 
 namespace DalveTia
 {
@@ -90,7 +87,7 @@ namespace DalveTia
 			if (GlobalBundle.session != null) {
 				// Reading the board follows the same access rule as the members list: a public
 				// group, or a Public, Admin or Connected status.
-				if (isPublic || userStatus == (int)ConnectionStatus.Public || userStatus == (int)ConnectionStatus.Admin || userStatus == (int)ConnectionStatus.Connected) {
+				if (isPublic || userStatus == (int)DBEnums.MembershipStatus.Public || userStatus == (int)DBEnums.MembershipStatus.Admin || userStatus == (int)DBEnums.MembershipStatus.Confirmed) {
 					
 					try {
 						messages = ServiceHandler.Instance.SearchBoardMessages (GlobalBundle.session.SessionId, searchBoardMessageFilter);
@@ -224,7 +221,7 @@ namespace DalveTia
 			// The composer appears only when the board is unlocked or the user is the admin, and
 			// the status is Public, Admin or Connected. isPublic alone does not allow posting.
 			if (((!isMsgBoardLocked ||
-			    (adminId == GlobalBundle.localUser.UserId)) && (userStatus == (int)ConnectionStatus.Public || userStatus == (int)ConnectionStatus.Admin || userStatus == (int)ConnectionStatus.Connected)) == false) {
+			    (adminId == GlobalBundle.localUser.UserId)) && (userStatus == (int)DBEnums.MembershipStatus.Public || userStatus == (int)DBEnums.MembershipStatus.Admin || userStatus == (int)DBEnums.MembershipStatus.Confirmed)) == false) {
 			
 				sendButton.Visibility = ViewStates.Gone;
 				messageEditText.Visibility = ViewStates.Gone;

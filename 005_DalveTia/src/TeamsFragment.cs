@@ -89,7 +89,7 @@ namespace DalveTia
             intent.PutExtra("isMsgBoardLocked", dbTeamsList[e.Position].IsMsgBoardLocked);
             intent.PutExtra("adminId", dbTeamsList[e.Position].AdminId);
             intent.PutExtra("groupName", dbTeamsList[e.Position].Name);
-            intent.PutExtra("usersStatus", (int)Members_Status.Public);
+            intent.PutExtra("usersStatus", (int)DBEnums.MembershipStatus.Public);
 
             StartActivity(intent);
 

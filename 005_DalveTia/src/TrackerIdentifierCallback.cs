@@ -104,7 +104,7 @@ namespace DalveTia
 		/// <summary>
 		/// isReplaceBand is ignored; this behaves like the other single-target constructors.
 		/// </summary>
-		public TrackerIdentifierCallbackMain (ReplaceBandActivity context, bool isReplaceBand)
+		public TrackerIdentifierCallbackMain (ReplaceBandActivity context, bool isReplaceBand = true)
 		{
 			this.replaceBand = context;
 		}

@@ -2,7 +2,6 @@ using System;
 using Android.Widget;
 using Android.Views;
 using Android.Graphics;
-using Pivotal.iOS.Droid.PivotalPortableProject.Code;
 
 namespace DalveTia
 {

@@ -17,7 +17,6 @@ using Android.Graphics.Drawables;
 using Android.Graphics;
 using Android.Util;
 using DalveTia.Activities;
-using Version = GalriVel.Version;
 using Button = Android.Widget.Button;
 using CheckBox = Android.Widget.CheckBox;
 

@@ -18,7 +18,6 @@ using ObbeTec;
 using AndroidHUD;
 using DalveTia.Adapters;
 using DalveTia.Models;
-using Xamarin;
 
 namespace DalveTia.Activities
 {

@@ -71,14 +71,14 @@ namespace DalveTia.Activities
 
             // Only alerts and important messages are shown here; any other type, including the -1
             // default for a missing extra, goes to the main screen instead.
-            if (inboxModel.MessageType == (int)GlobalConstants.NotificationType.Alert || inboxModel.MessageType == (int)GlobalConstants.NotificationType.ImportantMessages)
+            if (inboxModel.MessageType == (int)DBEnums.NotificationType.AdminAlert || inboxModel.MessageType == (int)DBEnums.NotificationType.SystemInfo)
             {
                 ShowDetailsMessage();
 
 				// Important messages get their own icon; the only other type reaching this point
 				// is Alert.
 				switch (inboxModel.MessageType) {
-					case (int)GlobalConstants.NotificationType.ImportantMessages:
+					case (int)DBEnums.NotificationType.SystemInfo:
 						this.messageIcon.SetBackgroundResource(Resource.Drawable.ImportantMessageIcon);
 						break;
 					default:

@@ -103,7 +103,7 @@ namespace DalveTia.Activities
 
             if (adapter != null)
             {
-                adapter.SetData(items, hasHeader: true);
+                adapter.SetData(items, showIcon: true);
             }
         }
 
@@ -275,7 +275,7 @@ namespace DalveTia.Activities
             if (adapter != null)
             {
                 // hasHeader is false here, while the time-of-day list passes true.
-                adapter.SetData(items, hasHeader: false);
+                adapter.SetData(items, showIcon: false);
             }
         }
 

@@ -12,7 +12,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using UniversalImageLoader.Core;
 
 namespace DalveTia.Adapters
 {

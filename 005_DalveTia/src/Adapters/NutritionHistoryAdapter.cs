@@ -7,7 +7,6 @@ using Android.Widget;
 using DalveTia.Models;
 using System;
 using System.Collections.Generic;
-using UniversalImageLoader.Core;
 
 namespace DalveTia.Adapters
 {

@@ -1,6 +1,5 @@
 using System;
 using Android.Runtime;
-using Pivotal.Core.Ble;
 using Java.Interop;
 using Android.App;
 using Android.Widget;

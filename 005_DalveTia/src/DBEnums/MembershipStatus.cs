@@ -11,6 +11,11 @@ namespace DBEnums
 	{
 
 		///<summary>
+		///Not a member: the user looks at a public team.
+		///</summary> 
+		Public = 0,
+
+		///<summary>
 		///This is the default before the inviter acts.
 		///</summary> 
 		Requested = 1,

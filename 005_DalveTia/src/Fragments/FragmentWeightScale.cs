@@ -15,10 +15,8 @@ using DalveTia.Activities;
 using System.Linq;
 using AndroidContext = Android.Content.Context;
 using DalveTia.Helpers;
-using DalveTia.Dialogs;
 using Com.Nostra13.Universalimageloader.Core;
 using Android.Gms.Analytics;
-using Xamarin;
 using DalveTia.Fragments;
 using System.Collections.Generic;
 
@@ -238,7 +236,7 @@ namespace DalveTia.Fragments
             {
             var devices = GlobalBundle.loginReturn.User.Devices;
             // When several scales are registered, the last one in the list is used.
-            var scaledevice = devices.LastOrDefault(i => i.DeviceTypeId == (int)DevicesHelper.DeviceEnums.WeightScale);
+            var scaledevice = devices.LastOrDefault(i => i.DeviceTypeId == (int)DBEnums.DeviceType.Scale);
             if (scaledevice != null)
             {
                 User user = GlobalBundle.localUser;
@@ -275,7 +273,7 @@ namespace DalveTia.Fragments
                     height = (int)localUser.Height;
                 }
                 // Use user settings
-                byte[] setupData = CommonBusiness.GetDataToSetupScale ((int)user.UserId, height, (int)user.Gender, age, 60, 95, weight, isMetric);
+                byte[] setupData = CommonBusiness.GetDataToSetupScale ((int)user.UserId, height, user.Gender.Value, age, 60, 95, weight, isMetric);
 					
                 BluetoothHelper.GlobalBandBluetoothManager.DeviceId = scaledevice.DeviceCode;
                 BluetoothHelper.GlobalBandBluetoothManager.ReadValueFromDevice (ReadScaleDataCallback, BluetoothConstant.BluetoothProgress.ReadWeight, setupData);
@@ -343,7 +341,7 @@ namespace DalveTia.Fragments
 				if (devices != null && devices.Count > 0) {
 			        foreach(Device device in devices)
 					{
-						if(device != null && device.DeviceTypeId == (int)DevicesHelper.DeviceEnums.WeightScale)
+						if(device != null && device.DeviceTypeId == (int)DBEnums.DeviceType.Scale)
 						{
 							User user = GlobalBundle.localUser;
 							int age = 1;
@@ -370,7 +368,7 @@ namespace DalveTia.Fragments
 								height = (int)localUser.Height;
 							}
 							// Use user settings
-							byte[] setupData = CommonBusiness.GetDataToSetupScale ((int)user.UserId, height, (int)user.Gender, age, 90, 90, weight2, isMetric);
+							byte[] setupData = CommonBusiness.GetDataToSetupScale ((int)user.UserId, height, user.Gender.Value, age, 90, 90, weight2, isMetric);
 						
 							BluetoothHelper.GlobalBandBluetoothManager.DeviceId = device.DeviceCode;
 							BluetoothHelper.GlobalBandBluetoothManager.SetSettingOnScale (setupData, null);
@@ -425,7 +423,7 @@ namespace DalveTia.Fragments
 							List<Measurement> lstSyncMeasurements = MeasurementsHelper.GetAllMeasurementToSync ();
 							var response_sync = ServiceHandler.Instance.RegisterMultipleMeasurements (GlobalBundle.session.SessionId, lstSyncMeasurements);
 							if (response_sync) {
-								var scaledevice = GlobalBundle.loginReturn.User.Devices.LastOrDefault (i => i.DeviceTypeId == (int)DevicesHelper.DeviceEnums.FitnessBand);
+								var scaledevice = GlobalBundle.loginReturn.User.Devices.LastOrDefault (i => i.DeviceTypeId == (int)DBEnums.DeviceType.Band);
 								// The service sync date is only updated here when no fitness band
 								// is registered.
 								if (scaledevice == null) {
@@ -507,7 +505,7 @@ namespace DalveTia.Fragments
 			newValueInMetric = UserDefaultsHelper.GetMeasurementUnit () == "Metric" ? newWeightValue : MeasurementsHelper.GetImperialWeightNumber (newWeightValue);
 			var start = DateTime.Now;
 			var end = DateTime.Now.AddSeconds (1);
-			var device = GlobalBundle.localUser.Devices.LastOrDefault (i => i.DeviceTypeId == (int)DevicesHelper.DeviceEnums.WeightScale);
+			var device = GlobalBundle.localUser.Devices.LastOrDefault (i => i.DeviceTypeId == (int)DBEnums.DeviceType.Scale);
 			goals = DatabaseHelper.GetGoalValuesForDate (dayOfWeek);
 			// Two calls within the same clock tick produce the same window, so the existing record
 			// is updated rather than duplicated.

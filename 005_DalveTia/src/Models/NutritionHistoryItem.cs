@@ -1,5 +1,4 @@
 using System;
-using LivingApp.Core.Managers;
 using DalveTia.Models;
 
 namespace DalveTia.Models

@@ -1,6 +1,5 @@
 using System;
 using DalveTia.Models;
-using LivingApp.Core.Managers;
 
 namespace DalveTia.Models
 {
