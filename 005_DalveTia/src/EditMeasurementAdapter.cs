@@ -8,7 +8,6 @@ using System.Threading;
 using AndroidHUD;
 using GalriVel;
 using Object=Java.Lang.Object;
-using System.Diagnostics;
 
 
 namespace DalveTia

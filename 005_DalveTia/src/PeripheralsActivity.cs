@@ -15,7 +15,6 @@ using System.Threading.Tasks;
 using GalriVel;
 using Android.Net;
 using AndroidHUD;
-using System.Diagnostics;
 
 namespace DalveTia
 {
