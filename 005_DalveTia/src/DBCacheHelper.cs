@@ -11,7 +11,7 @@ namespace DalveTia
 	{
 		 static string dbName = "pivotal.db";
 		 static string documents = System.Environment.GetFolderPath(System.Environment.SpecialFolder.MyDocuments);
-		 static string connectionString = Path.Combine(documents, dbName);
+		 static SQLiteConnectionString connectionString = new SQLiteConnectionString(Path.Combine(documents, dbName), false); // dates as text, as DatabaseHelper stores them
 
 		/// <summary>
 		/// used in the cache to retrieve data for a user's weekly display montage
