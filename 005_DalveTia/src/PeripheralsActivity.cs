@@ -15,7 +15,6 @@ using System.Threading.Tasks;
 using GalriVel;
 using Android.Net;
 using AndroidHUD;
-using System.Diagnostics;
 
 namespace DalveTia
 {
@@ -329,7 +328,7 @@ namespace DalveTia
 			var device = new Device () {
 				DeviceId = 0,				
 				DeviceCode = _deviceCode,
-				DeviceTypeId = (int)DBEnums.DeviceType.ObbeTec
+				DeviceTypeId = (int)DBEnums.DeviceType.Band
 			};
 
 			GlobalBundle.newUser = new User () {

@@ -11,7 +11,6 @@ using Android.Widget;
 using Android.OS;
 using GalriVel;
 using Pivotal.Core;
-using Xamarin;
 using DalveTia.Activities;
 using Android.Bluetooth;
 using Android.Media;
@@ -19,7 +18,6 @@ using DalveTia.Bluetooth;
 using Pivotal;
 using Android.Content.PM;
 using Android.Util;
-using Pivotal.Fitness;
 
 namespace DalveTia
 {
@@ -185,7 +183,7 @@ namespace DalveTia
             if (notificationSettings != null)
             {
                 // The server uses 1 for imperial; any other value is stored as metric.
-                UserDefaultsHelper.SetMeasurementUnit(notificationSettings.UnitSystemType == 1 ? "Imperial" : "Metric");
+                UserDefaultsHelper.SetMeasurementUnit(notificationSettings.UnitSystemType == (int)DBEnums.MeasurementUnit.Imperial ? "Imperial" : "Metric");
                 UserDefaultsHelper.SetIsDailyHydrationNotification(notificationSettings.IsHydration ? "true" : "false");
                 UserDefaultsHelper.SetIsDailyWeightNotification(notificationSettings.IsWeight ? "true" : "false");
                 UserDefaultsHelper.SetIsSyncSaveNotification(notificationSettings.IsSyncNSave ? "true" : "false");
@@ -214,7 +212,7 @@ namespace DalveTia
                 {
                     foreach (Device device in devices)
                     {
-                        if (device != null && device.DeviceTypeId == DBEnums.DeviceType.DaysmartScale.GetHashCode())
+                        if (device != null && device.DeviceTypeId == DBEnums.DeviceType.Scale.GetHashCode())
                         {
                             
                             User localUser = GlobalBundle.localUser;
@@ -248,7 +246,7 @@ namespace DalveTia
                                 userWeight = (int)(GlobalBundle.loginReturn.User.WeightMetric * 100);
                             }
 
-                            Pivotal.Core.CoreLibrary.DB.DBUser dbUser = DatabaseHelper.GetCurrentUser();
+                            DBUser dbUser = DatabaseHelper.GetCurrentUser();
 
                             // A stored height above zero replaces the height from the local user.
                             if (dbUser != null){
@@ -278,11 +276,11 @@ namespace DalveTia
             NotificationSetting notificationSettings = new NotificationSetting();
             if (imperialRadioButton.Checked)
             {
-                notificationSettings.UnitSystemType = (int)DBEnums.UnitSystemType.Imperial;
+                notificationSettings.UnitSystemType = (int)DBEnums.MeasurementUnit.Imperial;
             }
             else
             {
-                notificationSettings.UnitSystemType = (int)DBEnums.UnitSystemType.Metric;
+                notificationSettings.UnitSystemType = (int)DBEnums.MeasurementUnit.Metric;
             }
             notificationSettings.IsHydration = isDailyNotificationSwitch.Checked;
             notificationSettings.IsWeight = isDailyWeightNotificationSwitch.Checked;
@@ -317,7 +315,7 @@ namespace DalveTia
                     else if (UserDefaultsHelper.GetIsDailyHydrationNotification() == "false"
                         && UserDefaultsHelper.GetIsDailyWeightNotification() == "true")
                     {
-                        UserDefaultsHelper.SetNotificationOption(((int)Notification.DailyWeightNotification).ToString());
+                        UserDefaultsHelper.SetNotificationOption(((int)GlobalStrings.NotificationOption.Weight).ToString());
                         MainScreenActivity.UpdatePendingIntent ();
 
                         // Once the first notification has been shown, the next trigger moves to
@@ -335,7 +333,7 @@ namespace DalveTia
                     else if (UserDefaultsHelper.GetIsDailyHydrationNotification() == "true"
                         && UserDefaultsHelper.GetIsDailyWeightNotification() == "false")
                     {
-                        UserDefaultsHelper.SetNotificationOption(((int)Notification.DailyHydrationNotification).ToString());
+                        UserDefaultsHelper.SetNotificationOption(((int)GlobalStrings.NotificationOption.Hydration).ToString());
                         MainScreenActivity.UpdatePendingIntent ();
 
                         if (UserDefaultsHelper.GetIsFirstNotification() == "false")
@@ -351,7 +349,7 @@ namespace DalveTia
                     else if (UserDefaultsHelper.GetIsDailyHydrationNotification() == "true"
                         && UserDefaultsHelper.GetIsDailyWeightNotification() == "true")
                     {
-                        UserDefaultsHelper.SetNotificationOption(((int)Notification.DailyCombinationNotification).ToString());
+                        UserDefaultsHelper.SetNotificationOption(((int)GlobalStrings.NotificationOption.Both).ToString());
                         MainScreenActivity.UpdatePendingIntent ();
 
                         if (UserDefaultsHelper.GetIsFirstNotification() == "false")
@@ -445,11 +443,11 @@ namespace DalveTia
                     // The scale code goes into the variable named for the wristband, so the
                     // replace button is enabled by a scale and the reset time button by a
                     // wristband.
-                    if (device.DeviceTypeId == DBEnums.DeviceType.DaysmartScale.GetHashCode())
+                    if (device.DeviceTypeId == DBEnums.DeviceType.Scale.GetHashCode())
                     {
                         strDeviceWristBandCode = device.DeviceCode;
                     }
-                    if (device.DeviceTypeId == DBEnums.DeviceType.DaysmartWristBand.GetHashCode())
+                    if (device.DeviceTypeId == DBEnums.DeviceType.Band.GetHashCode())
                     {
                         bluetoothAddress = device.DeviceCode;
                     }
@@ -635,7 +633,7 @@ namespace DalveTia
             {
                 foreach (Device device in devices)
                 {
-                    if (device.DeviceTypeId == DBEnums.DeviceType.DaysmartWristBand.GetHashCode())
+                    if (device.DeviceTypeId == DBEnums.DeviceType.Band.GetHashCode())
                     {
                         ownDeviceCode = device.DeviceCode;
                         deviceMac = device.bluetoothAddress;
@@ -825,7 +823,7 @@ namespace DalveTia
             if (devices != null && devices.Count > 0)
             {
                 // The last wristband in the list is the one excluded from the search.
-                Device device = devices.LastOrDefault(i => i.DeviceTypeId == DBEnums.DeviceType.DaysmartWristBand.GetHashCode());
+                Device device = devices.LastOrDefault(i => i.DeviceTypeId == DBEnums.DeviceType.Band.GetHashCode());
                 if (device != null)
                 {
                     ownDeviceCode = device.DeviceCode;
@@ -1135,7 +1133,7 @@ namespace DalveTia
             {
                 foreach (Device device in devices)
                 {
-                    if (device.DeviceTypeId == DBEnums.DeviceType.DaysmartScale.GetHashCode())
+                    if (device.DeviceTypeId == DBEnums.DeviceType.Scale.GetHashCode())
                     {
                         ownDeviceCode = device.DeviceCode;
                         strDeviceWristBandCode = device.DeviceCode;

@@ -17,7 +17,6 @@ using Android.Graphics.Drawables;
 using Android.Graphics;
 using Android.Util;
 using DalveTia.Activities;
-using Version = GalriVel.Version;
 using Button = Android.Widget.Button;
 using CheckBox = Android.Widget.CheckBox;
 
@@ -373,7 +372,7 @@ namespace DalveTia
                 chartProgressBarMain.SetProgress(GetArcPercentage(progress));
 
                 // Manual entries are drawn with a different bar paint width than synced ones.
-                if (DatabaseHelper.GetLastWeightForDate(selectedDate).MeasurementSubtypeId == (int?)TypeofMeasurement.Manual)
+                if (DatabaseHelper.GetLastWeightForDate(selectedDate).MeasurementSubtypeId == (int?)DBEnums.MeasureSubtype.Manual)
                 {
                     chartProgressBarMain.SetMainColor(Resources.GetColor(Resource.Color.weightcolor));
                     chartProgressBarMain.SetBarPaintWidthForManualWeight(false);

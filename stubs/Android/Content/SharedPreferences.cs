@@ -15,6 +15,7 @@ namespace Android.Content
 	public partial interface ISharedPreferencesEditor : Android.Runtime.IJavaObject
 	{
 		ISharedPreferencesEditor PutString (string key, string value);
+		ISharedPreferencesEditor Remove (string key);
 		bool Commit ();
 	}
 
@@ -59,12 +60,21 @@ namespace Android.Content
 				return this;
 			}
 
+			public ISharedPreferencesEditor Remove (string key)
+			{
+				changes [key] = null;
+				return this;
+			}
+
 			public bool Commit ()
 			{
 				lock (gate) {
 					var values = prefs.Read ();
 					foreach (var change in changes)
-						values [change.Key] = change.Value;
+						if (change.Value == null)
+							values.Remove (change.Key);
+						else
+							values [change.Key] = change.Value;
 					Directory.CreateDirectory (Path.GetDirectoryName (prefs.path));
 					File.WriteAllText (prefs.path, JsonSerializer.Serialize (values));
 				}

@@ -6,15 +6,16 @@ namespace Android.Views
 {
 	public partial class View : Java.Lang.Object
 	{
-		public int Id { get; set; }
-		public ViewStates Visibility { get; set; }
-
 		public virtual View FindViewById (int id) => Id == id ? this : null;
 	}
 
 	public partial class ViewGroup : View
 	{
 		readonly List<View> children = new List<View> ();
+
+		public ViewGroup (Android.Content.Context context) : base (context)
+		{
+		}
 
 		public void AddView (View child) => children.Add (child);
 
@@ -33,10 +34,4 @@ namespace Android.Views
 		}
 	}
 
-	public enum ViewStates
-	{
-		Visible = 0,
-		Invisible = 4,
-		Gone = 8,
-	}
 }
