@@ -1,0 +1,237 @@
+// Stand-in for Android.Widget.CompoundButton, CheckBox, Switch, ToggleButton, RadioButton and RadioGroup (Xamarin.Android):
+// setting Checked (in code or by the host's tap) raises CheckedChange.
+using System;
+using Android.Content;
+using Android.Runtime;
+using Android.Util;
+using Android.Views;
+
+namespace Android.Widget
+{
+	public abstract partial class CompoundButton : Button
+	{
+		bool isChecked;
+
+		protected CompoundButton(Context context) : base(context)
+		{
+		}
+
+		protected CompoundButton(Context context, IAttributeSet attrs) : base(context, attrs)
+		{
+		}
+
+		protected CompoundButton(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr)
+		{
+		}
+
+		protected CompoundButton(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : base(context, attrs, defStyleAttr, defStyleRes)
+		{
+		}
+
+		protected CompoundButton(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
+		{
+		}
+		public event EventHandler<CheckedChangeEventArgs> CheckedChange;
+
+		public bool Checked
+		{
+			get => isChecked;
+			set {
+				if (isChecked == value)
+					return;
+				isChecked = value;
+				CheckedChange?.Invoke(this, new CheckedChangeEventArgs(value));
+				(Parent as RadioGroup)?.ChildChecked(this as RadioButton, value);
+			}
+		}
+
+		public virtual void Toggle() => Checked = !Checked;
+
+		/// <summary>Host-facing (and Android's): a tap toggles the button, then raises Click.</summary>
+		public override bool PerformClick()
+		{
+			if (!Enabled)
+				return false;
+			Toggle();
+			base.PerformClick();
+			return true;
+		}
+
+		internal override void ReadAttributes(LayoutAttributeSet attrs)
+		{
+			base.ReadAttributes(attrs);
+			if (attrs.Android("checked") != null)
+				isChecked = ParseBool(attrs.AndroidResolved("checked"));
+		}
+
+		public partial class CheckedChangeEventArgs : EventArgs
+		{
+			public CheckedChangeEventArgs(bool isChecked)
+			{
+				IsChecked = isChecked;
+			}
+
+			public bool IsChecked { get; }
+		}
+	}
+
+	public partial class CheckBox : CompoundButton
+	{
+		public CheckBox(Context context) : base(context)
+		{
+		}
+
+		public CheckBox(Context context, IAttributeSet attrs) : base(context, attrs)
+		{
+		}
+
+		public CheckBox(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr)
+		{
+		}
+
+		public CheckBox(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : base(context, attrs, defStyleAttr, defStyleRes)
+		{
+		}
+
+		protected CheckBox(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
+		{
+		}
+	}
+
+	public partial class Switch : CompoundButton
+	{
+		public Switch(Context context) : base(context)
+		{
+		}
+
+		public Switch(Context context, IAttributeSet attrs) : base(context, attrs)
+		{
+		}
+
+		public Switch(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr)
+		{
+		}
+
+		public Switch(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : base(context, attrs, defStyleAttr, defStyleRes)
+		{
+		}
+
+		protected Switch(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
+		{
+		}
+		public string TextOn { get; set; } = "ON";
+		public string TextOff { get; set; } = "OFF";
+	}
+
+	public partial class ToggleButton : CompoundButton
+	{
+		public ToggleButton(Context context) : base(context)
+		{
+		}
+
+		public ToggleButton(Context context, IAttributeSet attrs) : base(context, attrs)
+		{
+		}
+
+		public ToggleButton(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr)
+		{
+		}
+
+		public ToggleButton(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : base(context, attrs, defStyleAttr, defStyleRes)
+		{
+		}
+
+		protected ToggleButton(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
+		{
+		}
+	}
+
+	public partial class RadioButton : CompoundButton
+	{
+		public RadioButton(Context context) : base(context)
+		{
+		}
+
+		public RadioButton(Context context, IAttributeSet attrs) : base(context, attrs)
+		{
+		}
+
+		public RadioButton(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr)
+		{
+		}
+
+		public RadioButton(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : base(context, attrs, defStyleAttr, defStyleRes)
+		{
+		}
+
+		protected RadioButton(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
+		{
+		}
+		/// <summary>A tap checks a radio button; it does not uncheck it.</summary>
+		public override void Toggle()
+		{
+			if (!Checked)
+				Checked = true;
+		}
+	}
+
+	public partial class RadioGroup : LinearLayout
+	{
+		public RadioGroup(Context context) : base(context)
+		{
+		}
+
+		public RadioGroup(Context context, IAttributeSet attrs) : base(context, attrs)
+		{
+		}
+
+		protected RadioGroup(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
+		{
+		}
+
+		public event EventHandler<CheckedChangeEventArgs> CheckedChange;
+
+		public int CheckedRadioButtonId { get; private set; } = -1;
+
+		public void Check(int id)
+		{
+			if (FindViewById(id) is RadioButton button)
+				button.Checked = true;
+		}
+
+		public void ClearCheck()
+		{
+			if (CheckedRadioButtonId != -1 && FindViewById(CheckedRadioButtonId) is RadioButton button)
+				button.Checked = false;
+			CheckedRadioButtonId = -1;
+		}
+
+		internal void ChildChecked(RadioButton button, bool isChecked)
+		{
+			if (button == null)
+				return;
+			if (!isChecked) {
+				if (CheckedRadioButtonId == button.Id)
+					CheckedRadioButtonId = -1;
+				return;
+			}
+			for (int i = 0; i < ChildCount; i++)
+				if (GetChildAt(i) is RadioButton other && other != button && other.Checked)
+					other.Checked = false;
+			CheckedRadioButtonId = button.Id;
+			CheckedChange?.Invoke(this, new CheckedChangeEventArgs(this, button.Id));
+		}
+
+		public partial class CheckedChangeEventArgs : EventArgs
+		{
+			public CheckedChangeEventArgs(RadioGroup group, int checkedId)
+			{
+				Group = group;
+				CheckedId = checkedId;
+			}
+
+			public RadioGroup Group { get; }
+			public int CheckedId { get; }
+		}
+	}
+}

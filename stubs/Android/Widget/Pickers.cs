@@ -1,0 +1,174 @@
+// Stand-in for Android.Widget.NumberPicker and TimePicker (Xamarin.Android): values the host can set as the user's
+// choice (NumberPicker.ValueChanged, TimePicker.TimeChanged).
+using System;
+using Android.Content;
+using Android.Runtime;
+using Android.Util;
+using Android.Views;
+
+namespace Android.Widget
+{
+	public partial class NumberPicker : LinearLayout
+	{
+		int value, minValue, maxValue;
+		string[] displayedValues;
+
+		public NumberPicker(Context context) : base(context)
+		{
+		}
+
+		public NumberPicker(Context context, IAttributeSet attrs) : base(context, attrs)
+		{
+		}
+
+		public NumberPicker(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr)
+		{
+		}
+
+		public NumberPicker(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : base(context, attrs, defStyleAttr, defStyleRes)
+		{
+		}
+
+		protected NumberPicker(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
+		{
+		}
+		public event EventHandler<ValueChangeEventArgs> ValueChanged;
+
+		public bool WrapSelectorWheel { get; set; } = true;
+
+		public int MinValue
+		{
+			get => minValue;
+			set {
+				minValue = value;
+				maxValue = Math.Max(maxValue, value);
+				this.value = Math.Clamp(this.value, minValue, maxValue);
+			}
+		}
+
+		public int MaxValue
+		{
+			get => maxValue;
+			set {
+				maxValue = value;
+				minValue = Math.Min(minValue, value);
+				this.value = Math.Clamp(this.value, minValue, maxValue);
+			}
+		}
+
+		/// <summary>Set in code: no ValueChanged (as Android).</summary>
+		public int Value
+		{
+			get => value;
+			set => this.value = Math.Clamp(value, minValue, maxValue);
+		}
+
+		public void SetDisplayedValues(string[] displayedValues) => this.displayedValues = displayedValues;
+
+		public string[] GetDisplayedValues() => displayedValues;
+
+		/// <summary>What the picker shows for its value.</summary>
+		public string DisplayedValue => displayedValues != null && value - minValue >= 0 && value - minValue < displayedValues.Length
+			? displayedValues[value - minValue] : value.ToString();
+
+		/// <summary>Host-facing: the user scrolls the picker to a value; raises ValueChanged.</summary>
+		public void PickByUser(int newValue)
+		{
+			int old = value;
+			Value = newValue;
+			if (old != value)
+				ValueChanged?.Invoke(this, new ValueChangeEventArgs(this, old, value));
+		}
+
+		public partial class ValueChangeEventArgs : EventArgs
+		{
+			public ValueChangeEventArgs(NumberPicker picker, int oldVal, int newVal)
+			{
+				Picker = picker;
+				OldVal = oldVal;
+				NewVal = newVal;
+			}
+
+			public NumberPicker Picker { get; }
+			public int OldVal { get; }
+			public int NewVal { get; }
+		}
+	}
+
+	public partial class TimePicker : FrameLayout
+	{
+		int hour, minute;
+
+		public TimePicker(Context context) : base(context)
+		{
+		}
+
+		public TimePicker(Context context, IAttributeSet attrs) : base(context, attrs)
+		{
+		}
+
+		public TimePicker(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr)
+		{
+		}
+
+		public TimePicker(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : base(context, attrs, defStyleAttr, defStyleRes)
+		{
+		}
+
+		protected TimePicker(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
+		{
+		}
+		public event EventHandler<TimeChangedEventArgs> TimeChanged;
+
+		public bool Is24HourView { get; private set; }
+
+
+		/// <summary>Setting the hour or minute (in code or by the host) raises TimeChanged, as Android's does.</summary>
+		public Java.Lang.Integer CurrentHour
+		{
+			get => new Java.Lang.Integer(hour);
+			set => SetTime(value.IntValue(), minute);
+		}
+
+		public Java.Lang.Integer CurrentMinute
+		{
+			get => new Java.Lang.Integer(minute);
+			set => SetTime(hour, value.IntValue());
+		}
+
+		public int Hour
+		{
+			get => hour;
+			set => SetTime(value, minute);
+		}
+
+		public int Minute
+		{
+			get => minute;
+			set => SetTime(hour, value);
+		}
+
+		void SetTime(int h, int m)
+		{
+			if (h == hour && m == minute)
+				return;
+			hour = h;
+			minute = m;
+			TimeChanged?.Invoke(this, new TimeChangedEventArgs(this, h, m));
+		}
+
+		public partial class TimeChangedEventArgs : EventArgs
+		{
+			public TimeChangedEventArgs(TimePicker view, int hourOfDay, int minute)
+			{
+				View = view;
+				HourOfDay = hourOfDay;
+				Minute = minute;
+			}
+
+			public TimePicker View { get; }
+			public int HourOfDay { get; }
+			public int Minute { get; }
+		}
+	}
+}

@@ -1,0 +1,199 @@
+// Stand-in for Android.Widget.TextView, EditText and Button (Xamarin.Android): text changes raise the text events.
+using System;
+using Android.Content;
+using Android.Graphics;
+using Android.Runtime;
+using Android.Text;
+using Android.Text.Method;
+using Android.Util;
+using Android.Views;
+using Android.Views.InputMethods;
+using Java.Lang;
+
+namespace Android.Widget
+{
+	public partial class TextView : View
+	{
+		string text = "";
+		ICharSequence formatted;
+
+		public TextView(Context context) : base(context)
+		{
+		}
+
+		public TextView(Context context, IAttributeSet attrs) : base(context, attrs)
+		{
+		}
+
+		public TextView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr)
+		{
+		}
+
+		public TextView(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : base(context, attrs, defStyleAttr, defStyleRes)
+		{
+		}
+
+		protected TextView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
+		{
+		}
+
+		public event EventHandler<TextChangedEventArgs> BeforeTextChanged;
+		public event EventHandler<TextChangedEventArgs> TextChanged;
+		public event EventHandler<AfterTextChangedEventArgs> AfterTextChanged;
+		public event EventHandler<EditorActionEventArgs> EditorAction;
+
+		/// <summary>The text; setting it (in code or by the host's typing) raises BeforeTextChanged, TextChanged and AfterTextChanged.</summary>
+		public string Text
+		{
+			get => text;
+			set => SetText(value ?? "", null);
+		}
+
+		public ICharSequence TextFormatted
+		{
+			get => formatted ?? new SpannedString(text);
+			set => SetText(value?.ToString() ?? "", value);
+		}
+
+		void SetText(string value, ICharSequence styled)
+		{
+			string old = text;
+			BeforeTextChanged?.Invoke(this, new TextChangedEventArgs(old, 0, old.Length, value.Length));
+			text = value;
+			formatted = styled;
+			TextChanged?.Invoke(this, new TextChangedEventArgs(value, 0, old.Length, value.Length));
+			AfterTextChanged?.Invoke(this, new AfterTextChangedEventArgs(new Editable(value)));
+		}
+
+		public void SetText(int resid) => Text = Context.Resources.GetString(resid);
+
+		public void Append(string more) => Text = text + more;
+
+		public string Hint { get; set; }
+		public Color CurrentTextColor { get; private set; } = Color.Black;
+		public float TextSize { get; set; } = 14;
+		public GravityFlags Gravity { get; set; }
+		public Typeface Typeface { get; private set; }
+		public IKeyListener KeyListener { get; set; }
+		public InputTypes InputType { get; set; }
+		public ImeAction ImeOptions { get; set; }
+		public string Error { get; set; }
+		public int MaxLines { get; set; }
+
+		public void SetTextColor(Color color)
+		{
+			CurrentTextColor = color;
+		}
+
+		public void SetTextSize(ComplexUnitType unit, float size)
+		{
+			TextSize = size;
+		}
+
+		public void SetTypeface(Typeface tf, TypefaceStyle style)
+		{
+			Typeface = Typeface.Create(tf, style);
+		}
+
+		public void SetWidth(int pixels)
+		{
+			LayoutParameters ??= new ViewGroup.LayoutParams(pixels, ViewGroup.LayoutParams.WrapContent);
+			LayoutParameters.Width = pixels;
+		}
+
+		public void SetHeight(int pixels)
+		{
+			LayoutParameters ??= new ViewGroup.LayoutParams(ViewGroup.LayoutParams.WrapContent, pixels);
+			LayoutParameters.Height = pixels;
+		}
+
+		/// <summary>Host-facing (and Android's): the editor action (the enter key of the soft keyboard); raises EditorAction.</summary>
+		public void OnEditorAction(ImeAction actionCode)
+		{
+			if (EditorAction == null)
+				return;
+			EditorAction(this, new EditorActionEventArgs(true, actionCode, new KeyEvent(KeyEventActions.Down, Keycode.Enter)));
+		}
+
+		internal override void ReadAttributes(LayoutAttributeSet attrs)
+		{
+			base.ReadAttributes(attrs);
+			if (attrs.Android("text") != null)
+				text = attrs.AndroidResolved("text");
+			if (attrs.Android("hint") != null)
+				Hint = attrs.AndroidResolved("hint");
+		}
+
+		public partial class EditorActionEventArgs : EventArgs
+		{
+			public EditorActionEventArgs(bool handled, ImeAction actionId, KeyEvent e)
+			{
+				Handled = handled;
+				ActionId = actionId;
+				Event = e;
+			}
+
+			public bool Handled { get; set; }
+			public ImeAction ActionId { get; }
+			public KeyEvent Event { get; }
+		}
+	}
+
+	public partial class EditText : TextView
+	{
+		public EditText(Context context) : base(context)
+		{
+		}
+
+		public EditText(Context context, IAttributeSet attrs) : base(context, attrs)
+		{
+		}
+
+		public EditText(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr)
+		{
+		}
+
+		public EditText(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : base(context, attrs, defStyleAttr, defStyleRes)
+		{
+		}
+
+		protected EditText(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
+		{
+		}
+
+		public int SelectionStart { get; private set; }
+
+		public void SetSelection(int index)
+		{
+			SelectionStart = index;
+		}
+
+		public void SelectAll()
+		{
+			SelectionStart = 0;
+		}
+	}
+
+	public partial class Button : TextView
+	{
+		public Button(Context context) : base(context)
+		{
+		}
+
+		public Button(Context context, IAttributeSet attrs) : base(context, attrs)
+		{
+		}
+
+		public Button(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr)
+		{
+		}
+
+		public Button(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : base(context, attrs, defStyleAttr, defStyleRes)
+		{
+		}
+
+		protected Button(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
+		{
+		}
+	}
+}
