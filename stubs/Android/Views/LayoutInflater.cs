@@ -114,10 +114,11 @@ namespace Android.Views
 			var attrs = new LayoutAttributeSet(element);
 			View view;
 			try {
-				var ctor = type.GetConstructor(new[] { typeof(Context), typeof(IAttributeSet) });
+				const BindingFlags any = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance;
+				var ctor = type.GetConstructor(any, null, new[] { typeof(Context), typeof(IAttributeSet) }, null);
 				view = ctor != null
 					? (View)ctor.Invoke(new object[] { Context, attrs })
-					: (View)Activator.CreateInstance(type, Context);
+					: (View)Activator.CreateInstance(type, any, null, new object[] { Context }, null);
 			} catch (TargetInvocationException e) {
 				throw new InflateException("Binary XML file: Error inflating class " + name, e.InnerException);
 			}

@@ -12,6 +12,8 @@ namespace Android.Widget
 {
 	public abstract partial class AdapterView : ViewGroup
 	{
+		protected internal override string ScreenState => SelectedItemPosition >= 0 ? $"items={Count} selected={SelectedItemPosition}" : $"items={Count}";
+
 		public const int InvalidPosition = -1;
 		int selected = InvalidPosition, notified = InvalidPosition;
 

@@ -10,6 +10,8 @@ namespace Android.Widget
 {
 	public abstract partial class CompoundButton : Button
 	{
+		protected internal override string ScreenState => Checked ? "checked" : "unchecked";
+
 		bool isChecked;
 
 		protected CompoundButton(Context context) : base(context)

@@ -11,6 +11,8 @@ namespace Android.Widget
 {
 	public partial class ImageView : View
 	{
+		protected internal override string ScreenState => Drawable == null ? null : "image=" + ImageSource;
+
 		public ImageView(Context context) : base(context)
 		{
 		}

@@ -10,6 +10,8 @@ namespace Android.Widget
 {
 	public partial class NumberPicker : LinearLayout
 	{
+		protected internal override string ScreenState => "value=" + DisplayedValue;
+
 		int value, minValue, maxValue;
 		string[] displayedValues;
 
@@ -97,6 +99,8 @@ namespace Android.Widget
 
 	public partial class TimePicker : FrameLayout
 	{
+		protected internal override string ScreenState => $"time={hour:00}:{minute:00}";
+
 		int hour, minute;
 
 		public TimePicker(Context context) : base(context)

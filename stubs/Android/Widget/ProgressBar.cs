@@ -10,6 +10,8 @@ namespace Android.Widget
 {
 	public partial class ProgressBar : View
 	{
+		protected internal override string ScreenState => Indeterminate ? "busy" : $"progress={Progress}/{Max}";
+
 		int progress, max = 100;
 
 		public ProgressBar(Context context) : base(context)

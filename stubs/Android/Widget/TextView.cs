@@ -14,6 +14,8 @@ namespace Android.Widget
 {
 	public partial class TextView : View
 	{
+		protected internal override string ScreenState => Text.Length == 0 && !string.IsNullOrEmpty(Hint) ? "hint=\"" + Hint + "\"" : null;
+
 		string text = "";
 		ICharSequence formatted;
 
