@@ -16,8 +16,7 @@ namespace Android.Views
 				Enabled = ParseBool(attrs.AndroidResolved("enabled"));
 			if (attrs.Android("clickable") != null)
 				Clickable = ParseBool(attrs.AndroidResolved("clickable"));
-			if (attrs.Android("layout_width") != null || attrs.Android("layout_height") != null)
-				LayoutParameters = new ViewGroup.MarginLayoutParams(ParseSize(attrs.AndroidResolved("layout_width")), ParseSize(attrs.AndroidResolved("layout_height")));
+			LayoutParameters = new ViewGroup.MarginLayoutParams(ParseSize(attrs.AndroidResolved("layout_width")), ParseSize(attrs.AndroidResolved("layout_height")));
 			var background = attrs.Android("background");
 			if (background != null)
 				Background = background.StartsWith("#") || background.StartsWith("@color/") || background.StartsWith("@android:color/")
