@@ -18,7 +18,6 @@ namespace Android.Graphics
 
 		/// <summary>How many drawing calls this canvas was given.</summary>
 		public int DrawCalls { get; private set; }
-
 		public void DrawArc(RectF oval, float startAngle, float sweepAngle, bool useCenter, Paint paint) => DrawCalls++;
 		public void DrawText(string text, float x, float y, Paint paint) => DrawCalls++;
 		public void DrawPath(Path path, Paint paint) => DrawCalls++;
@@ -35,9 +34,11 @@ namespace Android.Graphics
 		public void Restore()
 		{
 		}
+
 		public void Rotate(float degrees)
 		{
 		}
+
 		public void Translate(float dx, float dy)
 		{
 		}

@@ -63,7 +63,6 @@ namespace Android.Graphics
 		public int Top { get; set; }
 		public int Right { get; set; }
 		public int Bottom { get; set; }
-
 		public int Width() => Right - Left;
 		public int Height() => Bottom - Top;
 	}

@@ -108,7 +108,6 @@ namespace Android.Graphics
 
 		public string Family { get; }
 		public TypefaceStyle Style { get; }
-
 		public static Typeface Default { get; } = new Typeface("sans-serif", TypefaceStyle.Normal);
 		public static Typeface DefaultBold { get; } = new Typeface("sans-serif", TypefaceStyle.Bold);
 

@@ -59,10 +59,12 @@ namespace Android.Views
 			public virtual void OnLongPress(MotionEvent e)
 			{
 			}
+
 			public virtual bool OnScroll(MotionEvent e1, MotionEvent e2, float distanceX, float distanceY) => false;
 			public virtual void OnShowPress(MotionEvent e)
 			{
 			}
+
 			public virtual bool OnSingleTapUp(MotionEvent e) => false;
 		}
 	}

@@ -17,7 +17,6 @@ namespace Android.Views
 		}
 
 		public XElement Element { get; }
-
 		public int AttributeCount => attributes.Length;
 
 		public string GetAttributeName(int index) => attributes[index].Name.LocalName;

@@ -24,7 +24,6 @@ namespace Android.Views
 		}
 
 		public Context Context { get; }
-
 		public static LayoutInflater From(Context context) => new LayoutInflater(context);
 
 		public View Inflate(int resource, ViewGroup root) => Inflate(resource, root, root != null);
@@ -49,7 +48,6 @@ namespace Android.Views
 			var view = CreateView(element);
 			if (view is ViewGroup group)
 				InflateChildren(element, group);
-			view.FinishInflate();
 			if (root != null && attachToRoot) {
 				root.AddView(view);
 				return root;
@@ -87,7 +85,6 @@ namespace Android.Views
 				var view = CreateView(element);
 				if (view is ViewGroup child)
 					InflateChildren(element, child);
-				view.FinishInflate();
 				group.AddView(view);
 			}
 		}

@@ -38,7 +38,6 @@ namespace Android.Views
 
 		/// <summary>The layout attributes this view was inflated with (null when made in code).</summary>
 		public IAttributeSet Attributes { get; }
-
 		public Context Context { get; }
 		public virtual int Id { get; set; }
 		public ViewGroup Parent { get; internal set; }
@@ -48,7 +47,6 @@ namespace Android.Views
 		public bool Clickable { get; set; }
 		public bool LongClickable { get; set; }
 		public float Alpha { get; set; } = 1f;
-		public float TranslationX { get; set; }
 		public float TranslationY { get; set; }
 		public int ScrollX { get; private set; }
 		public int ScrollY { get; private set; }
@@ -56,7 +54,6 @@ namespace Android.Views
 		public int Top { get; set; }
 		public int Right => Left + Width;
 		public int Bottom => Top + Height;
-		public bool IsFocused { get; private set; }
 		public Drawable Background { get; set; }
 		public Resources Resources => Context.Resources;
 
@@ -69,9 +66,6 @@ namespace Android.Views
 		/// <summary>No measuring: the size the layout parameters give (0 for match_parent / wrap_content).</summary>
 		public int Width => Math.Max(LayoutParameters?.Width ?? 0, 0);
 		public int Height => Math.Max(LayoutParameters?.Height ?? 0, 0);
-		public int MeasuredWidth => Width;
-		public int MeasuredHeight => Height;
-
 		public View FindViewById(int id) => FindViewTraversal(id);
 
 		public T FindViewById<T>(int id) where T : View => (T)FindViewTraversal(id);
@@ -88,11 +82,6 @@ namespace Android.Views
 			Background = new ColorDrawable(color);
 		}
 
-		public void SetBackgroundDrawable(Drawable d)
-		{
-			Background = d;
-		}
-
 		public void GetLocationOnScreen(int[] location)
 		{
 			location[0] = Left;
@@ -107,8 +96,6 @@ namespace Android.Views
 			if (oldX != x || oldY != y)
 				OnScrollChanged(x, y, oldX, oldY);
 		}
-
-		public void ScrollBy(int x, int y) => ScrollTo(ScrollX + x, ScrollY + y);
 
 		public void BringToFront()
 		{
@@ -130,33 +117,6 @@ namespace Android.Views
 		{
 		}
 
-		public void Measure(int widthMeasureSpec, int heightMeasureSpec)
-		{
-		}
-
-		public void Layout(int l, int t, int r, int b)
-		{
-			Left = l;
-			Top = t;
-		}
-
-		public bool RequestFocus()
-		{
-			if (!IsFocused) {
-				IsFocused = true;
-				OnFocusChanged(true);
-			}
-			return true;
-		}
-
-		public void ClearFocus()
-		{
-			if (IsFocused) {
-				IsFocused = false;
-				OnFocusChanged(false);
-			}
-		}
-
 		protected virtual void OnDraw(Canvas canvas)
 		{
 		}
@@ -168,28 +128,6 @@ namespace Android.Views
 		protected virtual void OnScrollChanged(int l, int t, int oldl, int oldt)
 		{
 		}
-
-		protected virtual void OnMeasure(int widthMeasureSpec, int heightMeasureSpec)
-		{
-		}
-
-		protected virtual void OnLayout(bool changed, int left, int top, int right, int bottom)
-		{
-		}
-
-		protected virtual void OnAttachedToWindow()
-		{
-		}
-
-		protected virtual void OnDetachedFromWindow()
-		{
-		}
-
-		protected virtual void OnFinishInflate()
-		{
-		}
-
-		internal void FinishInflate() => OnFinishInflate();
 
 		/// <summary>Host-facing: gives the view its size, as a layout pass would (calls OnSizeChanged).</summary>
 		public void SetSize(int w, int h)

@@ -1,8 +1,6 @@
 // Stand-in for Android.Views.View's events and listeners (Xamarin.Android): raised when the host's input says so.
 using System;
-using Android.Animation;
 using Android.Runtime;
-using Android.Views.Animations;
 
 namespace Android.Views
 {
@@ -10,13 +8,10 @@ namespace Android.Views
 	{
 		IOnClickListener clickListener;
 		IOnLongClickListener longClickListener;
-		IOnTouchListener touchListener;
 
 		public event EventHandler Click;
-		public event EventHandler<LongClickEventArgs> LongClick;
 		public event EventHandler<TouchEventArgs> Touch;
 		public event EventHandler<KeyEventArgs> KeyPress;
-		public event EventHandler<FocusChangeEventArgs> FocusChange;
 
 		public void SetOnClickListener(IOnClickListener l)
 		{
@@ -28,11 +23,6 @@ namespace Android.Views
 		{
 			longClickListener = l;
 			LongClickable = true;
-		}
-
-		public void SetOnTouchListener(IOnTouchListener l)
-		{
-			touchListener = l;
 		}
 
 		/// <summary>Host-facing (and Android's): a tap on the view; raises Click. False when nothing listens.</summary>
@@ -52,26 +42,17 @@ namespace Android.Views
 			return handled;
 		}
 
-		/// <summary>Host-facing (and Android's): a long press on the view; raises LongClick.</summary>
+		/// <summary>Host-facing (and Android's): a long press on the view; calls the long-click listener.</summary>
 		public virtual bool PerformLongClick()
 		{
 			if (!Enabled)
 				return false;
-			if (longClickListener != null)
-				return longClickListener.OnLongClick(this);
-			if (LongClick != null) {
-				var e = new LongClickEventArgs(true);
-				LongClick(this, e);
-				return e.Handled;
-			}
-			return false;
+			return longClickListener != null && longClickListener.OnLongClick(this);
 		}
 
-		/// <summary>Host-facing (and Android's): a touch event; the touch listener first, then OnTouchEvent.</summary>
+		/// <summary>Host-facing (and Android's): a touch event; raises Touch, then (unless handled) OnTouchEvent.</summary>
 		public virtual bool DispatchTouchEvent(MotionEvent e)
 		{
-			if (touchListener != null && touchListener.OnTouch(this, e))
-				return true;
 			if (Touch != null) {
 				var args = new TouchEventArgs(true, e);
 				Touch(this, args);
@@ -97,14 +78,7 @@ namespace Android.Views
 				if (args.Handled)
 					return true;
 			}
-			return OnKeyEvent(e);
-		}
-
-		internal virtual bool OnKeyEvent(KeyEvent e) => false;
-
-		protected virtual void OnFocusChanged(bool gainFocus)
-		{
-			FocusChange?.Invoke(this, new FocusChangeEventArgs(gainFocus));
+			return false;
 		}
 
 		public partial interface IOnClickListener : IJavaObject
@@ -120,16 +94,6 @@ namespace Android.Views
 		public partial interface IOnTouchListener : IJavaObject
 		{
 			bool OnTouch(View v, MotionEvent e);
-		}
-
-		public partial class LongClickEventArgs : EventArgs
-		{
-			public LongClickEventArgs(bool handled)
-			{
-				Handled = handled;
-			}
-
-			public bool Handled { get; set; }
 		}
 
 		public partial class TouchEventArgs : EventArgs
@@ -156,16 +120,6 @@ namespace Android.Views
 			public bool Handled { get; set; }
 			public Keycode KeyCode { get; }
 			public KeyEvent Event { get; }
-		}
-
-		public partial class FocusChangeEventArgs : EventArgs
-		{
-			public FocusChangeEventArgs(bool hasFocus)
-			{
-				HasFocus = hasFocus;
-			}
-
-			public bool HasFocus { get; }
 		}
 	}
 }

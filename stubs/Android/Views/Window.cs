@@ -16,9 +16,7 @@ namespace Android.Views
 
 		/// <summary>The window's top view; the content view is its child.</summary>
 		public FrameLayout DecorView { get; }
-
 		public SoftInput SoftInputMode { get; private set; }
-
 		public LayoutInflater LayoutInflater => LayoutInflater.From(Context);
 
 		public void SetContentView(int layoutResID)

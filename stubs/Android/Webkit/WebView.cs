@@ -24,7 +24,6 @@ namespace Android.Webkit
 		}
 
 		public string Url { get; private set; }
-
 		public void LoadUrl(string url) => Url = url;
 	}
 }

@@ -36,13 +36,13 @@ namespace Android.Widget
 		protected AdapterView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
 		{
 		}
+
 		public event EventHandler<ItemClickEventArgs> ItemClick;
 		public event EventHandler<ItemLongClickEventArgs> ItemLongClick;
 		public event EventHandler<ItemSelectedEventArgs> ItemSelected;
 		public event EventHandler<NothingSelectedEventArgs> NothingSelected;
 
 		internal abstract IAdapter RawAdapter { get; }
-
 		public int Count => RawAdapter?.Count ?? 0;
 		public int FirstVisiblePosition => 0;
 		public int LastVisiblePosition => Count - 1;
@@ -198,6 +198,7 @@ namespace Android.Widget
 		protected AdapterView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
 		{
 		}
+
 		public virtual T Adapter
 		{
 			get => adapter;
@@ -234,6 +235,7 @@ namespace Android.Widget
 		protected AbsListView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
 		{
 		}
+
 		public ChoiceMode ChoiceMode { get; set; }
 
 		public void SetItemChecked(int position, bool value)
@@ -283,6 +285,7 @@ namespace Android.Widget
 		protected ListView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
 		{
 		}
+
 		public int DividerHeight { get; set; }
 	}
 
@@ -307,6 +310,7 @@ namespace Android.Widget
 		protected GridView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
 		{
 		}
+
 		public int NumColumns { get; set; } = 1;
 	}
 
@@ -331,6 +335,7 @@ namespace Android.Widget
 		protected AbsSpinner(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
 		{
 		}
+
 		public override ISpinnerAdapter Adapter
 		{
 			get => base.Adapter;
@@ -380,6 +385,7 @@ namespace Android.Widget
 		protected Spinner(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
 		{
 		}
+
 		public string Prompt { get; set; }
 	}
 }

@@ -69,7 +69,6 @@ namespace Android.Widget
 		}
 
 		public abstract T this[int position] { get; }
-
 		public override Java.Lang.Object GetItem(int position) => ItemObject.Of(this[position]);
 	}
 
@@ -82,7 +81,6 @@ namespace Android.Widget
 		}
 
 		public object Instance { get; }
-
 		internal static Java.Lang.Object Of(object item) => item as Java.Lang.Object ?? (item == null ? null : new ItemObject(item));
 
 		public override string ToString() => Instance?.ToString();
@@ -115,7 +113,6 @@ namespace Android.Widget
 		}
 
 		public Context Context { get; }
-
 		public override int Count => items.Count;
 
 		public override T this[int position] => items[position];

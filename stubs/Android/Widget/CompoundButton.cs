@@ -33,6 +33,7 @@ namespace Android.Widget
 		protected CompoundButton(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
 		{
 		}
+
 		public event EventHandler<CheckedChangeEventArgs> CheckedChange;
 
 		public bool Checked
@@ -121,6 +122,7 @@ namespace Android.Widget
 		protected Switch(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
 		{
 		}
+
 		public string TextOn { get; set; } = "ON";
 		public string TextOff { get; set; } = "OFF";
 	}
@@ -169,6 +171,7 @@ namespace Android.Widget
 		protected RadioButton(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
 		{
 		}
+
 		/// <summary>A tap checks a radio button; it does not uncheck it.</summary>
 		public override void Toggle()
 		{

@@ -32,6 +32,7 @@ namespace Android.Widget
 		protected ImageView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
 		{
 		}
+
 		public Drawable Drawable { get; private set; }
 		public Color? ColorFilter { get; private set; }
 

@@ -29,32 +29,6 @@ namespace Android.Widget
 		protected LinearLayout(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
 		{
 		}
-		public Orientation Orientation { get; set; }
-
-		public new partial class LayoutParams : MarginLayoutParams
-		{
-			public LayoutParams(int width, int height) : base(width, height)
-			{
-			}
-
-			public LayoutParams(int width, int height, float weight) : base(width, height)
-			{
-				Weight = weight;
-			}
-
-			public LayoutParams(ViewGroup.LayoutParams source) : base(source)
-			{
-			}
-
-			public float Weight { get; set; }
-			public GravityFlags Gravity { get; set; }
-		}
-	}
-
-	public enum Orientation
-	{
-		Horizontal = 0,
-		Vertical = 1,
 	}
 
 	public partial class RelativeLayout : ViewGroup
@@ -78,39 +52,13 @@ namespace Android.Widget
 		protected RelativeLayout(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
 		{
 		}
+
 		public new partial class LayoutParams : MarginLayoutParams
 		{
-			readonly int[] rules = new int[22];
-
 			public LayoutParams(int width, int height) : base(width, height)
 			{
 			}
-
-			public LayoutParams(ViewGroup.LayoutParams source) : base(source)
-			{
-			}
-
-			public void AddRule(LayoutRules verb) => rules[(int)verb] = -1;
-
-			public void AddRule(LayoutRules verb, int anchor) => rules[(int)verb] = anchor;
-
-			public int[] GetRules() => rules;
 		}
-	}
-
-	public enum LayoutRules
-	{
-		LeftOf = 0,
-		RightOf = 1,
-		Above = 2,
-		Below = 3,
-		AlignParentLeft = 9,
-		AlignParentTop = 10,
-		AlignParentRight = 11,
-		AlignParentBottom = 12,
-		CenterInParent = 13,
-		CenterHorizontal = 14,
-		CenterVertical = 15,
 	}
 
 	public partial class FrameLayout : ViewGroup
@@ -133,18 +81,6 @@ namespace Android.Widget
 
 		protected FrameLayout(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
 		{
-		}
-		public new partial class LayoutParams : MarginLayoutParams
-		{
-			public LayoutParams(int width, int height) : base(width, height)
-			{
-			}
-
-			public LayoutParams(ViewGroup.LayoutParams source) : base(source)
-			{
-			}
-
-			public GravityFlags Gravity { get; set; }
 		}
 	}
 
@@ -169,13 +105,6 @@ namespace Android.Widget
 		protected ScrollView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
 		{
 		}
-		public bool FullScroll(FocusSearchDirection direction)
-		{
-			ScrollTo(ScrollX, direction == FocusSearchDirection.Down || direction == FocusSearchDirection.Forward ? Bottom : 0);
-			return true;
-		}
-
-		public void SmoothScrollTo(int x, int y) => ScrollTo(x, y);
 	}
 
 	public partial class HorizontalScrollView : FrameLayout
@@ -199,12 +128,12 @@ namespace Android.Widget
 		protected HorizontalScrollView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
 		{
 		}
+
+		/// <summary>Scrolls to the left or right end (the end is the view's width: there is no measuring).</summary>
 		public bool FullScroll(FocusSearchDirection direction)
 		{
-			ScrollTo(direction == FocusSearchDirection.Right || direction == FocusSearchDirection.Forward ? Right : 0, ScrollY);
+			ScrollTo(direction == FocusSearchDirection.Right || direction == FocusSearchDirection.Forward ? Width : 0, ScrollY);
 			return true;
 		}
-
-		public void SmoothScrollTo(int x, int y) => ScrollTo(x, y);
 	}
 }

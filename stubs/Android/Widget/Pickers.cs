@@ -34,6 +34,7 @@ namespace Android.Widget
 		protected NumberPicker(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
 		{
 		}
+
 		public event EventHandler<ValueChangeEventArgs> ValueChanged;
 
 		public bool WrapSelectorWheel { get; set; } = true;
@@ -122,6 +123,7 @@ namespace Android.Widget
 		protected TimePicker(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
 		{
 		}
+
 		public event EventHandler<TimeChangedEventArgs> TimeChanged;
 
 		public bool Is24HourView { get; private set; }

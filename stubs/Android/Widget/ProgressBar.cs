@@ -33,6 +33,7 @@ namespace Android.Widget
 		protected ProgressBar(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
 		{
 		}
+
 		public bool Indeterminate { get; set; }
 
 		public int Max
@@ -97,6 +98,7 @@ namespace Android.Widget
 		protected AbsSeekBar(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
 		{
 		}
+
 		public int KeyProgressIncrement { get; set; } = 1;
 	}
 
@@ -121,6 +123,7 @@ namespace Android.Widget
 		protected SeekBar(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
 		{
 		}
+
 		public event EventHandler<ProgressChangedEventArgs> ProgressChanged;
 		public event EventHandler<StartTrackingTouchEventArgs> StartTrackingTouch;
 		public event EventHandler<StopTrackingTouchEventArgs> StopTrackingTouch;

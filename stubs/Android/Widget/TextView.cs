@@ -7,7 +7,6 @@ using Android.Text;
 using Android.Text.Method;
 using Android.Util;
 using Android.Views;
-using Android.Views.InputMethods;
 using Java.Lang;
 
 namespace Android.Widget
@@ -39,12 +38,10 @@ namespace Android.Widget
 		{
 		}
 
-		public event EventHandler<TextChangedEventArgs> BeforeTextChanged;
 		public event EventHandler<TextChangedEventArgs> TextChanged;
 		public event EventHandler<AfterTextChangedEventArgs> AfterTextChanged;
-		public event EventHandler<EditorActionEventArgs> EditorAction;
 
-		/// <summary>The text; setting it (in code or by the host's typing) raises BeforeTextChanged, TextChanged and AfterTextChanged.</summary>
+		/// <summary>The text; setting it (in code or by the host's typing) raises TextChanged and AfterTextChanged.</summary>
 		public string Text
 		{
 			get => text;
@@ -60,16 +57,11 @@ namespace Android.Widget
 		void SetText(string value, ICharSequence styled)
 		{
 			string old = text;
-			BeforeTextChanged?.Invoke(this, new TextChangedEventArgs(old, 0, old.Length, value.Length));
 			text = value;
 			formatted = styled;
 			TextChanged?.Invoke(this, new TextChangedEventArgs(value, 0, old.Length, value.Length));
 			AfterTextChanged?.Invoke(this, new AfterTextChangedEventArgs(new Editable(value)));
 		}
-
-		public void SetText(int resid) => Text = Context.Resources.GetString(resid);
-
-		public void Append(string more) => Text = text + more;
 
 		public string Hint { get; set; }
 		public Color CurrentTextColor { get; private set; } = Color.Black;
@@ -77,10 +69,6 @@ namespace Android.Widget
 		public GravityFlags Gravity { get; set; }
 		public Typeface Typeface { get; private set; }
 		public IKeyListener KeyListener { get; set; }
-		public InputTypes InputType { get; set; }
-		public ImeAction ImeOptions { get; set; }
-		public string Error { get; set; }
-		public int MaxLines { get; set; }
 
 		public void SetTextColor(Color color)
 		{
@@ -103,20 +91,6 @@ namespace Android.Widget
 			LayoutParameters.Width = pixels;
 		}
 
-		public void SetHeight(int pixels)
-		{
-			LayoutParameters ??= new ViewGroup.LayoutParams(ViewGroup.LayoutParams.WrapContent, pixels);
-			LayoutParameters.Height = pixels;
-		}
-
-		/// <summary>Host-facing (and Android's): the editor action (the enter key of the soft keyboard); raises EditorAction.</summary>
-		public void OnEditorAction(ImeAction actionCode)
-		{
-			if (EditorAction == null)
-				return;
-			EditorAction(this, new EditorActionEventArgs(true, actionCode, new KeyEvent(KeyEventActions.Down, Keycode.Enter)));
-		}
-
 		internal override void ReadAttributes(LayoutAttributeSet attrs)
 		{
 			base.ReadAttributes(attrs);
@@ -124,20 +98,6 @@ namespace Android.Widget
 				text = attrs.AndroidResolved("text");
 			if (attrs.Android("hint") != null)
 				Hint = attrs.AndroidResolved("hint");
-		}
-
-		public partial class EditorActionEventArgs : EventArgs
-		{
-			public EditorActionEventArgs(bool handled, ImeAction actionId, KeyEvent e)
-			{
-				Handled = handled;
-				ActionId = actionId;
-				Event = e;
-			}
-
-			public bool Handled { get; set; }
-			public ImeAction ActionId { get; }
-			public KeyEvent Event { get; }
 		}
 	}
 
@@ -161,18 +121,6 @@ namespace Android.Widget
 
 		protected EditText(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
 		{
-		}
-
-		public int SelectionStart { get; private set; }
-
-		public void SetSelection(int index)
-		{
-			SelectionStart = index;
-		}
-
-		public void SelectAll()
-		{
-			SelectionStart = 0;
 		}
 	}
 

@@ -18,7 +18,6 @@ namespace Android.Widget
 		public Context Context { get; }
 		public string Text { get; private set; }
 		public ToastLength Duration { get; set; }
-
 		public static Toast MakeText(Context context, string text, ToastLength duration) => new Toast(context, text, duration);
 
 		public static Toast MakeText(Context context, int resId, ToastLength duration) => new Toast(context, context.Resources.GetString(resId), duration);

@@ -21,7 +21,6 @@ namespace Android.Graphics.Drawables
 		}
 
 		public Color Color { get; set; }
-
 		public override string Describe() => Color.ToString();
 	}
 
@@ -33,7 +32,6 @@ namespace Android.Graphics.Drawables
 		}
 
 		public Bitmap Bitmap { get; }
-
 		public override string Describe() => Bitmap == null ? "bitmap" : $"bitmap {Bitmap.Width}x{Bitmap.Height}";
 	}
 

@@ -9,7 +9,6 @@ namespace Java.IO
 		}
 
 		public string Path { get; }
-
 		public string AbsolutePath => System.IO.Path.GetFullPath(Path);
 
 		public bool Mkdirs()

@@ -22,7 +22,6 @@ namespace Android.Support.V4.View
 		internal event Action DataSetChanged;
 
 		public abstract int Count { get; }
-
 		public abstract bool IsViewFromObject(Android.Views.View view, Java.Lang.Object @object);
 
 		public virtual Java.Lang.Object InstantiateItem(ViewGroup container, int position)
