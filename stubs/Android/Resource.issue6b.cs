@@ -25,7 +25,6 @@ namespace Android
 
 		public sealed partial class Layout
 		{
-			public const int SimpleListItem1 = 0x01090003;
 			public const int SimpleListItem2 = 0x01090004;
 			public const int SimpleSpinnerItem = 0x01090008;
 			public const int SimpleSpinnerDropDownItem = 0x01090009;

@@ -12,10 +12,8 @@ namespace Android.Animation
 
 		public long Duration { get; private set; } = 300;
 		public Java.Lang.Object AnimatedValue { get; private set; }
-		public bool IsRunning { get; private set; }
 
 		public event EventHandler<AnimatorUpdateEventArgs> Update;
-		public event EventHandler AnimationEnd;
 
 		public static ValueAnimator OfInt(params int[] values) => new ValueAnimator { values = values };
 
@@ -28,7 +26,6 @@ namespace Android.Animation
 		public void Start()
 		{
 			int thisRun = ++run;
-			IsRunning = true;
 			var handler = new Handler(Looper.MainLooper);
 			handler.Post(() => {
 				if (thisRun == run)
@@ -38,15 +35,7 @@ namespace Android.Animation
 				if (thisRun != run)
 					return;
 				Set(values[values.Length - 1]);
-				IsRunning = false;
-				AnimationEnd?.Invoke(this, EventArgs.Empty);
 			}, Duration);
-		}
-
-		public void Cancel()
-		{
-			run++;
-			IsRunning = false;
 		}
 
 		void Set(int value)

@@ -18,7 +18,6 @@ namespace Android.Graphics
 		public int Width { get; }
 		public int Height { get; }
 		public Config BitmapConfig { get; }
-		public bool IsRecycled { get; private set; }
 
 		/// <summary>The encoded image this bitmap was decoded from (null for a bitmap made in code).</summary>
 		public byte[] Encoded { get; }
@@ -46,11 +45,6 @@ namespace Android.Graphics
 				return false;
 			stream.Write(Encoded, 0, Encoded.Length);
 			return true;
-		}
-
-		public void Recycle()
-		{
-			IsRecycled = true;
 		}
 
 		internal static Bitmap Decode(byte[] data)
@@ -133,8 +127,6 @@ namespace Android.Graphics
 			Array.Copy(data, offset, bytes, 0, length);
 			return Bitmap.Decode(bytes);
 		}
-
-		public static Bitmap DecodeFile(string pathName) => File.Exists(pathName) ? Bitmap.Decode(File.ReadAllBytes(pathName)) : null;
 
 		/// <summary>Drawables are names only: a 1x1 bitmap standing for the resource.</summary>
 		public static Bitmap DecodeResource(Content.Res.Resources res, int id) => Bitmap.CreateBitmap(1, 1, Bitmap.Config.Argb8888);

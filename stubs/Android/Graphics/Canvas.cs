@@ -18,29 +18,14 @@ namespace Android.Graphics
 
 		/// <summary>How many drawing calls this canvas was given.</summary>
 		public int DrawCalls { get; private set; }
+
 		public void DrawArc(RectF oval, float startAngle, float sweepAngle, bool useCenter, Paint paint) => DrawCalls++;
 		public void DrawText(string text, float x, float y, Paint paint) => DrawCalls++;
 		public void DrawPath(Path path, Paint paint) => DrawCalls++;
 		public void DrawLine(float startX, float startY, float stopX, float stopY, Paint paint) => DrawCalls++;
 		public void DrawRect(RectF rect, Paint paint) => DrawCalls++;
-		public void DrawRect(float left, float top, float right, float bottom, Paint paint) => DrawCalls++;
-		public void DrawCircle(float cx, float cy, float radius, Paint paint) => DrawCalls++;
-		public void DrawColor(Color color) => DrawCalls++;
 		public void DrawBitmap(Bitmap bitmap, Rect src, Rect dst, Paint paint) => DrawCalls++;
 		public void DrawBitmap(Bitmap bitmap, Rect src, RectF dst, Paint paint) => DrawCalls++;
-		public void DrawBitmap(Bitmap bitmap, float left, float top, Paint paint) => DrawCalls++;
 		public bool ClipPath(Path path) => true;
-		public int Save() => 1;
-		public void Restore()
-		{
-		}
-
-		public void Rotate(float degrees)
-		{
-		}
-
-		public void Translate(float dx, float dy)
-		{
-		}
 	}
 }

@@ -46,23 +46,11 @@ namespace Android.Graphics
 		public static Color Black => new Color(unchecked((int)0xFF000000));
 		public static Color White => new Color(unchecked((int)0xFFFFFFFF));
 		public static Color Gray => new Color(unchecked((int)0xFF808080));
-		public static Color DarkGray => new Color(unchecked((int)0xFF444444));
-		public static Color LightGray => new Color(unchecked((int)0xFFD3D3D3));
 		public static Color Red => new Color(unchecked((int)0xFFFF0000));
-		public static Color Green => new Color(unchecked((int)0xFF008000));
 		public static Color Blue => new Color(unchecked((int)0xFF0000FF));
 		public static Color Orange => new Color(unchecked((int)0xFFFFA500));
-		public static Color Yellow => new Color(unchecked((int)0xFFFFFF00));
 		public static Color Transparent => new Color(0);
 
-		public static int GetAlphaComponent(int color) => (color >> 24) & 0xff;
-		public static int GetRedComponent(int color) => (color >> 16) & 0xff;
-		public static int GetGreenComponent(int color) => (color >> 8) & 0xff;
-		public static int GetBlueComponent(int color) => color & 0xff;
-
-		public static Color Argb(int a, int r, int g, int b) => new Color(r, g, b, a);
-
-		public static Color Rgb(int r, int g, int b) => new Color(r, g, b);
 
 		/// <summary>"#RGB", "#ARGB", "#RRGGBB" or "#AARRGGBB".</summary>
 		public static Color ParseColor(string colorString)

@@ -21,17 +21,11 @@ namespace Android.Graphics
 		public float TextSize { get; set; } = 12;
 		public Align TextAlign { get; set; } = Align.Left;
 		public Style CurrentStyle { get; private set; } = Style.Fill;
-		public Typeface Typeface { get; private set; }
 
 		public void SetStyle(Style style)
 		{
 			CurrentStyle = style;
 		}
-
-		public Typeface SetTypeface(Typeface typeface) => Typeface = typeface;
-
-		/// <summary>No font metrics: a width of half the text size per character.</summary>
-		public float MeasureText(string text) => (text?.Length ?? 0) * TextSize / 2;
 
 		public partial class Style : Java.Lang.Object
 		{
@@ -81,11 +75,9 @@ namespace Android.Graphics
 		public void MoveTo(float x, float y) => Operations.Add($"M {x} {y}");
 		public void LineTo(float x, float y) => Operations.Add($"L {x} {y}");
 		public void QuadTo(float x1, float y1, float x2, float y2) => Operations.Add($"Q {x1} {y1} {x2} {y2}");
-		public void CubicTo(float x1, float y1, float x2, float y2, float x3, float y3) => Operations.Add($"C {x1} {y1} {x2} {y2} {x3} {y3}");
 		public void ArcTo(RectF oval, float startAngle, float sweepAngle, bool forceMoveTo) => Operations.Add($"A {startAngle} {sweepAngle}");
 		public void AddArc(RectF oval, float startAngle, float sweepAngle) => Operations.Add($"A {startAngle} {sweepAngle}");
 		public void AddCircle(float x, float y, float radius, Direction dir) => Operations.Add($"O {x} {y} {radius}");
-		public void Close() => Operations.Add("Z");
 
 		public partial class Direction : Java.Lang.Object
 		{
@@ -108,10 +100,6 @@ namespace Android.Graphics
 
 		public string Family { get; }
 		public TypefaceStyle Style { get; }
-		public static Typeface Default { get; } = new Typeface("sans-serif", TypefaceStyle.Normal);
-		public static Typeface DefaultBold { get; } = new Typeface("sans-serif", TypefaceStyle.Bold);
-
-		public static Typeface Create(string familyName, TypefaceStyle style) => new Typeface(familyName, style);
 
 		public static Typeface Create(Typeface family, TypefaceStyle style) => new Typeface(family?.Family ?? "sans-serif", style);
 	}

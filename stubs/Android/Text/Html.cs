@@ -41,9 +41,4 @@ namespace Android.Text
 			return new SpannedString(WebUtility.HtmlDecode(text));
 		}
 	}
-
-	public partial class TextUtils : Java.Lang.Object
-	{
-		public static bool IsEmpty(string str) => string.IsNullOrEmpty(str);
-	}
 }

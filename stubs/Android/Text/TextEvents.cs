@@ -37,13 +37,6 @@ namespace Android.Text
 	{
 	}
 
-	public partial interface ITextWatcher : IJavaObject
-	{
-		void AfterTextChanged(IEditable s);
-		void BeforeTextChanged(ICharSequence s, int start, int count, int after);
-		void OnTextChanged(ICharSequence s, int start, int before, int count);
-	}
-
 	/// <summary>Part of the Android stand-in (Android's SpannableStringBuilder): an editor's text.</summary>
 	public partial class Editable : SpannedString, IEditable
 	{

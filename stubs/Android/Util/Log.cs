@@ -8,7 +8,6 @@ namespace Android.Util
 		static readonly List<string> lines = new List<string>();
 
 		public static int Debug(string tag, string msg) => Write("D", tag, msg);
-		public static int Info(string tag, string msg) => Write("I", tag, msg);
 		public static int Warn(string tag, string msg) => Write("W", tag, msg);
 		public static int Error(string tag, string msg) => Write("E", tag, msg);
 

@@ -59,7 +59,6 @@ namespace Android.Views
 		View FrameworkLayout(int resource)
 		{
 			switch (resource) {
-			case Android.Resource.Layout.SimpleListItem1:
 			case Android.Resource.Layout.SimpleSpinnerItem:
 			case Android.Resource.Layout.SimpleSpinnerDropDownItem:
 				return new Widget.TextView(Context) { Id = Android.Resource.Id.Text1 };

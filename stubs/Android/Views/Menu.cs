@@ -17,8 +17,6 @@ namespace Android.Views
 		IMenuItem GetItem(int index);
 		IMenuItem FindItem(int id);
 		IMenuItem Add(int groupId, int itemId, int order, string title);
-		void RemoveItem(int id);
-		void Clear();
 	}
 
 	public partial interface IMenuItem : IJavaObject
@@ -26,10 +24,7 @@ namespace Android.Views
 		int ItemId { get; }
 		ICharSequence TitleFormatted { get; }
 		bool IsVisible { get; }
-		bool IsEnabled { get; }
 		IMenuItem SetVisible(bool visible);
-		IMenuItem SetEnabled(bool enabled);
-		IMenuItem SetIcon(int iconRes);
 	}
 
 	/// <summary>Part of the Android stand-in (Android's MenuBuilder): an options menu.</summary>
@@ -51,10 +46,6 @@ namespace Android.Views
 			items.Add(item);
 			return item;
 		}
-
-		public void RemoveItem(int id) => items.RemoveAll(i => i.ItemId == id);
-
-		public void Clear() => items.Clear();
 	}
 
 	/// <summary>Part of the Android stand-in (Android's MenuItemImpl): one item of an options menu.</summary>
@@ -70,24 +61,10 @@ namespace Android.Views
 		public string Title { get; set; }
 		public ICharSequence TitleFormatted => new SpannedString(Title);
 		public bool IsVisible { get; private set; } = true;
-		public bool IsEnabled { get; private set; } = true;
-		public int IconRes { get; private set; }
 
 		public IMenuItem SetVisible(bool visible)
 		{
 			IsVisible = visible;
-			return this;
-		}
-
-		public IMenuItem SetEnabled(bool enabled)
-		{
-			IsEnabled = enabled;
-			return this;
-		}
-
-		public IMenuItem SetIcon(int iconRes)
-		{
-			IconRes = iconRes;
 			return this;
 		}
 	}
@@ -112,9 +89,6 @@ namespace Android.Views
 				var visible = (string)element.Attribute(android + "visible");
 				if (visible != null)
 					item.SetVisible(View.ParseBool(visible));
-				var enabled = (string)element.Attribute(android + "enabled");
-				if (enabled != null)
-					item.SetEnabled(View.ParseBool(enabled));
 			}
 		}
 	}

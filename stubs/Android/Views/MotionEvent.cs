@@ -18,10 +18,7 @@ namespace Android.Views
 			=> new MotionEvent(action, x, y, eventTime);
 
 		public MotionEventActions Action { get; }
-		public MotionEventActions ActionMasked => Action;
 		public long EventTime { get; }
-		public float RawX => x;
-		public float RawY => y;
 
 		public float GetX() => x;
 		public float GetY() => y;

@@ -1,31 +1,13 @@
-// Stand-in for Android.Views.ViewPropertyAnimator (Xamarin.Android): the target values are set at once.
+// Stand-in for Android.Views.ViewPropertyAnimator (Xamarin.Android): View.Animate's animator; it animates nothing.
 namespace Android.Views
 {
 	public partial class ViewPropertyAnimator : Java.Lang.Object
 	{
-		readonly View view;
-
 		internal ViewPropertyAnimator(View view)
 		{
-			this.view = view;
+			View = view;
 		}
 
-		public ViewPropertyAnimator Alpha(float value)
-		{
-			view.Alpha = value;
-			return this;
-		}
-
-		public ViewPropertyAnimator TranslationY(float value)
-		{
-			view.TranslationY = value;
-			return this;
-		}
-
-		public ViewPropertyAnimator SetDuration(long duration) => this;
-
-		public void Start()
-		{
-		}
+		internal View View { get; }
 	}
 }

@@ -41,11 +41,5 @@ namespace Android.Views
 		{
 			SoftInputMode = mode;
 		}
-
-		public bool RequestFeature(WindowFeatures featureId) => true;
-
-		public void SetFlags(int flags, int mask)
-		{
-		}
 	}
 }

@@ -38,20 +38,15 @@ namespace Android.Widget
 		}
 
 		public event EventHandler<ItemClickEventArgs> ItemClick;
-		public event EventHandler<ItemLongClickEventArgs> ItemLongClick;
 		public event EventHandler<ItemSelectedEventArgs> ItemSelected;
-		public event EventHandler<NothingSelectedEventArgs> NothingSelected;
 
 		internal abstract IAdapter RawAdapter { get; }
 		public int Count => RawAdapter?.Count ?? 0;
 		public int FirstVisiblePosition => 0;
-		public int LastVisiblePosition => Count - 1;
 		public int SelectedItemPosition => selected;
 		public Java.Lang.Object SelectedItem => selected >= 0 && selected < Count ? RawAdapter.GetItem(selected) : null;
 		public long SelectedItemId => selected >= 0 && selected < Count ? RawAdapter.GetItemId(selected) : long.MinValue;
 		public View SelectedView => ItemView(selected);
-
-		public Java.Lang.Object GetItemAtPosition(int position) => RawAdapter?.GetItem(position);
 
 		/// <summary>The item view the adapter gave for a position (null when not shown).</summary>
 		public virtual View ItemView(int position) => position >= 0 && position < ChildCount ? GetChildAt(position) : null;
@@ -68,9 +63,7 @@ namespace Android.Widget
 			if (selected == notified)
 				return;
 			notified = selected;
-			if (selected == InvalidPosition)
-				NothingSelected?.Invoke(this, new NothingSelectedEventArgs(this));
-			else
+			if (selected != InvalidPosition)
 				ItemSelected?.Invoke(this, new ItemSelectedEventArgs(this, SelectedView, selected, SelectedItemId));
 		}
 
@@ -85,16 +78,6 @@ namespace Android.Widget
 
 		/// <summary>Host-facing: a tap on the item at a position; raises ItemClick.</summary>
 		public bool PerformItemClick(int position) => PerformItemClick(ItemView(position), position, RawAdapter.GetItemId(position));
-
-		/// <summary>Host-facing: a long press on the item at a position; raises ItemLongClick.</summary>
-		public bool PerformItemLongClick(int position)
-		{
-			if (ItemLongClick == null)
-				return false;
-			var e = new ItemLongClickEventArgs(true, this, ItemView(position), position, RawAdapter.GetItemId(position));
-			ItemLongClick(this, e);
-			return e.Handled;
-		}
 
 		/// <summary>Asks the adapter again for the item views shown.</summary>
 		internal virtual void Refresh()
@@ -134,24 +117,6 @@ namespace Android.Widget
 			public long Id { get; }
 		}
 
-		public partial class ItemLongClickEventArgs : EventArgs
-		{
-			public ItemLongClickEventArgs(bool handled, AdapterView parent, View view, int position, long id)
-			{
-				Handled = handled;
-				Parent = parent;
-				View = view;
-				Position = position;
-				Id = id;
-			}
-
-			public bool Handled { get; set; }
-			public AdapterView Parent { get; }
-			public View View { get; }
-			public int Position { get; }
-			public long Id { get; }
-		}
-
 		public partial class ItemSelectedEventArgs : EventArgs
 		{
 			public ItemSelectedEventArgs(AdapterView parent, View view, int position, long id)
@@ -166,12 +131,6 @@ namespace Android.Widget
 			public View View { get; }
 			public int Position { get; }
 			public long Id { get; }
-		}
-
-		public partial class NothingSelectedEventArgs : EventArgs
-		{
-			public NothingSelectedEventArgs(AdapterView parent) => Parent = parent;
-			public AdapterView Parent { get; }
 		}
 	}
 
@@ -236,32 +195,13 @@ namespace Android.Widget
 		{
 		}
 
-		public ChoiceMode ChoiceMode { get; set; }
-
 		public void SetItemChecked(int position, bool value)
 		{
-			if (ChoiceMode == ChoiceMode.Single)
-				checkedItems.Clear();
 			if (value)
 				checkedItems.Add(position);
 			else
 				checkedItems.Remove(position);
 		}
-
-		public bool IsItemChecked(int position) => checkedItems.Contains(position);
-
-		public int CheckedItemPosition => ChoiceMode == ChoiceMode.Single && checkedItems.Count == 1 ? new List<int>(checkedItems)[0] : InvalidPosition;
-
-		public void SmoothScrollToPosition(int position)
-		{
-		}
-	}
-
-	public enum ChoiceMode
-	{
-		None = 0,
-		Single = 1,
-		Multiple = 2,
 	}
 
 	public partial class ListView : AbsListView
@@ -287,31 +227,6 @@ namespace Android.Widget
 		}
 
 		public int DividerHeight { get; set; }
-	}
-
-	public partial class GridView : AbsListView
-	{
-		public GridView(Context context) : base(context)
-		{
-		}
-
-		public GridView(Context context, IAttributeSet attrs) : base(context, attrs)
-		{
-		}
-
-		public GridView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr)
-		{
-		}
-
-		public GridView(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : base(context, attrs, defStyleAttr, defStyleRes)
-		{
-		}
-
-		protected GridView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
-		{
-		}
-
-		public int NumColumns { get; set; } = 1;
 	}
 
 	public abstract partial class AbsSpinner : AdapterView<ISpinnerAdapter>
@@ -385,7 +300,5 @@ namespace Android.Widget
 		protected Spinner(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
 		{
 		}
-
-		public string Prompt { get; set; }
 	}
 }

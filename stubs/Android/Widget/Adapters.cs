@@ -46,16 +46,7 @@ namespace Android.Widget
 
 		public virtual View GetDropDownView(int position, View convertView, ViewGroup parent) => GetView(position, convertView, parent);
 
-		public virtual bool HasStableIds => false;
-		public virtual bool IsEmpty => Count == 0;
-		public virtual int ViewTypeCount => 1;
-		public virtual int GetItemViewType(int position) => 0;
-		public virtual bool AreAllItemsEnabled() => true;
-		public virtual bool IsEnabled(int position) => true;
-
 		public virtual void NotifyDataSetChanged() => DataSetChanged?.Invoke();
-
-		public virtual void NotifyDataSetInvalidated() => DataSetChanged?.Invoke();
 	}
 
 	public abstract partial class BaseAdapter<T> : BaseAdapter
@@ -92,15 +83,7 @@ namespace Android.Widget
 		readonly int resource, textViewId;
 		int dropDownResource;
 
-		public ArrayAdapter(Context context, int textViewResourceId) : this(context, textViewResourceId, 0, new List<T>())
-		{
-		}
-
 		public ArrayAdapter(Context context, int textViewResourceId, IList<T> objects) : this(context, textViewResourceId, 0, objects)
-		{
-		}
-
-		public ArrayAdapter(Context context, int textViewResourceId, T[] objects) : this(context, textViewResourceId, 0, objects)
 		{
 		}
 
@@ -118,32 +101,6 @@ namespace Android.Widget
 		public override T this[int position] => items[position];
 
 		public override long GetItemId(int position) => position;
-
-		public void Add(T item)
-		{
-			items.Add(item);
-			NotifyDataSetChanged();
-		}
-
-		public void Insert(T item, int index)
-		{
-			items.Insert(index, item);
-			NotifyDataSetChanged();
-		}
-
-		public void Remove(T item)
-		{
-			items.Remove(item);
-			NotifyDataSetChanged();
-		}
-
-		public void Clear()
-		{
-			items.Clear();
-			NotifyDataSetChanged();
-		}
-
-		public int GetPosition(T item) => items.IndexOf(item);
 
 		public void SetDropDownViewResource(int resource) => dropDownResource = resource;
 

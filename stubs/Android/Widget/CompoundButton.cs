@@ -1,4 +1,4 @@
-// Stand-in for Android.Widget.CompoundButton, CheckBox, Switch, ToggleButton, RadioButton and RadioGroup (Xamarin.Android):
+// Stand-in for Android.Widget.CompoundButton, CheckBox, Switch, RadioButton and RadioGroup (Xamarin.Android):
 // setting Checked (in code or by the host's tap) raises CheckedChange.
 using System;
 using Android.Content;
@@ -122,32 +122,6 @@ namespace Android.Widget
 		protected Switch(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
 		{
 		}
-
-		public string TextOn { get; set; } = "ON";
-		public string TextOff { get; set; } = "OFF";
-	}
-
-	public partial class ToggleButton : CompoundButton
-	{
-		public ToggleButton(Context context) : base(context)
-		{
-		}
-
-		public ToggleButton(Context context, IAttributeSet attrs) : base(context, attrs)
-		{
-		}
-
-		public ToggleButton(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr)
-		{
-		}
-
-		public ToggleButton(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : base(context, attrs, defStyleAttr, defStyleRes)
-		{
-		}
-
-		protected ToggleButton(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
-		{
-		}
 	}
 
 	public partial class RadioButton : CompoundButton
@@ -194,49 +168,14 @@ namespace Android.Widget
 		{
 		}
 
-		public event EventHandler<CheckedChangeEventArgs> CheckedChange;
-
-		public int CheckedRadioButtonId { get; private set; } = -1;
-
-		public void Check(int id)
-		{
-			if (FindViewById(id) is RadioButton button)
-				button.Checked = true;
-		}
-
-		public void ClearCheck()
-		{
-			if (CheckedRadioButtonId != -1 && FindViewById(CheckedRadioButtonId) is RadioButton button)
-				button.Checked = false;
-			CheckedRadioButtonId = -1;
-		}
-
+		/// <summary>A radio button of the group that gets checked unchecks the others.</summary>
 		internal void ChildChecked(RadioButton button, bool isChecked)
 		{
-			if (button == null)
+			if (button == null || !isChecked)
 				return;
-			if (!isChecked) {
-				if (CheckedRadioButtonId == button.Id)
-					CheckedRadioButtonId = -1;
-				return;
-			}
 			for (int i = 0; i < ChildCount; i++)
 				if (GetChildAt(i) is RadioButton other && other != button && other.Checked)
 					other.Checked = false;
-			CheckedRadioButtonId = button.Id;
-			CheckedChange?.Invoke(this, new CheckedChangeEventArgs(this, button.Id));
-		}
-
-		public partial class CheckedChangeEventArgs : EventArgs
-		{
-			public CheckedChangeEventArgs(RadioGroup group, int checkedId)
-			{
-				Group = group;
-				CheckedId = checkedId;
-			}
-
-			public RadioGroup Group { get; }
-			public int CheckedId { get; }
 		}
 	}
 }

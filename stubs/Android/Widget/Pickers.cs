@@ -1,5 +1,5 @@
 // Stand-in for Android.Widget.NumberPicker and TimePicker (Xamarin.Android): values the host can set as the user's
-// choice (NumberPicker.ValueChanged, TimePicker.TimeChanged).
+// choice (NumberPicker.ValueChanged; a TimePicker's CurrentHour and CurrentMinute).
 using System;
 using Android.Content;
 using Android.Runtime;
@@ -36,8 +36,6 @@ namespace Android.Widget
 		}
 
 		public event EventHandler<ValueChangeEventArgs> ValueChanged;
-
-		public bool WrapSelectorWheel { get; set; } = true;
 
 		public int MinValue
 		{
@@ -124,12 +122,6 @@ namespace Android.Widget
 		{
 		}
 
-		public event EventHandler<TimeChangedEventArgs> TimeChanged;
-
-		public bool Is24HourView { get; private set; }
-
-
-		/// <summary>Setting the hour or minute (in code or by the host) raises TimeChanged, as Android's does.</summary>
 		public Java.Lang.Integer CurrentHour
 		{
 			get => new Java.Lang.Integer(hour);
@@ -142,39 +134,10 @@ namespace Android.Widget
 			set => SetTime(hour, value.IntValue());
 		}
 
-		public int Hour
-		{
-			get => hour;
-			set => SetTime(value, minute);
-		}
-
-		public int Minute
-		{
-			get => minute;
-			set => SetTime(hour, value);
-		}
-
 		void SetTime(int h, int m)
 		{
-			if (h == hour && m == minute)
-				return;
 			hour = h;
 			minute = m;
-			TimeChanged?.Invoke(this, new TimeChangedEventArgs(this, h, m));
-		}
-
-		public partial class TimeChangedEventArgs : EventArgs
-		{
-			public TimeChangedEventArgs(TimePicker view, int hourOfDay, int minute)
-			{
-				View = view;
-				HourOfDay = hourOfDay;
-				Minute = minute;
-			}
-
-			public TimePicker View { get; }
-			public int HourOfDay { get; }
-			public int Minute { get; }
 		}
 	}
 }

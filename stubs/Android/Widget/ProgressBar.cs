@@ -10,7 +10,7 @@ namespace Android.Widget
 {
 	public partial class ProgressBar : View
 	{
-		protected internal override string ScreenState => Indeterminate ? "busy" : $"progress={Progress}/{Max}";
+		protected internal override string ScreenState => $"progress={Progress}/{Max}";
 
 		int progress, max = 100;
 
@@ -33,8 +33,6 @@ namespace Android.Widget
 		protected ProgressBar(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
 		{
 		}
-
-		public bool Indeterminate { get; set; }
 
 		public int Max
 		{
@@ -72,8 +70,6 @@ namespace Android.Widget
 				max = ParseInt(attrs.AndroidResolved("max"), max);
 			if (attrs.Android("progress") != null)
 				progress = Math.Clamp(ParseInt(attrs.AndroidResolved("progress"), 0), 0, max);
-			if (attrs.Android("indeterminate") != null)
-				Indeterminate = ParseBool(attrs.AndroidResolved("indeterminate"));
 		}
 	}
 

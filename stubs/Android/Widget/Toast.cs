@@ -20,18 +20,10 @@ namespace Android.Widget
 		public ToastLength Duration { get; set; }
 		public static Toast MakeText(Context context, string text, ToastLength duration) => new Toast(context, text, duration);
 
-		public static Toast MakeText(Context context, int resId, ToastLength duration) => new Toast(context, context.Resources.GetString(resId), duration);
-
-		public void SetText(string s) => Text = s;
-
 		public void Show()
 		{
 			lock (shown)
 				shown.Add(Text);
-		}
-
-		public void Cancel()
-		{
 		}
 
 		/// <summary>Host-facing: the texts of the toasts shown since the last call, oldest first; clears them.</summary>

@@ -16,8 +16,6 @@ namespace Android.Content.Res
 			this.values = values;
 		}
 
-		public int Length() => values.Length;
-
 		public bool HasValue(int index) => index >= 0 && index < values.Length && values[index] != null;
 
 		string Value(int index) => HasValue(index) ? values[index] : null;
@@ -27,17 +25,6 @@ namespace Android.Content.Res
 		public Color GetColor(int index, int defValue) => Value(index) is string v ? Color.ParseColor(v) : new Color(defValue);
 
 		public float GetDimension(int index, float defValue) => Value(index) is string v ? View.ParseDimension(v) : defValue;
-
-		public int GetDimensionPixelSize(int index, int defValue) => Value(index) is string v ? (int)View.ParseDimension(v) : defValue;
-
-		public int GetInt(int index, int defValue) => Value(index) is string v ? View.ParseInt(v, defValue) : defValue;
-
-		public int GetInteger(int index, int defValue) => GetInt(index, defValue);
-
-		public float GetFloat(int index, float defValue)
-			=> Value(index) is string v && float.TryParse(v, NumberStyles.Float, CultureInfo.InvariantCulture, out float f) ? f : defValue;
-
-		public bool GetBoolean(int index, bool defValue) => Value(index) is string v ? View.ParseBool(v) : defValue;
 
 		public void Recycle()
 		{

@@ -18,24 +18,17 @@ namespace Android.Views.Animations
 		public long Duration { get; set; }
 		public int RepeatCount { get; set; }
 		public long StartOffset { get; set; }
-		public bool FillAfter { get; set; }
-		public bool HasStarted { get; private set; }
-		public bool HasEnded { get; private set; }
 
-		public event EventHandler<AnimationStartEventArgs> AnimationStart;
 		public event EventHandler<AnimationEndEventArgs> AnimationEnd;
-		public event EventHandler<AnimationRepeatEventArgs> AnimationRepeat;
 
+		/// <summary>Runs only when the animation is given to a view (View.StartAnimation).</summary>
 		public void Start()
 		{
-			HasStarted = true;
-			HasEnded = false;
 		}
 
 		public void Cancel()
 		{
 			run++;
-			HasEnded = true;
 		}
 
 		public virtual bool WillChangeBounds() => true;
@@ -47,42 +40,26 @@ namespace Android.Views.Animations
 		internal void RunOn(View view)
 		{
 			int thisRun = ++run;
-			AnimationStart?.Invoke(this, new AnimationStartEventArgs(this));
 			if (RepeatCount == Infinite)
 				return;
 			new Handler(Looper.MainLooper).PostDelayed(() => {
 				if (thisRun != run)
 					return;
 				ApplyTransformation(1f, new Transformation());
-				HasEnded = true;
 				if (view.Animation == this)
 					view.Animation = null;
 				AnimationEnd?.Invoke(this, new AnimationEndEventArgs(this));
 			}, StartOffset + Duration * (RepeatCount + 1));
 		}
 
-		public partial class AnimationStartEventArgs : EventArgs
-		{
-			public AnimationStartEventArgs(Animation animation) => Animation = animation;
-			public Animation Animation { get; }
-		}
-
 		public partial class AnimationEndEventArgs : EventArgs
 		{
 			public AnimationEndEventArgs(Animation animation) => Animation = animation;
 			public Animation Animation { get; }
-		}
-
-		public partial class AnimationRepeatEventArgs : EventArgs
-		{
-			public AnimationRepeatEventArgs(Animation animation) => Animation = animation;
-			public Animation Animation { get; }
-		}
-	}
+		}	}
 
 	public partial class Transformation : Java.Lang.Object
 	{
-		public float Alpha { get; set; } = 1f;
 	}
 
 	/// <summary>An animation read from an anim resource (rotate, alpha, scale, translate or set), named by its element.</summary>

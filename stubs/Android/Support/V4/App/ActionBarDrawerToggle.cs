@@ -18,7 +18,6 @@ namespace Android.Support.V4.App
 		}
 
 		public Activity Activity { get; }
-		public bool DrawerIndicatorEnabled { get; set; } = true;
 
 		public virtual void OnDrawerClosed(Android.Views.View drawerView)
 		{
@@ -43,7 +42,7 @@ namespace Android.Support.V4.App
 		/// <summary>The home button (android.R.id.home) opens the first drawer, or closes the open ones.</summary>
 		public bool OnOptionsItemSelected(IMenuItem item)
 		{
-			if (item == null || item.ItemId != HomeId || !DrawerIndicatorEnabled)
+			if (item == null || item.ItemId != HomeId)
 				return false;
 			Android.Views.View drawer = null;
 			for (int i = 0; i < drawerLayout.ChildCount && drawer == null; i++)

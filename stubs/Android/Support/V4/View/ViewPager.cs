@@ -15,7 +15,6 @@ namespace Android.Support.V4.View
 		protected internal override string ScreenState => adapter == null ? null : $"page={current}/{adapter.Count}";
 
 		readonly Dictionary<int, Java.Lang.Object> pages = new Dictionary<int, Java.Lang.Object>();
-		readonly List<IOnPageChangeListener> listeners = new List<IOnPageChangeListener>();
 		PagerAdapter adapter;
 		IOnPageChangeListener pageChangeListener;
 		int current;
@@ -32,9 +31,7 @@ namespace Android.Support.V4.View
 		{
 		}
 
-		public int OffscreenPageLimit { get; set; } = 1;
-
-		public event EventHandler<PageSelectedEventArgs> PageSelected;
+		const int OffscreenPageLimit = 1;
 
 		public PagerAdapter Adapter
 		{
@@ -74,32 +71,21 @@ namespace Android.Support.V4.View
 			Populate();
 			if (!changed)
 				return;
-			foreach (var l in Listeners)
-				l.OnPageSelected(item);
-			PageSelected?.Invoke(this, new PageSelectedEventArgs(item));
+			pageChangeListener?.OnPageSelected(item);
 		}
 
 		public void SetOnPageChangeListener(IOnPageChangeListener listener) => pageChangeListener = listener;
 
-		public void AddOnPageChangeListener(IOnPageChangeListener listener) => listeners.Add(listener);
-
-		public void RemoveOnPageChangeListener(IOnPageChangeListener listener) => listeners.Remove(listener);
-
-		IEnumerable<IOnPageChangeListener> Listeners => pageChangeListener == null ? listeners.ToArray() : listeners.Append(pageChangeListener).ToArray();
-
 		/// <summary>Host-facing: the user swipes to the next (+1) or previous (-1) page.</summary>
 		public void SwipeByUser(int direction)
 		{
-			foreach (var l in Listeners)
-				l.OnPageScrollStateChanged(ScrollStateDragging);
+			pageChangeListener?.OnPageScrollStateChanged(ScrollStateDragging);
 			SetCurrentItem(current + Math.Sign(direction), true);
-			foreach (var l in Listeners)
-				l.OnPageScrollStateChanged(ScrollStateIdle);
+			pageChangeListener?.OnPageScrollStateChanged(ScrollStateIdle);
 		}
 
 		public const int ScrollStateIdle = 0;
 		public const int ScrollStateDragging = 1;
-		public const int ScrollStateSettling = 2;
 
 		/// <summary>Keeps the pages from current - limit to current + limit, as Android's pager does.</summary>
 		void Populate()
@@ -154,12 +140,5 @@ namespace Android.Support.V4.View
 			void OnPageScrollStateChanged(int state);
 			void OnPageScrolled(int position, float positionOffset, int positionOffsetPixels);
 			void OnPageSelected(int position);
-		}
-
-		public partial class PageSelectedEventArgs : EventArgs
-		{
-			public PageSelectedEventArgs(int position) => Position = position;
-			public int Position { get; }
-		}
-	}
+		}	}
 }

@@ -17,7 +17,6 @@ namespace Android.Support.V4.Widget
 		public const int LockModeLockedOpen = 2;
 
 		readonly HashSet<Android.Views.View> open = new HashSet<Android.Views.View>();
-		readonly List<IDrawerListener> listeners = new List<IDrawerListener>();
 		IDrawerListener drawerListener;
 
 		public DrawerLayout(Context context) : base(context)
@@ -38,9 +37,6 @@ namespace Android.Support.V4.Widget
 
 		public int DrawerLockMode { get; private set; }
 
-		public event EventHandler<DrawerOpenedEventArgs> DrawerOpened;
-		public event EventHandler<DrawerClosedEventArgs> DrawerClosed;
-
 		public void SetDrawerLockMode(int lockMode)
 		{
 			DrawerLockMode = lockMode;
@@ -51,39 +47,23 @@ namespace Android.Support.V4.Widget
 
 		public void SetDrawerListener(IDrawerListener listener) => drawerListener = listener;
 
-		public void AddDrawerListener(IDrawerListener listener) => listeners.Add(listener);
-
 		public bool IsDrawerOpen(Android.Views.View drawerView) => open.Contains(drawerView);
 
 		public void OpenDrawer(Android.Views.View drawerView)
 		{
 			if (!open.Add(drawerView))
 				return;
-			foreach (var l in Listeners) {
-				l.OnDrawerSlide(drawerView, 1f);
-				l.OnDrawerOpened(drawerView);
-			}
-			DrawerOpened?.Invoke(this, new DrawerOpenedEventArgs(drawerView));
+			drawerListener?.OnDrawerSlide(drawerView, 1f);
+			drawerListener?.OnDrawerOpened(drawerView);
 		}
 
 		public void CloseDrawer(Android.Views.View drawerView)
 		{
 			if (!open.Remove(drawerView))
 				return;
-			foreach (var l in Listeners) {
-				l.OnDrawerSlide(drawerView, 0f);
-				l.OnDrawerClosed(drawerView);
-			}
-			DrawerClosed?.Invoke(this, new DrawerClosedEventArgs(drawerView));
+			drawerListener?.OnDrawerSlide(drawerView, 0f);
+			drawerListener?.OnDrawerClosed(drawerView);
 		}
-
-		public void CloseDrawers()
-		{
-			foreach (var drawer in open.ToArray())
-				CloseDrawer(drawer);
-		}
-
-		IEnumerable<IDrawerListener> Listeners => drawerListener == null ? listeners.ToArray() : listeners.Append(drawerListener).ToArray();
 
 		internal static bool IsDrawer(Android.Views.View child)
 		{
@@ -99,18 +79,6 @@ namespace Android.Support.V4.Widget
 			void OnDrawerOpened(Android.Views.View drawerView);
 			void OnDrawerSlide(Android.Views.View drawerView, float slideOffset);
 			void OnDrawerStateChanged(int newState);
-		}
-
-		public partial class DrawerOpenedEventArgs : EventArgs
-		{
-			public DrawerOpenedEventArgs(Android.Views.View drawerView) => DrawerView = drawerView;
-			public Android.Views.View DrawerView { get; }
-		}
-
-		public partial class DrawerClosedEventArgs : EventArgs
-		{
-			public DrawerClosedEventArgs(Android.Views.View drawerView) => DrawerView = drawerView;
-			public Android.Views.View DrawerView { get; }
 		}
 	}
 }
