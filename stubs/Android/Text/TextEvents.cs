@@ -1,4 +1,4 @@
-// Stand-in for Android.Text's text-change event args, IEditable and ITextWatcher (Xamarin.Android).
+// Stand-in for Android.Text's text-change event args and IEditable (Xamarin.Android).
 using System;
 using System.Collections;
 using System.Collections.Generic;

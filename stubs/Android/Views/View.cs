@@ -1,6 +1,5 @@
 // Stand-in for Android.Views.View (Xamarin.Android): the base of every widget; no rendering, no measuring.
 using System;
-using System.Collections.Generic;
 using Android.Content;
 using Android.Content.Res;
 using Android.Graphics;
@@ -12,8 +11,6 @@ namespace Android.Views
 {
 	public partial class View : Java.Lang.Object
 	{
-		ViewStates visibility = ViewStates.Visible;
-
 		public View(Context context)
 		{
 			Context = context;
@@ -37,7 +34,8 @@ namespace Android.Views
 		}
 
 		/// <summary>The layout attributes this view was inflated with (null when made in code).</summary>
-		public IAttributeSet Attributes { get; }
+		internal IAttributeSet Attributes { get; }
+
 		public Context Context { get; }
 		public virtual int Id { get; set; }
 		public ViewGroup Parent { get; internal set; }
@@ -57,15 +55,12 @@ namespace Android.Views
 		public Drawable Background { get; set; }
 		public Resources Resources => Context.Resources;
 
-		public ViewStates Visibility
-		{
-			get => visibility;
-			set => visibility = value;
-		}
+		public ViewStates Visibility { get; set; } = ViewStates.Visible;
 
 		/// <summary>No measuring: the size the layout parameters give (0 for match_parent / wrap_content).</summary>
 		public int Width => Math.Max(LayoutParameters?.Width ?? 0, 0);
 		public int Height => Math.Max(LayoutParameters?.Height ?? 0, 0);
+
 		public View FindViewById(int id) => FindViewTraversal(id);
 
 		public T FindViewById<T>(int id) where T : View => (T)FindViewTraversal(id);
@@ -99,10 +94,11 @@ namespace Android.Views
 
 		public void BringToFront()
 		{
-			if (Parent == null)
+			var parent = Parent;
+			if (parent == null)
 				return;
-			Parent.RemoveView(this);
-			Parent?.AddView(this);
+			parent.RemoveView(this);
+			parent.AddView(this);
 		}
 
 		public void Invalidate()

@@ -1,4 +1,4 @@
-// Stand-in for Android.Widget.AdapterView, AbsListView, ListView, GridView, AbsSpinner and Spinner (Xamarin.Android):
+// Stand-in for Android.Widget.AdapterView, AbsListView, ListView, AbsSpinner and Spinner (Xamarin.Android):
 // they ask their adapter for the item views they show (when the adapter is set or changes), so the host can tap them.
 using System;
 using System.Collections.Generic;
