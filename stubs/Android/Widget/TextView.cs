@@ -45,16 +45,18 @@ namespace Android.Widget
 		public string Text
 		{
 			get => text;
-			set => SetText(value ?? "", null);
+			set => ChangeText(value ?? "", null);
 		}
 
 		public ICharSequence TextFormatted
 		{
 			get => formatted ?? new SpannedString(text);
-			set => SetText(value?.ToString() ?? "", value);
+			set => ChangeText(value?.ToString() ?? "", value);
 		}
 
-		void SetText(string value, ICharSequence styled)
+		public void SetText(string text) => Text = text;
+
+		void ChangeText(string value, ICharSequence styled)
 		{
 			string old = text;
 			text = value;
@@ -74,6 +76,9 @@ namespace Android.Widget
 		{
 			CurrentTextColor = color;
 		}
+
+		/// <summary>A size in scaled pixels (sp).</summary>
+		public void SetTextSize(float size) => SetTextSize(ComplexUnitType.Sp, size);
 
 		public void SetTextSize(ComplexUnitType unit, float size)
 		{
