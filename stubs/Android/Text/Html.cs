@@ -12,7 +12,7 @@ namespace Android.Text
 	{
 	}
 
-	public partial class SpannedString : Java.Lang.Object, ISpanned
+	public partial class SpannedString : Java.Lang.Object, ISpanned, IEnumerable<char>
 	{
 		readonly string text;
 

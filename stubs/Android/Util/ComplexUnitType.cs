@@ -1,4 +1,4 @@
-// Stand-in for Android.Util.ComplexUnitType (Xamarin.Android): the unit of a dimension.
+// Stand-in for Android.Util.ComplexUnitType (Xamarin.Android).
 namespace Android.Util
 {
 	public enum ComplexUnitType
@@ -6,8 +6,5 @@ namespace Android.Util
 		Px = 0,
 		Dip = 1,
 		Sp = 2,
-		Pt = 3,
-		In = 4,
-		Mm = 5,
 	}
 }

@@ -1,12 +1,12 @@
-// Stand-in for Android.Util.DisplayMetrics (Xamarin.Android): the screen of the host, 360 x 640 at density 1
-// (the stand-in reads "dp" dimensions as pixels).
+// Stand-in for Android.Util.DisplayMetrics (Xamarin.Android): the stand-in host's screen, 720x1280 at xhdpi.
 namespace Android.Util
 {
 	public partial class DisplayMetrics : Java.Lang.Object
 	{
-		public int WidthPixels { get; set; } = 360;
-		public int HeightPixels { get; set; } = 640;
-		public float Density { get; set; } = 1f;
-		public float ScaledDensity { get; set; } = 1f;
+		internal static readonly DisplayMetrics Screen = new DisplayMetrics ();
+
+		public int WidthPixels { get; set; } = 720;
+		public int HeightPixels { get; set; } = 1280;
+		public float Density { get; set; } = 2f;
 	}
 }

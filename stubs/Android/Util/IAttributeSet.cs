@@ -1,13 +1,10 @@
 // Stand-in for Android.Util.IAttributeSet (Xamarin.Android): the attributes of a layout element.
-using Android.Runtime;
-
 namespace Android.Util
 {
-	public partial interface IAttributeSet : IJavaObject
+	public partial interface IAttributeSet : Android.Runtime.IJavaObject
 	{
 		int AttributeCount { get; }
-		string GetAttributeName(int index);
-		string GetAttributeValue(int index);
-		string GetAttributeValue(string namespaceUri, string name);
+		string GetAttributeName (int index);
+		string GetAttributeValue (int index);
 	}
 }

@@ -27,7 +27,8 @@ namespace Android.Views
 		IMenuItem SetVisible(bool visible);
 	}
 
-	/// <summary>Part of the Android stand-in (Android's MenuBuilder): an options menu.</summary>
+	/// <summary>Part of the Android stand-in (Android's MenuBuilder): an options menu, for the host to fill
+	/// (Activity.OnCreateOptionsMenu) and show.</summary>
 	public partial class OptionsMenu : Java.Lang.Object, IMenu
 	{
 		readonly List<OptionsMenuItem> items = new List<OptionsMenuItem>();
@@ -51,7 +52,7 @@ namespace Android.Views
 	/// <summary>Part of the Android stand-in (Android's MenuItemImpl): one item of an options menu.</summary>
 	public partial class OptionsMenuItem : Java.Lang.Object, IMenuItem
 	{
-		internal OptionsMenuItem(int id, string title)
+		public OptionsMenuItem(int id, string title)
 		{
 			ItemId = id;
 			Title = title ?? "";

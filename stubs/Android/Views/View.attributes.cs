@@ -33,7 +33,7 @@ namespace Android.Views
 			_ => (int)ParseDimension(value),
 		};
 
-		/// <summary>A dimension ("12dp", "14sp", "3px", "1.5") as a number of pixels, at density 1.</summary>
+		/// <summary>A dimension ("12dp", "14sp", "3px", "1.5") as a number of pixels, at the screen's density.</summary>
 		internal static float ParseDimension(string value)
 		{
 			if (value == null)
@@ -42,7 +42,10 @@ namespace Android.Views
 			int end = 0;
 			while (end < value.Length && (char.IsDigit(value[end]) || value[end] == '.' || value[end] == '-'))
 				end++;
-			return float.TryParse(value.Substring(0, end), NumberStyles.Float, CultureInfo.InvariantCulture, out float f) ? f : 0;
+			if (!float.TryParse(value.Substring(0, end), NumberStyles.Float, CultureInfo.InvariantCulture, out float f))
+				return 0;
+			var unit = value.Substring(end);
+			return unit == "dp" || unit == "dip" || unit == "sp" ? f * Util.DisplayMetrics.Screen.Density : f;
 		}
 
 		internal static int ParseInt(string value, int fallback)

@@ -86,13 +86,13 @@ namespace Com.Nostra13.Universalimageloader.Cache.Disc.Impl
 		public Java.IO.File Directory { get; }
 
 		string PathOf(string imageUri)
-			=> System.IO.Path.Combine(Directory.Path, Convert.ToHexString(SHA1.HashData(Encoding.UTF8.GetBytes(imageUri))));
+			=> System.IO.Path.Combine(Directory.ToString(), Convert.ToHexString(SHA1.HashData(Encoding.UTF8.GetBytes(imageUri))));
 
 		public Java.IO.File Get(string imageUri) => new Java.IO.File(PathOf(imageUri));
 
 		public bool Save(string imageUri, Stream imageStream)
 		{
-			System.IO.Directory.CreateDirectory(Directory.Path);
+			System.IO.Directory.CreateDirectory(Directory.ToString());
 			using (var file = System.IO.File.Create(PathOf(imageUri)))
 				imageStream.CopyTo(file);
 			return true;
@@ -109,8 +109,8 @@ namespace Com.Nostra13.Universalimageloader.Cache.Disc.Impl
 
 		public void Clear()
 		{
-			if (System.IO.Directory.Exists(Directory.Path))
-				foreach (var f in System.IO.Directory.GetFiles(Directory.Path))
+			if (System.IO.Directory.Exists(Directory.ToString()))
+				foreach (var f in System.IO.Directory.GetFiles(Directory.ToString()))
 					System.IO.File.Delete(f);
 		}
 	}

@@ -82,8 +82,8 @@ namespace Com.Nostra13.Universalimageloader.Core
 		static async Task<byte[]> Load(string uri, IDiskCache diskCache)
 		{
 			var file = diskCache?.Get(uri);
-			if (file != null && System.IO.File.Exists(file.Path))
-				return System.IO.File.ReadAllBytes(file.Path);
+			if (file != null && System.IO.File.Exists(file.ToString()))
+				return System.IO.File.ReadAllBytes(file.ToString());
 			byte[] data;
 			if (uri.StartsWith("http://", StringComparison.OrdinalIgnoreCase) || uri.StartsWith("https://", StringComparison.OrdinalIgnoreCase))
 				data = await http.GetByteArrayAsync(uri);

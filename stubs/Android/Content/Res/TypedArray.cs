@@ -1,9 +1,7 @@
-// Stand-in for Android.Content.Res.TypedArray (Xamarin.Android): a layout element's values for a styleable's attributes
-// (the app's own attributes, matched by the names AppResources.NameOf gives their ids).
-using System;
+// Stand-in for Android.Content.Res.TypedArray (Xamarin.Android): a custom view's styled attributes,
+// read from the attribute set of its layout element by the names of the styleable's attrs.
 using System.Globalization;
-using Android.Graphics;
-using Android.Views;
+using Android.Util;
 
 namespace Android.Content.Res
 {
@@ -11,33 +9,48 @@ namespace Android.Content.Res
 	{
 		readonly string[] values;
 
-		internal TypedArray(string[] values)
+		internal TypedArray (IAttributeSet set, int[] attrs)
 		{
-			this.values = values;
+			values = new string [attrs.Length];
+			for (int i = 0; set != null && i < set.AttributeCount; i++) {
+				var name = set.GetAttributeName (i);
+				name = name.Substring (name.IndexOf (':') + 1);
+				for (int a = 0; a < attrs.Length; a++)
+					if (AppResources.NameOf (attrs [a]).Name == name)
+						values [a] = AppResources.Resolve (set.GetAttributeValue (i));
+			}
 		}
 
-		public bool HasValue(int index) => index >= 0 && index < values.Length && values[index] != null;
+		public string GetString (int index) => values [index];
 
-		string Value(int index) => HasValue(index) ? values[index] : null;
-
-		public string GetString(int index) => Value(index);
-
-		public Color GetColor(int index, int defValue) => Value(index) is string v ? Color.ParseColor(v) : new Color(defValue);
-
-		public float GetDimension(int index, float defValue) => Value(index) is string v ? View.ParseDimension(v) : defValue;
-
-		public void Recycle()
+		public Android.Graphics.Color GetColor (int index, int defValue)
 		{
+			var text = values [index];
+			if (string.IsNullOrEmpty (text) || text [0] != '#')
+				return new Android.Graphics.Color (defValue);
+			uint argb = uint.Parse (text.Substring (1), NumberStyles.HexNumber);
+			if (text.Length <= 7)
+				argb |= 0xff000000;
+			return new Android.Graphics.Color ((int)argb);
 		}
 
-		/// <summary>The values of the attributes (by their resource ids) that a layout element sets, resolved.</summary>
-		internal static TypedArray Obtain(Util.IAttributeSet set, int[] attrs)
+		public float GetDimension (int index, float defValue)
 		{
-			var values = new string[attrs.Length];
-			if (set is LayoutAttributeSet element)
-				for (int i = 0; i < attrs.Length; i++)
-					values[i] = element.Resolved(AppResources.NameOf(attrs[i]).Name);
-			return new TypedArray(values);
+			var text = values [index];
+			if (string.IsNullOrEmpty (text))
+				return defValue;
+			int end = text.Length;
+			while (end > 0 && char.IsLetter (text [end - 1]))
+				end--;
+			float value = float.Parse (text.Substring (0, end), CultureInfo.InvariantCulture);
+			switch (text.Substring (end)) {
+			case "dp": case "dip": case "sp": return value * DisplayMetrics.Screen.Density;
+			default: return value;
+			}
+		}
+
+		public void Recycle ()
+		{
 		}
 	}
 }

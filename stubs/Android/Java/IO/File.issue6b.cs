@@ -3,20 +3,21 @@ namespace Java.IO
 {
 	public partial class File : Java.Lang.Object
 	{
+		readonly string path;
+
 		public File(string pathname)
 		{
-			Path = pathname;
+			path = pathname;
 		}
-
-		public string Path { get; }
-		public string AbsolutePath => System.IO.Path.GetFullPath(Path);
 
 		public bool Mkdirs()
 		{
-			if (System.IO.Directory.Exists(Path))
+			if (System.IO.Directory.Exists(path) || System.IO.File.Exists(path))
 				return false;
-			System.IO.Directory.CreateDirectory(Path);
+			System.IO.Directory.CreateDirectory(path);
 			return true;
 		}
+
+		public override string ToString() => path;
 	}
 }

@@ -1,5 +1,4 @@
 // Stand-in for Java.Lang.IRunnable and ICharSequence (Xamarin.Android), only what issue 6b's views need.
-using System.Collections.Generic;
 using Android.Runtime;
 
 namespace Java.Lang
@@ -9,9 +8,7 @@ namespace Java.Lang
 		void Run();
 	}
 
-	public partial interface ICharSequence : IJavaObject, IEnumerable<char>
+	public partial interface ICharSequence : IJavaObject
 	{
-		char CharAt(int index);
-		int Length();
 	}
 }

@@ -101,8 +101,7 @@ namespace Android.Support.V4.View
 			int first = Math.Max(0, current - OffscreenPageLimit), last = Math.Min(count - 1, current + OffscreenPageLimit);
 			adapter.StartUpdate(this);
 			foreach (var page in pages.ToArray()) {
-				int moved = adapter.GetItemPosition(page.Value);
-				if (page.Key < first || page.Key > last || moved == PagerAdapter.PositionNone) {
+				if (page.Key < first || page.Key > last) {
 					pages.Remove(page.Key);
 					adapter.DestroyItem(this, page.Key, page.Value);
 				}
