@@ -6,7 +6,7 @@ using Android.OS;
 
 namespace AndroidHUD
 {
-	public class AndHUD
+	public partial class AndHUD
 	{
 		static readonly AndHUD shared = new AndHUD();
 		int shown;
@@ -14,9 +14,9 @@ namespace AndroidHUD
 		public static AndHUD Shared => shared;
 
 		/// <summary>Host-facing: the HUD's text while it shows (empty for a HUD without text), else null.</summary>
-		public string CurrentStatus { get; private set; }
+		public string Status { get; private set; }
 
-		public bool IsShowing => CurrentStatus != null;
+		public bool IsShowing => Status != null;
 
 		/// <summary>Host-facing: the HUD's mask (Black dims the screen; Clear and Black block taps on it).</summary>
 		public MaskType CurrentMaskType { get; private set; }
@@ -30,7 +30,7 @@ namespace AndroidHUD
 			int thisShow;
 			lock (this) {
 				thisShow = ++shown;
-				CurrentStatus = status ?? "";
+				Status = status ?? "";
 				CurrentProgress = progress;
 				CurrentMaskType = maskType;
 				this.clickCallback = clickCallback;
@@ -46,7 +46,7 @@ namespace AndroidHUD
 		public void Dismiss(Context context = null)
 		{
 			lock (this) {
-				CurrentStatus = null;
+				Status = null;
 				CurrentProgress = -1;
 				clickCallback = cancelCallback = null;
 			}

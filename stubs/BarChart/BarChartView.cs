@@ -11,7 +11,7 @@ using Android.Views;
 
 namespace BarChart
 {
-	public class BarChartView : View
+	public partial class BarChartView : View
 	{
 		IEnumerable<BarModel> itemsSource = Array.Empty<BarModel>();
 
@@ -53,7 +53,7 @@ namespace BarChart
 		}
 	}
 
-	public class BarModel
+	public partial class BarModel
 	{
 		public float Value { get; set; }
 		public Color Color { get; set; }

@@ -10,7 +10,7 @@ using Android.Widget;
 
 namespace FortySevenDeg.SwipeListView
 {
-	public class SwipeListView : ListView
+	public partial class SwipeListView : ListView
 	{
 		public const int SwipeActionReveal = 0;
 		public const int SwipeActionDismiss = 1;
@@ -83,7 +83,7 @@ namespace FortySevenDeg.SwipeListView
 			=> opened.Count == 0 ? base.ScreenState : base.ScreenState + " opened=" + string.Join(",", opened.Keys.OrderBy(p => p));
 	}
 
-	public class SwipeListViewOpenedEventArgs : EventArgs
+	public partial class SwipeListViewOpenedEventArgs : EventArgs
 	{
 		public SwipeListViewOpenedEventArgs(int position, bool toRight)
 		{
@@ -95,7 +95,7 @@ namespace FortySevenDeg.SwipeListView
 		public bool ToRight { get; }
 	}
 
-	public class SwipeListViewOpenStartedEventArgs : EventArgs
+	public partial class SwipeListViewOpenStartedEventArgs : EventArgs
 	{
 		public SwipeListViewOpenStartedEventArgs(int position, int action, bool right)
 		{
@@ -109,7 +109,7 @@ namespace FortySevenDeg.SwipeListView
 		public bool Right { get; }
 	}
 
-	public class SwipeListViewCloseStartedEventArgs : EventArgs
+	public partial class SwipeListViewCloseStartedEventArgs : EventArgs
 	{
 		public SwipeListViewCloseStartedEventArgs(int position, bool right)
 		{
@@ -121,7 +121,7 @@ namespace FortySevenDeg.SwipeListView
 		public bool Right { get; }
 	}
 
-	public class SwipeListViewClosedEventArgs : EventArgs
+	public partial class SwipeListViewClosedEventArgs : EventArgs
 	{
 		public SwipeListViewClosedEventArgs(int position, bool fromRight)
 		{
@@ -133,7 +133,7 @@ namespace FortySevenDeg.SwipeListView
 		public bool FromRight { get; }
 	}
 
-	public class SwipeListViewMovedEventArgs : EventArgs
+	public partial class SwipeListViewMovedEventArgs : EventArgs
 	{
 		public SwipeListViewMovedEventArgs(int position, float x)
 		{
@@ -145,7 +145,7 @@ namespace FortySevenDeg.SwipeListView
 		public float X { get; }
 	}
 
-	public class SwipeListViewClickedEventArgs : EventArgs
+	public partial class SwipeListViewClickedEventArgs : EventArgs
 	{
 		public SwipeListViewClickedEventArgs(int position)
 		{

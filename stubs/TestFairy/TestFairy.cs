@@ -3,7 +3,7 @@ using Android.Content;
 
 namespace Com.Testfairy
 {
-	public class TestFairy : Java.Lang.Object
+	public partial class TestFairy : Java.Lang.Object
 	{
 		/// <summary>The app token of the started session (null before Begin).</summary>
 		public static string AppToken { get; private set; }

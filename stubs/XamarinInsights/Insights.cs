@@ -5,7 +5,7 @@ using Android.Content;
 
 namespace Xamarin
 {
-	public static class Insights
+	public static partial class Insights
 	{
 		static readonly List<string> reports = new List<string>();
 

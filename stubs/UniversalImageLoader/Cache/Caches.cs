@@ -9,7 +9,7 @@ using Android.Graphics;
 
 namespace Com.Nostra13.Universalimageloader.Cache.Memory
 {
-	public interface IMemoryCache
+	public partial interface IMemoryCache
 	{
 		Bitmap Get(string key);
 		bool Put(string key, Bitmap value);
@@ -21,7 +21,7 @@ namespace Com.Nostra13.Universalimageloader.Cache.Memory
 
 namespace Com.Nostra13.Universalimageloader.Cache.Memory.Impl
 {
-	public class WeakMemoryCache : Java.Lang.Object, IMemoryCache
+	public partial class WeakMemoryCache : Java.Lang.Object, IMemoryCache
 	{
 		readonly Dictionary<string, WeakReference<Bitmap>> map = new Dictionary<string, WeakReference<Bitmap>>();
 
@@ -63,7 +63,7 @@ namespace Com.Nostra13.Universalimageloader.Cache.Memory.Impl
 
 namespace Com.Nostra13.Universalimageloader.Cache.Disc
 {
-	public interface IDiskCache
+	public partial interface IDiskCache
 	{
 		Java.IO.File Directory { get; }
 		Java.IO.File Get(string imageUri);
@@ -76,7 +76,7 @@ namespace Com.Nostra13.Universalimageloader.Cache.Disc
 namespace Com.Nostra13.Universalimageloader.Cache.Disc.Impl
 {
 	/// <summary>Keeps every downloaded image as a file named by the hash of its URL.</summary>
-	public class UnlimitedDiskCache : Java.Lang.Object, IDiskCache
+	public partial class UnlimitedDiskCache : Java.Lang.Object, IDiskCache
 	{
 		public UnlimitedDiskCache(Java.IO.File cacheDir)
 		{

@@ -14,7 +14,7 @@ using Com.Nostra13.Universalimageloader.Core.Display;
 
 namespace Com.Nostra13.Universalimageloader.Core
 {
-	public class ImageLoader : Java.Lang.Object
+	public partial class ImageLoader : Java.Lang.Object
 	{
 		static readonly ImageLoader instance = new ImageLoader();
 		static readonly HttpClient http = new HttpClient();
@@ -98,7 +98,7 @@ namespace Com.Nostra13.Universalimageloader.Core
 		}
 	}
 
-	public class ImageLoaderConfiguration : Java.Lang.Object
+	public partial class ImageLoaderConfiguration : Java.Lang.Object
 	{
 		internal ImageLoaderConfiguration(Builder builder)
 		{
@@ -111,7 +111,7 @@ namespace Com.Nostra13.Universalimageloader.Core
 		public IMemoryCache MemoryCache { get; }
 		public IDiskCache DiskCache { get; }
 
-		public class Builder : Java.Lang.Object
+		public partial class Builder : Java.Lang.Object
 		{
 			public Builder(Android.Content.Context context)
 			{
@@ -146,7 +146,7 @@ namespace Com.Nostra13.Universalimageloader.Core
 		}
 	}
 
-	public class DisplayImageOptions : Java.Lang.Object
+	public partial class DisplayImageOptions : Java.Lang.Object
 	{
 		internal DisplayImageOptions(Builder builder)
 		{
@@ -161,7 +161,7 @@ namespace Com.Nostra13.Universalimageloader.Core
 		public Bitmap.Config Config { get; }
 		public IBitmapDisplayer Displayer { get; }
 
-		public class Builder : Java.Lang.Object
+		public partial class Builder : Java.Lang.Object
 		{
 			internal bool OnDisk { get; private set; }
 			internal Assist.ImageScaleType Scale { get; private set; } = Assist.ImageScaleType.InSampleSizeBy2;
@@ -193,7 +193,7 @@ namespace Com.Nostra13.Universalimageloader.Core
 
 namespace Com.Nostra13.Universalimageloader.Core.Assist
 {
-	public sealed class ImageScaleType : Java.Lang.Object
+	public sealed partial class ImageScaleType : Java.Lang.Object
 	{
 		readonly string name;
 
@@ -212,13 +212,13 @@ namespace Com.Nostra13.Universalimageloader.Core.Assist
 
 namespace Com.Nostra13.Universalimageloader.Core.Display
 {
-	public interface IBitmapDisplayer
+	public partial interface IBitmapDisplayer
 	{
 		void Display(Bitmap bitmap, ImageView imageView);
 	}
 
 	/// <summary>Sets the bitmap into the ImageView as it is (the loader's default displayer).</summary>
-	public class SimpleBitmapDisplayer : Java.Lang.Object, IBitmapDisplayer
+	public partial class SimpleBitmapDisplayer : Java.Lang.Object, IBitmapDisplayer
 	{
 		public void Display(Bitmap bitmap, ImageView imageView) => imageView.SetImageBitmap(bitmap);
 	}
@@ -227,7 +227,7 @@ namespace Com.Nostra13.Universalimageloader.Core.Display
 namespace UniversalImageLoader.Core
 {
 	/// <summary>The loader under the namespace of the component's older binding.</summary>
-	public class ImageLoader : Com.Nostra13.Universalimageloader.Core.ImageLoader
+	public partial class ImageLoader : Com.Nostra13.Universalimageloader.Core.ImageLoader
 	{
 		ImageLoader()
 		{

@@ -5,7 +5,7 @@ using Com.Nostra13.Universalimageloader.Cache.Memory;
 
 namespace Com.Nostra13.Universalimageloader.Utils
 {
-	public static class StorageUtils
+	public static partial class StorageUtils
 	{
 		/// <summary>The cache folder at the path (made when missing).</summary>
 		public static Java.IO.File GetOwnCacheDirectory(Context context, string cacheDir)
@@ -16,12 +16,12 @@ namespace Com.Nostra13.Universalimageloader.Utils
 		}
 	}
 
-	public static class MemoryCacheUtils
+	public static partial class MemoryCacheUtils
 	{
 		public static void RemoveFromCache(string imageUri, IMemoryCache memoryCache) => memoryCache.Remove(imageUri);
 	}
 
-	public static class DiskCacheUtils
+	public static partial class DiskCacheUtils
 	{
 		public static bool RemoveFromCache(string imageUri, IDiskCache diskCache) => diskCache.Remove(imageUri);
 	}
