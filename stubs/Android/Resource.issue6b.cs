@@ -18,7 +18,6 @@ namespace Android
 
 		public sealed partial class Id
 		{
-			public const int Content = 0x01020002;
 			public const int Text1 = 0x01020014;
 			public const int Text2 = 0x01020015;
 		}

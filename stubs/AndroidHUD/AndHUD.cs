@@ -25,12 +25,12 @@ namespace AndroidHUD
 
 		Action clickCallback, cancelCallback;
 
-		public void Show(Context context, string status = null, int progress = -1, MaskType maskType = MaskType.Black, TimeSpan? timeout = null, Action clickCallback = null, bool centered = true, Action cancelCallback = null)
+		public void Show(Context context, string statusText = null, int progress = -1, MaskType maskType = MaskType.Black, TimeSpan? timeout = null, Action clickCallback = null, bool centered = true, Action cancelCallback = null)
 		{
 			int thisShow;
 			lock (this) {
 				thisShow = ++shown;
-				Status = status ?? "";
+				Status = statusText ?? "";
 				CurrentProgress = progress;
 				CurrentMaskType = maskType;
 				this.clickCallback = clickCallback;

@@ -27,6 +27,9 @@ namespace Android.Graphics
 			CurrentStyle = style;
 		}
 
+		/// <summary>No font metrics: each character is taken as half the text size wide.</summary>
+		public float MeasureText(string text) => (text?.Length ?? 0) * TextSize / 2;
+
 		public partial class Style : Java.Lang.Object
 		{
 			readonly string name;
@@ -75,6 +78,7 @@ namespace Android.Graphics
 		public void MoveTo(float x, float y) => Operations.Add($"M {x} {y}");
 		public void LineTo(float x, float y) => Operations.Add($"L {x} {y}");
 		public void QuadTo(float x1, float y1, float x2, float y2) => Operations.Add($"Q {x1} {y1} {x2} {y2}");
+		public void CubicTo(float x1, float y1, float x2, float y2, float x3, float y3) => Operations.Add($"C {x1} {y1} {x2} {y2} {x3} {y3}");
 		public void ArcTo(RectF oval, float startAngle, float sweepAngle, bool forceMoveTo) => Operations.Add($"A {startAngle} {sweepAngle}");
 		public void AddArc(RectF oval, float startAngle, float sweepAngle) => Operations.Add($"A {startAngle} {sweepAngle}");
 		public void AddCircle(float x, float y, float radius, Direction dir) => Operations.Add($"O {x} {y} {radius}");

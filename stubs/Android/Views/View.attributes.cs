@@ -16,6 +16,8 @@ namespace Android.Views
 				Enabled = ParseBool(attrs.AndroidResolved("enabled"));
 			if (attrs.Android("clickable") != null)
 				Clickable = ParseBool(attrs.AndroidResolved("clickable"));
+			int padding = (int)ParseDimension(attrs.AndroidResolved("padding"));
+			SetPadding(Padding(attrs, "paddingLeft", padding), Padding(attrs, "paddingTop", padding), Padding(attrs, "paddingRight", padding), Padding(attrs, "paddingBottom", padding));
 			LayoutParameters = new ViewGroup.MarginLayoutParams(ParseSize(attrs.AndroidResolved("layout_width")), ParseSize(attrs.AndroidResolved("layout_height")));
 			var background = attrs.Android("background");
 			if (background != null)
@@ -23,6 +25,8 @@ namespace Android.Views
 					? new ColorDrawable(Graphics.Color.ParseColor(attrs.AndroidResolved("background")))
 					: new ResourceDrawable(background);
 		}
+
+		static int Padding(LayoutAttributeSet attrs, string name, int all) => attrs.Android(name) == null ? all : (int)ParseDimension(attrs.AndroidResolved(name));
 
 		internal static bool ParseBool(string value) => value != null && value.Trim().ToLowerInvariant() == "true";
 

@@ -53,6 +53,10 @@ namespace Android.Views
 		public int Right => Left + Width;
 		public int Bottom => Top + Height;
 		public Drawable Background { get; set; }
+		public int PaddingLeft { get; private set; }
+		public int PaddingTop { get; private set; }
+		public int PaddingRight { get; private set; }
+		public int PaddingBottom { get; private set; }
 		public Resources Resources => Context.Resources;
 
 		public ViewStates Visibility { get; set; } = ViewStates.Visible;
@@ -66,6 +70,14 @@ namespace Android.Views
 		public T FindViewById<T>(int id) where T : View => (T)FindViewTraversal(id);
 
 		internal virtual View FindViewTraversal(int id) => id == Id && id != 0 ? this : null;
+
+		public void SetPadding(int left, int top, int right, int bottom)
+		{
+			PaddingLeft = left;
+			PaddingTop = top;
+			PaddingRight = right;
+			PaddingBottom = bottom;
+		}
 
 		public void SetBackgroundResource(int resid)
 		{

@@ -6,10 +6,13 @@ namespace Android.Views
 {
 	public partial class Window : Java.Lang.Object
 	{
+		/// <summary>android.R.id.content, the id of the window's top view.</summary>
+		const int ContentId = 0x01020002;
+
 		public Window(Context context)
 		{
 			Context = context;
-			DecorView = new FrameLayout(context) { Id = Android.Resource.Id.Content };
+			DecorView = new FrameLayout(context) { Id = ContentId };
 		}
 
 		public Context Context { get; }
