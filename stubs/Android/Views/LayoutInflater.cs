@@ -156,7 +156,7 @@ namespace Android.Views
 			if (value.StartsWith("@+id/") || value.StartsWith("@id/"))
 				return AppResources.IdOf("id", value.Substring(value.IndexOf('/') + 1));
 			if (value.StartsWith("@android:id/"))
-				return AppResources.IdOf("id", value.Substring(value.IndexOf('/') + 1));
+				return AppResources.IdOf("id", "android:" + value.Substring(value.IndexOf('/') + 1));
 			return int.TryParse(value, out int id) ? id : 0;
 		}
 
