@@ -294,7 +294,7 @@ namespace Pivotal.Core
 			deviceBluetooth.ScanningForDevicesWithDeviceIdentifier(DeviceId);
 		}
 
-		public void SetSettingOnScale(byte[] dateTimeSettings, Action<BluetoothResponse> actionResult)
+		public void SetSettingOnScale(byte[] dateTimeSettings, Action<BluetoothResponse> actionResult = null)
 		{
 			if (DeviceId == null)
 				return;

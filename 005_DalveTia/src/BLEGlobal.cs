@@ -1,5 +1,4 @@
 using Android.Content;
-using Android.Support.V4.Content;
 using Android.Content.PM;
 
 namespace DalveTia

@@ -216,11 +216,11 @@ namespace DalveTia
 				{
 					// Week average as a share of the average goal, e.g. 1800 against 2000 gives
 					// 90%.
-					var weekAvgPercentage = (AverageGoal == 0) ? 0 : (int)Math.Round (WeekDisplayData.UserAverageData.AvgCalories.WeekAverage * 100 / AverageGoal);
+					var weekAvgPercentage = (AverageGoal == 0) ? 0 : (int)Math.Round ((double)(WeekDisplayData.UserAverageData.AvgCalories.WeekAverage * 100 / AverageGoal));
 					weekAveragePercentage.Text = weekAvgPercentage + "%";
 					progressBarWeekAverage.SetProgress (FlowerProgress.GetArcPercentage (weekAvgPercentage));
 
-					var vsWeekBeforePerc = (AverageGoal == 0) ? 0 : (int)Math.Round (WeekDisplayData.UserAverageData.AvgCalories.VSweekBefore * 100 / AverageGoal);
+					var vsWeekBeforePerc = (AverageGoal == 0) ? 0 : (int)Math.Round ((double)(WeekDisplayData.UserAverageData.AvgCalories.VSweekBefore * 100 / AverageGoal));
 					vsWeekBeforePercentage.Text = vsWeekBeforePerc + "%";
 					vsWeekBeforeprogressBar.SetProgress (FlowerProgress.GetArcPercentage (vsWeekBeforePerc));
 				}

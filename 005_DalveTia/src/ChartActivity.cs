@@ -5,6 +5,7 @@ using Android.Content.PM;
 using Android.OS;
 using Android.Views;
 using Android.Widget;
+using DalveTia.Activities;
 
 namespace DalveTia
 {

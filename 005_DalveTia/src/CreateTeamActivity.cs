@@ -277,7 +277,7 @@ namespace DalveTia
                         // Local storage runs on its own thread so the screen can close without
                         // waiting; the lambda reads the name and lock switch from the views at
                         // that moment.
-                        var saveTeamThread = new System.Threading.Thread(delegate
+                        var saveTeamThread = new System.Threading.Thread(delegate ()
                                                   {
 
                                                       DatabaseHelper.InsertTeam(new DbMiniGroup

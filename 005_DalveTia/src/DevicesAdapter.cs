@@ -6,7 +6,6 @@ using Android.Widget;
 using Android.OS;
 using DalveTia;
 using Java.Interop;
-using Android.Media;
 using System.Xml.Serialization;
 using GalriVel;
 

@@ -43,7 +43,7 @@ namespace DalveTia
 			SetContentView(Resource.Layout.CreateHydration);
 
 			ActionBar.SetCustomView(Resource.Layout.CustomActionBar);
-			ActionBar.SetDisplayOptions(ActionBarDisplayOptions.CustomView, ActionBarDisplayOptions.CustomView);
+			ActionBar.SetDisplayOptions(ActionBarDisplayOptions.ShowCustom, ActionBarDisplayOptions.ShowCustom);
 			ActionBar.SetDisplayHomeAsUpEnabled(true);
 
             FindViewById<TextView>(Resource.Id.titleView).Text = "Edit Hydration";

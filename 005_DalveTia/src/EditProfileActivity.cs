@@ -11,6 +11,7 @@ using Android.Views;
 using Android.Widget;
 using AndroidHUD;
 using GalriVel;
+using DalveTia.Activities;
 
 namespace DalveTia
 {

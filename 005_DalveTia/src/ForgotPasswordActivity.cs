@@ -10,7 +10,6 @@ using Android.Widget;
 using AndroidHUD;
 using Android.Views.InputMethods;
 using Android.Views;
-using Java.Text;
 using Java.Util;
 
 namespace DalveTia

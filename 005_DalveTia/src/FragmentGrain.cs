@@ -9,7 +9,6 @@ using Android.Content;
 using Android.Views;
 using Android.Widget;
 using ObbeTec;
-using Android.Preferences;
 using System.Threading.Tasks;
 using DalveTia;
 using Android.Graphics;

@@ -15,7 +15,6 @@ using Android.Content.Res;
 using Android.Runtime;
 using Android.Views;
 using Android.Text;
-using Java.Text;
 
 namespace DalveTia
 {

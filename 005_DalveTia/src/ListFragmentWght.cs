@@ -8,7 +8,6 @@ using Android.Content;
 using Android.Graphics;
 using System.Collections.Generic;
 using DalveTia;
-using Java.Net;
 using System.Globalization;
 using GalriVel;
 using System.Threading.Tasks;

@@ -8,7 +8,6 @@ using Android.Content;
 using Android.Content.PM;
 using Android.Graphics;
 using Android.OS;
-using Android.Support.V4.Content;
 using Android.Widget;
 using AndroidHUD;
 using Com.Nostra13.Universalimageloader.Cache.Disc.Impl;

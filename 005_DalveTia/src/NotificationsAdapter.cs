@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Android.App;
-using Android.Opengl;
 using Android.Util;
 using Android.Views;
 using Android.Widget;

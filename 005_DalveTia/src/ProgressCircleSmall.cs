@@ -6,7 +6,6 @@ using Android.Graphics;
 using Android.Util;
 using Android.Views;
 using Android.Widget;
-using Java.Util.Jar;
 using DalveTia;
 
 namespace DalveTia

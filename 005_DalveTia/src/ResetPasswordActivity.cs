@@ -14,10 +14,8 @@ using Android.Graphics;
 using Android.Provider;
 using Android.Graphics.Drawables;
 using DalveTia.Activities;
-using Android.Telephony;
 using Android.Content.PM;
 using AndroidHUD;
-using Android.Locations;
 
 namespace DalveTia
 {

@@ -13,7 +13,6 @@ using GalriVel;
 using Pivotal.Core;
 using DalveTia.Activities;
 using Android.Bluetooth;
-using Android.Media;
 using DalveTia.Bluetooth;
 using Pivotal;
 using Android.Content.PM;
@@ -240,7 +239,7 @@ namespace DalveTia
 
                             // Weight is sent in hundredths: 72.5 becomes 7250. A null last weight
                             // gives 0, which falls back to the login weight below.
-                            int userWeight = (int)((decimal?)DatabaseHelper.GetLastWeightForDate(DateTime.Now) * 100);
+                            int userWeight = (int)((DatabaseHelper.GetLastWeightForDate(DateTime.Now)?.Value ?? 0) * 100);
 
                             if (userWeight == 0){
                                 userWeight = (int)(GlobalBundle.loginReturn.User.WeightMetric * 100);

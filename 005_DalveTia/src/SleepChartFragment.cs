@@ -1,13 +1,11 @@
 using Android.App;
 using Android.Content.Res;
 using Android.Graphics;
-using Android.Media;
 using Android.OS;
 using Android.Text;
 using Android.Util;
 using Android.Views;
 using Android.Widget;
-using Org.Json;
 using DalveTia.Activities;
 using System;
 using System.Collections.Generic;

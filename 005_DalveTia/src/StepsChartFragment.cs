@@ -9,7 +9,6 @@ using Android.Views;
 using Android.Widget;
 using Android.Support.V4.View;
 using Android.Runtime;
-using Org.Json;
 
 using GalriVel;
 using DalveTia.Activities;

@@ -12,7 +12,6 @@ using System.Threading;
 using GalriVel;
 using static GalriVel.Filters;
 using Android.Views.Animations;
-using Android.Media;
 
 using System.Timers;
 

@@ -13,7 +13,6 @@ using System.Threading;
 using Android.Bluetooth;
 using Java.Util;
 using Java.IO;
-using TimeZone = Java.Util.TimeZone;
 using System.Security;
 using Android.Views.InputMethods;
 using System.Security.Cryptography;

@@ -454,7 +454,7 @@ namespace DalveTia.Fragments
 			case BluetoothConstant.BluetoothStatus.Error:
 				MessageWeightScaleNotRecord ();
 				break;
-			case BluetoothConstant.BluetoothStatus.Success:
+			case BluetoothConstant.BluetoothStatus.STATE_CHANGE:
 				// These status strings must match the Bluetooth manager's messages exactly; other
 				// messages are ignored.
 				switch (response.StringMessage) {

@@ -44,5 +44,6 @@ namespace Android.Content
 	public sealed partial class BroadcastReceiverAttribute : Attribute
 	{
 		public bool Enabled { get; set; }
+		public string Permission { get; set; }
 	}
 }
