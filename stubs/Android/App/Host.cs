@@ -25,6 +25,7 @@ namespace Android.App
 		static readonly Dictionary<Service, Handler> workers = new Dictionary<Service, Handler> ();
 		static readonly List<string> browser = new List<string> ();
 		static readonly List<string> log = new List<string> ();
+		static readonly List<Intent> otherApps = new List<Intent> ();
 		static int startId;
 
 		/// <summary>The app's assembly (its activities, services and receivers).</summary>
@@ -88,6 +89,8 @@ namespace Android.App
 			PendingPick = null;
 			lock (browser)
 				browser.Clear ();
+			lock (otherApps)
+				otherApps.Clear ();
 			lock (log)
 				log.Clear ();
 			var errors = Looper.MainLooper.Errors;
@@ -513,9 +516,19 @@ namespace Android.App
 			return service;
 		}
 
-		/// <summary>Context.StartService: on the UI thread after the call, OnCreate (once) then OnStartCommand.</summary>
+		/// <summary>Service intents the app sent to other apps' packages (e.g. the push registration), oldest first.</summary>
+		public static IReadOnlyList<Intent> OtherAppIntents { get { lock (otherApps) return otherApps.ToArray (); } }
+
+		/// <summary>Context.StartService: on the UI thread after the call, OnCreate (once) then OnStartCommand.
+		/// An intent for another app's package is kept in OtherAppIntents (no such app runs here: null).</summary>
 		internal static ComponentName StartService (Intent intent)
 		{
+			if (intent.Component == null && intent.Package != null && intent.Package != PackageName) {
+				lock (otherApps)
+					otherApps.Add (intent);
+				AddLog ("service intent sent to " + intent.Package + ": " + intent);
+				return null;
+			}
 			Post (() => {
 				var service = ServiceFor (intent, true);
 				lock (services)
