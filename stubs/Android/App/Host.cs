@@ -181,7 +181,7 @@ namespace Android.App
 
 		/// <summary>The back key: cancels the top dialog if it may be cancelled, else the top activity's OnBackPressed.</summary>
 		public static void Back () => RunOnUi (() => {
-			var dialog = Dialogs.LastOrDefault ();
+			var dialog = ShownDialogs.LastOrDefault ();
 			if (dialog != null) {
 				if (dialog.Cancelable)
 					dialog.Cancel ();
@@ -409,6 +409,9 @@ namespace Android.App
 
 		/// <summary>The dialogs on the screen, the top one last.</summary>
 		public static IReadOnlyList<Dialog> Dialogs { get { lock (dialogs) return dialogs.ToArray (); } }
+
+		/// <summary>The dialogs the user sees: those of the top activity (or of no activity), the top one last.</summary>
+		public static IReadOnlyList<Dialog> ShownDialogs => Dialogs.Where (d => d.Context is not Activity a || a == Current).ToArray ();
 
 		internal static void ShowDialog (Dialog dialog)
 		{

@@ -4,6 +4,7 @@
 // returns the screen as text. The host runner is a loop over it, and tests drive the app through it too.
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Globalization;
 using System.Linq;
 using System.Text;
@@ -24,6 +25,7 @@ namespace Android.App
 type <view> <text>             replace the text of an edit field (the rest of the line; ""..."" keeps spaces)
 check <view> [on|off]          tap a check box, switch or radio button (on/off: only when not already so)
 select <view> <position>       pick a spinner item, or page a pager to that position
+swipe <view> <left|right>      swipe a pager to its next (left) or previous page, or a list item open
 seek <view> <value>            drag a seek bar, scroll a number picker, or set a time picker (hh:mm)
 back                           the back key
 menu [<item>]                  list the options menu, or press its item ('home' for the action bar's home)
@@ -31,7 +33,8 @@ tab <n>                        select the action bar's tab n
 dialog <button>                press the top dialog's positive|negative|neutral button, or the one with that text
 broadcast <action> [extras]    the system sends a broadcast
 notification <id>              tap a posted notification
-start [<activity> [extras]]    the system starts an activity (class name; extras as key=value), or the launcher's
+start [<activity> [extras]]    the system starts an activity (class name; extras as key=value), or the launcher's;
+                               start <address> [extras] opens an address (a deep link) as the browser would
 alarm [n]                      fire alarm n (default 0)
 pick <file>|cancel             choose a file in the open picker, or leave it
 walk <steps>                   the user walks that many steps
@@ -94,6 +97,12 @@ else string; key:string=12 etc. forces the type; ""..."" keeps spaces).";
 				Need (args, 2, "seek <view> <value>");
 				Act (args [0], v => Seek (v, args [1]));
 				break;
+			case "swipe":
+				Need (args, 2, "swipe <view> <left|right>");
+				if (args [1] != "left" && args [1] != "right")
+					throw new ArgumentException ("Usage: swipe <view> <left|right>");
+				Act (args [0], v => Swipe (v, args [1] == "right"));
+				break;
 			case "back":
 				if (!Hud.Cancel ())
 					Host.Back ();
@@ -124,7 +133,8 @@ else string; key:string=12 etc. forces the type; ""..."" keeps spaces).";
 				if (args.Count == 0)
 					Crashing (() => Host.StartMain ());
 				else
-					Crashing (() => Host.Start (Extras (new Intent (Host.Application, ActivityType (args [0])), args.Skip (1))));
+					Crashing (() => Host.Start (Extras (args [0].Contains ("://") ? new Intent (Intent.ActionView, Android.Net.Uri.Parse (args [0]))
+						: new Intent (Host.Application, ActivityType (args [0])), args.Skip (1))));
 				break;
 			case "alarm":
 				int index = args.Count > 0 ? Int (args [0]) : 0;
@@ -174,13 +184,14 @@ else string; key:string=12 etc. forces the type; ""..."" keeps spaces).";
 					text.AppendLine (l);
 			});
 			var dialogs = Host.Dialogs;
-			int shown = 0;
+			int index = 0;
 			foreach (var l in state.Skip (1)) {
-				text.AppendLine (l);
-				if (!l.StartsWith ("dialog: ") && !l.StartsWith ("progress: ") || shown >= dialogs.Count)
+				bool isDialog = l.StartsWith ("dialog: ") || l.StartsWith ("progress: ");
+				var dialog = isDialog && index < dialogs.Count ? dialogs [index++] : null;
+				if (dialog != null && !Host.ShownDialogs.Contains (dialog))
 					continue;
-				var dialog = dialogs [shown++];
-				if (dialog.ContentView != null)
+				text.AppendLine (l);
+				if (dialog?.ContentView != null)
 					foreach (var v in Host.RunOnUi (() => ViewDump.Lines (dialog.ContentView)))
 						text.AppendLine ("  " + v);
 			}
@@ -195,7 +206,20 @@ else string; key:string=12 etc. forces the type; ""..."" keeps spaces).";
 			return text.ToString ();
 		}
 
-		/// <summary>Waits until the UI thread is idle and nothing has been posted to it for Quiet.</summary>
+		static int requests;
+
+		/// <summary>Counts the app's HTTP requests in flight (HttpClient's activities), as background work to wait for.</summary>
+		static readonly ActivityListener http = new ActivityListener {
+			ShouldListenTo = source => source.Name == "System.Net.Http",
+			Sample = (ref ActivityCreationOptions<ActivityContext> options) => ActivitySamplingResult.PropagationData,
+			ActivityStarted = activity => Interlocked.Increment (ref requests),
+			ActivityStopped = activity => Interlocked.Decrement (ref requests),
+		};
+
+		static HostShell () => ActivitySource.AddActivityListener (http);
+
+		/// <summary>Waits until the UI thread is idle, no HTTP request is in flight, no work is queued on the
+		/// thread pool, and nothing has been posted to the UI thread for Quiet (at most SettleTimeout).</summary>
 		public static void Settle ()
 		{
 			var looper = Looper.MainLooper;
@@ -204,7 +228,7 @@ else string; key:string=12 etc. forces the type; ""..."" keeps spaces).";
 				looper.WaitIdle (end - DateTime.UtcNow);
 				long posted = looper.Posted;
 				Thread.Sleep (Quiet);
-				if (looper.Posted == posted && looper.IsIdle)
+				if (looper.Posted == posted && looper.IsIdle && Volatile.Read (ref requests) <= 0 && ThreadPool.PendingWorkItemCount == 0)
 					return;
 			}
 		}
@@ -248,7 +272,7 @@ else string; key:string=12 etc. forces the type; ""..."" keeps spaces).";
 		/// <summary>The views the user sees, in the order a name is looked up: top dialog, window, action bar.</summary>
 		static IEnumerable<View> Roots ()
 		{
-			foreach (var dialog in Host.Dialogs.Reverse ())
+			foreach (var dialog in Host.ShownDialogs.Reverse ())
 				if (dialog.ContentView != null)
 					yield return dialog.ContentView;
 			var top = Host.Current;
@@ -321,13 +345,9 @@ else string; key:string=12 etc. forces the type; ""..."" keeps spaces).";
 			var view = target.View;
 			if (!view.Enabled)
 				throw new ArgumentException ("The view \"" + ViewDump.IdName (view.Id) + "\" is disabled");
-			if (target.List != null && target.List.ItemView (target.Position) == view) {
-				target.List.PerformItemClick (target.Position);
-				return;
-			}
 			for (var v = view; v != null; v = v.Parent) {
 				if (target.List != null && v.Parent == target.List) {
-					target.List.PerformItemClick (target.Position);
+					target.List.TapItem (target.Position);
 					return;
 				}
 				if (Click (v))
@@ -394,6 +414,15 @@ else string; key:string=12 etc. forces the type; ""..."" keeps spaces).";
 			}
 		}
 
+		/// <summary>A swipe: a pager turns to the next page (left) or the previous one (right); a list item opens.</summary>
+		static void Swipe (Target target, bool toRight)
+		{
+			if (target.View is ViewPager pager)
+				pager.SwipeByUser (toRight ? -1 : 1);
+			else if (target.List == null || target.List.ItemView (target.Position) != target.View || !target.List.SwipeItem (target.Position, toRight))
+				throw new ArgumentException ("Only a pager or the item of a list that takes swipes can be swiped");
+		}
+
 		static void Seek (Target target, string value)
 		{
 			switch (target.View) {
@@ -422,7 +451,7 @@ else string; key:string=12 etc. forces the type; ""..."" keeps spaces).";
 			string listed = null;
 			Crashing (() => {
 				Host.ShowMenu (menu);
-				listed = "menu: " + string.Join (" ", menu.Items.Where (i => i.IsVisible).Select (i => "[" + (ViewDump.IdName (i.ItemId) ?? "?") + " \"" + i.Title + "\"]")) + "\n";
+				listed = "menu:" + string.Concat (menu.Items.Where (i => i.IsVisible).Select (i => " [" + (ViewDump.IdName (i.ItemId) ?? "?") + " \"" + i.Title + "\"]")) + "\n";
 			});
 			if (name == null || listed == null)
 				return listed;
@@ -435,7 +464,7 @@ else string; key:string=12 etc. forces the type; ""..."" keeps spaces).";
 
 		static void PressDialog (string button)
 		{
-			var dialog = Host.Dialogs.OfType<AlertDialog> ().LastOrDefault () ?? throw new ArgumentException ("No dialog with buttons is open");
+			var dialog = Host.ShownDialogs.OfType<AlertDialog> ().LastOrDefault () ?? throw new ArgumentException ("No dialog with buttons is open");
 			DialogButtonType which;
 			switch (button.ToLowerInvariant ()) {
 			case "positive": which = DialogButtonType.Positive; break;
