@@ -11,8 +11,13 @@ namespace Android.Host
 {
 	static class Program
 	{
+		/// <summary>Where the screens go; the app's own console output goes to standard error (Android's log).</summary>
+		static TextWriter screen;
+
 		static int Main (string [] args)
 		{
+			screen = Console.Out;
+			Console.SetOut (Console.Error);
 			var home = Environment.GetEnvironmentVariable ("HOME") ?? Environment.GetFolderPath (Environment.SpecialFolder.UserProfile);
 			Android.App.Host.DataDirectory = Path.Combine (home, "Documents");
 			Directory.CreateDirectory (Android.App.Host.DataDirectory);
@@ -23,11 +28,11 @@ namespace Android.Host
 			string line;
 			while (true) {
 				if (!echo)
-					Console.Write ("> ");
+					screen.Write ("> ");
 				if ((line = Console.ReadLine ()) == null || line.Trim () == "quit")
 					break;
 				if (echo)
-					Console.WriteLine ("> " + line);
+					screen.WriteLine ("> " + line);
 				Run (line);
 			}
 			return 0;
@@ -36,11 +41,12 @@ namespace Android.Host
 		static void Run (string command)
 		{
 			try {
-				Console.Write (HostShell.Execute (command));
+				screen.Write (HostShell.Execute (command));
 			} catch (ArgumentException e) {
-				Console.WriteLine ("error: " + e.Message);
+				screen.WriteLine ("error: " + e.Message);
 			}
-			Console.WriteLine ();
+			screen.WriteLine ();
+			screen.Flush ();
 		}
 	}
 }
