@@ -33,6 +33,7 @@ port=${PORT:-$(python3 -c 'import socket; s = socket.socket(); s.bind(("127.0.0.
 dotnet "$service" --port "$port" > .run/service.log 2>&1 &
 server=$!
 trap 'kill $server 2>/dev/null; wait $server 2>/dev/null' EXIT
+trap 'exit 130' INT TERM
 for i in $(seq 1 100); do
 	(exec 3<>"/dev/tcp/127.0.0.1/$port") 2>/dev/null && break
 	kill -0 $server 2>/dev/null || { cat .run/service.log >&2; exit 1; }

@@ -53,8 +53,8 @@ else string; key:string=12 etc. forces the type; ""..."" keeps spaces).";
 		public static TimeSpan SettleTimeout { get; set; } = TimeSpan.FromSeconds (10);
 
 		/// <summary>Runs one command line, waits until the app settles, and returns the screen as text.
-		/// A command that names no view, button or item that is there throws ArgumentException; an exception
-		/// the app throws while it handles the input is a crash, shown on the screen (as Host.Crashes).</summary>
+		/// A command that names no view, button or item that is there throws CommandException (an ArgumentException);
+		/// an exception the app throws while it handles the input is a crash, shown on the screen (as Host.Crashes).</summary>
 		public static string Execute (string commandLine)
 		{
 			var line = (commandLine ?? "").Trim ();
@@ -73,8 +73,9 @@ else string; key:string=12 etc. forces the type; ""..."" keeps spaces).";
 			case "tap":
 				Need (args, 1, "tap <view>");
 				if (args [0] == "hud") {
-					if (!Hud.Tap ())
-						throw new ArgumentException ("The HUD is not there or takes no tap");
+					if (Hud.Status == null)
+						throw new CommandException ("The HUD is not there");
+					Crashing (() => Host.RunOnUi (() => Hud.Tap ()));
 				} else
 					Act (args [0], Tap);
 				break;
@@ -100,12 +101,11 @@ else string; key:string=12 etc. forces the type; ""..."" keeps spaces).";
 			case "swipe":
 				Need (args, 2, "swipe <view> <left|right>");
 				if (args [1] != "left" && args [1] != "right")
-					throw new ArgumentException ("Usage: swipe <view> <left|right>");
+					throw new CommandException ("Usage: swipe <view> <left|right>");
 				Act (args [0], v => Swipe (v, args [1] == "right"));
 				break;
 			case "back":
-				if (!Hud.Cancel ())
-					Host.Back ();
+				Crashing (() => { if (!Host.RunOnUi (() => Hud.Cancel ())) Host.Back (); });
 				break;
 			case "menu":
 				menuText = Menu (args.Count > 0 ? args [0] : null);
@@ -126,7 +126,7 @@ else string; key:string=12 etc. forces the type; ""..."" keeps spaces).";
 				Need (args, 1, "notification <id>");
 				int id = Int (args [0]);
 				if (!Host.Notifications.Any (n => n.Id == id))
-					throw new ArgumentException ("No notification " + id);
+					throw new CommandException ("No notification " + id);
 				Crashing (() => Host.TapNotification (id));
 				break;
 			case "start":
@@ -139,13 +139,13 @@ else string; key:string=12 etc. forces the type; ""..."" keeps spaces).";
 			case "alarm":
 				int index = args.Count > 0 ? Int (args [0]) : 0;
 				if (index < 0 || index >= Host.Alarms.Count)
-					throw new ArgumentException ("No alarm " + index);
+					throw new CommandException ("No alarm " + index);
 				Crashing (() => Host.FireAlarm (index));
 				break;
 			case "pick":
 				Need (args, 1, "pick <file>|cancel");
 				if (Host.PendingPick == null)
-					throw new ArgumentException ("No picker is open");
+					throw new CommandException ("No picker is open");
 				Crashing (() => { if (args [0] == "cancel") Host.CancelPick (); else Host.PickContent (rest); });
 				break;
 			case "walk":
@@ -157,7 +157,7 @@ else string; key:string=12 etc. forces the type; ""..."" keeps spaces).";
 				Thread.Sleep (Int (args [0]));
 				break;
 			default:
-				throw new ArgumentException ("Unknown command \"" + verb + "\" (help lists them)");
+				throw new CommandException ("Unknown command \"" + verb + "\" (help lists them)");
 			}
 			Settle ();
 			return menuText == null ? Screen () : menuText + Screen ();
@@ -248,18 +248,18 @@ else string; key:string=12 etc. forces the type; ""..."" keeps spaces).";
 			Crashing (() => Host.RunOnUi (() => {
 				var target = Find (name);
 				if (Hud.Blocks)
-					throw new ArgumentException ("The HUD (\"" + Hud.Status + "\") covers the screen");
+					throw new CommandException ("The HUD (\"" + Hud.Status + "\") covers the screen");
 				action (target);
 			}));
 		}
 
 		/// <summary>Runs the input; an exception the app throws is a crash (kept, as the UI thread keeps them),
-		/// a wrong command (ArgumentException) is the caller's.</summary>
+		/// a wrong command (CommandException) is the caller's.</summary>
 		static void Crashing (Action action)
 		{
 			try {
 				action ();
-			} catch (ArgumentException) {
+			} catch (CommandException) {
 				throw;
 			} catch (Exception e) {
 				var errors = Looper.MainLooper.Errors;
@@ -292,8 +292,8 @@ else string; key:string=12 etc. forces the type; ""..."" keeps spaces).";
 				var listName = name.Substring (0, bracket);
 				int position = Int (name.Substring (bracket + 1, name.Length - bracket - 2));
 				var list = Shown ().Select (s => s.View).OfType<AdapterView> ().FirstOrDefault (v => ViewDump.IdName (v.Id) == listName)
-					?? throw new ArgumentException ("No list \"" + listName + "\" on the screen");
-				var item = list.ItemView (position) ?? throw new ArgumentException ("The list \"" + listName + "\" shows no item " + position);
+					?? throw new CommandException ("No list \"" + listName + "\" on the screen");
+				var item = list.ItemView (position) ?? throw new CommandException ("The list \"" + listName + "\" shows no item " + position);
 				return new Target { View = item, List = list, Position = position };
 			}
 			if (at > 0) {
@@ -301,12 +301,12 @@ else string; key:string=12 etc. forces the type; ""..."" keeps spaces).";
 				int position = Int (name.Substring (at + 1));
 				var found = Shown ().FirstOrDefault (s => s.Position == position && ViewDump.IdName (s.View.Id) == viewName);
 				if (found.View == null)
-					throw new ArgumentException ("No view \"" + viewName + "\" in list item " + position + " on the screen");
+					throw new CommandException ("No view \"" + viewName + "\" in list item " + position + " on the screen");
 				return new Target { View = found.View, List = found.List, Position = position };
 			}
 			var view = Shown ().FirstOrDefault (s => ViewDump.IdName (s.View.Id) == name);
 			if (view.View == null)
-				throw new ArgumentException ("No view \"" + name + "\" on the screen");
+				throw new CommandException ("No view \"" + name + "\" on the screen");
 			return new Target { View = view.View, List = view.List, Position = view.Position };
 		}
 
@@ -344,7 +344,7 @@ else string; key:string=12 etc. forces the type; ""..."" keeps spaces).";
 		{
 			var view = target.View;
 			if (!view.Enabled)
-				throw new ArgumentException ("The view \"" + ViewDump.IdName (view.Id) + "\" is disabled");
+				throw new CommandException ("The view \"" + ViewDump.IdName (view.Id) + "\" is disabled");
 			for (var v = view; v != null; v = v.Parent) {
 				if (target.List != null && v.Parent == target.List) {
 					target.List.TapItem (target.Position);
@@ -371,18 +371,18 @@ else string; key:string=12 etc. forces the type; ""..."" keeps spaces).";
 		static void Type (Target target, string text)
 		{
 			if (target.View is not EditText edit)
-				throw new ArgumentException ("The view \"" + ViewDump.IdName (target.View.Id) + "\" is no edit field");
+				throw new CommandException ("The view \"" + ViewDump.IdName (target.View.Id) + "\" is no edit field");
 			if (!edit.Enabled)
-				throw new ArgumentException ("The view \"" + ViewDump.IdName (edit.Id) + "\" is disabled");
+				throw new CommandException ("The view \"" + ViewDump.IdName (edit.Id) + "\" is disabled");
 			edit.Text = text;
 		}
 
 		static void Check (Target target, string want)
 		{
 			if (target.View is not CompoundButton button)
-				throw new ArgumentException ("The view \"" + ViewDump.IdName (target.View.Id) + "\" is no check box, switch or radio button");
+				throw new CommandException ("The view \"" + ViewDump.IdName (target.View.Id) + "\" is no check box, switch or radio button");
 			if (!button.Enabled)
-				throw new ArgumentException ("The view \"" + ViewDump.IdName (button.Id) + "\" is disabled");
+				throw new CommandException ("The view \"" + ViewDump.IdName (button.Id) + "\" is disabled");
 			if (want != null && button.Checked == (want == "on" || want == "true"))
 				return;
 			button.PerformClick ();
@@ -393,12 +393,12 @@ else string; key:string=12 etc. forces the type; ""..."" keeps spaces).";
 			switch (target.View) {
 			case AbsSpinner spinner:
 				if (position < 0 || position >= spinner.Count)
-					throw new ArgumentException ("The spinner has no item " + position);
+					throw new CommandException ("The spinner has no item " + position);
 				spinner.SetSelection (position);
 				break;
 			case AdapterView list:
 				if (position < 0 || position >= list.Count)
-					throw new ArgumentException ("The list has no item " + position);
+					throw new CommandException ("The list has no item " + position);
 				list.SetSelection (position);
 				break;
 			case ViewPager pager:
@@ -406,11 +406,11 @@ else string; key:string=12 etc. forces the type; ""..."" keeps spaces).";
 					int before = pager.CurrentItem;
 					pager.SwipeByUser (position - before);
 					if (pager.CurrentItem == before)
-						throw new ArgumentException ("The pager has no page " + position);
+						throw new CommandException ("The pager has no page " + position);
 				}
 				break;
 			default:
-				throw new ArgumentException ("The view \"" + ViewDump.IdName (target.View.Id) + "\" is no spinner, list or pager");
+				throw new CommandException ("The view \"" + ViewDump.IdName (target.View.Id) + "\" is no spinner, list or pager");
 			}
 		}
 
@@ -420,7 +420,7 @@ else string; key:string=12 etc. forces the type; ""..."" keeps spaces).";
 			if (target.View is ViewPager pager)
 				pager.SwipeByUser (toRight ? -1 : 1);
 			else if (target.List == null || target.List.ItemView (target.Position) != target.View || !target.List.SwipeItem (target.Position, toRight))
-				throw new ArgumentException ("Only a pager or the item of a list that takes swipes can be swiped");
+				throw new CommandException ("Only a pager or the item of a list that takes swipes can be swiped");
 		}
 
 		static void Seek (Target target, string value)
@@ -435,12 +435,12 @@ else string; key:string=12 etc. forces the type; ""..."" keeps spaces).";
 			case TimePicker time:
 				var parts = value.Split (':');
 				if (parts.Length != 2)
-					throw new ArgumentException ("A time is hh:mm");
+					throw new CommandException ("A time is hh:mm");
 				time.CurrentHour = new Java.Lang.Integer (Int (parts [0]));
 				time.CurrentMinute = new Java.Lang.Integer (Int (parts [1]));
 				break;
 			default:
-				throw new ArgumentException ("The view \"" + ViewDump.IdName (target.View.Id) + "\" is no seek bar or picker");
+				throw new CommandException ("The view \"" + ViewDump.IdName (target.View.Id) + "\" is no seek bar or picker");
 			}
 		}
 
@@ -457,14 +457,14 @@ else string; key:string=12 etc. forces the type; ""..."" keeps spaces).";
 				return listed;
 			var item = name == "home" ? new OptionsMenuItem (Android.Resource.Id.Home, "home")
 				: menu.Items.FirstOrDefault (i => i.IsVisible && ViewDump.IdName (i.ItemId) == name)
-					?? throw new ArgumentException ("No menu item \"" + name + "\"");
+					?? throw new CommandException ("No menu item \"" + name + "\"");
 			Crashing (() => Host.SelectMenuItem (item));
 			return null;
 		}
 
 		static void PressDialog (string button)
 		{
-			var dialog = Host.ShownDialogs.OfType<AlertDialog> ().LastOrDefault () ?? throw new ArgumentException ("No dialog with buttons is open");
+			var dialog = Host.ShownDialogs.OfType<AlertDialog> ().LastOrDefault () ?? throw new CommandException ("No dialog with buttons is open");
 			DialogButtonType which;
 			switch (button.ToLowerInvariant ()) {
 			case "positive": which = DialogButtonType.Positive; break;
@@ -473,12 +473,12 @@ else string; key:string=12 etc. forces the type; ""..."" keeps spaces).";
 			default:
 				var match = dialog.Buttons.Where (b => b.Text == button).ToList ();
 				if (match.Count == 0)
-					throw new ArgumentException ("The dialog has no button \"" + button + "\"");
+					throw new CommandException ("The dialog has no button \"" + button + "\"");
 				which = match [0].Which;
 				break;
 			}
 			if (!dialog.Buttons.Any (b => b.Which == which))
-				throw new ArgumentException ("The dialog has no " + button + " button");
+				throw new CommandException ("The dialog has no " + button + " button");
 			Crashing (() => Host.RunOnUi (() => dialog.Press (which)));
 		}
 
@@ -496,7 +496,12 @@ else string; key:string=12 etc. forces the type; ""..."" keeps spaces).";
 			static bool Call (string method)
 			{
 				var hud = Shared;
-				return hud != null && Status != null && (bool)hud.GetType ().GetMethod (method).Invoke (hud, null);
+				try {
+					return hud != null && Status != null && (bool)hud.GetType ().GetMethod (method).Invoke (hud, null);
+				} catch (System.Reflection.TargetInvocationException e) {
+					System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture (e.InnerException).Throw ();
+					throw;
+				}
 			}
 
 			/// <summary>The HUD's text while it shows, else null.</summary>
@@ -512,10 +517,18 @@ else string; key:string=12 etc. forces the type; ""..."" keeps spaces).";
 
 		// ---- arguments ----
 
+		/// <summary>A command that names no view, button, item or value that is there (the caller's mistake, not the app's).</summary>
+		public sealed class CommandException : ArgumentException
+		{
+			public CommandException (string message) : base (message)
+			{
+			}
+		}
+
 		static Type ActivityType (string name)
 		{
 			var type = Host.App?.GetTypes ().FirstOrDefault (t => typeof (Activity).IsAssignableFrom (t) && (t.Name == name || t.FullName == name));
-			return type ?? throw new ArgumentException ("The app has no activity \"" + name + "\"");
+			return type ?? throw new CommandException ("The app has no activity \"" + name + "\"");
 		}
 
 		/// <summary>Puts key=value extras on the intent: true/false a bool, 12 an int, 12L a long, else a string;
@@ -525,7 +538,7 @@ else string; key:string=12 etc. forces the type; ""..."" keeps spaces).";
 			foreach (var pair in pairs) {
 				int eq = pair.IndexOf ('=');
 				if (eq <= 0)
-					throw new ArgumentException ("An extra is key=value: " + pair);
+					throw new CommandException ("An extra is key=value: " + pair);
 				var key = pair.Substring (0, eq);
 				var value = pair.Substring (eq + 1);
 				string type = null;
@@ -544,7 +557,7 @@ else string; key:string=12 etc. forces the type; ""..."" keeps spaces).";
 				case "int": intent.PutExtra (key, Int (value)); break;
 				case "long": intent.PutExtra (key, long.Parse (value.TrimEnd ('L'), CultureInfo.InvariantCulture)); break;
 				case "bool": intent.PutExtra (key, bool.Parse (value)); break;
-				default: throw new ArgumentException ("An extra's type is string, int, long or bool: " + pair);
+				default: throw new CommandException ("An extra's type is string, int, long or bool: " + pair);
 				}
 			}
 			return intent;
@@ -578,10 +591,10 @@ else string; key:string=12 etc. forces the type; ""..."" keeps spaces).";
 		static void Need (List<string> args, int count, string usage)
 		{
 			if (args.Count < count)
-				throw new ArgumentException ("Usage: " + usage);
+				throw new CommandException ("Usage: " + usage);
 		}
 
 		static int Int (string value) => int.TryParse (value, NumberStyles.Integer, CultureInfo.InvariantCulture, out int n) ? n
-			: throw new ArgumentException ("Not a number: " + value);
+			: throw new CommandException ("Not a number: " + value);
 	}
 }
