@@ -263,6 +263,9 @@ namespace Android.App
 			activity.OnCreate (null);
 			SetState (activity, Activity.LifeState.Created);
 			if (!activity.IsFinishing) {
+				// Activity.performStart runs the transactions committed in OnCreate before OnStart.
+				foreach (var host in activity.FragmentHosts.ToArray ())
+					host.ExecutePending ();
 				activity.OnStart ();
 				SetState (activity, Activity.LifeState.Started);
 				activity.OnResume ();
@@ -516,6 +519,11 @@ namespace Android.App
 		/// <summary>Context.StartService: on the UI thread after the call, OnCreate (once) then OnStartCommand.</summary>
 		internal static ComponentName StartService (Intent intent)
 		{
+			// An intent for another package's service (none is installed here) starts nothing.
+			if (intent.Component == null && intent.Package != null && intent.Package != PackageName) {
+				AddLog ("no service for " + intent);
+				return null;
+			}
 			Post (() => {
 				var service = ServiceFor (intent, true);
 				lock (services)

@@ -1,0 +1,95 @@
+using System;
+using System.IO;
+using Android.App;
+using Android.Widget;
+using DalveTia;
+using GalriVel;
+using Xunit;
+
+/// <summary>What the job tests share: a fresh device with the app loaded and the service replacement up, waiting
+/// for a screen or a dialog, typing and tapping by id, and a registered user signed in through LoginActivity.</summary>
+public static class AppDriver
+{
+	public static readonly TimeSpan Timeout = TimeSpan.FromSeconds(20);
+
+	/// <summary>A freshly installed app: the host reset, no database, no preferences, no session in memory.</summary>
+	public static void FreshDevice()
+	{
+		LocalService.Start();
+		AppHost.Start();
+		Host.Reset();
+		Host.WaitIdle(Timeout);
+		DatabaseHelper.DbConnection = null;
+		DatabaseHelper.DeleteDatabaseIfItAlreadyExists();
+		var prefs = Path.Combine(Host.DataDirectory, "shared_prefs");
+		if (Directory.Exists(prefs))
+			Directory.Delete(prefs, true);
+		GlobalBundle.session = null;
+		GlobalBundle.login = null;
+		GlobalBundle.loginReturn = null;
+		GlobalBundle.localUser = null;
+		GlobalBundle.newUser = null;
+		GlobalBundle.isLastUser = false;
+		AndroidHUD.AndHUD.Shared.Dismiss();
+		Toast.TakeShown();
+	}
+
+	/// <summary>Waits until the activity of type T is on top and resumed; fails with the screen otherwise.</summary>
+	public static T WaitFor<T>() where T : Activity
+	{
+		bool on = Host.WaitFor(() => Host.Current is T && !Host.Current.IsFinishing, Timeout);
+		Assert.True(on, "Expected " + typeof(T).Name + " on top\n" + Host.Describe());
+		return (T)Host.Current;
+	}
+
+	/// <summary>Waits until an alert dialog shows and returns its message.</summary>
+	public static string WaitForDialog()
+	{
+		Assert.True(Host.WaitFor(() => Host.Dialogs.Count > 0, Timeout), "Expected a dialog\n" + Host.Describe());
+		return Host.RunOnUi(() => (Host.Dialogs[Host.Dialogs.Count - 1] as AlertDialog)?.Message);
+	}
+
+	public static void Type(int id, string text) => Host.RunOnUi(() => Host.Current.FindViewById<TextView>(id).Text = text);
+
+	public static void Tap(int id)
+	{
+		Host.RunOnUi(() => Host.Current.FindViewById<Android.Views.View>(id).PerformClick());
+		Host.WaitIdle(Timeout);
+	}
+
+	/// <summary>A user registered on the service replacement as the sign-up does (RegisterUserDevice).</summary>
+	public static (string Email, string Password, int UserId) RegisterUser(string password = "secret1")
+	{
+		LocalService.Start();
+		string name = "u" + Guid.NewGuid().ToString("N").Substring(0, 12);
+		var user = new User {
+			Email = name + "@test.example.com", Password = password, ProfileName = name, FirstName = "Anna", LastName = "Test",
+			Gender = false, UserTypeId = GalriVel.Global.User, HeightMetric = 170, WeightMetric = 65, HeightImperial = 67, WeightImperial = 143,
+			DateOfBirth = DateTime.Today.AddYears(-30).ToString(UserDefaultsHelper.DATE_FORMAT_FROM_SERVER)
+		};
+		var back = ServiceHandler.Instance.RegisterUserDevice(user, CallerApps.ObbeTec);
+		return (user.Email, password, back.User.UserId.Value);
+	}
+
+	/// <summary>Launcher -> Login -> email and password -> login tap, as the user does.</summary>
+	public static void LogIn(string email, string password)
+	{
+		Host.StartMain();
+		WaitFor<MainActivity>();
+		Tap(DalveTia.Resource.Id.buttonLogin);
+		WaitFor<LoginActivity>();
+		Type(DalveTia.Resource.Id.loginEmailEditText, email);
+		Type(DalveTia.Resource.Id.loginPasswordEditText, password);
+		Tap(DalveTia.Resource.Id.loginButton);
+	}
+
+	/// <summary>A fresh device, a newly registered user, logged in through LoginActivity; ends on the dashboard.</summary>
+	public static (string Email, string Password, int UserId) SignInAsNewUser()
+	{
+		FreshDevice();
+		var user = RegisterUser();
+		LogIn(user.Email, user.Password);
+		WaitFor<MainScreenActivity>();
+		return user;
+	}
+}
