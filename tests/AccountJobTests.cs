@@ -4,19 +4,59 @@ using Android.App;
 using DalveTia;
 using GalriVel;
 using Xunit;
+using Id = DalveTia.Resource.Id;
 
 [Collection("Android host")]
 public class AccountJobTests
 {
-	// J2: a registered user logs in through LoginActivity; goals, user and devices are stored and the dashboard opens.
+	// J2: a registered user logs in through LoginActivity; the user is stored and the dashboard opens.
 	[Fact]
 	public void LogInStoresTheUserAndOpensTheDashboard()
 	{
 		var user = AppDriver.SignInAsNewUser();
-		var dbUser = DatabaseHelper.GetCurrentUser();
-		Assert.Equal(user.Email, dbUser.Email);
+		Assert.Equal(user.Email, DatabaseHelper.GetCurrentUser().Email);
+		Assert.Equal(user.UserId, GlobalBundle.session.UserId);
 		Assert.Equal(user.Password, UserDefaultsHelper.GetUserPassword());
-		Assert.NotNull(GlobalBundle.session.SessionId);
+		Assert.Empty(Host.Crashes);
+	}
+
+	// J2: a malformed email is refused before any call; a wrong password shows the server's refusal.
+	[Fact]
+	public void LogInRefusesMalformedEmailAndWrongPassword()
+	{
+		AppDriver.FreshDevice();
+		var user = AppDriver.RegisterUser();
+		AppDriver.LogIn("anna@mail", user.Password);
+		Assert.Equal("Please enter a valid e-mail address!", AppDriver.WaitForDialog());
+		Assert.Null(GlobalBundle.login);
+		Host.PressDialogButton("OK");
+
+		AppDriver.Type(Id.loginEmailEditText, user.Email);
+		AppDriver.Type(Id.loginPasswordEditText, "wrong");
+		AppDriver.Tap(Id.loginButton);
+		Assert.Equal("The password you entered is invalid", AppDriver.WaitForDialog());
+		Assert.IsType<LoginActivity>(Host.Current);
+		Assert.Null(GlobalBundle.session);
+	}
+
+	// J1: with the session still in memory the launcher opens the dashboard at once; after a restart
+	// (no session) it logs the stored user in through the server and the bound CommunicationService.
+	[Fact]
+	public void LauncherLogsTheStoredUserInAgain()
+	{
+		var user = AppDriver.SignInAsNewUser();
+		var session = GlobalBundle.session.SessionId;
+		Host.Reset();
+		Host.StartMain();
+		AppDriver.WaitFor<MainScreenActivity>();
+		Assert.Equal(session, GlobalBundle.session.SessionId);
+
+		Host.Reset();
+		GlobalBundle.session = null;
+		Host.StartMain();
+		AppDriver.WaitFor<MainScreenActivity>();
+		Assert.NotEqual(session, GlobalBundle.session.SessionId);
+		Assert.Equal(user.Email, DatabaseHelper.GetCurrentUser().Email);
 		Assert.Empty(Host.Crashes);
 	}
 }
