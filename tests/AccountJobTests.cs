@@ -17,7 +17,7 @@ public class AccountJobTests
 		Assert.Equal(user.Email, DatabaseHelper.GetCurrentUser().Email);
 		Assert.Equal(user.UserId, GlobalBundle.session.UserId);
 		Assert.Equal(user.Password, UserDefaultsHelper.GetUserPassword());
-		Assert.Empty(Host.Crashes);
+		AppDriver.AssertNoCrashes();
 	}
 
 	// J2: a malformed email is refused before any call; a wrong password shows the server's refusal.
@@ -57,6 +57,6 @@ public class AccountJobTests
 		AppDriver.WaitFor<MainScreenActivity>();
 		Assert.NotEqual(session, GlobalBundle.session.SessionId);
 		Assert.Equal(user.Email, DatabaseHelper.GetCurrentUser().Email);
-		Assert.Empty(Host.Crashes);
+		AppDriver.AssertNoCrashes();
 	}
 }

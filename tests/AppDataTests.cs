@@ -5,6 +5,7 @@ using DalveTia;
 using GalriVel;
 using Xunit;
 
+[Collection("Android host")]
 public class UserDefaultsHelperTests
 {
 	public UserDefaultsHelperTests()
@@ -94,6 +95,7 @@ public class ConverterTests
 	}
 }
 
+[Collection("Android host")]
 public class DatabaseHelperTests
 {
 	public DatabaseHelperTests()

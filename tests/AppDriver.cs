@@ -49,11 +49,27 @@ public static class AppDriver
 		return Host.RunOnUi(() => (Host.Dialogs[Host.Dialogs.Count - 1] as AlertDialog)?.Message);
 	}
 
+	/// <summary>Fails with the exceptions thrown on the UI thread so far, once it has nothing left to do.</summary>
+	public static void AssertNoCrashes()
+	{
+		Host.WaitIdle(Timeout);
+		Assert.True(Host.Crashes.Count == 0, string.Join("\n\n", Host.Crashes));
+	}
+
 	public static void Type(int id, string text) => Host.RunOnUi(() => Host.Current.FindViewById<TextView>(id).Text = text);
 
 	public static void Tap(int id)
 	{
 		Host.RunOnUi(() => Host.Current.FindViewById<Android.Views.View>(id).PerformClick());
+		Host.WaitIdle(Timeout);
+	}
+
+	/// <summary>Opens the top activity's options menu and selects the item with that id.</summary>
+	public static void Menu(int itemId)
+	{
+		var menu = new Android.Views.OptionsMenu();
+		Host.ShowMenu(menu);
+		Host.SelectMenuItem(menu.FindItem(itemId));
 		Host.WaitIdle(Timeout);
 	}
 

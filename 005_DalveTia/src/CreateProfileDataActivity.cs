@@ -120,6 +120,7 @@ namespace DalveTia
             InitializeComponents();
             rotateLeftImage.Click += rotateLeftImage_Click;
             rotateRightImage.Click += rotateRightImage_Click;
+            profilePictureButton.Click += ProfilePictureButtonOnClickEvent;
         }
 
 

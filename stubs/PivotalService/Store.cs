@@ -486,6 +486,11 @@ namespace PivotalService
             u.RegistrationDate = Now();
             u.Devices = u.Devices ?? new List<Device>();
             u.Devices.ForEach(d => d.DeviceId = NextId());
+            // The app sends the stats in one system (the sign-up sends imperial); the service keeps both.
+            u.WeightMetric = u.WeightMetric ?? (u.WeightImperial == null ? null : Math.Round(u.WeightImperial.Value * 0.45359237m, 2));
+            u.WeightImperial = u.WeightImperial ?? (u.WeightMetric == null ? null : Math.Round(u.WeightMetric.Value / 0.45359237m, 2));
+            u.HeightMetric = u.HeightMetric ?? (u.HeightImperial == null ? null : Math.Round(u.HeightImperial.Value * 2.54m, 2));
+            u.HeightImperial = u.HeightImperial ?? (u.HeightMetric == null ? null : Math.Round(u.HeightMetric.Value / 2.54m, 2));
             accounts.Add(acc);
             return Welcome(acc, false);
         }

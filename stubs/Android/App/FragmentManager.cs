@@ -37,6 +37,9 @@ namespace Android.App
 		FragmentTransaction Op (char kind, int containerId, Fragment fragment, string tag)
 		{
 			ops.Add (new FragmentHost.Op { Kind = kind, ContainerId = containerId, Fragment = fragment, Tag = tag });
+			// As on Android, add(fragment, tag) names the fragment at once, committed or not.
+			if (tag != null)
+				fragment.Tag = tag;
 			return this;
 		}
 

@@ -152,7 +152,7 @@ namespace Android.Bluetooth
 			}
 			byte[] value = descriptor.GetValue();
 			Later(() => {
-				device.WriteDescriptor(descriptor.Characteristic.Uuid, descriptor.Uuid, value);
+				device.WriteDescriptor(descriptor.Characteristic.Uuid, descriptor.Uuid, value, Notify);
 				End();
 				callback.OnDescriptorWrite(this, descriptor, GattStatus.Success);
 			});

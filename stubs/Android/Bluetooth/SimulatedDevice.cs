@@ -45,7 +45,7 @@ namespace Android.Bluetooth
 		/// <summary>A write from the phone; the device answers through notify(characteristic, value).</summary>
 		internal abstract void Write(UUID characteristic, byte[] value, Action<UUID, byte[]> notify);
 
-		internal virtual void WriteDescriptor(UUID characteristic, UUID descriptor, byte[] value)
+		internal virtual void WriteDescriptor(UUID characteristic, UUID descriptor, byte[] value, Action<UUID, byte[]> notify)
 		{
 		}
 

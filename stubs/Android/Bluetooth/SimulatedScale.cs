@@ -1,5 +1,5 @@
 // Stands in for the smart scale ("PL Smart Scale"): on the user profile written to 0xFFE5/0xFFE9 (0F 90 01, user id,
-// height, sex, age, waist, hips, weight, units) it weighs whoever stands on it and notifies on 0xFFE0/0xFFE4 live
+// height, sex, age, waist, hips, weight, units), or with none when the phone turns notifications on, it weighs whoever stands on it and notifies on 0xFFE0/0xFFE4 live
 // 8-byte frames (weight in bytes 6-7), then a 17-byte frame (82 in byte 1: time 3-6, weight 11-12, impedance 13-14,
 // body fat 15-16, big-endian hundredths). 02 95 clears the profile. 0x1800/0x2A00 reads its name.
 using System;
@@ -51,6 +51,14 @@ namespace Android.Bluetooth
 			}
 		}
 
+		/// <summary>A scale that holds no user profile weighs whoever stands on it as soon as the phone listens.</summary>
+		internal override void WriteDescriptor(UUID characteristic, UUID descriptor, byte[] value, Action<UUID, byte[]> notify)
+		{
+			if (characteristic.Equals(DataCharacteristic) && value != null && value.Length > 0 && value[0] != 0 && Profile == null && StandingWeight > 0) {
+				Weigh(notify);
+			}
+		}
+
 		private void Weigh(Action<UUID, byte[]> notify)
 		{
 			float weight = StandingWeight ?? ((Profile[12] << 8) + Profile[13]) / 100f;
@@ -65,18 +73,23 @@ namespace Android.Bluetooth
 				Put(live, 6, hundredths * share / 100);
 				notify(DataCharacteristic, live);
 			}
-			// Body fat after Deurenberg, from the profile's height (cm), sex (1 male) and age.
-			float metres = Profile[7] / 100f;
-			bool male = Profile[8] == 0x01;
-			float fat = 1.2f * weight / (metres * metres) + 0.23f * Profile[9] - (male ? 10.8f : 0) - 5.4f;
-			fat = Math.Max(3f, Math.Min(60f, fat));
-			float lean = weight * (100 - fat) / 100;
 			var final = new byte[17];
 			final[0] = 0xAC;
 			final[1] = 0x82;
 			final[2] = 0x01;
 			PutTime(final, 3, DateTime.Now);
 			Put(final, 11, hundredths);
+			if (Profile == null) {
+				// Without a profile there is no height, sex or age: weight only.
+				notify(DataCharacteristic, final);
+				return;
+			}
+			// Body fat after Deurenberg, from the profile's height (cm), sex (1 male) and age.
+			float metres = Profile[7] / 100f;
+			bool male = Profile[8] == 0x01;
+			float fat = 1.2f * weight / (metres * metres) + 0.23f * Profile[9] - (male ? 10.8f : 0) - 5.4f;
+			fat = Math.Max(3f, Math.Min(60f, fat));
+			float lean = weight * (100 - fat) / 100;
 			Put(final, 13, (int)(0.85f * Profile[7] * Profile[7] / lean));
 			Put(final, 15, (int)Math.Round(fat * 100));
 			notify(DataCharacteristic, final);

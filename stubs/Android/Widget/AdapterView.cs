@@ -95,10 +95,25 @@ namespace Android.Widget
 		internal void AdapterChanged(IAdapter old, IAdapter adapter)
 		{
 			if (old is BaseAdapter oldBase)
-				oldBase.DataSetChanged -= Refresh;
+				oldBase.DataSetChanged -= DataSetChanged;
 			if (adapter is BaseAdapter newBase)
-				newBase.DataSetChanged += Refresh;
+				newBase.DataSetChanged += DataSetChanged;
 			Refresh();
+		}
+
+		bool refreshing;
+
+		/// <summary>A change told while the views are being made (from GetView) asks for no second pass at once.</summary>
+		void DataSetChanged()
+		{
+			if (refreshing)
+				return;
+			refreshing = true;
+			try {
+				Refresh();
+			} finally {
+				refreshing = false;
+			}
 		}
 
 		public partial class ItemClickEventArgs : EventArgs
