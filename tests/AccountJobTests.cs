@@ -59,4 +59,23 @@ public class AccountJobTests
 		Assert.Equal(user.Email, DatabaseHelper.GetCurrentUser().Email);
 		AppDriver.AssertNoCrashes();
 	}
+
+	// J24: Profile tab -> Logout -> the launcher; the stored credentials are gone, so a restart logs nobody in.
+	[Fact]
+	public void LogOutForgetsTheCredentials()
+	{
+		AppDriver.SignInAsNewUser();
+		AppDriver.Tap(Id.profileButton);
+		AppDriver.Tap(Id.logoutButton);
+		AppDriver.WaitFor<MainActivity>();
+		Assert.Equal(string.Empty, UserDefaultsHelper.GetUserPassword());
+		Assert.Null(GlobalBundle.session);
+
+		Host.Reset();
+		Host.StartMain();
+		Host.WaitIdle(AppDriver.Timeout);
+		Assert.IsType<MainActivity>(Host.Current);
+		Assert.True(Host.RunOnUi(() => Host.Current.FindViewById(Id.buttonLogin).Enabled));
+		AppDriver.AssertNoCrashes();
+	}
 }
