@@ -1,6 +1,7 @@
 using System;
 using System.Net;
 using System.Net.Sockets;
+using Microsoft.Extensions.Logging;
 
 /// <summary>Starts the service replacement once, on a free local port, and points PIVOTAL_SERVICE_URL at it
 /// before ServiceHandler.Instance is first made.</summary>
@@ -12,7 +13,9 @@ public static class LocalService
 		probe.Start();
 		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
 		probe.Stop();
-		PivotalService.Server.Build(new[] { "--port", port.ToString() }).StartAsync().Wait();
+		var server = PivotalService.Server.Build(new[] { "--port", port.ToString() });
+		((ILoggerFactory)server.Services.GetService(typeof(ILoggerFactory))).AddProvider(ServerLog.Provider);
+		server.StartAsync().Wait();
 		Environment.SetEnvironmentVariable("PIVOTAL_SERVICE_URL", "http://127.0.0.1:" + port + PivotalService.Server.Root + "/");
 	}
 
