@@ -78,4 +78,24 @@ public class AccountJobTests
 		Assert.True(Host.RunOnUi(() => Host.Current.FindViewById(Id.buttonLogin).Enabled));
 		AppDriver.AssertNoCrashes();
 	}
+
+	// J21: Profile -> Settings -> Delete account -> OK: the server drops the user, the local data goes,
+	// and the launcher shows with nobody to log in.
+	[Fact]
+	public void DeleteAccountRemovesTheUserEverywhere()
+	{
+		var user = AppDriver.SignInAsNewUser();
+		AppDriver.Tap(Id.profileButton);
+		AppDriver.Tap(Id.settingsButton);
+		AppDriver.WaitFor<SettingsActivity>();
+		AppDriver.Tap(Id.deleteAccountButton);
+		Assert.Equal("Are you sure you want to delete your Revive account?", AppDriver.WaitForDialog());
+		Host.PressDialogButton("OK");
+		AppDriver.WaitFor<MainActivity>();
+
+		Assert.Null(GlobalBundle.session);
+		Assert.Null(DatabaseHelper.GetCurrentUser().Email);
+		Assert.Throws<Exception>(() => ServiceHandler.Instance.Login(new Login(user.Email, user.Password, "1", 2)));
+		AppDriver.AssertNoCrashes();
+	}
 }
