@@ -266,6 +266,9 @@ namespace Android.App
 			activity.OnCreate (null);
 			SetState (activity, Activity.LifeState.Created);
 			if (!activity.IsFinishing) {
+				// Activity.performStart runs the transactions committed in OnCreate before OnStart.
+				foreach (var host in activity.FragmentHosts.ToArray ())
+					host.ExecutePending ();
 				activity.OnStart ();
 				SetState (activity, Activity.LifeState.Started);
 				activity.OnResume ();

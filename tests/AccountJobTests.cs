@@ -1,0 +1,101 @@
+using System;
+using System.Linq;
+using Android.App;
+using DalveTia;
+using GalriVel;
+using Xunit;
+using Id = DalveTia.Resource.Id;
+
+[Collection("Android host")]
+public class AccountJobTests
+{
+	// J2: a registered user logs in through LoginActivity; the user is stored and the dashboard opens.
+	[Fact]
+	public void LogInStoresTheUserAndOpensTheDashboard()
+	{
+		var user = AppDriver.SignInAsNewUser();
+		Assert.Equal(user.Email, DatabaseHelper.GetCurrentUser().Email);
+		Assert.Equal(user.UserId, GlobalBundle.session.UserId);
+		Assert.Equal(user.Password, UserDefaultsHelper.GetUserPassword());
+		AppDriver.AssertNoCrashes();
+	}
+
+	// J2: a malformed email is refused before any call; a wrong password shows the server's refusal.
+	[Fact]
+	public void LogInRefusesMalformedEmailAndWrongPassword()
+	{
+		AppDriver.FreshDevice();
+		var user = AppDriver.RegisterUser();
+		AppDriver.LogIn("anna@mail", user.Password);
+		Assert.Equal("Please enter a valid e-mail address!", AppDriver.WaitForDialog());
+		Assert.Null(GlobalBundle.login);
+		Host.PressDialogButton("OK");
+
+		AppDriver.Type(Id.loginEmailEditText, user.Email);
+		AppDriver.Type(Id.loginPasswordEditText, "wrong");
+		AppDriver.Tap(Id.loginButton);
+		Assert.Equal("The password you entered is invalid", AppDriver.WaitForDialog());
+		Assert.IsType<LoginActivity>(Host.Current);
+		Assert.Null(GlobalBundle.session);
+	}
+
+	// J1: with the session still in memory the launcher opens the dashboard at once; after a restart
+	// (no session) it logs the stored user in through the server and the bound CommunicationService.
+	[Fact]
+	public void LauncherLogsTheStoredUserInAgain()
+	{
+		var user = AppDriver.SignInAsNewUser();
+		var session = GlobalBundle.session.SessionId;
+		Host.Reset();
+		Host.StartMain();
+		AppDriver.WaitFor<MainScreenActivity>();
+		Assert.Equal(session, GlobalBundle.session.SessionId);
+
+		Host.Reset();
+		GlobalBundle.session = null;
+		Host.StartMain();
+		AppDriver.WaitFor<MainScreenActivity>();
+		Assert.NotEqual(session, GlobalBundle.session.SessionId);
+		Assert.Equal(user.Email, DatabaseHelper.GetCurrentUser().Email);
+		AppDriver.AssertNoCrashes();
+	}
+
+	// J24: Profile tab -> Logout -> the launcher; the stored credentials are gone, so a restart logs nobody in.
+	[Fact]
+	public void LogOutForgetsTheCredentials()
+	{
+		AppDriver.SignInAsNewUser();
+		AppDriver.Tap(Id.profileButton);
+		AppDriver.Tap(Id.logoutButton);
+		AppDriver.WaitFor<MainActivity>();
+		Assert.Equal(string.Empty, UserDefaultsHelper.GetUserPassword());
+		Assert.Null(GlobalBundle.session);
+
+		Host.Reset();
+		Host.StartMain();
+		Host.WaitIdle(AppDriver.Timeout);
+		Assert.IsType<MainActivity>(Host.Current);
+		Assert.True(Host.RunOnUi(() => Host.Current.FindViewById(Id.buttonLogin).Enabled));
+		AppDriver.AssertNoCrashes();
+	}
+
+	// J21: Profile -> Settings -> Delete account -> OK: the server drops the user, the local data goes,
+	// and the launcher shows with nobody to log in.
+	[Fact]
+	public void DeleteAccountRemovesTheUserEverywhere()
+	{
+		var user = AppDriver.SignInAsNewUser();
+		AppDriver.Tap(Id.profileButton);
+		AppDriver.Tap(Id.settingsButton);
+		AppDriver.WaitFor<SettingsActivity>();
+		AppDriver.Tap(Id.deleteAccountButton);
+		Assert.Equal("Are you sure you want to delete your Revive account?", AppDriver.WaitForDialog());
+		Host.PressDialogButton("OK");
+		AppDriver.WaitFor<MainActivity>();
+
+		Assert.Null(GlobalBundle.session);
+		Assert.Null(DatabaseHelper.GetCurrentUser().Email);
+		Assert.Throws<Exception>(() => ServiceHandler.Instance.Login(new Login(user.Email, user.Password, "1", 2)));
+		AppDriver.AssertNoCrashes();
+	}
+}
