@@ -64,6 +64,7 @@ else string; key:string=12 etc. forces the type; ""..."" keeps spaces).";
 			var verb = (space < 0 ? line : line.Substring (0, space)).ToLowerInvariant ();
 			var rest = space < 0 ? "" : line.Substring (space + 1).Trim ();
 			var args = Split (rest);
+			int busyBefore = BusyThreads ();
 			string menuText = null;
 			switch (verb) {
 			case "screen":
@@ -112,7 +113,10 @@ else string; key:string=12 etc. forces the type; ""..."" keeps spaces).";
 				break;
 			case "tab":
 				Need (args, 1, "tab <n>");
-				Host.SelectTab (Int (args [0]));
+				int tab = Int (args [0]);
+				if (tab < 0 || tab >= (Host.Current?.ActionBar?.TabCount ?? 0))
+					throw new CommandException ("No tab " + tab);
+				Crashing (() => Host.SelectTab (tab));
 				break;
 			case "dialog":
 				Need (args, 1, "dialog <positive|negative|neutral|button text>");
@@ -146,7 +150,7 @@ else string; key:string=12 etc. forces the type; ""..."" keeps spaces).";
 				Need (args, 1, "pick <file>|cancel");
 				if (Host.PendingPick == null)
 					throw new CommandException ("No picker is open");
-				Crashing (() => { if (args [0] == "cancel") Host.CancelPick (); else Host.PickContent (rest); });
+				Crashing (() => { if (args [0] == "cancel") Host.CancelPick (); else Host.PickContent (string.Join (" ", args)); });
 				break;
 			case "walk":
 				Need (args, 1, "walk <steps>");
@@ -159,7 +163,7 @@ else string; key:string=12 etc. forces the type; ""..."" keeps spaces).";
 			default:
 				throw new CommandException ("Unknown command \"" + verb + "\" (help lists them)");
 			}
-			Settle ();
+			Settle (busyBefore);
 			return menuText == null ? Screen () : menuText + Screen ();
 		}
 
@@ -218,17 +222,33 @@ else string; key:string=12 etc. forces the type; ""..."" keeps spaces).";
 
 		static HostShell () => ActivitySource.AddActivityListener (http);
 
-		/// <summary>Waits until the UI thread is idle, no HTTP request is in flight, no work is queued on the
-		/// thread pool, and nothing has been posted to the UI thread for Quiet (at most SettleTimeout).</summary>
-		public static void Settle ()
+		/// <summary>Background work is waited for this long at most, unless an HTTP request is still in flight.</summary>
+		public static TimeSpan WorkTimeout { get; set; } = TimeSpan.FromSeconds (3);
+
+		/// <summary>The thread-pool threads running work items now.</summary>
+		static int BusyThreads ()
+		{
+			ThreadPool.GetMaxThreads (out int max, out _);
+			ThreadPool.GetAvailableThreads (out int available, out _);
+			return max - available;
+		}
+
+		/// <summary>Waits until the app settles: the UI thread idle with nothing posted to it for Quiet, no HTTP request
+		/// in flight, no work queued on the thread pool, and (for WorkTimeout at most) no more pool threads busy than
+		/// before the command; SettleTimeout at most in all.</summary>
+		public static void Settle () => Settle (BusyThreads () - (Thread.CurrentThread.IsThreadPoolThread ? 1 : 0));
+
+		static void Settle (int busyBefore)
 		{
 			var looper = Looper.MainLooper;
-			var end = DateTime.UtcNow + SettleTimeout;
+			var start = DateTime.UtcNow;
+			var end = start + SettleTimeout;
 			while (DateTime.UtcNow < end) {
 				looper.WaitIdle (end - DateTime.UtcNow);
 				long posted = looper.Posted;
 				Thread.Sleep (Quiet);
-				if (looper.Posted == posted && looper.IsIdle && Volatile.Read (ref requests) <= 0 && ThreadPool.PendingWorkItemCount == 0)
+				if (looper.Posted == posted && looper.IsIdle && Volatile.Read (ref requests) <= 0 && ThreadPool.PendingWorkItemCount == 0
+					&& (BusyThreads () <= busyBefore || DateTime.UtcNow - start > WorkTimeout))
 					return;
 			}
 		}
