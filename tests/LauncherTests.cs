@@ -21,7 +21,8 @@ public class LauncherTests : IDisposable
 		var screen = HostShell.Execute("start");
 		Assert.Contains("screen: MainActivity", screen);
 		Assert.Contains("Button #buttonLogin", screen);
-		Assert.Contains("CommunicationService", screen);
+		Assert.True(((DalveTia.MainActivity)Host.Current).IsBound);
+		Assert.True(Com.Nostra13.Universalimageloader.Core.ImageLoader.Instance.IsInited);
 		Assert.DoesNotContain("crash:", screen);
 		Assert.DoesNotContain("dialog:", screen);
 		Assert.Equal("com.google.android.c2dm.intent.REGISTER", Host.OtherAppIntents.Single().Action);
