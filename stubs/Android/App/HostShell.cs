@@ -41,8 +41,8 @@ walk <steps>                   the user walks that many steps
 wait <ms>                      wait that long for background work, then until the app settles
 screen                         print the screen
 quit                           stop
-<view>: the id name of a view (as in the layout, e.g. buttonLogin), looked up in the top dialog, then the
-top activity's window, then its action bar's custom view; list[2] is item 2 of the list with id 'list',
+<view>: the id name of a view (as in the layout, e.g. buttonLogin), looked up in the top dialog (a dialog
+covers the window), else in the top activity's window, then its action bar's custom view; list[2] is item 2 of the list with id 'list',
 name@2 the view 'name' inside item 2 of a list. extras: key=value (true/false: bool, 12: int, 12L: long,
 else string; key:string=12 etc. forces the type; ""..."" keeps spaces).";
 
@@ -289,12 +289,16 @@ else string; key:string=12 etc. forces the type; ""..."" keeps spaces).";
 			}
 		}
 
-		/// <summary>The views the user sees, in the order a name is looked up: top dialog, window, action bar.</summary>
+		/// <summary>The views the user can reach: the top dialog's (a dialog is modal), else the window's and the
+		/// action bar's.</summary>
 		static IEnumerable<View> Roots ()
 		{
-			foreach (var dialog in Host.ShownDialogs.Reverse ())
+			var dialog = Host.ShownDialogs.LastOrDefault ();
+			if (dialog != null) {
 				if (dialog.ContentView != null)
 					yield return dialog.ContentView;
+				yield break;
+			}
 			var top = Host.Current;
 			if (top == null)
 				yield break;
@@ -305,6 +309,15 @@ else string; key:string=12 etc. forces the type; ""..."" keeps spaces).";
 		}
 
 		static Target Find (string name)
+		{
+			try {
+				return FindShown (name);
+			} catch (CommandException) when (Host.ShownDialogs.Count > 0) {
+				throw new CommandException ("No view \"" + name + "\" in the dialog on the screen (a dialog covers the window)");
+			}
+		}
+
+		static Target FindShown (string name)
 		{
 			int at = name.LastIndexOf ('@');
 			int bracket = name.IndexOf ('[');
@@ -467,6 +480,8 @@ else string; key:string=12 etc. forces the type; ""..."" keeps spaces).";
 		/// <summary>Opens the options menu; with an item name, presses it ("home": the action bar's home).</summary>
 		static string Menu (string name)
 		{
+			if (Host.ShownDialogs.Count > 0 || Hud.Blocks)
+				throw new CommandException ((Hud.Blocks ? "The HUD" : "A dialog") + " covers the screen");
 			var menu = new OptionsMenu ();
 			string listed = null;
 			Crashing (() => {
