@@ -31,7 +31,7 @@ back                           the back key
 menu [<item>]                  list the options menu, or press its item ('home' for the action bar's home)
 tab <n>                        select the action bar's tab n
 dialog <button>                press the top dialog's positive|negative|neutral button, or the one with that text
-broadcast <action> [extras]    the system sends a broadcast
+broadcast <action> [extras]    the system sends a broadcast (or to one receiver: broadcast <receiver class> [extras])
 notification <id>              tap a posted notification
 start [<activity> [extras]]    the system starts an activity (class name; extras as key=value), or the launcher's;
                                start <address> [extras] opens an address (a deep link) as the browser would
@@ -124,7 +124,8 @@ else string; key:string=12 etc. forces the type; ""..."" keeps spaces).";
 				break;
 			case "broadcast":
 				Need (args, 1, "broadcast <action> [key=value ...]");
-				Crashing (() => Host.Broadcast (Extras (new Intent (args [0]), args.Skip (1))));
+				var receiver = Host.App?.GetTypes ().FirstOrDefault (t => typeof (BroadcastReceiver).IsAssignableFrom (t) && (t.Name == args [0] || t.FullName == args [0]));
+				Crashing (() => Host.Broadcast (Extras (receiver != null ? new Intent (Host.Application, receiver) : new Intent (args [0]), args.Skip (1))));
 				break;
 			case "notification":
 				Need (args, 1, "notification <id>");
