@@ -42,8 +42,8 @@ wait <ms>                      wait that long for background work, then until th
 screen                         print the screen
 quit                           stop
 <view>: the id name of a view (as in the layout, e.g. buttonLogin), looked up in the top dialog (a dialog
-covers the window), else in the top activity's window, then its action bar's custom view; list[2] is item 2 of the list with id 'list',
-name@2 the view 'name' inside item 2 of a list. extras: key=value (true/false: bool, 12: int, 12L: long,
+covers the window), else in the top activity's window, then its action bar's custom view; list[2] is item 2
+of the list with id 'list', name@2 the view 'name' inside item 2 of a list. extras: key=value (true/false: bool, 12: int, 12L: long,
 else string; key:string=12 etc. forces the type; ""..."" keeps spaces).";
 
 		/// <summary>How long the app must stay quiet (no message posted to the UI thread) after a command.</summary>
