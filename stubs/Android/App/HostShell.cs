@@ -189,8 +189,15 @@ else string; key:string=12 etc. forces the type; ""..."" keeps spaces).";
 					text.AppendLine (l);
 			});
 			var dialogs = Host.Dialogs;
-			int index = 0;
+			var crashes = Host.Crashes;
+			int index = 0, crash = 0;
 			foreach (var l in state.Skip (1)) {
+				if (l.StartsWith ("crash: ") && crash < crashes.Count) {
+					var frames = (crashes [crash++].StackTrace ?? "").Split ('\n').Select (f => f.Trim ()).Where (f => f.Length > 0).ToList ();
+					var frame = frames.FirstOrDefault (f => !f.StartsWith ("at System.") && !f.StartsWith ("at Microsoft.")) ?? frames.FirstOrDefault ();
+					text.AppendLine (frame == null ? l : l + " (" + frame + ")");
+					continue;
+				}
 				bool isDialog = l.StartsWith ("dialog: ") || l.StartsWith ("progress: ");
 				var dialog = isDialog && index < dialogs.Count ? dialogs [index++] : null;
 				if (dialog != null && !Host.ShownDialogs.Contains (dialog))
