@@ -3,9 +3,15 @@
 # activity, pointed at it (PIVOTAL_SERVICE_URL). Commands come from the terminal, from standard input, or from
 # a file given as the first argument (./start.sh commands.txt); other arguments name the activity to start,
 # with key=value extras (./start.sh ResetPasswordActivity key=value). The app's data stays in .run/home
-# (HOME; the app's data folder is HOME/Documents), the service's log (password-reset mails) in .run/service.log.
+# (HOME; the app's data folder is HOME/Documents), the service's log (password-reset mails) in .run/service.log,
+# the app's log (its console output, crashes) in .run/app.log.
 # PORT=5000 ./start.sh uses a fixed port; by default a free one is taken.
 set -e
+commands=/dev/stdin
+if [ $# -gt 0 ] && [ -f "$1" ]; then
+	commands=$(cd "$(dirname "$1")" && pwd)/$(basename "$1")
+	shift
+fi
 cd "$(dirname "$0")"
 root=$PWD
 runner=stubs/Android/Host/bin/Debug/net10.0/HostRunner.dll
@@ -23,12 +29,6 @@ if [ ! -f "$runner" ] || [ ! -f "$service" ] || [ -n "$(find 00* stubs Directory
 	touch "$runner"
 fi
 
-commands=/dev/stdin
-if [ $# -gt 0 ] && [ -f "$1" ]; then
-	commands=$1
-	shift
-fi
-
 port=${PORT:-$(python3 -c 'import socket; s = socket.socket(); s.bind(("127.0.0.1", 0)); print(s.getsockname()[1])' 2>/dev/null || echo 5000)}
 dotnet "$service" --port "$port" > .run/service.log 2>&1 &
 server=$!
@@ -42,4 +42,4 @@ done
 
 export HOME=$root/.run/home
 export PIVOTAL_SERVICE_URL=http://127.0.0.1:$port/PivotalService/PivotalService.svc/secure/
-dotnet "$runner" "$@" < "$commands" 2>> .run/app.log
+dotnet "$runner" "$@" < "$commands" 2> .run/app.log
