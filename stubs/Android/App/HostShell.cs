@@ -31,7 +31,7 @@ back                           the back key
 menu [<item>]                  list the options menu, or press its item ('home' for the action bar's home)
 tab <n>                        select the action bar's tab n
 dialog <button>                press the top dialog's positive|negative|neutral button, or the one with that text
-broadcast <action> [extras]    the system sends a broadcast
+broadcast <action> [extras]    the system sends a broadcast (or to one receiver: broadcast <receiver class> [extras])
 notification <id>              tap a posted notification
 start [<activity> [extras]]    the system starts an activity (class name; extras as key=value), or the launcher's;
                                start <address> [extras] opens an address (a deep link) as the browser would
@@ -41,9 +41,9 @@ walk <steps>                   the user walks that many steps
 wait <ms>                      wait that long for background work, then until the app settles
 screen                         print the screen
 quit                           stop
-<view>: the id name of a view (as in the layout, e.g. buttonLogin), looked up in the top dialog, then the
-top activity's window, then its action bar's custom view; list[2] is item 2 of the list with id 'list',
-name@2 the view 'name' inside item 2 of a list. extras: key=value (true/false: bool, 12: int, 12L: long,
+<view>: the id name of a view (as in the layout, e.g. buttonLogin), looked up in the top dialog (a dialog
+covers the window), else in the top activity's window, then its action bar's custom view; list[2] is item 2
+of the list with id 'list', name@2 the view 'name' inside item 2 of a list. extras: key=value (true/false: bool, 12: int, 12L: long,
 else string; key:string=12 etc. forces the type; ""..."" keeps spaces).";
 
 		/// <summary>How long the app must stay quiet (no message posted to the UI thread) after a command.</summary>
@@ -64,6 +64,7 @@ else string; key:string=12 etc. forces the type; ""..."" keeps spaces).";
 			var verb = (space < 0 ? line : line.Substring (0, space)).ToLowerInvariant ();
 			var rest = space < 0 ? "" : line.Substring (space + 1).Trim ();
 			var args = Split (rest);
+			int busyBefore = BusyThreads ();
 			string menuText = null;
 			switch (verb) {
 			case "screen":
@@ -112,7 +113,10 @@ else string; key:string=12 etc. forces the type; ""..."" keeps spaces).";
 				break;
 			case "tab":
 				Need (args, 1, "tab <n>");
-				Host.SelectTab (Int (args [0]));
+				int tab = Int (args [0]);
+				if (tab < 0 || tab >= (Host.Current?.ActionBar?.TabCount ?? 0))
+					throw new CommandException ("No tab " + tab);
+				Crashing (() => Host.SelectTab (tab));
 				break;
 			case "dialog":
 				Need (args, 1, "dialog <positive|negative|neutral|button text>");
@@ -120,7 +124,8 @@ else string; key:string=12 etc. forces the type; ""..."" keeps spaces).";
 				break;
 			case "broadcast":
 				Need (args, 1, "broadcast <action> [key=value ...]");
-				Crashing (() => Host.Broadcast (Extras (new Intent (args [0]), args.Skip (1))));
+				var receiver = Host.App?.GetTypes ().FirstOrDefault (t => typeof (BroadcastReceiver).IsAssignableFrom (t) && (t.Name == args [0] || t.FullName == args [0]));
+				Crashing (() => Host.Broadcast (Extras (receiver != null ? new Intent (Host.Application, receiver) : new Intent (args [0]), args.Skip (1))));
 				break;
 			case "notification":
 				Need (args, 1, "notification <id>");
@@ -146,7 +151,7 @@ else string; key:string=12 etc. forces the type; ""..."" keeps spaces).";
 				Need (args, 1, "pick <file>|cancel");
 				if (Host.PendingPick == null)
 					throw new CommandException ("No picker is open");
-				Crashing (() => { if (args [0] == "cancel") Host.CancelPick (); else Host.PickContent (rest); });
+				Crashing (() => { if (args [0] == "cancel") Host.CancelPick (); else Host.PickContent (string.Join (" ", args)); });
 				break;
 			case "walk":
 				Need (args, 1, "walk <steps>");
@@ -159,7 +164,7 @@ else string; key:string=12 etc. forces the type; ""..."" keeps spaces).";
 			default:
 				throw new CommandException ("Unknown command \"" + verb + "\" (help lists them)");
 			}
-			Settle ();
+			Settle (busyBefore);
 			return menuText == null ? Screen () : menuText + Screen ();
 		}
 
@@ -184,8 +189,15 @@ else string; key:string=12 etc. forces the type; ""..."" keeps spaces).";
 					text.AppendLine (l);
 			});
 			var dialogs = Host.Dialogs;
-			int index = 0;
+			var crashes = Host.Crashes;
+			int index = 0, crash = 0;
 			foreach (var l in state.Skip (1)) {
+				if (l.StartsWith ("crash: ") && crash < crashes.Count) {
+					var frames = (crashes [crash++].StackTrace ?? "").Split ('\n').Select (f => f.Trim ()).Where (f => f.Length > 0).ToList ();
+					var frame = frames.FirstOrDefault (f => !f.StartsWith ("at System.") && !f.StartsWith ("at Microsoft.")) ?? frames.FirstOrDefault ();
+					text.AppendLine (frame == null ? l : l + " (" + frame + ")");
+					continue;
+				}
 				bool isDialog = l.StartsWith ("dialog: ") || l.StartsWith ("progress: ");
 				var dialog = isDialog && index < dialogs.Count ? dialogs [index++] : null;
 				if (dialog != null && !Host.ShownDialogs.Contains (dialog))
@@ -218,17 +230,33 @@ else string; key:string=12 etc. forces the type; ""..."" keeps spaces).";
 
 		static HostShell () => ActivitySource.AddActivityListener (http);
 
-		/// <summary>Waits until the UI thread is idle, no HTTP request is in flight, no work is queued on the
-		/// thread pool, and nothing has been posted to the UI thread for Quiet (at most SettleTimeout).</summary>
-		public static void Settle ()
+		/// <summary>Background work is waited for this long at most, unless an HTTP request is still in flight.</summary>
+		public static TimeSpan WorkTimeout { get; set; } = TimeSpan.FromSeconds (3);
+
+		/// <summary>The thread-pool threads running work items now.</summary>
+		static int BusyThreads ()
+		{
+			ThreadPool.GetMaxThreads (out int max, out _);
+			ThreadPool.GetAvailableThreads (out int available, out _);
+			return max - available;
+		}
+
+		/// <summary>Waits until the app settles: the UI thread idle with nothing posted to it for Quiet, no HTTP request
+		/// in flight, no work queued on the thread pool, and (for WorkTimeout at most) no more pool threads busy than
+		/// before the command; SettleTimeout at most in all.</summary>
+		public static void Settle () => Settle (BusyThreads () - (Thread.CurrentThread.IsThreadPoolThread ? 1 : 0));
+
+		static void Settle (int busyBefore)
 		{
 			var looper = Looper.MainLooper;
-			var end = DateTime.UtcNow + SettleTimeout;
+			var start = DateTime.UtcNow;
+			var end = start + SettleTimeout;
 			while (DateTime.UtcNow < end) {
 				looper.WaitIdle (end - DateTime.UtcNow);
 				long posted = looper.Posted;
 				Thread.Sleep (Quiet);
-				if (looper.Posted == posted && looper.IsIdle && Volatile.Read (ref requests) <= 0 && ThreadPool.PendingWorkItemCount == 0)
+				if (looper.Posted == posted && looper.IsIdle && Volatile.Read (ref requests) <= 0 && ThreadPool.PendingWorkItemCount == 0
+					&& (BusyThreads () <= busyBefore || DateTime.UtcNow - start > WorkTimeout))
 					return;
 			}
 		}
@@ -269,12 +297,16 @@ else string; key:string=12 etc. forces the type; ""..."" keeps spaces).";
 			}
 		}
 
-		/// <summary>The views the user sees, in the order a name is looked up: top dialog, window, action bar.</summary>
+		/// <summary>The views the user can reach: the top dialog's (a dialog is modal), else the window's and the
+		/// action bar's.</summary>
 		static IEnumerable<View> Roots ()
 		{
-			foreach (var dialog in Host.ShownDialogs.Reverse ())
+			var dialog = Host.ShownDialogs.LastOrDefault ();
+			if (dialog != null) {
 				if (dialog.ContentView != null)
 					yield return dialog.ContentView;
+				yield break;
+			}
 			var top = Host.Current;
 			if (top == null)
 				yield break;
@@ -285,6 +317,15 @@ else string; key:string=12 etc. forces the type; ""..."" keeps spaces).";
 		}
 
 		static Target Find (string name)
+		{
+			try {
+				return FindShown (name);
+			} catch (CommandException) when (Host.ShownDialogs.Count > 0) {
+				throw new CommandException ("No view \"" + name + "\" in the dialog on the screen (a dialog covers the window)");
+			}
+		}
+
+		static Target FindShown (string name)
 		{
 			int at = name.LastIndexOf ('@');
 			int bracket = name.IndexOf ('[');
@@ -447,6 +488,8 @@ else string; key:string=12 etc. forces the type; ""..."" keeps spaces).";
 		/// <summary>Opens the options menu; with an item name, presses it ("home": the action bar's home).</summary>
 		static string Menu (string name)
 		{
+			if (Host.ShownDialogs.Count > 0 || Hud.Blocks)
+				throw new CommandException ((Hud.Blocks ? "The HUD" : "A dialog") + " covers the screen");
 			var menu = new OptionsMenu ();
 			string listed = null;
 			Crashing (() => {
