@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using Android.App;
 using DalveTia;
@@ -9,14 +10,27 @@ using Id = DalveTia.Resource.Id;
 [Collection("Android host")]
 public class AccountJobTests
 {
-	// J2: a registered user logs in through LoginActivity; the user is stored and the dashboard opens.
+	// J2: a registered user logs in through LoginActivity; the user, devices, groups and the day's
+	// measurements from the server are stored, and the dashboard opens.
 	[Fact]
-	public void LogInStoresTheUserAndOpensTheDashboard()
+	public void LogInStoresTheUsersDataAndOpensTheDashboard()
 	{
-		var user = AppDriver.SignInAsNewUser();
+		AppDriver.FreshDevice();
+		var user = AppDriver.RegisterUser();
+		string sid = ServiceHandler.Instance.Login(new Login(user.Email, user.Password, "1", 2)).Session.SessionId;
+		Assert.True(ServiceHandler.Instance.RegisterDevice(sid, new Device { DeviceCode = "D0:39:72:00:00:" + user.UserId % 100, DeviceTypeId = 2, IsActive = true }));
+		ServiceHandler.Instance.RegisterGroup(sid, new Population { Name = "Walkers " + user.Email });
+		string today = DateTime.Now.ToString("yyyy-MM-dd");
+		Assert.True(ServiceHandler.Instance.RegisterMultipleMeasurements(sid, new List<Measurement> {
+			new Measurement { MeasurementStart = today + " 00:10:00", MeasurementEnd = today + " 00:30:00", MeasurementTypeId = 4, ValueMetric = 1200, UserId = user.UserId } }));
+
+		AppDriver.LogIn(user.Email, user.Password);
+		AppDriver.WaitFor<MainScreenActivity>();
 		Assert.Equal(user.Email, DatabaseHelper.GetCurrentUser().Email);
 		Assert.Equal(user.UserId, GlobalBundle.session.UserId);
-		Assert.Equal(user.Password, UserDefaultsHelper.GetUserPassword());
+		Assert.Single(DatabaseHelper.GetScaleDevices());
+		Assert.Single(DatabaseHelper.GetTeams());
+		Assert.True(Host.WaitFor(() => DatabaseHelper.GetDailySteps(DateTime.Now).Count == 1, AppDriver.Timeout));
 		AppDriver.AssertNoCrashes();
 	}
 

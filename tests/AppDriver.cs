@@ -30,6 +30,8 @@ public static class AppDriver
 		GlobalBundle.localUser = null;
 		GlobalBundle.newUser = null;
 		GlobalBundle.isLastUser = false;
+		GlobalBundle.IsGetWeightAuto = false;
+		GlobalBundle.userImageTemp = null;
 		AndroidHUD.AndHUD.Shared.Dismiss();
 		Toast.TakeShown();
 	}

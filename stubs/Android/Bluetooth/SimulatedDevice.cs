@@ -45,8 +45,14 @@ namespace Android.Bluetooth
 		/// <summary>A write from the phone; the device answers through notify(characteristic, value).</summary>
 		internal abstract void Write(UUID characteristic, byte[] value, Action<UUID, byte[]> notify);
 
+		internal virtual void WriteDescriptor(UUID characteristic, UUID descriptor, byte[] value)
+		{
+		}
+
+		/// <summary>A descriptor write (e.g. notifications turned on); the device may answer through notify.</summary>
 		internal virtual void WriteDescriptor(UUID characteristic, UUID descriptor, byte[] value, Action<UUID, byte[]> notify)
 		{
+			WriteDescriptor(characteristic, descriptor, value);
 		}
 
 		/// <summary>A 16-bit id on the Bluetooth base UUID: "fff0" gives 0000fff0-0000-1000-8000-00805f9b34fb.</summary>
