@@ -73,16 +73,23 @@ namespace Android.App
 			Android.OS.Looper.MainLooper.Enqueue (() => ExecutePending (), 0);
 		}
 
+		/// <summary>As on Android, a transaction committed while these run (by a fragment's lifecycle method) runs
+		/// in the same pass, before anything else posted to the UI thread.</summary>
 		internal bool ExecutePending ()
 		{
-			List<Op>[] run;
-			lock (pending) {
-				run = pending.ToArray ();
-				pending.Clear ();
+			bool ran = false;
+			while (true) {
+				List<Op>[] run;
+				lock (pending) {
+					run = pending.ToArray ();
+					pending.Clear ();
+				}
+				if (run.Length == 0)
+					return ran;
+				ran = true;
+				foreach (var ops in run)
+					Run (ops);
 			}
-			foreach (var ops in run)
-				Run (ops);
-			return run.Length > 0;
 		}
 
 		void Run (List<Op> ops)
