@@ -42,4 +42,5 @@ done
 
 export HOME=$root/.run/home
 export PIVOTAL_SERVICE_URL=http://127.0.0.1:$port/PivotalService/PivotalService.svc/secure/
+export PROFILE_PICTURE_URL=http://127.0.0.1:$port/PivotalService/pictures/
 dotnet "$runner" "$@" < "$commands" 2>> .run/app.log

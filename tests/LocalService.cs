@@ -17,6 +17,7 @@ public static class LocalService
 		((ILoggerFactory)server.Services.GetService(typeof(ILoggerFactory))).AddProvider(ServerLog.Provider);
 		server.StartAsync().Wait();
 		Environment.SetEnvironmentVariable("PIVOTAL_SERVICE_URL", "http://127.0.0.1:" + port + PivotalService.Server.Root + "/");
+		Environment.SetEnvironmentVariable("PROFILE_PICTURE_URL", "http://127.0.0.1:" + port + "/PivotalService/pictures/");
 	}
 
 	public static void Start() { }

@@ -94,6 +94,74 @@ public class TeamAndIntroJobTests
 		AppDriver.AssertNoCrashes();
 	}
 
+	// U6: the user creates a team with a picture and a steps goal, opens it as its admin, edits it (a new
+	// description), invites a friend who is not in it, removes a member, and at last deletes the team.
+	[Fact]
+	public void AdminCreatesEditsInvitesRemovesAndDeletesATeam()
+	{
+		SignIn();
+		string sid = GlobalBundle.session.SessionId;
+		var member = FriendOfTheUser();
+		var friend = FriendOfTheUser();
+		DatabaseHelper.DeleteAndInsertFriendsInDB(ServiceHandler.Instance.GetFriends(sid).Select(f => new DbFriend { UserId = f.UserId, ProfileName = f.ProfileName }).ToList());
+		string photo = System.IO.Path.Combine(Host.DataDirectory, "team.png");
+		System.IO.File.WriteAllBytes(photo, Photo);
+
+		HostShell.Execute("start CreateTeamActivity");
+		HostShell.Execute("type teamNameEditText Runners " + friend.Id);
+		HostShell.Execute("tap groupProfileImgView");
+		HostShell.Execute("pick " + photo);
+		HostShell.Execute("tap goalsSelectedLayout");
+		HostShell.Execute("check goal_settings_steps_switch on");
+		HostShell.Execute("type goal_settings_steps_everyday_value 8000");
+		HostShell.Execute("menu done_button");
+		HostShell.Execute("tap actionBarBtnDone");
+		AppDriver.WaitFor<MainScreenActivity>();
+		var team = Assert.Single(ServiceHandler.Instance.GetMyGroups(sid));
+		Assert.False(string.IsNullOrEmpty(team.GroupPicThumbnail));
+		Assert.Equal(8000m, Assert.Single(ServiceHandler.Instance.GetPopulationsGoalSettings(sid, team.GroupId.ToString())).ValMetric[0]);
+		Assert.True(ServiceHandler.Instance.JoinGroup(member.Sid, member.Id.ToString(), team.GroupId.ToString()));
+
+		HostShell.Execute("start TeamDetailsActivity groupId=" + team.GroupId + " isMsgBoardLocked=false adminId=" + team.Leader.UserId
+			+ " groupName=Runners usersStatus=" + team.UsersStatus + " isPublic=true");
+		HostShell.Execute("tap inviteFriendsLayout");
+		Assert.Contains("\"" + friend.Name + "\"", HostShell.Execute("tap AddFriendToTheTeamAdapterView_ImageView_AddFriend@0"));
+		HostShell.Execute("menu close_button");
+		AppDriver.WaitFor<TeamDetailsActivity>();
+		Assert.Equal((byte)DBEnums.MembershipStatus.Invited, ServiceHandler.Instance.GetMyGroups(friend.Sid).Single().UsersStatus);
+
+		HostShell.Execute("menu EditTeam");
+		HostShell.Execute("type teamDescription We run on Sundays");
+		HostShell.Execute("tap editMembersRelativeLayout");
+		HostShell.Execute("tap AddFriendToTheTeamAdapterView_ImageView_AddFriend@0");
+		HostShell.Execute("menu close_button");
+		AppDriver.WaitFor<EditTeamActivity>();
+		HostShell.Execute("tap doneButton");
+		AppDriver.WaitFor<TeamDetailsActivity>();
+		var edited = ServiceHandler.Instance.GetPopulationData(sid, team.GroupId.ToString());
+		Assert.Equal("We run on Sundays", edited.Description);
+		Assert.Equal(1, edited.MemberCount);
+
+		HostShell.Execute("tap deleteTeamImageView");
+		HostShell.Execute("dialog Yes");
+		AppDriver.WaitFor<MainScreenActivity>();
+		Assert.Empty(ServiceHandler.Instance.GetMyGroups(sid));
+		AppDriver.AssertNoCrashes();
+	}
+
+	// A 1x1 PNG: the team's picture in the gallery.
+	static readonly byte[] Photo = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mP8z8BQDwAEhQGAhKmMIQAAAABJRU5ErkJggg==");
+
+	/// <summary>Another registered user who asked the signed-in user for friendship and was accepted.</summary>
+	static (int Id, string Name, string Sid) FriendOfTheUser()
+	{
+		var other = AppDriver.RegisterUser();
+		var login = ServiceHandler.Instance.Login(new Login(other.Email, other.Password, "1", 2));
+		Assert.True(ServiceHandler.Instance.AddFriend(login.Session.SessionId, GlobalBundle.localUser.UserId.ToString()));
+		Assert.True(ServiceHandler.Instance.AcceptFriend(GlobalBundle.session.SessionId, other.UserId.ToString()));
+		return (other.UserId, login.User.ProfileName, login.Session.SessionId);
+	}
+
 	/// <summary>A public team that another registered user created and leads, with a steps goal of 9000 a day
 	/// and a welcome post on its board.</summary>
 	static (int Id, int Lead) TeamLedByAnother()

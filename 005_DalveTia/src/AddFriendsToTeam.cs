@@ -184,12 +184,12 @@ namespace DalveTia
             if (!isRemoveFriends)
             {
                 friendsItems = new List<AddFriendTableItem>();
-                var friendsTemp = DatabaseHelper.GetFriends();
+                var friendsTemp = DatabaseHelper.GetFriends().Where(item => !membersList.Contains(item.UserId)).ToList();
 
                 foreach (DbFriend item in friendsTemp)
                 {
-                    // Rows leave out friends already in the team, so friendsItems can be shorter
-                    // than friendsTemp and the two lists are not index-aligned.
+                    // friendsTemp already leaves out friends in the team, so the rows and
+                    // friendsTemp stay index-aligned for the adapter.
                     if (!membersList.Contains(item.UserId))
                     {
                         friendsItems.Add(new AddFriendTableItem()

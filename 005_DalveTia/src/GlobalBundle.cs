@@ -12,7 +12,8 @@ namespace DalveTia
         /// <summary>
         /// Ends with a slash, so a picture name can be appended directly.
         /// </summary>
-        public static readonly string PROFILE_PICTURE_URL = "https://profilepictures.example/profilepictures/S300x300/";
+        // PROFILE_PICTURE_URL in the environment, when set, replaces it (as PIVOTAL_SERVICE_URL does the service's).
+        public static string PROFILE_PICTURE_URL => System.Environment.GetEnvironmentVariable("PROFILE_PICTURE_URL") ?? "https://profilepictures.example/profilepictures/S300x300/";
 
         public static Session session;
         /// <summary>
