@@ -2,11 +2,9 @@ using System;
 using System.Linq;
 using Android.App;
 using Android.Bluetooth;
-using Android.Widget;
 using DalveTia;
 using GalriVel;
 using Xunit;
-using Id = DalveTia.Resource.Id;
 
 [Collection("Android host")]
 public class TeamAndIntroJobTests
