@@ -557,7 +557,9 @@ namespace PivotalService
 
         List<int> Friends(int uid) => friendships.Where(f => f.Status == Confirmed && (f.From == uid || f.To == uid)).Select(f => f.From == uid ? f.To : f.From).ToList();
 
-        byte? Relation(int viewer, int uid) => friendships.Find(f => (f.From == viewer && f.To == uid) || (f.From == uid && f.To == viewer))?.Status;
+        // As the app reads it: 0 none, 1 request sent, 2 friends, 3 ignored, 4 request received.
+        byte? Relation(int viewer, int uid) => friendships.Find(f => (f.From == viewer && f.To == uid) || (f.From == uid && f.To == viewer)) is Friendship f
+            ? (f.Status == Requested && f.To == viewer ? (byte)4 : f.Status) : (byte)0;
 
         void Notify(int to, int type, string callback, int? poster, int? population)
         {

@@ -1,0 +1,106 @@
+using System;
+using System.Linq;
+using Android.App;
+using Android.Widget;
+using DalveTia;
+using GalriVel;
+using Xunit;
+using Id = DalveTia.Resource.Id;
+
+/// <summary>The screens only the system starts (issue 14): each is started by name as the host runner does,
+/// with a registered user signed in, against the service replacement.</summary>
+[Collection("Android host")]
+public class SocialJobTests
+{
+	/// <summary>A second registered user with a session of its own on the service replacement.</summary>
+	static (int UserId, string Name, string Session) OtherUser()
+	{
+		var user = AppDriver.RegisterUser();
+		var login = ServiceHandler.Instance.Login(new Login(user.Email, user.Password, "1", 2));
+		return (user.UserId, login.User.ProfileName, login.Session.SessionId);
+	}
+
+	/// <summary>Waits until the list with that id on the top activity shows count items.</summary>
+	static void WaitForItems(int listId, int count)
+	{
+		bool shown = Host.WaitFor(() => Host.RunOnUi(() => Host.Current?.FindViewById<ListView>(listId)?.Adapter?.Count) == count, AppDriver.Timeout);
+		Assert.True(shown, "Expected " + count + " items\n" + HostShell.Screen());
+		HostShell.Settle();
+	}
+
+	static string Screen(string command)
+	{
+		var screen = HostShell.Execute(command);
+		Host.WaitIdle(AppDriver.Timeout);
+		return screen;
+	}
+
+	// U4: AddTeamActivity finds a public team by its name (SearchGroups) and its join button joins it
+	// (JoinGroup); the team is stored and the screen closes.
+	[Fact]
+	public void AddTeamFindsATeamAndJoinsIt()
+	{
+		var me = AppDriver.SignInAsNewUser();
+		var lead = OtherUser();
+		string name = "Walkers " + lead.Name;
+		int groupId = ServiceHandler.Instance.RegisterGroup(lead.Session, new Population { Name = name, PopulationAppId = 1, IsPublic = true });
+
+		Screen("start AddTeamActivity");
+		Screen("type editTextSearchTeams " + name);
+		WaitForItems(Id.lstTeamSearch, 1);
+		Assert.Contains(name, HostShell.Screen());
+		Screen("tap btnAddTeam@0");
+		AppDriver.WaitFor<MainScreenActivity>();
+		Assert.Contains(ServiceHandler.Instance.GetMyGroups(lead.Session), g => g.GroupId == groupId && g.MembersCount == 2);
+		Assert.Contains(DatabaseHelper.GetTeams(), t => t.GroupId == groupId);
+		AppDriver.AssertNoCrashes();
+	}
+
+	// U2: AddFriendsActivity finds a user by profile name (SearchProfiles); the add button sends the
+	// friend request (AddFriend) and closes the screen.
+	[Fact]
+	public void AddFriendsFindsAUserAndSendsARequest()
+	{
+		var me = AppDriver.SignInAsNewUser();
+		var other = OtherUser();
+
+		Screen("start AddFriendsActivity");
+		Screen("type searchEditText " + other.Name);
+		WaitForItems(Id.searchListView, 1);
+		Assert.Contains(other.Name, HostShell.Screen());
+		Screen("tap addFriendImage@0");
+		AppDriver.WaitFor<MainScreenActivity>();
+		var notes = ServiceHandler.Instance.GetFilteredNotifications(other.Session, new Filters.NotificationsFilter { UserId = other.UserId, CallerApp = 1, NoWindowFilter = true });
+		Assert.Contains(notes, n => n.NotificationTypeID == 11 && n.PosterUserID == me.UserId);
+		AppDriver.AssertNoCrashes();
+	}
+
+	// U2: FriendDetailsActivity shows the requester's goals (GetGoalsOverviewForUser), accepts the request
+	// (AcceptFriend), lists the friend's friends in GenericListActivity, and removes the friend (RemoveFriend).
+	[Fact]
+	public void FriendDetailsAcceptsListsAndRemovesAFriend()
+	{
+		var me = AppDriver.SignInAsNewUser();
+		var other = OtherUser();
+		Assert.True(ServiceHandler.Instance.AddFriend(other.Session, me.UserId.ToString()));
+		ServiceHandler.Instance.RegisterGoal(other.Session, new Goal { GoalTypeId = 5, UserId = other.UserId, ValueMetric = 61, GoalTrackingStart = DateTime.Now.ToString() });
+
+		var screen = Screen("start FriendDetailsActivity friendId=" + other.UserId + " friendName=" + other.Name + " relationshipToUser=4");
+		Assert.Contains("Accept friend request", screen);
+		Assert.Contains("#flower_weight \"134.5\"", screen);
+		Screen("tap unfriendButton");
+		Assert.Contains(ServiceHandler.Instance.GetFriends(other.Session), f => f.UserId == me.UserId);
+		Assert.Contains(DatabaseHelper.GetFriends(), f => f.UserId == other.UserId && f.RelationshipToUser == 2);
+		Screen("back");
+
+		Screen("start FriendDetailsActivity friendId=" + other.UserId + " friendName=" + other.Name + " relationshipToUser=2");
+		Screen("tap friendsLayout");
+		AppDriver.WaitFor<GenericListActivity>();
+		Assert.Contains(me.Email.Split('@')[0], HostShell.Screen());
+		Screen("back");
+		Screen("tap unfriendButton");
+		AppDriver.WaitFor<MainScreenActivity>();
+		Assert.Empty(ServiceHandler.Instance.GetFriends(other.Session));
+		AppDriver.AssertNoCrashes();
+	}
+}
