@@ -103,4 +103,70 @@ public class SocialJobTests
 		Assert.Empty(ServiceHandler.Instance.GetFriends(other.Session));
 		AppDriver.AssertNoCrashes();
 	}
+
+	/// <summary>A fresh signed-in user with a friend request, an invitation to a team, a request to join
+	/// the user's own team and that team's "created" notice waiting on the server; returns the requester's session.</summary>
+	static (int UserId, string Session) WaitingNotifications()
+	{
+		var me = AppDriver.SignInAsNewUser();
+		var other = OtherUser();
+		var lead = OtherUser();
+		Assert.True(ServiceHandler.Instance.AddFriend(other.Session, me.UserId.ToString()));
+		int team = ServiceHandler.Instance.RegisterGroup(lead.Session, new Population { Name = "Runners " + lead.Name, PopulationAppId = 1, IsPublic = true });
+		ServiceHandler.Instance.InviteUsers(lead.Session, new System.Collections.Generic.List<string> { me.UserId.ToString() }, team.ToString());
+		int mine = ServiceHandler.Instance.RegisterGroup(GlobalBundle.session.SessionId, new Population { Name = "Swimmers " + other.Name, PopulationAppId = 1, IsPublic = true, ApproveMembers = true });
+		Assert.True(ServiceHandler.Instance.JoinGroup(other.Session, other.UserId.ToString(), mine.ToString()));
+		Screen("start NotificationsActivity");
+		WaitForItems(Id.notificationsCurrentLstVw, 4);
+		return (other.UserId, other.Session);
+	}
+
+	/// <summary>Taps the view with that id in the notification row whose text starts with title.</summary>
+	static void TapInRow(string view, string title)
+	{
+		int count = Host.RunOnUi(() => Host.Current.FindViewById<ListView>(Id.notificationsCurrentLstVw).Adapter.Count);
+		int row = Host.RunOnUi(() => {
+			var adapter = (NotificationsAdapter)Host.Current.FindViewById<ListView>(Id.notificationsCurrentLstVw).Adapter;
+			return Enumerable.Range(0, adapter.Count).First(i => adapter[i].Heading.StartsWith(title));
+		});
+		Screen("tap " + view + "@" + row);
+		WaitForItems(Id.notificationsCurrentLstVw, count - 1);
+	}
+
+	// U3: NotificationsActivity lists what waits on the server (GetFilteredNotifications); accept answers the
+	// friend request (AcceptFriend), the team invitation (AcceptInvitation) and the join request
+	// (ConfirmMembership), each removed from the list (DeleteNotification); a plain notice is deleted.
+	[Fact]
+	public void NotificationsAcceptRequestsAndInvitations()
+	{
+		var other = WaitingNotifications();
+		TapInRow("imageView_accept_message", "Friend Request Received");
+		TapInRow("imageView_accept_message", "Invited To Population");
+		TapInRow("imageView_accept_message", "Join Population Request Received");
+		TapInRow("imageView_delete_message", "Created Population");
+		var me = GlobalBundle.session;
+		Assert.Contains(ServiceHandler.Instance.GetFriends(me.SessionId), f => f.UserId == other.UserId);
+		Assert.Equal(2, ServiceHandler.Instance.GetMyGroups(me.SessionId).Count(g => g.UsersStatus == 2 || g.UsersStatus == 6));
+		Assert.Contains(ServiceHandler.Instance.GetMyGroups(other.Session), g => g.UsersStatus == 2);
+		Assert.Empty(ServiceHandler.Instance.GetFilteredNotifications(me.SessionId, new Filters.NotificationsFilter { UserId = me.UserId, CallerApp = 1, NoWindowFilter = true }));
+		Assert.Empty(DatabaseHelper.GetNotifications());
+		AppDriver.AssertNoCrashes();
+	}
+
+	// U3: decline answers the friend request (DeclineFriend), the invitation (DeclineInvitation) and the join
+	// request (DeclineMembership): nobody becomes a friend or a member.
+	[Fact]
+	public void NotificationsDeclineRequestsAndInvitations()
+	{
+		var other = WaitingNotifications();
+		TapInRow("imageView_delete_message", "Friend Request Received");
+		TapInRow("imageView_delete_message", "Invited To Population");
+		TapInRow("imageView_delete_message", "Join Population Request Received");
+		var me = GlobalBundle.session;
+		Assert.Empty(ServiceHandler.Instance.GetFriends(me.SessionId));
+		Assert.Single(ServiceHandler.Instance.GetMyGroups(me.SessionId));
+		Assert.Empty(ServiceHandler.Instance.GetMyGroups(other.Session));
+		Assert.Single(DatabaseHelper.GetNotifications());
+		AppDriver.AssertNoCrashes();
+	}
 }

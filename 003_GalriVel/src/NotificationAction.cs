@@ -1,13 +1,16 @@
 namespace GalriVel
 {
     /// <summary>
-    /// The NotificationTypeID values (GlobalConverter.ConvertMessageType) whose notification links
-    /// to a profile or a team.
+    /// The NotificationTypeID values (GlobalConverter.ConvertMessageType) that NotificationsActivity answers
+    /// with accept and decline: a friend request received (AcceptFriend/DeclineFriend on "k:&lt;user&gt;"),
+    /// an invitation to a team (AcceptInvitation/DeclineInvitation on "a:&lt;group&gt;;b:&lt;invitation&gt;") and
+    /// a request to join a team I lead (ConfirmMembership/DeclineMembership on "a:&lt;group&gt;;b:&lt;user&gt;"). The names are those the first
+    /// commit reads (as GalriVel.Action); each value is the type whose notification the handlers wired to that flag answer.
     /// </summary>
     public enum NotificationAction
     {
-        TeamLeaderAcceptsMyJoinRequest = 9,
-        FriendAcceptsMyFriendRequest = 12,
-        TeamMemberInvitesMe = 15
+        TeamLeaderAcceptsMyJoinRequest = 15,
+        FriendAcceptsMyFriendRequest = 11,
+        TeamMemberInvitesMe = 17
     }
 }

@@ -73,16 +73,23 @@ namespace Android.App
 			Android.OS.Looper.MainLooper.Enqueue (() => ExecutePending (), 0);
 		}
 
+		/// <summary>Runs the committed transactions, and those their fragments commit meanwhile, as Android's
+		/// execPendingActions does.</summary>
 		internal bool ExecutePending ()
 		{
-			List<Op>[] run;
-			lock (pending) {
-				run = pending.ToArray ();
-				pending.Clear ();
+			bool any = false;
+			while (true) {
+				List<Op>[] run;
+				lock (pending) {
+					run = pending.ToArray ();
+					pending.Clear ();
+				}
+				if (run.Length == 0)
+					return any;
+				any = true;
+				foreach (var ops in run)
+					Run (ops);
 			}
-			foreach (var ops in run)
-				Run (ops);
-			return run.Length > 0;
 		}
 
 		void Run (List<Op> ops)
