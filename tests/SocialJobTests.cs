@@ -40,7 +40,7 @@ public class SocialJobTests
 	[Fact]
 	public void AddTeamFindsATeamAndJoinsIt()
 	{
-		var me = AppDriver.SignInAsNewUser();
+		AppDriver.SignInAsNewUser();
 		var lead = OtherUser();
 		string name = "Walkers " + lead.Name;
 		int groupId = ServiceHandler.Instance.RegisterGroup(lead.Session, new Population { Name = name, PopulationAppId = 1, IsPublic = true });
