@@ -26,7 +26,7 @@ type <view> <text>             replace the text of an edit field (the rest of th
 check <view> [on|off]          tap a check box, switch or radio button (on/off: only when not already so)
 select <view> <position>       pick a spinner item, or page a pager to that position
 swipe <view> <left|right>      swipe a pager to its next (left) or previous page, or a list item open
-seek <view> <value>            drag a seek bar, scroll a number picker, or set a time picker (hh:mm)
+seek <view> <value>            drag a seek bar, scroll a number picker, set a time picker (hh:mm), or drag a ruler <value> px
 back                           the back key
 menu [<item>]                  list the options menu, or press its item ('home' for the action bar's home)
 tab <n>                        select the action bar's tab n
@@ -431,6 +431,14 @@ else string; key:string=12 etc. forces the type; ""..."" keeps spaces).";
 				break;
 			case NumberPicker picker:
 				picker.PickByUser (Int (value));
+				break;
+			case HorizontalScrollView ruler:
+				// A ruler (a scroll view that reads drags): pressed at its left edge and dragged that many pixels right.
+				long now = System.Environment.TickCount64;
+				float x = Int (value);
+				ruler.DispatchTouchEvent (MotionEvent.Obtain (now, now, MotionEventActions.Down, 0, 0, 0));
+				ruler.DispatchTouchEvent (MotionEvent.Obtain (now, now + 50, MotionEventActions.Move, x, 0, 0));
+				ruler.DispatchTouchEvent (MotionEvent.Obtain (now, now + 100, MotionEventActions.Up, x, 0, 0));
 				break;
 			case TimePicker time:
 				var parts = value.Split (':');
