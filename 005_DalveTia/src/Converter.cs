@@ -62,9 +62,9 @@ namespace DalveTia
 		// Measurements
 		public static short ToDBMeasurementType (int measurementTypeId)
 		{
-			// Any id with no matching case falls through and yields 0, which the reverse mapping
-			// also turns into 0.
-			int mt = 0;
+			// Ids with no case of their own (weight, activity, sleep movement, nutrition) are the
+			// same number on both sides and pass through unchanged.
+			int mt = measurementTypeId;
 			switch (measurementTypeId) {
 				// Server type ids are compared through byte casts of the enum, while the local ids
 				// come from MeasurementType; the two numberings are kept apart and must stay
@@ -168,7 +168,7 @@ namespace DalveTia
 		/// </summary>
 		public static short ToMeasurementType (int measurementTypeId)
 		{
-			int mt = 0;
+			int mt = measurementTypeId;
 			switch (measurementTypeId) {
 				case (int)MeasurementType.MS_SLEEP:
 					mt = (byte)Measurement.MeasurementTypeEnum.SleepTime;

@@ -249,7 +249,7 @@ namespace DalveTia
 		{
 			Task.Factory.StartNew(() =>
 			{
-				UpdateWeightValuesToServer(newWeightValue);
+				UpdateWeightValuesToServer(UserDefaultsHelper.GetMeasurementUnit()=="Metric"?newWeightValue:MeasurementsHelper.GetMetricWeightNumber(newWeightValue));
 			});
 
 			// Any unit other than "Metric" is converted from pounds before storing.

@@ -75,7 +75,7 @@ namespace DalveTia
 		{
 			var m = new DbMeasurement 
 			{
-				MeasurementTypeId = (int)DBEnums.MeasurementType.Activity,
+				MeasurementTypeId = (int)DBEnums.MeasurementType.Steps,
 				SynchronizationTime = DateTime.Now,
 				Value = steps,
 				MeasurementUnit = (short)MeasureUnit.Step,
@@ -1520,7 +1520,7 @@ namespace DalveTia
 			if (steps != 0) 
 			{
 				var m = new DbMeasurement {
-					MeasurementTypeId = (int)DBEnums.MeasurementType.Activity,
+					MeasurementTypeId = (int)DBEnums.MeasurementType.Steps,
 					SynchronizationTime = DateTime.Now,
 					Value = steps,
 					MeasurementUnit = (short)MeasureUnit.Step,

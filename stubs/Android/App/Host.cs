@@ -212,6 +212,10 @@ namespace Android.App
 				AddLog ("picker opened for " + (intent.Type ?? "*/*"));
 				return null;
 			}
+			if (type == null && intent.Action == Android.Bluetooth.BluetoothAdapter.ActionRequestEnable) {
+				AskToEnableBluetooth (from, requestCode ?? -1);
+				return null;
+			}
 			if (type == null)
 				type = FindActivity (intent);
 			if (type == null && intent.Action == Intent.ActionView && intent.Data != null) {
