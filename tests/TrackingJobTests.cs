@@ -6,14 +6,10 @@ using Android.Bluetooth;
 using DalveTia;
 using GalriVel;
 using Xunit;
-using Xunit.Abstractions;
 
 [Collection("Android host")]
 public class TrackingJobTests
 {
-	readonly ITestOutputHelper output;
-	public TrackingJobTests(ITestOutputHelper output) { this.output = output; }
-
 	static readonly Random random = new Random();
 
 	static byte[] Bytes(int n)
@@ -98,7 +94,6 @@ public class TrackingJobTests
 		Screen("tap imageButtonSyndBand");
 		Assert.True(Host.WaitFor(() => UserDefaultsHelper.GetServiceSyncDate() != "", AppDriver.Timeout));
 		var screen = Screen("wait 500");
-		output.WriteLine(screen);
 		var steps = OnServer(DBEnums.MeasurementType.Steps).Sum();
 		Assert.True(steps > 0);
 		Assert.NotEmpty(OnServer(DBEnums.MeasurementType.Sleep));
@@ -134,10 +129,8 @@ public class TrackingJobTests
 		Assert.True(Host.WaitFor(() => BluetoothAdapter.DefaultAdapter.IsEnabled, AppDriver.Timeout));
 
 		UserDefaultsHelper.SetRestartBluetoothCountRegisterUser(UserDefaultsHelper.BLUETOOTH_RESTART_MAX_TRY_COUNT);
-		var start = DateTime.Now;
 		Screen("tap imageButtonSyndBand");
 		Assert.True(Host.WaitFor(() => !BluetoothAdapter.DefaultAdapter.IsEnabled, TimeSpan.FromSeconds(60)));
-		output.WriteLine("off after " + (DateTime.Now - start));
 		Assert.True(Host.WaitFor(() => BluetoothAdapter.DefaultAdapter.IsEnabled, AppDriver.Timeout));
 		AppDriver.AssertNoCrashes();
 	}
@@ -153,7 +146,8 @@ public class TrackingJobTests
 		Screen("seek HydrationHorizontalScrollView 380");
 		GlobalBundle.session = new Session { SessionId = "expired", UserId = GlobalBundle.session.UserId };
 		Screen("tap imageButtonSyndBand");
-		output.WriteLine(Screen("wait 3000"));
+		Assert.True(Host.WaitFor(() => UserDefaultsHelper.GetAutoServiceSyncDate() != "", AppDriver.Timeout));
+		Screen("wait 1000");
 		Assert.NotEqual("", UserDefaultsHelper.GetAutoServiceSyncDate());
 
 		Host.Reset();
