@@ -1,7 +1,9 @@
 using System;
 using System.Linq;
 using Android.App;
+using System.Collections.Generic;
 using DalveTia;
+using GalriVel;
 using Xunit;
 
 [Collection("Android host")]
@@ -35,6 +37,35 @@ public class ChartJobTests
 		HostShell.Execute("tap " + lastWeek.DayOfWeek.ToString().Substring(0, 3).ToLowerInvariant());
 		Assert.Equal(lastWeek, chart.selectedDate.Date);
 		Assert.Equal((lastWeek, 500f), HydrationBars()[(int)lastWeek.DayOfWeek]);
+		AppDriver.AssertNoCrashes();
+	}
+
+	// J14: a user whose water entries are on the service logs in (the entries come down), opens today's
+	// hydration chart, edits it and removes the first entry: the service drops it, then the local row.
+	[Fact]
+	public void EditHydrationRemovesTheEntryOnTheServiceAndLocally()
+	{
+		AppDriver.FreshDevice();
+		var user = AppDriver.RegisterUser();
+		string day = DateTime.Today.ToString("yyyy-MM-dd ");
+		Measurement Water(string time, decimal ml) => new Measurement { MeasurementStart = day + time, MeasurementEnd = day + time, MeasurementTypeId = 2, ValueMetric = ml };
+		var sid = ServiceHandler.Instance.Login(new Login(user.Email, user.Password, "1", 2)).Session.SessionId;
+		Assert.True(ServiceHandler.Instance.RegisterMultipleMeasurements(sid, new List<Measurement> { Water("08:00:00", 250), Water("12:00:00", 500) }));
+		AppDriver.LogIn(user.Email, user.Password);
+		AppDriver.WaitFor<MainScreenActivity>();
+		HostShell.Settle();
+
+		HostShell.Execute("tap progressBarNutrition");
+		AppDriver.WaitFor<ChartActivity>();
+		HostShell.Execute("tap editOnChart");
+		AppDriver.WaitFor<EditMeasurementsActivity>();
+		Assert.Contains("items=2", HostShell.Screen());
+		HostShell.Execute("tap imageViewRemoveMeasurement@0");
+		Assert.True(Host.WaitFor(() => HostShell.Screen().Contains("items=1"), AppDriver.Timeout), HostShell.Screen());
+
+		Assert.Equal(new[] { 500m }, DatabaseHelper.GetDailyHydration(DateTime.Today).Select(m => m.Value));
+		var left = ServiceHandler.Instance.GetFilteredMeasurements(sid, new Filters.MeasurementsFilter { NoWindowFilter = true, StartDate = day + "00:00:00", EndDate = day + "23:59:59" });
+		Assert.Equal(new decimal?[] { 500 }, left.Where(m => m.MeasurementTypeId == 2).Select(m => m.ValueMetric));
 		AppDriver.AssertNoCrashes();
 	}
 }

@@ -73,16 +73,22 @@ namespace Android.App
 			Android.OS.Looper.MainLooper.Enqueue (() => ExecutePending (), 0);
 		}
 
+		/// <summary>Runs the pending transactions, and those they commit in turn (as execPendingActions loops).</summary>
 		internal bool ExecutePending ()
 		{
-			List<Op>[] run;
-			lock (pending) {
-				run = pending.ToArray ();
-				pending.Clear ();
+			bool ran = false;
+			while (true) {
+				List<Op>[] run;
+				lock (pending) {
+					run = pending.ToArray ();
+					pending.Clear ();
+				}
+				if (run.Length == 0)
+					return ran;
+				ran = true;
+				foreach (var ops in run)
+					Run (ops);
 			}
-			foreach (var ops in run)
-				Run (ops);
-			return run.Length > 0;
 		}
 
 		void Run (List<Op> ops)
