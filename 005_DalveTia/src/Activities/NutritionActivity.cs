@@ -405,6 +405,7 @@ namespace DalveTia.Activities
 
         public void ShowHistoryButton(DateTime date)
         {
+            historyButton.Visibility = Android.Views.ViewStates.Visible;
         }
 
         /// <summary>

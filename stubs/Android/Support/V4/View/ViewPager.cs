@@ -18,6 +18,7 @@ namespace Android.Support.V4.View
 		PagerAdapter adapter;
 		IOnPageChangeListener pageChangeListener;
 		int current;
+		bool firstLayout = true;
 
 		public ViewPager(Context context) : base(context)
 		{
@@ -50,7 +51,10 @@ namespace Android.Support.V4.View
 				current = 0;
 				if (adapter != null) {
 					adapter.DataSetChanged += Populate;
-					Populate();
+					if (firstLayout)
+						Post(Layout);
+					else
+						Populate();
 				}
 			}
 		}
@@ -87,10 +91,18 @@ namespace Android.Support.V4.View
 		public const int ScrollStateIdle = 0;
 		public const int ScrollStateDragging = 1;
 
+		/// <summary>The first layout pass (after the UI thread's current work, as Android's measure pass): the
+		/// pages are made only then.</summary>
+		void Layout()
+		{
+			firstLayout = false;
+			Populate();
+		}
+
 		/// <summary>Keeps the pages from current - limit to current + limit, as Android's pager does.</summary>
 		void Populate()
 		{
-			if (adapter == null)
+			if (adapter == null || firstLayout)
 				return;
 			int count = adapter.Count;
 			if (count == 0) {
