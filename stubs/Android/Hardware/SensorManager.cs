@@ -1,6 +1,6 @@
 // Stand-in for Android.Hardware's SensorManager, Sensor, ISensorEventListener, SensorEvent and their
 // enums (Xamarin.Android): a simulated step counter and step detector. The host walks (Host.Walk);
-// listeners get the events on the UI thread.
+// listeners get the events on the UI thread; a new counter listener first gets the current total.
 using System.Collections.Generic;
 
 namespace Android.Hardware
@@ -20,6 +20,14 @@ namespace Android.Hardware
 		{
 			lock (listeners)
 				listeners.Add ((listener, sensor));
+			// The counter, an on-change sensor, reports its current total to a new listener.
+			if (sensor == counter)
+				Android.App.Host.Post (() => {
+					lock (listeners)
+						if (!listeners.Contains ((listener, sensor)))
+							return;
+					listener.OnSensorChanged (new SensorEvent { Sensor = counter, Values = new [] { (float)stepsSinceBoot } });
+				});
 			return true;
 		}
 
