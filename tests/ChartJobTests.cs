@@ -37,6 +37,7 @@ public class ChartJobTests
 		HostShell.Execute("tap " + lastWeek.DayOfWeek.ToString().Substring(0, 3).ToLowerInvariant());
 		Assert.Equal(lastWeek, chart.selectedDate.Date);
 		Assert.Equal((lastWeek, 500f), HydrationBars()[(int)lastWeek.DayOfWeek]);
+		HostShell.Settle();
 		AppDriver.AssertNoCrashes();
 	}
 
@@ -66,6 +67,7 @@ public class ChartJobTests
 		Assert.Equal(new[] { 500m }, DatabaseHelper.GetDailyHydration(DateTime.Today).Select(m => m.Value));
 		var left = ServiceHandler.Instance.GetFilteredMeasurements(sid, new Filters.MeasurementsFilter { NoWindowFilter = true, StartDate = day + "00:00:00", EndDate = day + "23:59:59" });
 		Assert.Equal(new decimal?[] { 500 }, left.Where(m => m.MeasurementTypeId == 2).Select(m => m.ValueMetric));
+		HostShell.Settle();
 		AppDriver.AssertNoCrashes();
 	}
 }

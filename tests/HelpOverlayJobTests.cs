@@ -34,6 +34,7 @@ public class HelpOverlayJobTests
 		Assert.Contains("page=3/4", last);
 		Assert.DoesNotContain("#btnNext", last);
 		Assert.Contains("screen: ChartActivity", Run("tap btnClose"));
+		HostShell.Settle();
 		AppDriver.AssertNoCrashes();
 	}
 }

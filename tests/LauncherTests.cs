@@ -9,8 +9,7 @@ public class LauncherTests : IDisposable
 {
 	public LauncherTests()
 	{
-		AppHost.Start();
-		Host.Reset();
+		AppDriver.FreshDevice();
 	}
 
 	public void Dispose() => Host.Reset();

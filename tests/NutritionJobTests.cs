@@ -50,6 +50,7 @@ public class NutritionJobTests
 
 		Assert.Contains("items=6", HostShell.Execute("tap btnHistory"));
 		Assert.Contains("items=10", HostShell.Execute("tap btnType"));
+		HostShell.Settle();
 		AppDriver.AssertNoCrashes();
 	}
 }

@@ -35,6 +35,7 @@ public class ReminderJobTests
 		HostShell.Execute("notification " + id);
 		Assert.True(Host.WaitFor(() => Host.Current is MainScreenActivity && Host.Current != dashboard, AppDriver.Timeout), Host.Describe());
 		Assert.Empty(Host.Notifications);
+		HostShell.Settle();
 		AppDriver.AssertNoCrashes();
 	}
 }

@@ -32,6 +32,7 @@ public class StepsJobTests
 		Assert.Contains("#txtmeasurement_name \"Steps\"", screen);
 		Assert.Contains("#BarChartHour" + (hour.Hour + 1) + "Phone", screen);
 		Assert.Equal(hour.Hour > 0, screen.Contains("#BarChartHour" + hour.Hour + "Phone\n"));
+		HostShell.Settle();
 		AppDriver.AssertNoCrashes();
 	}
 }
