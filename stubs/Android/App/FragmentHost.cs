@@ -73,16 +73,22 @@ namespace Android.App
 			Android.OS.Looper.MainLooper.Enqueue (() => ExecutePending (), 0);
 		}
 
+		/// <summary>As on Android, transactions committed while these run (from the fragments' lifecycle) run too.</summary>
 		internal bool ExecutePending ()
 		{
-			List<Op>[] run;
-			lock (pending) {
-				run = pending.ToArray ();
-				pending.Clear ();
+			bool any = false;
+			while (true) {
+				List<Op>[] run;
+				lock (pending) {
+					run = pending.ToArray ();
+					pending.Clear ();
+				}
+				if (run.Length == 0)
+					return any;
+				any = true;
+				foreach (var ops in run)
+					Run (ops);
 			}
-			foreach (var ops in run)
-				Run (ops);
-			return run.Length > 0;
 		}
 
 		void Run (List<Op> ops)

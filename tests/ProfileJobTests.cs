@@ -1,0 +1,63 @@
+using System;
+using System.IO;
+using System.Linq;
+using Android.App;
+using Android.Widget;
+using DalveTia;
+using DalveTia.Activities;
+using GalriVel;
+using Xunit;
+using Id = DalveTia.Resource.Id;
+
+[Collection("Android host")]
+public class ProfileJobTests
+{
+	// A 1x1 PNG: the photo the user picks in the gallery.
+	static readonly byte[] Photo = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mP8z8BQDwAEhQGAhKmMIQAAAABJRU5ErkJggg==");
+
+	/// <summary>A registered user whose profile on the server has a town, an about text and a photo, signed in.</summary>
+	static User SignInWithProfile()
+	{
+		AppDriver.FreshDevice();
+		var user = AppDriver.RegisterUser();
+		var back = ServiceHandler.Instance.Login(new Login(user.Email, user.Password, "1", 2));
+		ServiceHandler.Instance.SetPicture(back.Session.SessionId, Photo);
+		back.User.City = "Salem";
+		back.User.State = "Oregon";
+		back.User.About = "Runs every morning";
+		ServiceHandler.Instance.UpdateProfile(back.Session.SessionId, back.User);
+		AppDriver.LogIn(user.Email, user.Password);
+		AppDriver.WaitFor<MainScreenActivity>();
+		return ServiceHandler.Instance.GetUser(GlobalBundle.session.SessionId);
+	}
+
+	static string Text(int id) => Host.RunOnUi(() => Host.Current.FindViewById<TextView>(id).Text);
+
+	// J22: the Profile tab shows the user's name, town, about text, photo and the version; its links open
+	// Goals, Edit profile, Settings and the privacy page.
+	[Fact]
+	public void ProfileTabShowsTheUserAndOpensItsLinks()
+	{
+		var user = SignInWithProfile();
+		HostShell.Execute("tap profileButton");
+		Assert.Equal(user.ProfileName, Text(Id.UserFullName));
+		Assert.Equal("Salem, Oregon", Text(Id.UserLocation));
+		Assert.Equal("Runs every morning", Text(Id.UserAbout));
+		Assert.Equal(UserDefaultsHelper.GetVersionNumber(), Text(Id.versionNumberInProfile));
+		Assert.Contains(user.UserPic, Host.RunOnUi(() => Host.Current.FindViewById<ImageView>(Id.imageViewUserPicture).ImageSource));
+
+		HostShell.Execute("tap goalSettingsBtn");
+		AppDriver.WaitFor<GoalSettingsActivity>();
+		HostShell.Execute("back");
+		HostShell.Execute("tap EditProfileButton");
+		AppDriver.WaitFor<EditProfileActivity>();
+		HostShell.Execute("back");
+		HostShell.Execute("tap settingsButton");
+		AppDriver.WaitFor<SettingsActivity>();
+		HostShell.Execute("back");
+		HostShell.Execute("tap privacyPolicyButton");
+		Assert.Equal("http://app.example/privacy-policy.html", Host.BrowserHistory.Last());
+
+		AppDriver.AssertNoCrashes();
+	}
+}
