@@ -60,4 +60,31 @@ public class ProfileJobTests
 
 		AppDriver.AssertNoCrashes();
 	}
+
+	// J23: Profile -> Edit profile -> a new user name and photo -> save: UpdateProfile and SetPicture reach the
+	// server, and the Profile tab shows the new name and photo.
+	[Fact]
+	public void EditProfileSavesNameAndPhoto()
+	{
+		var user = SignInWithProfile();
+		HostShell.Execute("tap profileButton");
+		HostShell.Execute("tap EditProfileButton");
+		AppDriver.WaitFor<EditProfileActivity>();
+		string name = "n" + Guid.NewGuid().ToString("N").Substring(0, 10);
+		HostShell.Execute("type editProfileUsername " + name);
+		HostShell.Execute("tap editProfilePicture");
+		string photo = Path.Combine(Host.DataDirectory, "photo.png");
+		File.WriteAllBytes(photo, Photo);
+		HostShell.Execute("pick " + photo);
+		HostShell.Execute("menu menu_actions_save");
+		AppDriver.WaitFor<MainScreenActivity>();
+
+		var server = ServiceHandler.Instance.GetUser(GlobalBundle.session.SessionId);
+		Assert.Equal(name, server.ProfileName);
+		Assert.Equal("Salem", server.City);
+		Assert.NotEqual(user.UserPic, server.UserPic);
+		Assert.Equal(name, Text(Id.UserFullName));
+		Assert.Contains(server.UserPic, Host.RunOnUi(() => Host.Current.FindViewById<ImageView>(Id.imageViewUserPicture).ImageSource));
+		AppDriver.AssertNoCrashes();
+	}
 }

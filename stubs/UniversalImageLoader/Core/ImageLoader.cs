@@ -49,6 +49,9 @@ namespace Com.Nostra13.Universalimageloader.Core
 
 		public void DisplayImage(string uri, ImageView imageView, DisplayImageOptions options)
 		{
+			// As the library does: no view is a wrong argument, thrown to the caller.
+			if (imageView == null)
+				throw new ArgumentException("ImageView reference must not be null");
 			var config = Configuration;
 			options ??= config.DefaultDisplayImageOptions;
 			var ui = new Handler(Looper.MainLooper);
