@@ -87,4 +87,17 @@ public class ProfileJobTests
 		Assert.Contains(server.UserPic, Host.RunOnUi(() => Host.Current.FindViewById<ImageView>(Id.imageViewUserPicture).ImageSource));
 		AppDriver.AssertNoCrashes();
 	}
+
+	// J25: the drawer's Support item opens the browser at the support address (the Profile tab's privacy link
+	// is in J22).
+	[Fact]
+	public void SupportLinkOpensTheBrowser()
+	{
+		AppDriver.SignInAsNewUser();
+		HostShell.Execute("tap icDrawer");
+		var screen = HostShell.Execute("tap left_drawer[5]");
+		Assert.Contains("browser: " + Global.ObbeTecSupportLink, screen);
+		Assert.Equal(Global.ObbeTecSupportLink, Host.BrowserHistory.Last());
+		AppDriver.AssertNoCrashes();
+	}
 }
