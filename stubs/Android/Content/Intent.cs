@@ -125,7 +125,8 @@ namespace Android.Content
 		public int GetIntExtra (string name, int defaultValue) => Get (name, defaultValue);
 		public long GetLongExtra (string name, long defaultValue) => Get (name, defaultValue);
 		public bool GetBooleanExtra (string name, bool defaultValue) => Get (name, defaultValue);
-		public Java.IO.ISerializable GetSerializableExtra (string name) => Get<Java.IO.ISerializable> (name, null);
+		// A string extra is a java.lang.String, which is serializable.
+		public Java.IO.ISerializable GetSerializableExtra (string name) => Get<string> (name, null) is string s ? new Java.Lang.String (s) : Get<Java.IO.ISerializable> (name, null);
 		internal Intent GetIntentExtra (string name) => Get<Intent> (name, null);
 
 		public override string ToString ()
