@@ -423,6 +423,7 @@ namespace DalveTia
                                     AndHUD.Shared.Dismiss();
                                     Finish();
                                     StartActivity(resetPassActivityIntent);
+                                    return;
                                 }
                             }
                             catch (Exception ex)
