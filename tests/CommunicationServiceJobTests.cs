@@ -12,9 +12,10 @@ using Id = DalveTia.Resource.Id;
 public class CommunicationServiceJobTests
 {
 	// B1: ResetPasswordActivity starts and binds CommunicationService, whose GetMeasurements loads the user's
-	// measurements from the server, older ones too (the dashboard's own sync reaches back two weeks only).
+	// measurements from the server, older ones too (the dashboard's own sync reaches back two weeks only);
+	// after a restart the launcher's login goes through the service's Login, which stores the server's user.
 	[Fact]
-	public void ServiceLoadsTheMeasurementsAfterAReset()
+	public void ServiceLoadsTheMeasurementsAndTheUser()
 	{
 		AppDriver.FreshDevice();
 		var user = AppDriver.RegisterUser();
@@ -36,6 +37,15 @@ public class CommunicationServiceJobTests
 		Host.PressDialogButton("OK");
 		AppDriver.WaitFor<MainScreenActivity>();
 		Assert.True(Host.WaitFor(() => DatabaseHelper.GetMeasurementsFromStartDate(day.AddDays(-1)).Any(m => m.MeasurementTypeId == 2 && m.Value == 500), AppDriver.Timeout));
+
+		var changed = ServiceHandler.Instance.GetUser(GlobalBundle.session.SessionId);
+		changed.FirstName = "Berta";
+		ServiceHandler.Instance.UpdateProfile(GlobalBundle.session.SessionId, changed);
+		Host.Reset();
+		GlobalBundle.session = null;
+		Host.StartMain();
+		AppDriver.WaitFor<MainScreenActivity>();
+		Assert.True(Host.WaitFor(() => DatabaseHelper.GetCurrentUser().FirstName == "Berta", AppDriver.Timeout));
 		AppDriver.AssertNoCrashes();
 	}
 }
