@@ -1,6 +1,6 @@
-// Stand-in for Java.Lang.Runtime and Java.Lang.Process (Xamarin.Android): Exec runs a program of the host.
-using System.Diagnostics;
-
+// Stand-in for Java.Lang.Runtime and Java.Lang.Process (Xamarin.Android): Exec runs a program of the device's
+// shell. The one program the app runs is ping, which here answers from the device's simulated network
+// (Android.Net.ConnectivityManager.NetworkAvailable) and sends nothing.
 namespace Java.Lang
 {
 	public partial class Runtime : Object
@@ -13,40 +13,26 @@ namespace Java.Lang
 
 		public static Runtime GetRuntime() => current;
 
-		/// <summary>Runs the command (split at white space, as Java does); IOException when it can't start.</summary>
+		/// <summary>Runs the command (split at white space, as Java does); IOException when there is no such program.</summary>
 		public Process Exec(string command)
 		{
 			string[] words = command.Split(new[] { ' ', '\t', '\n', '\r', '\f' }, System.StringSplitOptions.RemoveEmptyEntries);
-			var info = new ProcessStartInfo(words[0]) { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
-			for (int i = 1; i < words.Length; i++)
-				info.ArgumentList.Add(words[i]);
-			try {
-				var process = System.Diagnostics.Process.Start(info);
-				process.OutputDataReceived += delegate { };
-				process.ErrorDataReceived += delegate { };
-				process.BeginOutputReadLine();
-				process.BeginErrorReadLine();
-				return new Process(process);
-			} catch (System.ComponentModel.Win32Exception e) {
-				throw new Java.IO.IOException("Cannot run program \"" + words[0] + "\": " + e.Message);
-			}
+			if (words.Length == 0 || words[0] != "ping")
+				throw new Java.IO.IOException("Cannot run program \"" + (words.Length > 0 ? words[0] : "") + "\": error=2, No such file or directory");
+			return new Process(Android.Net.ConnectivityManager.NetworkAvailable ? 0 : 2);
 		}
 	}
 
 	public partial class Process : Object
 	{
-		readonly System.Diagnostics.Process process;
+		readonly int exitCode;
 
-		internal Process(System.Diagnostics.Process process)
+		internal Process(int exitCode)
 		{
-			this.process = process;
+			this.exitCode = exitCode;
 		}
 
 		/// <summary>Waits for the program to end; its exit code.</summary>
-		public int WaitFor()
-		{
-			process.WaitForExit();
-			return process.ExitCode;
-		}
+		public int WaitFor() => exitCode;
 	}
 }
