@@ -102,6 +102,7 @@ public class AccountJobTests
 		AppDriver.Tap(Id.profileButton);
 		AppDriver.Tap(Id.settingsButton);
 		AppDriver.WaitFor<SettingsActivity>();
+		AppDriver.Settle();
 		AppDriver.Tap(Id.deleteAccountButton);
 		Assert.Equal("Are you sure you want to delete your Revive account?", AppDriver.WaitForDialog());
 		Host.PressDialogButton("OK");
