@@ -30,7 +30,8 @@ public class HelpOverlayJobTests
 		Assert.Contains("screen: OverlayNutritionActivity", Run("tap progressBarHydration", "tap imgHelp"));
 		Assert.Contains("screen: NutritionActivity", Run("tap btnDone"));
 
-		var last = Run("back", "tap progressBarWeight", "tap weightOverlayHelpButton", "tap btnNext", "tap btnNext", "tap btnNext");
+		// The first weight chart of a user with no scale offers one; the user cancels it.
+		var last = Run("back", "tap progressBarWeight", "tap cancelTextview", "tap weightOverlayHelpButton", "tap btnNext", "tap btnNext", "tap btnNext");
 		Assert.Contains("page=3/4", last);
 		Assert.DoesNotContain("#btnNext", last);
 		Assert.Contains("screen: ChartActivity", Run("tap btnClose"));

@@ -35,6 +35,14 @@ public class ProfileJobTests
 
 	// J22: the Profile tab shows the user's name, town, about text, photo and the version; its links open
 	// Goals, Edit profile, Settings and the privacy page.
+	/// <summary>The profile's picture view shows the bitmap the image loader fetched from the picture's address.</summary>
+	static void AssertShowsPicture(string picture)
+	{
+		var cache = UniversalImageLoader.Core.ImageLoader.Instance.MemoryCache;
+		string address = Assert.Single(cache.Keys(), key => key.Contains(picture));
+		Assert.Same(cache.Get(address), Host.RunOnUi(() => ((Android.Graphics.Drawables.BitmapDrawable)Host.Current.FindViewById<ImageView>(Id.imageViewUserPicture).Drawable).Bitmap));
+	}
+
 	[Fact]
 	public void ProfileTabShowsTheUserAndOpensItsLinks()
 	{
@@ -44,7 +52,7 @@ public class ProfileJobTests
 		Assert.Equal("Salem, Oregon", Text(Id.UserLocation));
 		Assert.Equal("Runs every morning", Text(Id.UserAbout));
 		Assert.Equal(UserDefaultsHelper.GetVersionNumber(), Text(Id.versionNumberInProfile));
-		Assert.Contains(user.UserPic, Host.RunOnUi(() => Host.Current.FindViewById<ImageView>(Id.imageViewUserPicture).ImageSource));
+		AssertShowsPicture(user.UserPic);
 
 		HostShell.Execute("tap goalSettingsBtn");
 		AppDriver.WaitFor<GoalSettingsActivity>();
@@ -84,7 +92,7 @@ public class ProfileJobTests
 		Assert.Equal("Salem", server.City);
 		Assert.NotEqual(user.UserPic, server.UserPic);
 		Assert.Equal(name, Text(Id.UserFullName));
-		Assert.Contains(server.UserPic, Host.RunOnUi(() => Host.Current.FindViewById<ImageView>(Id.imageViewUserPicture).ImageSource));
+		AssertShowsPicture(server.UserPic);
 		AppDriver.AssertNoCrashes();
 	}
 
