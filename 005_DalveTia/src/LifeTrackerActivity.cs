@@ -1299,6 +1299,9 @@ namespace DalveTia {
                     progressDialog.Dismiss();
             } else {
                 Toast.MakeText(this, "Can not get the alarm settings information from server!", ToastLength.Long).Show();
+                UpdateLayoutOnCurrentData(DatabaseHelper.GetCurrentLifeTracker(), DatabaseHelper.GetCurrentLifeTrackerSettings());
+                if (progressDialog != null)
+                    progressDialog.Dismiss();
             }
         }
 

@@ -32,7 +32,7 @@ namespace DalveTia
 			this.dyOfWeek = day;
 			this.progress = prog;
 
-			if (this.fragment != null) {
+			if (this.fragment != null && this.fragment.View != null) {
 				this.fragment.UpdateSmallStepsChartFragment(dyOfWeek);
 			}
 

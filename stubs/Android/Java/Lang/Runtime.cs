@@ -1,4 +1,5 @@
-// Stand-in for Java.Lang.Runtime and Java.Lang.Process (Xamarin.Android): Exec runs a program of the host.
+// Stand-in for Java.Lang.Runtime and Java.Lang.Process (Xamarin.Android): Exec runs a program of the host; ping
+// answers from the phone's simulated network (ConnectivityManager.NetworkAvailable), as nothing leaves the host.
 using System.Diagnostics;
 
 namespace Java.Lang
@@ -20,6 +21,8 @@ namespace Java.Lang
 			var info = new ProcessStartInfo(words[0]) { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
 			for (int i = 1; i < words.Length; i++)
 				info.ArgumentList.Add(words[i]);
+			if (words[0] == "ping")
+				return new Process(Android.Net.ConnectivityManager.NetworkAvailable ? 0 : 2);
 			try {
 				var process = System.Diagnostics.Process.Start(info);
 				process.OutputDataReceived += delegate { };
@@ -36,15 +39,23 @@ namespace Java.Lang
 	public partial class Process : Object
 	{
 		readonly System.Diagnostics.Process process;
+		readonly int exitCode;
 
 		internal Process(System.Diagnostics.Process process)
 		{
 			this.process = process;
 		}
 
+		internal Process(int exitCode)
+		{
+			this.exitCode = exitCode;
+		}
+
 		/// <summary>Waits for the program to end; its exit code.</summary>
 		public int WaitFor()
 		{
+			if (process == null)
+				return exitCode;
 			process.WaitForExit();
 			return process.ExitCode;
 		}
