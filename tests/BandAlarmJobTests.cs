@@ -11,20 +11,6 @@ using Id = DalveTia.Resource.Id;
 [Collection("Android host")]
 public class BandAlarmJobTests
 {
-	/// <summary>A registered user whose band is registered on the server, signed in through LoginActivity.</summary>
-	static (string Email, string Password, int UserId) SignInWithBand(SimulatedBand band)
-	{
-		AppDriver.FreshDevice();
-		BluetoothAdapter.DefaultAdapter.SetDevicesInRange(band);
-		var user = AppDriver.RegisterUser();
-		var session = ServiceHandler.Instance.Login(new Login(user.Email, user.Password, "1", 2)).Session.SessionId;
-		ServiceHandler.Instance.RegisterDevice(session, new Device { DeviceId = 0, DeviceTypeId = 1,
-			DeviceCode = Pivotal.Core.BluetoothHelper.ByteArrayToStringAndroid(band.SystemId) });
-		AppDriver.LogIn(user.Email, user.Password);
-		AppDriver.WaitFor<MainScreenActivity>();
-		return user;
-	}
-
 	// J12: the LifeTracker card opens the alarm screen; wake-up at 6:30 on Monday and Friday with a 30-minute
 	// intelligent wake-up, activity reminder every day 9-17 each 40 minutes; Sync writes them to the band,
 	// then to the server and the local rows.
@@ -32,7 +18,7 @@ public class BandAlarmJobTests
 	public void BandAlarmsAreWrittenToTheBandTheServerAndTheDatabase()
 	{
 		var band = new SimulatedBand();
-		var user = SignInWithBand(band);
+		var user = DeviceJobTests.SignInWithDevices(band);
 		Assert.True(Host.WaitFor(() => Host.Current.Window.DecorView.FindViewById(Id.textViewLifeTrackerListLabel) != null, AppDriver.Timeout));
 		HostShell.Execute("tap textViewLifeTrackerListLabel");
 		AppDriver.WaitFor<LifeTrackerActivity>();
@@ -40,9 +26,9 @@ public class BandAlarmJobTests
 		foreach (var line in new[] { "check swWakeUpAlarm on", "check swEveryDayWakeUpAlarm off", "check swMondayWakeUpAlarm on", "check swFridayWakeUpAlarm on",
 			"seek tpWakeUpAlarm 06:30", "check swEnableIntelligentWakeUp on", "seek npIntelligentWakeUpAlarm 2",
 			"check swActivityReminder on", "check swEveryDayActivityReminder on", "seek npActivityInterval 1",
-			"tap rlFrom", "seek npFrom 9", "tap rlTo", "seek npTo 17", "menu MenuItemSync" })
+			"tap rlFrom", "seek npFrom 9", "tap rlTo", "seek npTo 17" })
 			HostShell.Execute(line);
-		Assert.True(Host.WaitFor(() => Toast.TakeShown().Contains("Settings successfully saved"), AppDriver.Timeout), Host.Describe());
+		SettingsJobTests.ExecuteUntilToast("menu MenuItemSync", "Settings successfully saved");
 
 		var session = ServiceHandler.Instance.Login(new Login(user.Email, user.Password, "1", 2));
 		var saved = ServiceHandler.Instance.GetAlarmSetting(session.Session.SessionId, session.User.Devices.Single().DeviceId.ToString());

@@ -11,7 +11,24 @@ using Id = DalveTia.Resource.Id;
 [Collection("Android host")]
 public class DeviceJobTests
 {
-	static LoginReturn ServerUser((string Email, string Password, int UserId) user)
+	/// <summary>A registered user whose devices are registered on the server (a band by its system id, a scale by
+	/// its address, as the device manager does) and in range, signed in through LoginActivity.</summary>
+	internal static (string Email, string Password, int UserId) SignInWithDevices(params SimulatedDevice[] devices)
+	{
+		AppDriver.FreshDevice();
+		BluetoothAdapter.DefaultAdapter.SetDevicesInRange(devices);
+		var user = AppDriver.RegisterUser();
+		var session = ServerUser(user).Session.SessionId;
+		foreach (var device in devices)
+			ServiceHandler.Instance.RegisterDevice(session, device is SimulatedBand band
+				? new Device { DeviceId = 0, DeviceTypeId = 1, DeviceCode = Pivotal.Core.BluetoothHelper.ByteArrayToStringAndroid(band.SystemId) }
+				: new Device { DeviceId = 0, DeviceTypeId = 2, DeviceCode = device.Address.ToUpper() });
+		AppDriver.LogIn(user.Email, user.Password);
+		AppDriver.WaitFor<MainScreenActivity>();
+		return user;
+	}
+
+	internal static LoginReturn ServerUser((string Email, string Password, int UserId) user)
 		=> ServiceHandler.Instance.Login(new Login(user.Email, user.Password, "1", 2));
 
 	static bool Visible(int id) => Host.RunOnUi(() => Host.Current.FindViewById(id).Visibility == Android.Views.ViewStates.Visible);
