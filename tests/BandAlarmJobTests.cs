@@ -17,7 +17,7 @@ public class BandAlarmJobTests
 	[Fact]
 	public void BandAlarmsAreWrittenToTheBandTheServerAndTheDatabase()
 	{
-		var band = new SimulatedBand();
+		var band = DeviceJobTests.Band(12);
 		var user = DeviceJobTests.SignInWithDevices(band);
 		Assert.True(Host.WaitFor(() => Host.Current.Window.DecorView.FindViewById(Id.textViewLifeTrackerListLabel) != null, AppDriver.Timeout));
 		HostShell.Execute("tap textViewLifeTrackerListLabel");

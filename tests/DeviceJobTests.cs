@@ -12,10 +12,12 @@ using Id = DalveTia.Resource.Id;
 public class DeviceJobTests
 {
 	/// <summary>A registered user whose devices are registered on the server (a band by its system id, a scale by
-	/// its address, as the device manager does) and in range, signed in through LoginActivity.</summary>
+	/// its address, as the device manager does) and alone in range, signed in through LoginActivity.</summary>
 	internal static (string Email, string Password, int UserId) SignInWithDevices(params SimulatedDevice[] devices)
 	{
 		AppDriver.FreshDevice();
+		DalveTia.BluetoothHelper.ReleaseBluetoothManager();
+		BluetoothAdapter.DefaultAdapter.SetDevicesInRange(); // drops the links to the last test's devices
 		BluetoothAdapter.DefaultAdapter.SetDevicesInRange(devices);
 		var user = AppDriver.RegisterUser();
 		var session = ServerUser(user).Session.SessionId;
@@ -28,6 +30,9 @@ public class DeviceJobTests
 		return user;
 	}
 
+	/// <summary>A band of its own: the server keeps a device with the user who registered it first.</summary>
+	internal static SimulatedBand Band(byte n) => new SimulatedBand(address: "C4:BE:84:20:14:" + n, systemId: new byte[] { n, 0x14, 0x20, 0x00, 0x00, 0x84, 0xBE, 0xC4 });
+
 	internal static LoginReturn ServerUser((string Email, string Password, int UserId) user)
 		=> ServiceHandler.Instance.Login(new Login(user.Email, user.Password, "1", 2));
 
@@ -38,9 +43,9 @@ public class DeviceJobTests
 	[Fact]
 	public void DeviceManagerAddsBandAndScaleAndRemovesBand()
 	{
-		var user = AppDriver.SignInAsNewUser();
-		var band = new SimulatedBand();
-		var scale = new SimulatedScale();
+		var user = SignInWithDevices();
+		var band = Band(18);
+		var scale = new SimulatedScale(address: "D0:39:72:B7:5A:18");
 		BluetoothAdapter.DefaultAdapter.SetDevicesInRange(band, scale);
 		HostShell.Execute("tap left_drawer[3]");
 		AppDriver.WaitFor<DeviceManagerActivity>();

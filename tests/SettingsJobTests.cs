@@ -32,7 +32,7 @@ public class SettingsJobTests
 	[Fact]
 	public void ReminderAndUnitSettingsAreSavedAndApplied()
 	{
-		var scale = new SimulatedScale();
+		var scale = new SimulatedScale(address: "D0:39:72:B7:5A:19");
 		var user = DeviceJobTests.SignInWithDevices(scale);
 		OpenSettings();
 		foreach (var line in new[] { "check dailyNotificationSwitch on", "check dailyWeightNotificationSwitch on", "check coachingNotificationSwitch on", "tap imperialRadioButton" })
@@ -61,13 +61,10 @@ public class SettingsJobTests
 	[Fact]
 	public void ResetBandClockAndScale()
 	{
-		var band = new SimulatedBand();
-		var scale = new SimulatedScale();
+		var band = DeviceJobTests.Band(20);
+		var scale = new SimulatedScale(address: "D0:39:72:B7:5A:20");
 		DeviceJobTests.SignInWithDevices(band, scale);
 		OpenSettings();
-		Save();
-		Assert.True(Host.WaitFor(() => scale.Profile != null, AppDriver.Timeout));
-
 		var before = band.Settings;
 		HostShell.Execute("tap resetTimeButton");
 		Assert.Equal("Are you sure you want to reset time on band?", AppDriver.WaitForDialog());
@@ -75,11 +72,13 @@ public class SettingsJobTests
 		Assert.True(Host.WaitFor(() => band.Settings != before, AppDriver.Timeout));
 		Assert.NotNull(band.UnitSettings);
 
+		Save();
+		Assert.True(Host.WaitFor(() => scale.Profile != null, AppDriver.Timeout));
 		HostShell.Execute("tap replaceBandButton");
 		Assert.Equal("Are you sure you want to reset your scale?", AppDriver.WaitForDialog());
 		HostShell.Execute("dialog OK");
 		Assert.True(Host.WaitFor(() => Host.RunOnUi(() => Host.Dialogs.OfType<AlertDialog>().Any(d => d.Message == "Reset scale was successful!")), AppDriver.Timeout), Host.Describe());
-		Assert.Null(scale.Profile);
+		Assert.True(Host.WaitFor(() => scale.Profile == null, AppDriver.Timeout));
 		AppDriver.AssertNoCrashes();
 	}
 }
