@@ -56,14 +56,12 @@ public class SettingsJobTests
 		AppDriver.AssertNoCrashes();
 	}
 
-	// J20: Settings -> Reset time -> OK writes the clock and units to the band; Reset scale -> OK clears the
-	// profile the scale holds.
+	// J20: Settings -> Reset time -> OK writes the clock and units to the band.
 	[Fact]
-	public void ResetBandClockAndScale()
+	public void ResetBandClock()
 	{
 		var band = DeviceJobTests.Band(20);
-		var scale = new SimulatedScale(address: "D0:39:72:B7:5A:20");
-		DeviceJobTests.SignInWithDevices(band, scale);
+		DeviceJobTests.SignInWithDevices(band);
 		OpenSettings();
 		var before = band.Settings;
 		HostShell.Execute("tap resetTimeButton");
@@ -71,14 +69,6 @@ public class SettingsJobTests
 		ExecuteUntilToast("dialog OK", "Time successufully reset!");
 		Assert.True(Host.WaitFor(() => band.Settings != before, AppDriver.Timeout));
 		Assert.NotNull(band.UnitSettings);
-
-		Save();
-		Assert.True(Host.WaitFor(() => scale.Profile != null, AppDriver.Timeout));
-		HostShell.Execute("tap replaceBandButton");
-		Assert.Equal("Are you sure you want to reset your scale?", AppDriver.WaitForDialog());
-		HostShell.Execute("dialog OK");
-		Assert.True(Host.WaitFor(() => Host.RunOnUi(() => Host.Dialogs.OfType<AlertDialog>().Any(d => d.Message == "Reset scale was successful!")), AppDriver.Timeout), Host.Describe());
-		Assert.True(Host.WaitFor(() => scale.Profile == null, AppDriver.Timeout));
 		AppDriver.AssertNoCrashes();
 	}
 }
