@@ -224,6 +224,19 @@ namespace DalveTia
             vegetableGoal.Click += OnNutritionGoalClick;
             proteinGoal.Click += OnNutritionGoalClick;
 
+            // The switches show the stored goals. They are set once the handlers are wired, so the
+            // panels follow them, and the per-day switches first, so the goal switches read them.
+            sleepDailySwitch.Checked = goalSettings.IsSleepDaySpecific;
+            hydrationDailySwitch.Checked = goalSettings.IsHydrationDaySpecific;
+            activityDailySwitch.Checked = goalSettings.IsActivityDaySpecific;
+            stepsDailySwitch.Checked = goalSettings.IsStepsDaySpecific;
+            caloriesDailySwitch.Checked = goalSettings.IsCaloriesDaySpecific;
+            sleepSwitch.Checked = goalSettings.IsSleepGoalOn;
+            hydrationSwitch.Checked = goalSettings.IsHydrationGoalOn;
+            activitySwitch.Checked = goalSettings.IsActivityGoalOn;
+            stepsSwitch.Checked = goalSettings.IsStepsGoalOn;
+            caloriesSwitch.Checked = goalSettings.IsCaloriesGoalOn;
+            nutritionSwitch.Checked = GlobalBundle.IsNutritionGoalsSet;
         }
 
         /// <summary>
