@@ -9,8 +9,9 @@ using Xunit;
 [Collection("Android host")]
 public class GoalJobTests
 {
-	// J17: Goals -> steps on at 12000 every day, hydration on with per-day values, weight on (lose 5 through the
-	// picker) -> Save: the goals are stored locally and on the server, and the dashboard shows the steps goal.
+	// J17: Goals -> steps on at 12000 every day, hydration on with per-day values, weight on (lose 5 lbs through the
+	// picker) -> Save: stored locally and registered on the server. Again: steps 10000, hydration off, lose 10 lbs ->
+	// updated and deleted on the server, and the goals the dashboard reads follow.
 	[Fact]
 	public void GoalsAreSavedLocallyAndOnTheServer()
 	{
