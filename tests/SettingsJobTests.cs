@@ -56,13 +56,25 @@ public class SettingsJobTests
 		AppDriver.AssertNoCrashes();
 	}
 
-	// J20: Settings -> Reset time -> OK writes the clock and units to the band.
+	// J20: Settings -> Reset scale -> OK clears the profile the scale holds (written by a save, whose link the app
+	// closes 1.5 s after the write); Reset time -> OK writes the clock and units to the band.
 	[Fact]
-	public void ResetBandClock()
+	public void ResetScaleAndBandClock()
 	{
 		var band = DeviceJobTests.Band(20);
-		DeviceJobTests.SignInWithDevices(band);
+		var scale = new SimulatedScale(address: "D0:39:72:B7:5A:20");
+		DeviceJobTests.SignInWithDevices(band, scale);
 		OpenSettings();
+		Save();
+		Assert.True(Host.WaitFor(() => scale.Profile != null, AppDriver.Timeout));
+		HostShell.Execute("wait 2000");
+		HostShell.Execute("tap replaceBandButton");
+		Assert.Equal("Are you sure you want to reset your scale?", AppDriver.WaitForDialog());
+		HostShell.Execute("dialog OK");
+		Assert.True(Host.WaitFor(() => Host.RunOnUi(() => Host.Dialogs.OfType<AlertDialog>().Any(d => d.Message == "Reset scale was successful!")), AppDriver.Timeout), Host.Describe());
+		Assert.Null(scale.Profile);
+		HostShell.Execute("dialog OK");
+
 		var before = band.Settings;
 		HostShell.Execute("tap resetTimeButton");
 		Assert.Equal("Are you sure you want to reset time on band?", AppDriver.WaitForDialog());
