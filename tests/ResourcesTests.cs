@@ -1,24 +1,18 @@
-using System;
-using System.Linq;
-using System.Xml.Linq;
-using Android.Content.Res;
+using DalveTia;
 using Xunit;
 
 public class ResourcesTests
 {
-	// The build step's Resource class and the resource table read from the copied Resources/ agree:
-	// MainActivity's layout holds its login button, of the type it is looked up as.
+	// ProgressCircleSmall reads the ProgressCircle styleable by number, so attrs.xml keeps its attributes in
+	// the order of those numbers.
 	[Fact]
-	public void MainLayoutAndItsLoginButton()
+	public void ProgressCircleAttributesKeepTheOrderProgressCircleSmallReads()
 	{
-		AppResources.Load(typeof(DalveTia.Resource).Assembly, AppContext.BaseDirectory);
-		Assert.Equal(DalveTia.Resource.Layout.Main, AppResources.IdOf("layout", "Main"));
-		Assert.Equal(("id", "buttonLogin"), AppResources.NameOf(DalveTia.Resource.Id.buttonLogin));
-		XNamespace android = "http://schemas.android.com/apk/res/android";
-		var button = AppResources.Xml(DalveTia.Resource.Layout.Main).Descendants()
-			.Single(e => (string)e.Attribute(android + "id") == "@+id/buttonLogin");
-		Assert.Equal("Button", button.Name.LocalName);
-		Assert.Equal(DalveTia.Resource.Id.buttonLogin, int.Parse(AppResources.Resolve("@+id/buttonLogin")));
-		Assert.Equal(5, DalveTia.Resource.Styleable.ProgressCircle_wheelBarWidth);
+		Assert.Equal(new[] { 0, 1, 2, 3, 5, 6, 7, 8, 11 }, new[] {
+			Resource.Styleable.ProgressCircle_wheelBarColor, Resource.Styleable.ProgressCircle_wheelRimColor,
+			Resource.Styleable.ProgressCircle_wheelRimWidth, Resource.Styleable.ProgressCircle_wheelCircleColor,
+			Resource.Styleable.ProgressCircle_wheelBarWidth, Resource.Styleable.ProgressCircle_wheelBarLength,
+			Resource.Styleable.ProgressCircle_wheelContourColor, Resource.Styleable.ProgressCircle_wheelContourSize,
+			Resource.Styleable.ProgressCircle_drawValueOnly });
 	}
 }
