@@ -23,10 +23,6 @@ namespace BarChart
 		{
 		}
 
-		protected BarChartView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
-		{
-		}
-
 		public float BarWidth { get; set; }
 		public float BarOffset { get; set; }
 		public Color LegendColor { get; set; }

@@ -27,14 +27,6 @@ namespace FortySevenDeg.SwipeListView
 		{
 		}
 
-		public SwipeListView(Context context, IAttributeSet attrs, int defStyle) : base(context, attrs, defStyle)
-		{
-		}
-
-		protected SwipeListView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
-		{
-		}
-
 		public event EventHandler<SwipeListViewOpenedEventArgs> ItemOpened;
 		public event EventHandler<SwipeListViewOpenStartedEventArgs> ItemOpenStarted;
 		public event EventHandler<SwipeListViewCloseStartedEventArgs> ItemCloseStarted;

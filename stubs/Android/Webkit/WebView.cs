@@ -19,10 +19,6 @@ namespace Android.Webkit
 		{
 		}
 
-		protected WebView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
-		{
-		}
-
 		public string Url { get; private set; }
 		public void LoadUrl(string url) => Url = url;
 	}

@@ -32,10 +32,6 @@ namespace Android.Widget
 		{
 		}
 
-		protected BaseAdapter(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
-		{
-		}
-
 		/// <summary>The adapter views showing this adapter refresh on NotifyDataSetChanged.</summary>
 		internal event Action DataSetChanged;
 
@@ -52,10 +48,6 @@ namespace Android.Widget
 	public abstract partial class BaseAdapter<T> : BaseAdapter
 	{
 		protected BaseAdapter()
-		{
-		}
-
-		protected BaseAdapter(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
 		{
 		}
 

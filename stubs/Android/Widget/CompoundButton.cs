@@ -22,18 +22,6 @@ namespace Android.Widget
 		{
 		}
 
-		protected CompoundButton(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr)
-		{
-		}
-
-		protected CompoundButton(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : base(context, attrs, defStyleAttr, defStyleRes)
-		{
-		}
-
-		protected CompoundButton(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
-		{
-		}
-
 		public event EventHandler<CheckedChangeEventArgs> CheckedChange;
 
 		public bool Checked
@@ -87,18 +75,6 @@ namespace Android.Widget
 		public CheckBox(Context context, IAttributeSet attrs) : base(context, attrs)
 		{
 		}
-
-		public CheckBox(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr)
-		{
-		}
-
-		public CheckBox(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : base(context, attrs, defStyleAttr, defStyleRes)
-		{
-		}
-
-		protected CheckBox(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
-		{
-		}
 	}
 
 	public partial class Switch : CompoundButton
@@ -110,18 +86,6 @@ namespace Android.Widget
 		public Switch(Context context, IAttributeSet attrs) : base(context, attrs)
 		{
 		}
-
-		public Switch(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr)
-		{
-		}
-
-		public Switch(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : base(context, attrs, defStyleAttr, defStyleRes)
-		{
-		}
-
-		protected Switch(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
-		{
-		}
 	}
 
 	public partial class RadioButton : CompoundButton
@@ -131,18 +95,6 @@ namespace Android.Widget
 		}
 
 		public RadioButton(Context context, IAttributeSet attrs) : base(context, attrs)
-		{
-		}
-
-		public RadioButton(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr)
-		{
-		}
-
-		public RadioButton(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : base(context, attrs, defStyleAttr, defStyleRes)
-		{
-		}
-
-		protected RadioButton(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
 		{
 		}
 
@@ -161,10 +113,6 @@ namespace Android.Widget
 		}
 
 		public RadioGroup(Context context, IAttributeSet attrs) : base(context, attrs)
-		{
-		}
-
-		protected RadioGroup(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
 		{
 		}
 

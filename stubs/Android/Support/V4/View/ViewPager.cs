@@ -28,10 +28,6 @@ namespace Android.Support.V4.View
 		{
 		}
 
-		protected ViewPager(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
-		{
-		}
-
 		const int OffscreenPageLimit = 1;
 
 		public PagerAdapter Adapter
