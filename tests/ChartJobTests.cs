@@ -41,8 +41,9 @@ public class ChartJobTests
 		AppDriver.AssertNoCrashes();
 	}
 
-	// J14: a user whose water entries are on the service logs in (the entries come down), opens today's
-	// hydration chart, edits it and removes the first entry: the service drops it, then the local row.
+	// J14: a user whose water entries are on the service logs in (the entries come down) and logs water that
+	// is not uploaded yet, opens today's hydration chart, edits it and removes that entry and the first one:
+	// the service drops what it holds, then the local rows go.
 	[Fact]
 	public void EditHydrationRemovesTheEntryOnTheServiceAndLocally()
 	{
@@ -55,12 +56,15 @@ public class ChartJobTests
 		AppDriver.LogIn(user.Email, user.Password);
 		AppDriver.WaitFor<MainScreenActivity>();
 		HostShell.Settle();
+		HostShell.Execute("seek HydrationHorizontalScrollView 380");
 
 		HostShell.Execute("tap progressBarNutrition");
 		AppDriver.WaitFor<ChartActivity>();
 		HostShell.Execute("tap editOnChart");
 		AppDriver.WaitFor<EditMeasurementsActivity>();
-		Assert.Contains("items=2", HostShell.Screen());
+		Assert.True(Host.WaitFor(() => HostShell.Screen().Contains("items=3"), AppDriver.Timeout), HostShell.Screen());
+		HostShell.Execute("tap imageViewRemoveMeasurement@2");
+		Assert.True(Host.WaitFor(() => HostShell.Screen().Contains("items=2"), AppDriver.Timeout), HostShell.Screen());
 		HostShell.Execute("tap imageViewRemoveMeasurement@0");
 		Assert.True(Host.WaitFor(() => HostShell.Screen().Contains("items=1"), AppDriver.Timeout), HostShell.Screen());
 

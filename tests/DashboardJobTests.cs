@@ -19,7 +19,7 @@ public class DashboardJobTests
 
 	// J7 + B5: a user registered in the previous week: the strip pages back to the registration day and no
 	// further; a tap on an empty day downloads its measurements and redraws the cards; the drawer shows the
-	// last sync and the version.
+	// last sync, the membership (unpaid: none) and the version.
 	[Fact]
 	public void DashboardShowsTheDaysSinceRegistrationAndDownloadsAnEmptyDay()
 	{
@@ -33,16 +33,21 @@ public class DashboardJobTests
 		Host.StartMain();
 		AppDriver.WaitFor<MainScreenActivity>();
 
-		var screen = Screen("swipe pager right");
+		// Today's week holds the flower and the cards.
+		var screen = Screen("screen");
+		Assert.Contains("#imageButtonSyndBand", screen);
+		Assert.Contains("#caloriesListNumber \"0 Cal\"", screen);
+		screen = Screen("swipe pager right");
 		Assert.Contains($"#dayWeek2 \"{weekStart.AddDays(-6).Day}\" disabled", screen);
 		Assert.Contains($"#dayWeek3 \"{weekStart.AddDays(-5).Day}\"\n", screen);
-		Assert.Contains("#caloriesListNumber \"0 Cal\"", screen);
-		screen = Screen("tap dayWeek6");
-		Assert.Contains("#caloriesListNumber \"700 Cal\"", Screen("screen"));
-		Assert.Contains("#caloriesNumber \"700\"", Screen("screen"));
+		Screen("tap dayWeek6");
+		screen = Screen("swipe pager left");
+		Assert.Contains("#caloriesListNumber \"700 Cal\"", screen);
+		Assert.Contains("#caloriesNumber \"700\"", screen);
 
 		screen = Screen("tap icDrawer");
 		Assert.Contains("#time \"Last synced: N/A\"", screen);
+		Assert.Contains("#membership_field \"Membership: 0 days\"", screen);
 		Assert.Contains("#versionnumber_profilelabel \"" + UserDefaultsHelper.GetVersionNumber() + "\"", screen);
 		AppDriver.AssertNoCrashes();
 	}

@@ -59,6 +59,8 @@ public class PasswordTests
 		Assert.Equal("Reset password successful!", AppDriver.WaitForDialog());
 		Host.PressDialogButton("OK");
 		AppDriver.WaitFor<MainScreenActivity>();
+		AppDriver.Settle();
+		Assert.Single(Host.Activities.OfType<MainScreenActivity>());
 
 		Assert.Equal(user.Email, DatabaseHelper.GetCurrentUser().Email);
 		Assert.Equal(user.UserId, ServiceHandler.Instance.Login(new Login(user.Email, "newsecret", "1", 2)).User.UserId);

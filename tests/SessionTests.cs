@@ -31,7 +31,8 @@ public class SessionTests
 		AppDriver.AssertNoCrashes();
 	}
 
-	// B9: a locale change broadcast finishes the screen (a BaseActivity); the launcher below stays.
+	// B9: a locale change broadcast finishes the screen (a BaseActivity); the launcher below stays. On the
+	// dashboard it is a configuration change first, which logs the user out.
 	[Fact]
 	public void LocaleChangeFinishesTheScreen()
 	{
@@ -42,6 +43,13 @@ public class SessionTests
 		AppDriver.WaitFor<LoginActivity>();
 		Host.Broadcast(new Intent(Intent.ActionLocaleChanged));
 		AppDriver.WaitFor<MainActivity>();
+
+		AppDriver.SignInAsNewUser();
+		Host.Broadcast(new Intent(Intent.ActionLocaleChanged));
+		AppDriver.WaitFor<MainActivity>();
+		Assert.Equal(string.Empty, UserDefaultsHelper.GetUserEmail());
+		Host.StartMain();
+		Assert.Contains("#buttonNewAccount", HostShell.Execute("wait 300"));
 		AppDriver.AssertNoCrashes();
 	}
 }

@@ -22,8 +22,9 @@ public class SignUpTests
 	public void SignUpWithTheScaleRegistersTheUser()
 	{
 		AppDriver.FreshDevice();
-		var scale = new SimulatedScale { StandingWeight = 72.5f };
+		var scale = new SimulatedScale();
 		BluetoothAdapter.DefaultAdapter.SetDevicesInRange(scale);
+		HostShell.Execute("stand 72.5");
 		var taken = AppDriver.RegisterUser();
 
 		Host.StartMain();

@@ -35,8 +35,8 @@ public class SocialJobTests
 		return screen;
 	}
 
-	// U4: AddTeamActivity finds a public team by its name (SearchGroups) and its join button joins it
-	// (JoinGroup); the team is stored and the screen closes.
+	// U4: AddTeamActivity finds a public team by its name (SearchGroups); its row opens the team's details
+	// with a join button, and its join button joins it (JoinGroup); the team is stored and the screen closes.
 	[Fact]
 	public void AddTeamFindsATeamAndJoinsIt()
 	{
@@ -49,6 +49,13 @@ public class SocialJobTests
 		Screen("type editTextSearchTeams " + name);
 		WaitForItems(Id.lstTeamSearch, 1);
 		Assert.Contains(name, HostShell.Screen());
+		Screen("tap lstTeamSearch[0]");
+		AppDriver.WaitFor<TeamDetailsActivity>();
+		Assert.Contains("\"Join team\"", Screen("wait 300"));
+		Screen("back");
+		AppDriver.WaitFor<AddTeamActivity>();
+		Screen("type editTextSearchTeams " + name);
+		WaitForItems(Id.lstTeamSearch, 1);
 		Screen("tap btnAddTeam@0");
 		AppDriver.WaitFor<MainScreenActivity>();
 		Assert.Contains(ServiceHandler.Instance.GetMyGroups(lead.Session), g => g.GroupId == groupId && g.MembersCount == 2);
@@ -146,6 +153,8 @@ public class SocialJobTests
 		TapInRow("imageView_delete_message", "Created Population");
 		var me = GlobalBundle.session;
 		Assert.Contains(ServiceHandler.Instance.GetFriends(me.SessionId), f => f.UserId == other.UserId);
+		// The friend is stored with its user id: a team invitation from the phone reaches them.
+		Assert.Contains(DatabaseHelper.GetFriends(), f => f.UserId == other.UserId);
 		Assert.Equal(2, ServiceHandler.Instance.GetMyGroups(me.SessionId).Count(g => g.UsersStatus == 2 || g.UsersStatus == 6));
 		Assert.Contains(ServiceHandler.Instance.GetMyGroups(other.Session), g => g.UsersStatus == 2);
 		Assert.Empty(ServiceHandler.Instance.GetFilteredNotifications(me.SessionId, new Filters.NotificationsFilter { UserId = me.UserId, CallerApp = 1, NoWindowFilter = true }));

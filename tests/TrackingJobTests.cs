@@ -89,6 +89,7 @@ public class TrackingJobTests
 	public void BandSyncSendsAndShowsTheBandData()
 	{
 		var band = Band();
+		band.Band.WornSince = DateTime.Now.AddHours(-17);
 		BluetoothAdapter.DefaultAdapter.SetDevicesInRange(band.Band);
 		SignInWithDevices((DBEnums.DeviceType.Band, band.Code));
 		Screen("tap imageButtonSyndBand");
@@ -96,7 +97,10 @@ public class TrackingJobTests
 		var screen = Screen("wait 500");
 		var steps = OnServer(DBEnums.MeasurementType.Steps).Sum();
 		Assert.True(steps > 0);
-		Assert.NotEmpty(OnServer(DBEnums.MeasurementType.Sleep));
+		// Worn since before the day began: of the day's epochs, only those of the night (23:00 to 07:00) are sleep.
+		var sleep = OnServer().Where(m => m.MeasurementTypeId == (short)DBEnums.MeasurementType.Sleep).ToList();
+		Assert.NotEmpty(sleep);
+		Assert.All(sleep, m => Assert.True(DateTime.Parse(m.MeasurementStart).Hour is >= 23 or < 7, m.MeasurementStart));
 		Assert.Contains($"#textViewStepsListNumber \"{steps:0}\"", screen);
 		Assert.Contains($"#caloriesListNumber \"{OnServer(DBEnums.MeasurementType.Calories).Sum():0} Cal\"", screen);
 		AppDriver.AssertNoCrashes();
@@ -156,6 +160,15 @@ public class TrackingJobTests
 		AppDriver.WaitFor<MainScreenActivity>();
 		Assert.True(Host.WaitFor(() => UserDefaultsHelper.GetAutoServiceSyncDate() == "", AppDriver.Timeout));
 		Assert.Equal(new[] { 355m }, OnServer(DBEnums.MeasurementType.Hydration));
+
+		// Logged out and in again: the uploaded water comes down as the row the phone has, not a second one.
+		var me = DatabaseHelper.GetCurrentUser();
+		Host.Reset();
+		UserDefaultsHelper.SetUserEmail(string.Empty);
+		AppDriver.LogIn(me.Email, me.Password);
+		AppDriver.WaitFor<MainScreenActivity>();
+		AppDriver.Settle();
+		Assert.Equal(new[] { 355m }, DatabaseHelper.GetDailyHydration(DateTime.Today).Select(m => m.Value));
 		AppDriver.AssertNoCrashes();
 	}
 }

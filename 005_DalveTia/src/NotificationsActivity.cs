@@ -186,6 +186,7 @@ namespace DalveTia
 			int i = 0;
 			foreach (GalriVel.MiniUser u in users) {
 				DbFriend f = new DbFriend () {
+					UserId = u.UserId,
 					ProfileName = u.ProfileName,
 					UserPicThumbnail = u.UserPicThumbnail,
 					About = u.About,

@@ -15,17 +15,18 @@ namespace PivotalService
 {
     public class Store
     {
-        /// <summary>The date format sent and read (DATE_FORMAT_TO_SERVER / DATE_FORMAT_FROM_SERVER): no "T", so the
-        /// client's JObject.Parse leaves it a string.</summary>
+        /// <summary>The date format the service sends (DATE_FORMAT_FROM_SERVER): no "T", so the client's JObject.Parse
+        /// leaves it a string. The app's dates (DATE_FORMAT_TO_SERVER) may carry a fraction of a second, kept as sent.</summary>
         public const string DateFormat = "yyyy-MM-dd HH:mm:ss";
+        const string SentDateFormat = "yyyy-MM-dd HH:mm:ss.FFFFFFF";
         public static readonly TimeSpan SessionLife = TimeSpan.FromHours(24);
 
         class Account { public User User; public string Password, TempPassword; public ContactInfo Contact; }
         class Friendship { public int From, To; public byte Status; }
         class Group { public Population Pop; public Dictionary<int, byte> Members = new Dictionary<int, byte>(); public HashSet<int> Muted = new HashSet<int>(); public List<BoardPost> Board = new List<BoardPost>(); }
 
-        // FriendshipStatus and MembershipStatus as the app numbers them.
-        const byte Requested = 1, Confirmed = 2, Ignored = 3, Admin = 4, Invited = 5, Creator = 6;
+        // FriendshipStatus and MembershipStatus as the app numbers them (Public: a viewer who is not a member).
+        const byte Public = 0, Requested = 1, Confirmed = 2, Ignored = 3, Admin = 4, Invited = 5, Creator = 6;
 
         readonly object gate = new object();
         readonly ILogger log;
@@ -127,7 +128,7 @@ namespace PivotalService
                         if (!string.IsNullOrEmpty(u.Password))
                             my.Password = u.Password;
                         var old = my.User;
-                        u.UserId = me; u.Email = u.Email ?? old.Email; u.Password = null; u.IsActive = true; u.RegistrationDate = old.RegistrationDate;
+                        u.UserId = me; u.Email = u.Email ?? old.Email; u.Password = null; u.IsActive = true; u.RegistrationDate = old.RegistrationDate; u.SubscriptionExpiration = old.SubscriptionExpiration;
                         u.ProfileId = old.ProfileId; u.FitnessProfileId = old.FitnessProfileId; u.Devices = old.Devices; u.UserPic = u.UserPic ?? old.UserPic;
                         my.User = u;
                         return ("UpdateProfileV2Result", me);
@@ -445,8 +446,9 @@ namespace PivotalService
                 case "measurements/deletehydration":
                     {
                         var gone = b["listHydrations"].ToObject<List<Measurement>>();
-                        int n = measurements.RemoveAll(x => x.UserId == me && x.MeasurementTypeId == 2 && gone.Any(m => (m.MeasurementId != null && m.MeasurementId == x.MeasurementId) || (m.MeasurementStart == x.MeasurementStart && m.MeasurementEnd == x.MeasurementEnd)));
-                        return ("DeleteHydrationResult", n > 0);
+                        // Entries never uploaded are not here: afterwards none of them is, which is success.
+                        measurements.RemoveAll(x => x.UserId == me && x.MeasurementTypeId == 2 && gone.Any(m => (m.MeasurementId != null && m.MeasurementId == x.MeasurementId) || (m.MeasurementStart == x.MeasurementStart && m.MeasurementEnd == x.MeasurementEnd)));
+                        return ("DeleteHydrationResult", true);
                     }
                 // Notifications and inbox
                 case "notifications/filtered":
@@ -484,6 +486,8 @@ namespace PivotalService
             u.Password = null;
             u.IsActive = true;
             u.RegistrationDate = Now();
+            // No billing here: the user is unpaid, the membership ends when it begins.
+            u.SubscriptionExpiration = u.RegistrationDate;
             u.Devices = u.Devices ?? new List<Device>();
             u.Devices.ForEach(d => d.DeviceId = NextId());
             // The app sends the stats in one system (the sign-up sends imperial); the service keeps both.
@@ -622,7 +626,7 @@ namespace PivotalService
             return new MiniGroup
             {
                 GroupId = p.PopulationId.Value, Name = p.Name, MembersCount = Members(g).Count(), GroupPicThumbnail = p.PopulationPic,
-                GoalTypes = goals.Where(x => x.PopulationID == p.PopulationId).Select(x => x.GoalTypeID).ToList(), UsersStatus = g.Members.TryGetValue(viewer, out byte s) ? s : null,
+                GoalTypes = goals.Where(x => x.PopulationID == p.PopulationId).Select(x => x.GoalTypeID).ToList(), UsersStatus = g.Members.GetValueOrDefault(viewer, Public),
                 Leader = accounts.Find(x => x.User.UserId == p.AdminId) is Account lead ? Mini(lead, viewer) : null, IsPublic = p.IsPublic, MsgBoardLocked = p.MsgBoardLocked,
                 ApproveNewUsers = p.ApproveMembers, Description = p.Description, UsersInvited = g.Members.Count(m => m.Value == Invited)
             };
@@ -633,7 +637,7 @@ namespace PivotalService
             var p = Clone<Population>(g.Pop);
             p.MemberCount = Members(g).Count();
             p.Admin = accounts.Find(x => x.User.UserId == p.AdminId) is Account lead ? Mini(lead, viewer) : null;
-            p.UsersStatus = g.Members.TryGetValue(viewer, out byte s) ? s : null;
+            p.UsersStatus = g.Members.GetValueOrDefault(viewer, Public);
             p.UsersReceiveMsgNotfFlag = !g.Muted.Contains(viewer);
             p.IsOpen = !p.ApproveMembers;
             return p;
@@ -696,11 +700,12 @@ namespace PivotalService
         static decimal ParseDecimal(string s) =>
             decimal.TryParse(s, NumberStyles.Number, CultureInfo.InvariantCulture, out var d) ? d : decimal.Parse(s, NumberStyles.Number, CultureInfo.CurrentCulture);
 
-        /// <summary>Reads a date the app sent: the server format, any invariant form, or the sender's culture form.</summary>
+        /// <summary>Reads a date the app sent: the sent format (with or without a fraction of a second), any invariant form,
+        /// or the sender's culture form.</summary>
         public static DateTime? ParseDate(string s)
         {
             if (string.IsNullOrWhiteSpace(s)) return null;
-            if (DateTime.TryParseExact(s, DateFormat, CultureInfo.InvariantCulture, DateTimeStyles.None, out var d)
+            if (DateTime.TryParseExact(s, SentDateFormat, CultureInfo.InvariantCulture, DateTimeStyles.None, out var d)
                 || DateTime.TryParse(s, CultureInfo.InvariantCulture, DateTimeStyles.None, out d) || DateTime.TryParse(s, CultureInfo.CurrentCulture, DateTimeStyles.None, out d))
                 return d;
             return null;

@@ -200,7 +200,17 @@ namespace Android.App
 		public static void SelectTab (int position) => RunOnUi (() => Current.ActionBar.SelectTab (Current.ActionBar.GetTabAt (position)));
 
 		/// <summary>Context.StartActivity and StartActivityForResult: the activity starts on the UI thread after the call.</summary>
-		internal static void StartActivity (Intent intent, Activity from, int? requestCode) => Post (() => Launch (intent, from, requestCode));
+		internal static void StartActivity (Intent intent, Activity from, int? requestCode)
+		{
+			Interlocked.Increment (ref launching);
+			Post (() => {
+				Interlocked.Decrement (ref launching);
+				Launch (intent, from, requestCode);
+			});
+		}
+
+		/// <summary>Activities started and not yet launched on the UI thread.</summary>
+		static int launching;
 
 		static Activity Launch (Intent intent, Activity from, int? requestCode)
 		{
@@ -368,7 +378,7 @@ namespace Android.App
 		}
 
 		/// <summary>Activity.Finish: the activity goes on the UI thread after the call; the one below resumes
-		/// (after OnActivityResult when it started it for a result).</summary>
+		/// (after OnActivityResult when it started it for a result) unless an activity started meanwhile comes on top.</summary>
 		internal static void Finish (Activity activity)
 		{
 			if (activity.IsFinishing)
@@ -385,7 +395,13 @@ namespace Android.App
 				if (caller != null && caller.State != Activity.LifeState.Destroyed)
 					caller.OnActivityResult (activity.RequestCode, activity.ResultCode, activity.ResultData);
 				var next = Current;
-				if (wasTop && next != null && !next.IsFinishing)
+				// An activity started before this ran (finish(); startActivity(...)) comes on top instead.
+				if (wasTop && next != null && !next.IsFinishing && Volatile.Read (ref launching) > 0)
+					Post (() => {
+						if (Current == next && !next.IsFinishing)
+							Resume (next);
+					});
+				else if (wasTop && next != null && !next.IsFinishing)
 					Resume (next);
 				Destroy (activity);
 			});
@@ -465,10 +481,25 @@ namespace Android.App
 		/// <summary>The user walks that many steps: the phone's step counter and step detector report them.</summary>
 		public static void Walk (int steps) => RunOnUi (() => Android.Hardware.SensorManager.Instance.Walk (steps));
 
+		/// <summary>A person of that weight (kg) stands on the scales in range (0: steps off); a scale weighs them
+		/// when the phone listens to it.</summary>
+		public static void Stand (float kg)
+		{
+			foreach (var scale in Android.Bluetooth.BluetoothAdapter.DefaultAdapter.DevicesInRange ().OfType<Android.Bluetooth.SimulatedScale> ())
+				scale.StandingWeight = kg;
+		}
+
 		// ---- broadcasts ----
 
-		/// <summary>The system sends a broadcast (e.g. BOOT_COMPLETED, a Bluetooth state change).</summary>
-		public static void Broadcast (Intent intent) => RunOnUi (() => Deliver (intent));
+		/// <summary>The system sends a broadcast (e.g. BOOT_COMPLETED, a Bluetooth state change). A locale change
+		/// is first a configuration change: the running activities that declare ConfigChanges.Locale get
+		/// OnConfigurationChanged.</summary>
+		public static void Broadcast (Intent intent) => RunOnUi (() => {
+			if (intent.Action == Intent.ActionLocaleChanged)
+				foreach (var activity in Activities.Where (a => !a.IsFinishing && (ActivityInfo (a.GetType ())?.ConfigurationChanges & Android.Content.PM.ConfigChanges.Locale) != 0))
+					activity.OnConfigurationChanged (new Android.Content.Res.Configuration ());
+			Deliver (intent);
+		});
 
 		internal static void SendBroadcast (Intent intent) => Post (() => Deliver (intent));
 

@@ -1,5 +1,5 @@
 // Part of the Android stand-in (no Android type): the user's side of the host. It reads one command a line
-// (tap, type, check, select, seek, back, menu, dialog, broadcast, notification, start, alarm, wait, screen),
+// (tap, type, check, select, seek, back, menu, dialog, broadcast, notification, start, alarm, walk, stand, wait, screen),
 // acts on the top activity's views through the UI thread as a touch would, waits until the app settles and
 // returns the screen as text. The host runner is a loop over it, and tests drive the app through it too.
 using System;
@@ -38,6 +38,7 @@ start [<activity> [extras]]    the system starts an activity (class name; extras
 alarm [n]                      fire alarm n (default 0)
 pick <file>|cancel             choose a file in the open picker, or leave it
 walk <steps>                   the user walks that many steps
+stand <kg>                     the user stands on the scale, weighing that much (stand 0: steps off)
 wait <ms>                      wait that long for background work, then until the app settles
 screen                         print the screen
 quit                           stop
@@ -156,6 +157,12 @@ else string; key:string=12 etc. forces the type; ""..."" keeps spaces).";
 			case "walk":
 				Need (args, 1, "walk <steps>");
 				Crashing (() => Host.Walk (Int (args [0])));
+				break;
+			case "stand":
+				Need (args, 1, "stand <kg>");
+				if (!float.TryParse (args [0], NumberStyles.Float, CultureInfo.InvariantCulture, out float kg))
+					throw new CommandException ("Usage: stand <kg>");
+				Host.Stand (kg);
 				break;
 			case "wait":
 				Need (args, 1, "wait <ms>");

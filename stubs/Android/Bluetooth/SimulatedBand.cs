@@ -97,7 +97,7 @@ namespace Android.Bluetooth
 
 		/// <summary>
 		/// Epochs begin at minutes 59, 19 and 39. The frame: AA A1, steps (LE, bytes 2-3), calories (LE, 4-5),
-		/// sleep state (6), battery (7), the epoch's start as band time (8-11), checksum (19).
+		/// sleep movement (6; 255 when awake), battery (7), the epoch's start as band time (8-11), checksum (19).
 		/// </summary>
 		private byte[] Epoch(int back)
 		{
@@ -115,7 +115,7 @@ namespace Android.Bluetooth
 				frame[3] = (byte)(steps >> 8);
 				frame[4] = (byte)calories;
 				frame[5] = (byte)(calories >> 8);
-				frame[6] = (byte)(asleep ? 1 + seed % 3 : 0);
+				frame[6] = (byte)(asleep ? 1 + seed % 3 : 255);
 				frame[7] = (byte)Battery;
 				PutTime(frame, 8, start);
 			}

@@ -114,7 +114,8 @@ namespace Android.Support.V4.View
 					adapter.DestroyItem(this, page.Key, page.Value);
 				}
 			}
-			for (int i = first; i <= last; i++)
+			// The current page first, then those left of it (nearest first), then those right of it, as Android's pager.
+			foreach (int i in new[] { current }.Concat(Enumerable.Range(first, current - first).Reverse()).Concat(Enumerable.Range(current + 1, last - current)))
 				if (!pages.ContainsKey(i))
 					pages[i] = adapter.InstantiateItem(this, i);
 			adapter.SetPrimaryItem(this, current, pages[current]);
