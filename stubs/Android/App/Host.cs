@@ -395,14 +395,16 @@ namespace Android.App
 				if (caller != null && caller.State != Activity.LifeState.Destroyed)
 					caller.OnActivityResult (activity.RequestCode, activity.ResultCode, activity.ResultData);
 				var next = Current;
-				// An activity started before this ran (finish(); startActivity(...)) comes on top instead.
-				if (wasTop && next != null && !next.IsFinishing && Volatile.Read (ref launching) > 0)
-					Post (() => {
-						if (Current == next && !next.IsFinishing)
-							Resume (next);
-					});
-				else if (wasTop && next != null && !next.IsFinishing)
-					Resume (next);
+				if (wasTop && next != null && !next.IsFinishing) {
+					// An activity started before this ran (finish(); startActivity(...)) comes on top instead.
+					if (Volatile.Read (ref launching) > 0)
+						Post (() => {
+							if (Current == next && !next.IsFinishing)
+								Resume (next);
+						});
+					else
+						Resume (next);
+				}
 				Destroy (activity);
 			});
 		}
