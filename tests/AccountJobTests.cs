@@ -26,6 +26,8 @@ public class AccountJobTests
 
 		AppDriver.LogIn(user.Email, user.Password);
 		AppDriver.WaitFor<MainScreenActivity>();
+		// The database is read once the download after the login has ended (a read during its writes finds it locked).
+		AppDriver.Settle();
 		Assert.Equal(user.Email, DatabaseHelper.GetCurrentUser().Email);
 		Assert.Equal(user.UserId, GlobalBundle.session.UserId);
 		Assert.Single(DatabaseHelper.GetScaleDevices());
