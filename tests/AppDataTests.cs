@@ -63,7 +63,7 @@ public class ConverterTests
 		var local = new DbMeasurement {
 			MeasurementTypeId = (short)DBEnums.MeasurementType.Sleep,
 			MeasurementSubtypeId = (short)DBEnums.MeasureSubtype.Medium,
-			MeasurementStart = new DateTime(2026, 3, 4, 23, 40, 0),
+			MeasurementStart = new DateTime(2026, 3, 4, 23, 40, 0, 350),
 			MeasurementEnd = new DateTime(2026, 3, 5, 0, 0, 0),
 			SynchronizationTime = new DateTime(2026, 3, 5, 7, 15, 42),
 			Value = 12
@@ -71,6 +71,7 @@ public class ConverterTests
 
 		var server = local.ToServiceContract();
 		Assert.Equal("2026-03-05 07:15:42", server.SynchronizationTime);
+		Assert.Equal("2026-03-04 23:40:00.35", server.MeasurementStart);
 		var back = server.ToDBContract();
 
 		Assert.Equal(local.MeasurementTypeId, back.MeasurementTypeId);

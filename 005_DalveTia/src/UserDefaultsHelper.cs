@@ -21,11 +21,11 @@ namespace DalveTia
 		/// <summary>
 		/// Dates go to and come from the server in one sortable form, without a "T" (the client
 		/// re-reads JSON, which would rewrite ISO strings). The server's own dates are in whole
-		/// seconds; dates sent keep their fraction of a second (none when it is zero), so a
-		/// measurement's times come back exactly as they were sent.
+		/// seconds; dates sent keep their milliseconds (none when zero), as the local database
+		/// keeps them, so a measurement's times come back as the phone has them.
 		/// </summary>
 		public const string DATE_FORMAT_FROM_SERVER = "yyyy-MM-dd HH:mm:ss";
-		public const string DATE_FORMAT_TO_SERVER = "yyyy-MM-dd HH:mm:ss.FFFFFFF";
+		public const string DATE_FORMAT_TO_SERVER = "yyyy-MM-dd HH:mm:ss.FFF";
 		/// <summary>
 		/// The other forms a stored date string may have: day first, and the month-first form of
 		/// DateTime.ToString() in en-US.
