@@ -16,9 +16,8 @@ namespace PivotalService
     public class Store
     {
         /// <summary>The date format the service sends (DATE_FORMAT_FROM_SERVER): no "T", so the client's JObject.Parse
-        /// leaves it a string. The app's dates (DATE_FORMAT_TO_SERVER) may carry a fraction of a second, kept as sent.</summary>
+        /// leaves it a string. The app's dates (DATE_FORMAT_TO_SERVER) may carry milliseconds, kept as sent.</summary>
         public const string DateFormat = "yyyy-MM-dd HH:mm:ss";
-        const string SentDateFormat = "yyyy-MM-dd HH:mm:ss.FFFFFFF";
         public static readonly TimeSpan SessionLife = TimeSpan.FromHours(24);
 
         class Account { public User User; public string Password, TempPassword; public ContactInfo Contact; }
@@ -128,7 +127,7 @@ namespace PivotalService
                         if (!string.IsNullOrEmpty(u.Password))
                             my.Password = u.Password;
                         var old = my.User;
-                        u.UserId = me; u.Email = u.Email ?? old.Email; u.Password = null; u.IsActive = true; u.RegistrationDate = old.RegistrationDate; u.SubscriptionExpiration = old.SubscriptionExpiration;
+                        u.UserId = me; u.Email = u.Email ?? old.Email; u.Password = null; u.IsActive = true; u.RegistrationDate = old.RegistrationDate;
                         u.ProfileId = old.ProfileId; u.FitnessProfileId = old.FitnessProfileId; u.Devices = old.Devices; u.UserPic = u.UserPic ?? old.UserPic;
                         my.User = u;
                         return ("UpdateProfileV2Result", me);
@@ -700,12 +699,12 @@ namespace PivotalService
         static decimal ParseDecimal(string s) =>
             decimal.TryParse(s, NumberStyles.Number, CultureInfo.InvariantCulture, out var d) ? d : decimal.Parse(s, NumberStyles.Number, CultureInfo.CurrentCulture);
 
-        /// <summary>Reads a date the app sent: the sent format (with or without a fraction of a second), any invariant form,
-        /// or the sender's culture form.</summary>
+        /// <summary>Reads a date the app sent: the server format, any invariant form (with milliseconds too), or the
+        /// sender's culture form.</summary>
         public static DateTime? ParseDate(string s)
         {
             if (string.IsNullOrWhiteSpace(s)) return null;
-            if (DateTime.TryParseExact(s, SentDateFormat, CultureInfo.InvariantCulture, DateTimeStyles.None, out var d)
+            if (DateTime.TryParseExact(s, DateFormat, CultureInfo.InvariantCulture, DateTimeStyles.None, out var d)
                 || DateTime.TryParse(s, CultureInfo.InvariantCulture, DateTimeStyles.None, out d) || DateTime.TryParse(s, CultureInfo.CurrentCulture, DateTimeStyles.None, out d))
                 return d;
             return null;
