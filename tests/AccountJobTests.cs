@@ -26,13 +26,14 @@ public class AccountJobTests
 
 		AppDriver.LogIn(user.Email, user.Password);
 		AppDriver.WaitFor<MainScreenActivity>();
-		// The database is read once the download after the login has ended (a read during its writes finds it locked).
+		// The database is read once the login's overlapping downloads have stored the day's steps and ended (a read
+		// during their writes finds it locked).
+		Assert.True(Host.WaitFor(() => DatabaseHelper.GetDailySteps(DateTime.Now).Count == 1, AppDriver.Timeout));
 		AppDriver.Settle();
 		Assert.Equal(user.Email, DatabaseHelper.GetCurrentUser().Email);
 		Assert.Equal(user.UserId, GlobalBundle.session.UserId);
 		Assert.Single(DatabaseHelper.GetScaleDevices());
 		Assert.Single(DatabaseHelper.GetTeams());
-		Assert.True(Host.WaitFor(() => DatabaseHelper.GetDailySteps(DateTime.Now).Count == 1, AppDriver.Timeout));
 		AppDriver.AssertNoCrashes();
 	}
 

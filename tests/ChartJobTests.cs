@@ -55,8 +55,12 @@ public class ChartJobTests
 		Assert.True(ServiceHandler.Instance.RegisterMultipleMeasurements(sid, new List<Measurement> { Water("08:00:00", 250), Water("12:00:00", 500) }));
 		AppDriver.LogIn(user.Email, user.Password);
 		AppDriver.WaitFor<MainScreenActivity>();
+		// As the user waits for the day to show the service's water (the login's downloads of the day overlap,
+		// and one of them stores it), then for the ruler's.
+		Assert.True(Host.WaitFor(() => DatabaseHelper.GetDailyHydration(DateTime.Today).Count == 2, AppDriver.Timeout));
 		HostShell.Settle();
 		HostShell.Execute("seek HydrationHorizontalScrollView 380");
+		Assert.True(Host.WaitFor(() => DatabaseHelper.GetDailyHydration(DateTime.Today).Count == 3, AppDriver.Timeout));
 
 		HostShell.Execute("tap progressBarNutrition");
 		AppDriver.WaitFor<ChartActivity>();

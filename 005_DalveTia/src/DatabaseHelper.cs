@@ -1474,9 +1474,10 @@ namespace DalveTia
 		/// </summary>
 		public static bool  InsertMeasurements(List<DbMeasurement> newMeasurements)
 		{
+			SQLiteConnection db = null;
 			try
 			{
-				var db = new SQLiteConnection(connectionString);
+				db = new SQLiteConnection(connectionString);
 				db.BeginTransaction();
 				foreach(var newMeasurement in newMeasurements)
 				{
@@ -1550,6 +1551,8 @@ namespace DalveTia
 			catch(Exception ex)
 			{
 				Console.WriteLine(ex.Message);
+				// Closing rolls the failed transaction back, so its locks don't outlive it.
+				db?.Close();
 			}
 			return false;
 		}

@@ -2,8 +2,10 @@
 // loads the image at a URL (http/https, file:// or a plain path) off the UI thread, keeps it in the memory and disk
 // caches, and sets it into the ImageView on the UI thread (as a Bitmap; an image it can't decode is shown by its URL).
 using System;
+using System.Collections.Concurrent;
 using System.IO;
 using System.Net.Http;
+using System.Threading;
 using System.Threading.Tasks;
 using Android.Graphics;
 using Android.OS;
@@ -18,6 +20,7 @@ namespace Com.Nostra13.Universalimageloader.Core
 	{
 		static readonly ImageLoader instance = new ImageLoader();
 		static readonly HttpClient http = new HttpClient();
+		static readonly ConcurrentDictionary<string, SemaphoreSlim> uriLocks = new ConcurrentDictionary<string, SemaphoreSlim>();
 		ImageLoaderConfiguration configuration;
 
 		protected ImageLoader()
@@ -66,13 +69,21 @@ namespace Com.Nostra13.Universalimageloader.Core
 			}
 			Task.Run(async () => {
 				Bitmap bitmap = null;
+				// As the library does, one load of a URI runs at a time: a later one finds the image in the caches.
+				var uriLock = uriLocks.GetOrAdd(uri, _ => new SemaphoreSlim(1));
+				await uriLock.WaitAsync();
 				try {
-					var data = await Load(uri, options.IsCacheOnDisk ? config.DiskCache : null);
-					bitmap = data == null ? null : BitmapFactory.DecodeByteArray(data, 0, data.Length);
+					bitmap = config.MemoryCache.Get(uri);
+					if (bitmap == null) {
+						var data = await Load(uri, options.IsCacheOnDisk ? config.DiskCache : null);
+						bitmap = data == null ? null : BitmapFactory.DecodeByteArray(data, 0, data.Length);
+						if (bitmap != null)
+							config.MemoryCache.Put(uri, bitmap);
+					}
 				} catch (Exception) {
+				} finally {
+					uriLock.Release();
 				}
-				if (bitmap != null)
-					config.MemoryCache.Put(uri, bitmap);
 				ui.Post(() => {
 					if (bitmap != null)
 						options.Displayer.Display(bitmap, imageView);
