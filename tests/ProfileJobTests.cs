@@ -39,8 +39,9 @@ public class ProfileJobTests
 	static void AssertShowsPicture(string picture)
 	{
 		var cache = UniversalImageLoader.Core.ImageLoader.Instance.MemoryCache;
-		// The loader fetches in the background; the view shows what it had until the new bitmap is set.
-		Host.WaitFor(() => cache.Keys().Where(key => key.Contains(picture)).Select(cache.Get)
+		// The loader fetches in the background; the view shows what it had until the new bitmap is set (a bitmap the
+		// weak cache has let go matches nothing).
+		Host.WaitFor(() => cache.Keys().Where(key => key.Contains(picture)).Select(cache.Get).Where(bitmap => bitmap != null)
 			.Contains((Host.Current.FindViewById<ImageView>(Id.imageViewUserPicture).Drawable as Android.Graphics.Drawables.BitmapDrawable)?.Bitmap), AppDriver.Timeout);
 		string address = Assert.Single(cache.Keys(), key => key.Contains(picture));
 		Assert.Same(cache.Get(address), Host.RunOnUi(() => ((Android.Graphics.Drawables.BitmapDrawable)Host.Current.FindViewById<ImageView>(Id.imageViewUserPicture).Drawable).Bitmap));
