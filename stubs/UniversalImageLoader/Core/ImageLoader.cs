@@ -5,6 +5,7 @@ using System;
 using System.Collections.Concurrent;
 using System.IO;
 using System.Net.Http;
+using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Threading.Tasks;
 using Android.Graphics;
@@ -21,6 +22,8 @@ namespace Com.Nostra13.Universalimageloader.Core
 		static readonly ImageLoader instance = new ImageLoader();
 		static readonly HttpClient http = new HttpClient();
 		static readonly ConcurrentDictionary<string, SemaphoreSlim> uriLocks = new ConcurrentDictionary<string, SemaphoreSlim>();
+		// The last address asked for each view: as in the library, a load that ends after its view was given another is dropped.
+		static readonly ConditionalWeakTable<ImageView, string> viewUris = new ConditionalWeakTable<ImageView, string>();
 		ImageLoaderConfiguration configuration;
 
 		protected ImageLoader()
@@ -58,6 +61,7 @@ namespace Com.Nostra13.Universalimageloader.Core
 			var config = Configuration;
 			options ??= config.DefaultDisplayImageOptions;
 			var ui = new Handler(Looper.MainLooper);
+			viewUris.AddOrUpdate(imageView, uri ?? string.Empty);
 			if (string.IsNullOrEmpty(uri)) {
 				imageView.SetImageBitmap(null);
 				return;
@@ -85,6 +89,8 @@ namespace Com.Nostra13.Universalimageloader.Core
 					uriLock.Release();
 				}
 				ui.Post(() => {
+					if (!viewUris.TryGetValue(imageView, out var lastUri) || lastUri != uri)
+						return;
 					if (bitmap != null)
 						options.Displayer.Display(bitmap, imageView);
 					else
