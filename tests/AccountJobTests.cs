@@ -72,6 +72,7 @@ public class AccountJobTests
 		GlobalBundle.session = null;
 		Host.StartMain();
 		AppDriver.WaitFor<MainScreenActivity>();
+		AppDriver.Settle();
 		Assert.NotEqual(session, GlobalBundle.session.SessionId);
 		Assert.Equal(user.Email, DatabaseHelper.GetCurrentUser().Email);
 		AppDriver.AssertNoCrashes();

@@ -24,6 +24,7 @@ public class ReplaceBandJobTests
 		Assert.True(ServiceHandler.Instance.RegisterDevice(session, new Device { DeviceCode = "OLDBAND1", DeviceTypeId = 1, IsActive = true }));
 		AppDriver.LogIn(user.Email, user.Password);
 		AppDriver.WaitFor<MainScreenActivity>();
+		AppDriver.Settle();
 		DatabaseHelper.InsertOrUpdateLifeTracker(new DbLifeTracker { AlarmHour = 7 });
 		var band = new SimulatedBand();
 		BluetoothAdapter.DefaultAdapter.SetDevicesInRange(band);

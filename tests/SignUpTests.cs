@@ -72,6 +72,7 @@ public class SignUpTests
 		AppDriver.WaitFor<RegistrationDoneActivity>();
 		AppDriver.Tap(Id.br_ok_button);
 		AppDriver.WaitFor<MainScreenActivity>();
+		AppDriver.Settle();
 
 		Assert.Equal(email, DatabaseHelper.GetCurrentUser().Email);
 		var server = ServiceHandler.Instance.Login(new Login(email, "secret1", "1", 2));

@@ -160,6 +160,7 @@ public class TrackingJobTests
 		AppDriver.WaitFor<MainScreenActivity>();
 		Assert.True(Host.WaitFor(() => UserDefaultsHelper.GetAutoServiceSyncDate() == "", AppDriver.Timeout));
 		Assert.Equal(new[] { 355m }, OnServer(DBEnums.MeasurementType.Hydration));
+		AppDriver.Settle();
 
 		// Logged out and in again: the uploaded water comes down as the row the phone has, not a second one.
 		var me = DatabaseHelper.GetCurrentUser();
