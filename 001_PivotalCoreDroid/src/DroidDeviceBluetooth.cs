@@ -17,6 +17,7 @@ namespace Pivotal.Core.Droid
 		private const int TimeToFindBand = 20000;
 
 		private bool isMeasurementNotOder = false;
+		private bool isNotifyPending = false;
 		private string deviceName;
 		private bool skipHandleWriteDone = false;
 		private System.Timers.Timer timerHandelTimedOut = null;
@@ -449,6 +450,7 @@ namespace Pivotal.Core.Droid
 				case BluetoothConstant.BluetoothTask.ReadWeight:
 				case BluetoothConstant.BluetoothTask.DownloadData:
 					//Write setting if need
+					isNotifyPending = false;
 					if (this.settings != null)
 					{
 						// The settings are written before notifications are enabled, on the same
@@ -456,7 +458,7 @@ namespace Pivotal.Core.Droid
 						BluetoothGattService service = e.Gatt.GetService(BLEGlobal.GetServiceSettingUuid(deviceName));
 						BluetoothGattCharacteristic chaSetting = service.GetCharacteristic(BLEGlobal.GetCharacteristicSettingUuid(deviceName));
 						chaSetting.SetValue(this.settings);
-						e.Gatt.WriteCharacteristic(chaSetting);
+						isNotifyPending = e.Gatt.WriteCharacteristic(chaSetting);
 					}
 
 					// For downloads the timeout stops here. For weight reads it keeps running
@@ -476,7 +478,7 @@ namespace Pivotal.Core.Droid
 					if (ser != null)
 					{
 						BluetoothGattCharacteristic cha = ser.GetCharacteristic(BLEGlobal.GetMesurementCharacteristicUuid(deviceName));
-						if (cha != null)
+						if (cha != null && !isNotifyPending)
 						{
 							SetNotifyTrue(deviceName);
 						}
@@ -584,6 +586,11 @@ namespace Pivotal.Core.Droid
 				{
 					case BluetoothConstant.BluetoothTask.ReadWeight:
 					case BluetoothConstant.BluetoothTask.DownloadData:
+						if (isNotifyPending)
+						{
+							isNotifyPending = false;
+							SetNotifyTrue(deviceName);
+						}
 						break;
 					default:
 						//Temp: The scale waiting to confirm measurement after wrote settings
@@ -1058,8 +1065,8 @@ namespace Pivotal.Core.Droid
 					if (isConnectedDevice)
 					{
 						this.currentGatt.Disconnect();
-						this.currentGatt.Close();
 					}
+					this.currentGatt.Close();
 					
 				}
 				catch (System.Exception e)
