@@ -71,16 +71,15 @@ namespace DalveTia.Activities
 		public void handleTokenWasExpired ()
 		{
 			// Several failing requests can report expiry at once, so this flag allows only one
-			// dialog and one relogin attempt. It is cleared only by the dialogs' OK buttons and by
-			// forceLogout.
+			// dialog and one relogin attempt. It is cleared by the dialogs' OK buttons, by
+			// forceLogout, and when the dialog cannot be shown.
 			if (isShowingExpiredDialog) {
 				return;
 			}
 
-			isShowingExpiredDialog = true;
-
 			// When the screen is not visible, no relogin or dialog happens here.
 			if (isVisible) {
+				isShowingExpiredDialog = true;
 				if (HelperMethods.tryRelogin ()) {
 					RunOnUiThread (() => {
 						var alert = new Android.App.AlertDialog.Builder (this);
@@ -98,6 +97,8 @@ namespace DalveTia.Activities
 						if (!IsFinishing && isVisible) {
 							AndHUD.Shared.Dismiss ();
 							alert.Show ();
+						} else {
+							isShowingExpiredDialog = false;
 						}
 					});
 				} else {
@@ -120,6 +121,8 @@ namespace DalveTia.Activities
 						if (!IsFinishing && isVisible) {
 							AndHUD.Shared.Dismiss ();
 							alert.Show ();
+						} else {
+							isShowingExpiredDialog = false;
 						}
 					});
 				}
