@@ -835,8 +835,8 @@ namespace DalveTia.Activities
                                 isFoundBand = true;
 
                                 // The add button stays disabled while the band is being configured
-                                // and is re-enabled only after the settings and units have been
-                                // written.
+                                // and is re-enabled after the settings and units have been
+                                // written, or after the write fails.
                                 addScaleButton.Enabled = false;
                                 if (BluetoothHelper.GlobalBandBluetoothManager != null)
                                 {
@@ -874,6 +874,8 @@ namespace DalveTia.Activities
                                     {
                                         System.Console.WriteLine(ex.ToString());
                                         BluetoothHelper.GlobalBandBluetoothManager.StopSearchAndKeepConnection();
+                                        isFoundBand = false;
+                                        ResetBandUiDefault();
                                         ResetDeviceValue();
                                     }
                                 }
