@@ -243,8 +243,10 @@ namespace DalveTia.Activities
                 });
                 alert.SetNeutralButton("No", (ss, ee) =>
                 {
+                    this.removeScaleButton.Enabled = true;
                     this.isWaitingAction = false;
                 });
+                alert.SetCancelable(false);
 
                 if (!this.IsFinishing)
                 {
@@ -364,8 +366,10 @@ namespace DalveTia.Activities
                 });
                 alert.SetNeutralButton("No", (ss, ee) =>
                 {
+                    this.removeBandButton.Enabled = true;
                     isWaitingAction = false;
                 });
+                alert.SetCancelable(false);
                 if (!IsFinishing)
                 {
                     alert.Show();
@@ -624,6 +628,7 @@ namespace DalveTia.Activities
                         isWaitingAction = false;
                         if (response.DeviceType.Equals(BluetoothConstant.DeviceType.DEVICE_TYPE_SCALE))
                         {
+                            this.isScanningScale = false;
                             this.RunOnUiThread(() =>
                             {
                                 var viewState = new ScaleStatus()
@@ -649,6 +654,7 @@ namespace DalveTia.Activities
                         }
                         else if (response.DeviceType.Equals(BluetoothConstant.DeviceType.DEVICE_TYPE_BAND))
                         {
+                            this.isScaningBand = false;
                             this.RunOnUiThread(() =>
                             {
                                 var viewState = new BandStatus()
