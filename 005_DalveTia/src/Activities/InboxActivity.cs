@@ -234,6 +234,8 @@ namespace DalveTia.Activities
 		/// </summary>
 		private void DelButtonOnClick (object sender, EventArgs eventArgs)
 		{
+			if (adapter == null)
+				return;
 			var lstSelectedItems = adapter.GetSelectedItems ();
 			Task.Factory.StartNew (() => {
 				foreach (var item in lstSelectedItems) {
@@ -253,6 +255,8 @@ namespace DalveTia.Activities
 		/// </summary>
 		private void MarkButtonOnClick (object sender, EventArgs eventArgs)
 		{
+			if (adapter == null)
+				return;
 			var lstSelectedItems = adapter.GetSelectedItems ();
 			Task.Factory.StartNew (() => {
 				foreach (var item in lstSelectedItems) {
