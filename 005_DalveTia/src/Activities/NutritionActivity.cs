@@ -149,13 +149,13 @@ namespace DalveTia.Activities
             chartTop = (RelativeLayout)FindViewById(Resource.Id.chartTop);
             chartScroll = FindViewById<ScrollView>(Resource.Id.nutritionChartScroll);
 
-            dairyCircle = (ProgressCircle)FindViewById(Resource.Id.big_progress_circle_dairy);
+            dairyCircle = (ProgressCircle)FindViewById(Resource.Id.progress_circle_dairy);
             fruitCircle = (ProgressCircle)FindViewById(Resource.Id.progress_circle_fruit);
             graintCircle = (ProgressCircle)FindViewById(Resource.Id.progress_circle_grain);
             vegetableCircle = (ProgressCircle)FindViewById(Resource.Id.progress_circle_vegetable);
             proteinCircle = (ProgressCircle)FindViewById(Resource.Id.progress_circle_protein);
 
-            bigDairyCircle = (ProgressCircle)FindViewById(Resource.Id.progress_circle_dairy);
+            bigDairyCircle = (ProgressCircle)FindViewById(Resource.Id.big_progress_circle_dairy);
             bigNutritionCircle = (ProgressCircle)FindViewById(Resource.Id.big_progress_circle);
 
             // Looks up the fragment by tag first so a fragment kept by the FragmentManager across
