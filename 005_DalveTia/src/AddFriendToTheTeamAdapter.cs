@@ -70,6 +70,7 @@ namespace DalveTia
             // The position is stored on the icon, so the shared click handler can find which
             // friend was tapped.
             addFriend.Tag = (Java.Lang.Object)position;
+            addFriend.Enabled = true;
             processingClickAddFriend = false;
             // Grey (200,200,205) means not selected in add mode; blue (90,200,250) is the starting
             // color in remove mode.
@@ -89,7 +90,7 @@ namespace DalveTia
             
             }
             else
-                if (((AddFriendsToTeam)context).isRemoveFriends || ((AddFriendsToTeam)context).friendsToAddToTheTeam.Contains(dbFriends[position].UserId.ToString()) == false)
+                if (((AddFriendsToTeam)context).isRemoveFriends || (dbFriends != null && ((AddFriendsToTeam)context).friendsToAddToTheTeam.Contains(dbFriends[position].UserId.ToString()) == false))
             {
                 // Removing the handler before adding it stops a recycled view from collecting
                 // duplicate handlers, which would toggle the friend twice per tap.
