@@ -102,10 +102,12 @@ namespace DalveTia
             {
                 AndHUD.Shared.Show(this, "Loading...", -1, MaskType.Black, null);
 
-                // The service calls block, so they run on a new thread. An exception here is not
-                // caught and the HUD is never dismissed.
+                // The service calls block, so they run on a new thread. An exception here is
+                // caught and the HUD is still dismissed.
                 Thread newThread = new Thread(new ThreadStart(() =>
                 {
+                    try
+                    {
                     if (friendsToAddToTheTeam != null && friendsToAddToTheTeam.Count > 0 && !isRemoveFriends)
                     {
                         ServiceHandler.Instance.InviteUsers(GlobalBundle.session.SessionId, friendsToAddToTheTeam, this.groupId.ToString());
@@ -142,6 +144,11 @@ namespace DalveTia
 					// Finish is called from the worker thread before the HUD dismiss is posted to
 					// the UI thread.
 					Finish ();
+                    }
+                    catch (Exception)
+                    {
+                        // The screen stays open so the user can try again.
+                    }
 
 					this.RunOnUiThread(() => {AndHUD.Shared.Dismiss(null);});
 
