@@ -39,6 +39,10 @@ namespace DalveTia
 		/// the request is built.
 		/// </summary>
 		int offset = 0;
+		/// <summary>
+		/// Incremented for each request; only the reply to the latest request is applied.
+		/// </summary>
+		int searchRequestId;
 
 		protected override void OnCreate (Bundle bundle)
 		{
@@ -154,19 +158,20 @@ namespace DalveTia
 					if (searchEditText.Text != string.Empty) {
 						// The search runs off the UI thread and only the list update is marshalled
 						// back.
+						int requestId = ++searchRequestId;
 						Task.Factory.StartNew (() => {
 							try {
 								var filter = new ProfileFilter { ExcludedUserID = GlobalBundle.localUser.UserId.Value, TheString = searchEditText.Text, CallerApp = 1, WindowSize = windowSize, WindowOffset = offset };
 								var resultSearchTemp = GalriVel.ServiceHandler.Instance.SearchProfiles (GlobalBundle.session.SessionId, filter);
-								// A null result leaves the spinner running, since only UpdateList
-								// turns it off.
 								if (resultSearchTemp != null) {
 									RunOnUiThread (() => {
-										UpdateList (resultSearchTemp, true, true);
+										if (requestId == searchRequestId) UpdateList (resultSearchTemp, true, true);
 									});
+								} else {
+									RunOnUiThread (() => { if (requestId == searchRequestId) TurnSpinnerOff (); });
 								}
 							} catch (Exception) {
-								
+								RunOnUiThread (() => { if (requestId == searchRequestId) TurnSpinnerOff (); });
 							}
 						});
 					} else {
@@ -204,12 +209,14 @@ namespace DalveTia
 			}
 
 			if (searchEditText.Text != string.Empty) {
+				int requestId = ++searchRequestId;
 				Task.Factory.StartNew (() => {
 					try {
 						var filter = new ProfileFilter { ExcludedUserID = GlobalBundle.localUser.UserId.Value, TheString = searchEditText.Text, CallerApp = 1, WindowSize = windowSize, WindowOffset = offset };
 						var resultSearchTemp = GalriVel.ServiceHandler.Instance.SearchProfiles (GlobalBundle.session.SessionId, filter);
 						if (resultSearchTemp != null) {
 							RunOnUiThread (() => {
+								if (requestId != searchRequestId) return;
 								// Text changes come from the EditText and start a fresh list; Load
 								// more appends to the existing rows.
 								if(sender.GetType() == typeof(EditText))
@@ -223,7 +230,13 @@ namespace DalveTia
 							});
 						}
 					} catch (Exception) {
-
+						RunOnUiThread (() => {
+							if (requestId != searchRequestId) return;
+							if (sender.GetType () != typeof(EditText))
+								offset--;
+							loadMoreTextView.Enabled = true;
+							TurnSpinnerOff ();
+						});
 					}
 
 				});

@@ -50,6 +50,10 @@ namespace DalveTia
 		/// mean more may follow.
 		/// </summary>
 		private int windowSize = 10;
+		/// <summary>
+		/// Incremented for each request; only the reply to the latest request is applied.
+		/// </summary>
+		private int searchRequestId;
 
 		#endregion
         
@@ -167,7 +171,8 @@ namespace DalveTia
                     if (searchEditText.Text != string.Empty)
 					{
 						// The network call runs off the UI thread. If it throws or returns null,
-						// the spinner is not turned off here.
+						// the spinner is turned off on the UI thread.
+						int requestId = ++searchRequestId;
 						Task.Factory.StartNew(() => {
 							
 							try
@@ -186,11 +191,18 @@ namespace DalveTia
 								{
 									// Enter always starts a fresh first page, so the list is
 									// cleared and no scroll to the end follows.
-									RunOnUiThread(() => {UpdateList(resultSearchTemp, true, true);});
+									RunOnUiThread(() => {if (requestId == searchRequestId) UpdateList(resultSearchTemp, true, true);});
+								}
+								else
+								{
+									RunOnUiThread(() => {if (requestId == searchRequestId) TurnSpinnerOff();});
 								}
 
 							}
-							catch (Exception ex) {}
+							catch (Exception ex)
+							{
+								RunOnUiThread(() => {if (requestId == searchRequestId) TurnSpinnerOff();});
+							}
 
 						});
 					}
@@ -214,6 +226,7 @@ namespace DalveTia
 
 			if (searchEditText.Text != string.Empty)
 			{
+				int requestId = ++searchRequestId;
 				Task.Factory.StartNew(() => {
 					
 					try
@@ -232,6 +245,7 @@ namespace DalveTia
 						{
 							RunOnUiThread(() => 
 							{
+								if (requestId != searchRequestId) return;
 								// The EditText sender means a new query (clear the list, no
 								// scroll). Any other sender is the load-more TextView, so the page
 								// is appended and the list scrolls to the last row.
@@ -247,7 +261,19 @@ namespace DalveTia
 						}
 
 					}
-					catch (Exception ex) {}
+					catch (Exception ex)
+					{
+						RunOnUiThread(() =>
+						{
+							if (requestId != searchRequestId) return;
+							if (sender.GetType() != typeof(EditText))
+							{
+								offset--;
+							}
+							loadMoreTextView.Enabled = true;
+							TurnSpinnerOff();
+						});
+					}
 
 				});
 			}
@@ -339,8 +365,8 @@ namespace DalveTia
                 intent.PutExtra("isMsgBoardLocked", resultSearch[e.Position].MsgBoardLocked);
 				intent.PutExtra("adminId", resultSearch[e.Position].Leader.UserId);
                 intent.PutExtra("groupName", resultSearch[e.Position].Name);
-                // UsersStatus is read with .Value, so a group with a null status throws here.
-                intent.PutExtra("usersStatus", (int)resultSearch[e.Position].UsersStatus.Value);
+                // A null UsersStatus is sent as the default value, which the join check treats alike.
+                intent.PutExtra("usersStatus", (int)resultSearch[e.Position].UsersStatus.GetValueOrDefault());
                 intent.PutExtra("isPublic", resultSearch[e.Position].IsPublic);
                 StartActivity(intent);
             }
