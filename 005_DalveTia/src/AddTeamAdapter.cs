@@ -54,8 +54,8 @@ namespace DalveTia
             AddTeamTableItem item = items[position];
             View view = convertView;
 
-            // A recycled view keeps the icons set for its previous row; icons are only ever set
-            // here and never cleared.
+            // A recycled view keeps the icons set for its previous row; icons are cleared below
+            // before being set for this row.
             if (view == null)
 
                 view = context.LayoutInflater.Inflate(Resource.Layout.AddTeamCell, null);
@@ -63,6 +63,9 @@ namespace DalveTia
             view.FindViewById<TextView>(Resource.Id.itemHeading).Text = item.Heading;
 
             HelperMethods.DisplayImage(item.ImageResource, Resource.Id.itemImage, view, false);
+
+            foreach (int iconId in new[] { Resource.Id.ivPhotoLableExercise, Resource.Id.ivPhotoLableFood, Resource.Id.ivPhotoLableNutrition, Resource.Id.ivPhotoLableLogging, Resource.Id.ivPhotoLableScanning, Resource.Id.ivPhotoLableFit90 })
+                view.FindViewById<ImageView>(iconId).SetImageDrawable(null);
 
             if (item.GoalSettings != null)
             {
