@@ -54,16 +54,19 @@ namespace DalveTia
 			{
 				var MaxGoalLength = MaxGoal.ToString().Length;
 				// The first digit, or the first two when the goal starts with 1 or has more than
-				// two digits, is rounded up to a multiple of 5, 4 or 3 and then scaled back to the
-				// goal's digit count. For 10000 that gives 10 and 5 lines of 2000; for 7 it gives
+				// two digits, is rounded up to a multiple of 5, 4 or 3 and then scaled back up by the
+				// digits that were cut off. For 10000 that gives 10 and 5 lines of 2000; for 7 it gives
 				// 8 and 4 lines of 2.
 				var GoalDigit = Convert.ToInt32(MaxGoal.ToString().Substring(0, 1));
 				if (GoalDigit == 1 && MaxGoalLength > 1) 
 					GoalDigit = Convert.ToInt32(MaxGoal.ToString().Substring(0, 2));
 				else if (MaxGoalLength > 2) 
 					GoalDigit = Convert.ToInt32(MaxGoal.ToString().Substring(0, 2));
+				var GoalDigitLength = GoalDigit.ToString().Length;
+				if (MaxValue(GoalDigit, MaxGoalLength) < MaxGoal)
+					GoalDigit++;
 				var ClosestDivisibleValue = FindClosestDivisible(GoalDigit);
-				MaxChartValue = MaxValue(ClosestDivisibleValue, MaxGoalLength);
+				MaxChartValue = MaxValue(ClosestDivisibleValue, MaxGoalLength - GoalDigitLength + ClosestDivisibleValue.ToString().Length);
 				// DevidedByValue was set as a side effect of FindClosestDivisible, so it must run
 				// first. It is never 0 at this point.
 				Offset = MaxChartValue / DevidedByValue;
@@ -90,8 +93,11 @@ namespace DalveTia
 				var GoalDigit = Convert.ToInt32 (MaxGoal.ToString ().Substring (0, 1));
 				if ((GoalDigit == 1 && MaxGoalLength > 1) || MaxGoalLength > 2)
 					GoalDigit = Convert.ToInt32 (MaxGoal.ToString ().Substring (0, 2));
+				var GoalDigitLength = GoalDigit.ToString ().Length;
+				if (obj.MaxValue (GoalDigit, MaxGoalLength) < MaxGoal)
+					GoalDigit++;
 				var ClosestDivisibleValue = obj.FindClosestDivisible (GoalDigit);
-				obj.MaxChartValue = obj.MaxValue (ClosestDivisibleValue, MaxGoalLength);
+				obj.MaxChartValue = obj.MaxValue (ClosestDivisibleValue, MaxGoalLength - GoalDigitLength + ClosestDivisibleValue.ToString ().Length);
 				obj.Offset = obj.MaxChartValue / obj.DevidedByValue;
 			}
 			return obj;
@@ -134,6 +140,7 @@ namespace DalveTia
 			base.OnActivityCreated(savedInstanceState);
 
 			InitComponents();
+			ChartValue = 0;
 
 			try
 			{
@@ -263,8 +270,11 @@ namespace DalveTia
 					GoalDigit = Convert.ToInt32(MaxGoal.ToString().Substring(0, 2));
 				else if (MaxGoalLength > 2) 
 					GoalDigit = Convert.ToInt32(MaxGoal.ToString().Substring(0, 2));
+				var GoalDigitLength = GoalDigit.ToString().Length;
+				if (MaxValue(GoalDigit, MaxGoalLength) < MaxGoal)
+					GoalDigit++;
 				var ClosestDivisibleValue = FindClosestDivisible(GoalDigit);
-				MaxChartValue = MaxValue(ClosestDivisibleValue, MaxGoalLength);
+				MaxChartValue = MaxValue(ClosestDivisibleValue, MaxGoalLength - GoalDigitLength + ClosestDivisibleValue.ToString().Length);
 				Offset = MaxChartValue / DevidedByValue;
 			}
 			try
@@ -274,6 +284,7 @@ namespace DalveTia
 				{
 				case 4:
 					relative4.Visibility = ViewStates.Gone;
+					relative3.Visibility = ViewStates.Visible;
 					ChartValue += Offset;
 					lineText2.Text = ChartValue.ToString();
 					lineText2R.Text = ChartValue.ToString();
@@ -297,6 +308,8 @@ namespace DalveTia
 					break;
 
 				case 5:
+					relative3.Visibility = ViewStates.Visible;
+					relative4.Visibility = ViewStates.Visible;
 					ChartValue += Offset;
 					lineText2.Text = ChartValue.ToString();
 					lineText2R.Text = ChartValue.ToString();
