@@ -138,7 +138,7 @@ namespace DalveTia
                 {
 
                     
-                    var x1 = 220.0f * batteryPercent / 100.0f;
+                    var x1 = 30.0f + (201.0f - 30.0f) * batteryPercent / 100.0f;
                     _points2 = new[] {
                      new PointF(30, 20),
                      new PointF(x1, 20),
