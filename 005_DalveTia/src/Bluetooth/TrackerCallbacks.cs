@@ -130,12 +130,15 @@ namespace DalveTia.Bluetooth
 		}
 
 		/// <summary>
-		/// This casts without checking isMainScreenActivity, so a timeout on an instance built for
-		/// the main screen throws InvalidCastException.
+		/// For the main screen, a timeout is ignored, as completion and failure are.
 		/// </summary>
 		public void ScanTimedOut ()
 		{
-			((SettingsActivity)parent).ScanBandTimedOut ();
+			if (this.isMainScreenActivity) {
+				
+			} else {
+				((SettingsActivity)parent).ScanBandTimedOut ();
+			}
 		}
 
 	}
