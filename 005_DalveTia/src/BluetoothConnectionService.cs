@@ -36,7 +36,7 @@ namespace DalveTia
         public const string ACTION_SAVEMEASUREMENTS_SUCCESS = "ACTION_SAVEMEASUREMENTS_SUCCESS";
         public const string ACTION_SAVEMEASUREMENTS_FAIL = "ACTION_SAVEMEASUREMENTS_FAIL";
         public const string ACTION_SYNCMEASUREMENTS_SUCCESS = "ACTION_SYNCMEASUREMENTS_SUCCESS";
-        public const string ACTION_SYNCMEASUREMENTS_FAIL = "ACTION_SYNCMEASUREMENTS_SUCCESS";
+        public const string ACTION_SYNCMEASUREMENTS_FAIL = "ACTION_SYNCMEASUREMENTS_FAIL";
         public const string ACTION_SAVEGOALS_SUCCESS = "ACTION_SAVEGOALS_SUCCESS";
         public const string ACTION_SAVEGOALS_FAIL = "ACTION_SAVEGOALS_FAIL";
         public const string ACTION_CONNECTEDTODEVICE_SUCCESS = "ACTION_CONNECTEDTODEVICE_SUCCESS";
@@ -85,7 +85,7 @@ namespace DalveTia
                     DatabaseHelper.InsertOrUpdateUser(user);
                     List<Device> devices = loginReturn.User.Devices;
 
-                    foreach (var device in devices)
+                    foreach (var device in devices ?? new List<Device>())
                     {
                         DbDevice dbDevice = Converter.ToDBContract(device);
                         DatabaseHelper.InsertOrUpdateDevice(dbDevice);
@@ -121,7 +121,7 @@ namespace DalveTia
                     {
                         string message = ioe.Message + "\n" + ioe.InnerException;
                         System.Console.Write(message);
-                        BroadcastUpdate(ACTION_SYNCMEASUREMENTS_SUCCESS, "Exception", message);
+                        BroadcastUpdate(ACTION_SYNCMEASUREMENTS_FAIL, "Exception", message);
                     }
                 });
                 thread.Start();

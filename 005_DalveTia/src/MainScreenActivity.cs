@@ -1294,7 +1294,7 @@ namespace DalveTia
 			intentFilter.AddAction("ACTION_SAVEMEASUREMENTS_SUCCESS");
 			intentFilter.AddAction("ACTION_SAVEMEASUREMENTS_FAIL");
 			intentFilter.AddAction("ACTION_SYNCMEASUREMENTS_SUCCESS");
-			intentFilter.AddAction("ACTION_SYNCMEASUREMENTS_SUCCESS");
+			intentFilter.AddAction("ACTION_SYNCMEASUREMENTS_FAIL");
 			intentFilter.AddAction ("ACTION_SAVEGOALS_SUCCESS");
 			intentFilter.AddAction ("ACTION_SAVEGOALS_FAIL");
 			intentFilter.AddAction ("ACTION_CONNECTEDTODEVICE_SUCCESS");
