@@ -140,6 +140,7 @@ namespace DalveTia
 		/// </summary>
 		public void ScanAndWrite(bool reset=false)
 		{
+			this.reset = reset;
 			byte[] settings = BluetoothHelper.GetSettingsForLifeTracker (Height, Weight, AlarmHour, AlarmMinute, AlarmDays, ActiveAlarmStartHour, ActiveAlarmEndHour, ActiveAlarmDays,
 				ActiveAlarmInterval, IntelligentAwakeInterval, reset, DistanceValue);
 
@@ -224,6 +225,7 @@ namespace DalveTia
 		/// </summary>
 		void handelWriteFailed(int status)
 		{
+			connectedPeripheral = null;
 			BluetoothLEManager.Current.StopScanningForDevices ();
 			BluetoothLEManager.Current.DisConnect ();
 			BluetoothLEManager.Current.DisconnectAll ();
@@ -254,6 +256,7 @@ namespace DalveTia
 			connectedFlag = true;
 			BluetoothLEManager.Current.StopScanningForDevices ();
 			System.Console.WriteLine ("Device has been connected!");
+			BluetoothLEManager.Current.ServiceDiscovered -= DiscoveredServiceEvent;
 			BluetoothLEManager.Current.ServiceDiscovered += DiscoveredServiceEvent;
 
 			BluetoothGatt gatt = null;
@@ -314,6 +317,7 @@ namespace DalveTia
 				return;
 			}
 			// Subscribed before the write so the completion of the first write is not missed.
+			BluetoothLEManager.Current.WroteCharacteristicValue -= WroteCharacteristicValueEvent;
 			BluetoothLEManager.Current.WroteCharacteristicValue += WroteCharacteristicValueEvent;
 			settingsCharacteristic = characteristic;
 			byte[] settings = BluetoothHelper.GetSettingsForLifeTracker (Height, Weight, AlarmHour, AlarmMinute, AlarmDays, ActiveAlarmStartHour, ActiveAlarmEndHour, ActiveAlarmDays,
