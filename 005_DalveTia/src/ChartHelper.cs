@@ -129,6 +129,10 @@ namespace DalveTia
 			if ((maxChart == 1 && lenghtVal > 1) || lenghtVal>2) {
 				maxChart = Convert.ToInt32(MaxGoalAndValue.ToString().Substring(0, 2));						
 			}
+			int droppedDigits = lenghtVal - maxChart.ToString().Length;
+			if (droppedDigits > 0 && Convert.ToInt32(MaxGoalAndValue.ToString().Substring(lenghtVal - droppedDigits)) != 0) {
+				maxChart += 1;
+			}
 			var rez = new Dictionary <int, int>();
 			rez.Add(5,maxChart % 5);
 			rez.Add(4, maxChart % 4);
@@ -150,11 +154,9 @@ namespace DalveTia
 			while (max % keyOfMinDiv != 0) {
 				max += 1;
 			}
-			// Restores the original magnitude by powers of ten, e.g. 25 from 2345 becomes 2500.
-			if (max.ToString ().Length < lenghtVal) {
-				while (max.ToString ().Length != lenghtVal) {
-					max *= 10;
-				}
+			// Restores the original magnitude by powers of ten, e.g. 25 with two dropped digits becomes 2500.
+			for (int i = 0; i < droppedDigits; i++) {
+				max *= 10;
 			}
 
 			return max;
