@@ -15,11 +15,15 @@ namespace DalveTia
 		{
 			if (user == null)
 				return null;
+			DateTime birthDate = HelperMethods.StringToDateTime(user.DateOfBirth);
+			int age = DateTime.Today.Year - birthDate.Year;
+			if (birthDate.Date.AddYears(age) > DateTime.Today)
+				age--;
 			// MeasurementUnit starts at 2 and switches to 1 below only when a metric weight or
 			// height arrives, so a user with neither keeps 2.
 			DBUser dBser = new DBUser {
 				MeasurementUnit = 2,										//currently the UserHeigth and Weight is sent in imperial system from the Web API.
-				Age = DateTime.Now.Year - (HelperMethods.StringToDateTime(user.DateOfBirth).Year),
+				Age = age,
 				Email = user.Email,
 				FirstName = user.FirstName,
 				LastName = user.LastName,

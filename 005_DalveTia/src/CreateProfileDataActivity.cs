@@ -448,6 +448,8 @@ namespace DalveTia
                                 if (dateTime.Year > 1)
                                 {
                                     age = DateTime.Now.Year - dateTime.Year;
+                                    if (dateTime.Date.AddYears(age) > DateTime.Today)
+                                        age--;
                                 }
                             }
 

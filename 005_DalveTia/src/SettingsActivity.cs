@@ -224,10 +224,12 @@ namespace DalveTia
                                 // this skips it.
                                 if (dateOfBirth.Year > 1)
                                 {
-                                    // Age counts calendar years only, so someone born in December
-                                    // 1990 counts as 34 all through 2024. A missing or unparseable
+                                    // Age counts whole years, so someone born in December 1990
+                                    // counts as 33 until December 2024. A missing or unparseable
                                     // date keeps the default of 1.
                                     userAge = DateTime.Now.Year - dateOfBirth.Year;
+                                    if (dateOfBirth.Date.AddYears(userAge) > DateTime.Today)
+                                        userAge--;
                                 }
                             }
 

@@ -977,11 +977,13 @@ namespace DalveTia.Activities
                     DateTime dateOfBirth;
                     DateTime.TryParse(user.DateOfBirth, out dateOfBirth);
                     // A failed TryParse leaves DateTime.MinValue, whose year is 1, so year 1 means
-                    // "no date". Age is a plain year difference: someone whose birthday has not
-                    // yet come this year is counted one year older.
+                    // "no date". Someone whose birthday has not yet come this year is a year
+                    // younger than the plain year difference.
                     if (dateOfBirth.Year > 1)
                     {
                         age = DateTime.Now.Year - dateOfBirth.Year;
+                        if (dateOfBirth.Date.AddYears(age) > DateTime.Today)
+                            age--;
                     }
                 }
                 bool isMetric = UserDefaultsHelper.GetMeasurementUnit() != "Imperial";// --Is Metric measurement unit

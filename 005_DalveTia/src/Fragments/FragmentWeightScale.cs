@@ -254,6 +254,8 @@ namespace DalveTia.Fragments
                     if (dob.Year > 1)
                     {
                         age = DateTime.Now.Year - dob.Year;
+                        if (dob.Date.AddYears(age) > DateTime.Today)
+                            age--;
                     }
                 }
                 bool isMetric = UserDefaultsHelper.GetMeasurementUnit() != "Imperial";
@@ -352,6 +354,8 @@ namespace DalveTia.Fragments
                                 if (dob.Year > 1)
                                 {
                                     age = DateTime.Now.Year - dob.Year;
+                                    if (dob.Date.AddYears(age) > DateTime.Today)
+                                        age--;
                                 }
                             }
 							bool isMetric = UserDefaultsHelper.GetMeasurementUnit () != "Imperial";
