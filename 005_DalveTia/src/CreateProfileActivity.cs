@@ -128,9 +128,9 @@ namespace DalveTia {
 			}
 			
 			GlobalBundle.newUser.ProviderId = Global.EmailProviderId;
-			// Read on the UI thread before the task starts. The untrimmed text is what gets
-			// checked and stored.
-			string email = emailTextView.Text;
+			// Read on the UI thread before the task starts. The same trimmed, lowercased text
+			// that was validated is what gets checked and stored.
+			string email = emailTextView.Text.Trim().ToLower();
 			
 			AndHUD.Shared.Show(this, "Loading...", -1, MaskType.Clear);
 			isLoading = true;

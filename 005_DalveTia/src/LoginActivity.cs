@@ -288,7 +288,7 @@ namespace DalveTia
                         GlobalBundle.localUser = loginReturn.User;
                         GlobalBundle.localUser.Password = passwordEditText.Text;
 
-                        UserDefaultsHelper.SetUserEmail (emailEditText.Text);
+                        UserDefaultsHelper.SetUserEmail (emailEditText.Text.Trim().ToLower());
                         UserDefaultsHelper.SetUserPassword (passwordEditText.Text);
 
                         // If new login there is nothing to loose
@@ -418,7 +418,7 @@ namespace DalveTia
                                 if (loginReturn.IsSucessWithTempPassword)
                                 {
                                     var resetPassActivityIntent = new Intent(this, typeof(ResetPasswordActivity));
-                                    resetPassActivityIntent.PutExtra("resetPasswordUserEmail", emailEditText.Text.Trim());
+                                    resetPassActivityIntent.PutExtra("resetPasswordUserEmail", emailEditText.Text.Trim().ToLower());
                                     resetPassActivityIntent.PutExtra("resetPasswordUserTempPass", passwordEditText.Text.Trim());
                                     AndHUD.Shared.Dismiss();
                                     Finish();
@@ -458,7 +458,7 @@ namespace DalveTia
                             GlobalBundle.localUser = loginReturn.User;
                             GlobalBundle.localUser.Password = passwordEditText.Text;
 
-                            UserDefaultsHelper.SetUserEmail (emailEditText.Text);
+                            UserDefaultsHelper.SetUserEmail (emailEditText.Text.Trim().ToLower());
                             UserDefaultsHelper.SetUserPassword (passwordEditText.Text);
 
                             // new user - nothing lost if not last
