@@ -642,6 +642,7 @@ namespace DalveTia
                         DatabaseHelper.InsertOrUpdateUser(dbUser);
 
                         var devices = loginReturn.User.Devices;
+                        if (devices != null)
                         foreach (var device in devices)
                         {
                             var dbDevice = Converter.ToDBContract(device);
