@@ -195,8 +195,8 @@ namespace DalveTia
                     };
 
                     // The return value doubles as the new team id and a status code: -1 is a
-                    // failure, 409 a taken name, and 403 skips the rest of the work without a
-                    // message or closing the HUD.
+                    // failure, 409 a taken name, and 403 skips the rest of the work and is
+                    // reported as a service error.
                     int populationID = ServiceHandler.Instance.RegisterGroup(GlobalBundle.session.SessionId, population);
 
 
@@ -229,19 +229,39 @@ namespace DalveTia
                         return;
                     }
                     
+                    if (populationID == 403)
+                    {
+                        throw new Exception("Service error, team can not saved!");
+                    }
+
                     // Picture upload and goal saving only run once the team id is known, since
                     // both are keyed by it.
                     if (populationID != 403)
                     {
                         var populationPic = string.Empty;
+                        string partialError = null;
                         if (profileImageBytes != null)
                         {
-                            populationPic = ServiceHandler.Instance.SetPopulationPicture(GlobalBundle.session.SessionId, populationID, profileImageBytes);
+                            try
+                            {
+                                populationPic = ServiceHandler.Instance.SetPopulationPicture(GlobalBundle.session.SessionId, populationID, profileImageBytes);
+                            }
+                            catch (Exception picEx)
+                            {
+                                partialError = picEx.Message;
+                            }
                         }
-                        // SaveGoals runs on this background thread and rethrows failures, so a
-                        // goal error lands in the catch here after the team is already registered
-                        // online.
-                        SaveGoals(populationID);
+                        // SaveGoals runs on this background thread and rethrows failures; a goal
+                        // error is kept and shown once the team, already registered online, is
+                        // stored locally.
+                        try
+                        {
+                            SaveGoals(populationID);
+                        }
+                        catch (Exception goalEx)
+                        {
+                            partialError = goalEx.Message;
+                        }
 
                         
 
@@ -296,6 +316,8 @@ namespace DalveTia
                         RunOnUiThread(() =>
                         {
                             AndHUD.Shared.Dismiss();
+                            if (partialError != null)
+                                Toast.MakeText(this, partialError, ToastLength.Long).Show();
 
                         });
 
@@ -400,8 +422,8 @@ namespace DalveTia
             }
             catch (Exception)
             {
-                // The original exception is replaced, so the member only sees this message in
-                // OnDoneClick's error dialog.
+                // The original exception is replaced, so the member only sees this message after
+                // OnDoneClick stores the team.
                 throw new Exception("Couldn't save team goals.");
             }
         }
