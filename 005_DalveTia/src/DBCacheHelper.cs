@@ -298,7 +298,7 @@ namespace DalveTia
 			result.AvgHydration.VSweekBefore = (int)weekBefore.DisplayData.Select(ddd => ddd.Hydration.MeasurementValue).Where(d => d != 0).DefaultIfEmpty(0).ToList().DefaultIfEmpty(0).Average();
 			result.AvgSleep.VSweekBefore = (int)weekBefore.DisplayData.Select(ddd => ddd.Sleep.MeasurementValue).Where(d => d != 0).DefaultIfEmpty(0).ToList().DefaultIfEmpty(0).Average();
 			result.AvgSteps.VSweekBefore = (int)weekBefore.DisplayData.Select(ddd => ddd.Steps.MeasurementValue).Where(d => d != 0).DefaultIfEmpty(0).ToList().DefaultIfEmpty(0).Average();
-			result.AvgWeight.WeekAverage = (int)weekBefore.DisplayData.Select(ddd => ddd.Weight.MeasurementValue).Where(d => d != 0).DefaultIfEmpty(0).ToList().DefaultIfEmpty(0).Average();
+			result.AvgWeight.VSweekBefore = (int)weekBefore.DisplayData.Select(ddd => ddd.Weight.MeasurementValue).Where(d => d != 0).DefaultIfEmpty(0).ToList().DefaultIfEmpty(0).Average();
 			return result;
 		}
 
