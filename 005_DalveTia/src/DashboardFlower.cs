@@ -129,6 +129,8 @@ namespace DalveTia
 				progressBarCalories.SetCircleAnimation(progress.CaloriesAngle, true);
 				progressBarHydration.SetProgress(progress.HydrationAngle);
 				progressBarHydration.SetCircleAnimation(progress.HydrationAngle, true);
+				progressBarWeight.SetProgress(progress.WeightAngle);
+				progressBarWeight.Invalidate();
 				progressBarActivity.SetProgress(progress.ActivityAngle);
 				progressBarActivity.SetCircleAnimation(progress.ActivityAngle, true);
 				progressBarNutrition.SetProgress(progress.NutritionAngle);
@@ -208,7 +210,10 @@ namespace DalveTia
 			progressBarSteps.SetProgress(progress.StepsAngle);
 			SetStateForProgressCircle(UserDefaultsHelper.CircleType.Steps, progress.StepsAngle);
 
-			// dyOfWeek is default(DateTime) unless NewInstance or resetValues set it.
+			// dyOfWeek falls back to the current day unless NewInstance or resetValues set it.
+			if (dyOfWeek == default(DateTime)) {
+				dyOfWeek = DateTime.Now;
+			}
 			DbGoalValues goalValues = DatabaseHelper.GetGoalValuesForDate(dyOfWeek);
 			DbGoalSettings goalSettings = DatabaseHelper.GetGoalSettings();
 			DbDailyProgress dailyProgress = DatabaseHelper.GetDailyProgress(dyOfWeek, goalValues, null);
@@ -229,12 +234,19 @@ namespace DalveTia
             // resetValues ran first.
             if (clickable)
             {
+                progressBarSleep.Click -= SleepFlowerClick;
                 progressBarSleep.Click += SleepFlowerClick;
+                progressBarCalories.Click -= CaloriesFlowerClick;
                 progressBarCalories.Click += CaloriesFlowerClick;
+                progressBarHydration.Click -= HydrationFlowerClick;
                 progressBarHydration.Click += HydrationFlowerClick;
+                progressBarWeight.Click -= WeightFlowerClick;
                 progressBarWeight.Click += WeightFlowerClick;
+                progressBarActivity.Click -= ActivityFlowerClick;
                 progressBarActivity.Click += ActivityFlowerClick;
+                progressBarNutrition.Click -= NutritionFlowerClick;
                 progressBarNutrition.Click += NutritionFlowerClick;
+                progressBarSteps.Click -= StepsFlowerClick;
                 progressBarSteps.Click += StepsFlowerClick;
             }
 			
@@ -261,6 +273,7 @@ namespace DalveTia
 			myResultsNumber = rootView.FindViewById<TextView>(Resource.Id.myResultsNumber);
 			nutritionNumber = rootView.FindViewById<TextView>(Resource.Id.nutritionNumber);
 			helpButton = rootView.FindViewById<ImageView>(Resource.Id.helpButton);
+			helpButton.Click -= OnHelpButtonClick;
 			helpButton.Click += OnHelpButtonClick;
 			weightLabel = rootView.FindViewById<TextView>(Resource.Id.weightLabel);
 			hydrationLabel = rootView.FindViewById<TextView>(Resource.Id.hydrationLabel);
