@@ -59,8 +59,8 @@ namespace DalveTia
         public override void OnCreate(Bundle savedInstanceState)
         {
             base.OnCreate(savedInstanceState);
-            // Retained so the fragment instance, its fields and the parent context survive
-            // configuration changes instead of being rebuilt.
+            // Retained so the fragment instance and its fields survive configuration changes
+            // instead of being rebuilt.
             RetainInstance = true;
         }
 
@@ -89,8 +89,8 @@ namespace DalveTia
             base.OnActivityCreated(savedInstanceState);
 
             // Covers instances created by the framework through the empty constructor, where
-            // NewInstance never set parent.
-            if (parent == null)
+            // NewInstance never set parent, and retained instances whose activity was recreated.
+            if (parent == null || parent is Android.App.Activity)
             {
                 parent = Activity;
             }
