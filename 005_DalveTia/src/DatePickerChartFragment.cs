@@ -204,9 +204,8 @@ namespace DalveTia
 		}
 
 		/// <summary>
-		/// Cancels any still-running render and starts a new one; the token is never passed to the
-		/// task, so cancellation only marks the source and the earlier task can still finish and
-		/// display.
+		/// Cancels any still-running render and starts a new one; each task checks its own token
+		/// and drops its result once cancelled, so only the latest render displays.
 		/// </summary>
 		private void RenderChartFragments (DateTime date)
 		{		
@@ -218,6 +217,7 @@ namespace DalveTia
 			}
 			tokenSource = new CancellationTokenSource ();
 			token = tokenSource.Token;	
+			var renderToken = token;
 			t = Task.Factory.StartNew (() => {
 				try {
 					// Weekly data always starts from week.days[0], whichever day was clicked; the
@@ -225,10 +225,13 @@ namespace DalveTia
 					weekDisplayData = DatabaseHelper.GetWeeklyDisplayData (week.days [0]);
 					// The activity may be gone by the time the database read finishes; posting to
 					// it would throw.
-					if(this.Activity == null || this.Activity.IsFinishing || this.Activity.IsDestroyed){
+					if(renderToken.IsCancellationRequested || this.Activity == null || this.Activity.IsFinishing || this.Activity.IsDestroyed){
 						return;
 					}
 					Activity.RunOnUiThread (() => {
+						if (renderToken.IsCancellationRequested) {
+							return;
+						}
 						switch (chartName) {
 						case "Activity":
 							DisplayChart (ActivityChartFragment.NewInstance(date, weekDisplayData));

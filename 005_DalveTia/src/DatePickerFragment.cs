@@ -465,10 +465,9 @@ namespace DalveTia
 					// the current culture, which OnResume clears from the culture cache.
 					txtSelectedDate.Text = date.DayOfWeek.ToString () + ", " + date.ToString ("MMM") + " " + date.Day.ToString ();
 					
-                    // A render still in flight is cancelled before a new one starts, so a slow
-                    // query for an older date is less likely to overwrite a newer selection. The
-                    // token is only checked when the task starts, so a body that is already
-                    // running still completes.
+                    // A render still in flight is cancelled before a new one starts; a body that is
+                    // already running still completes, but its result is dropped, so a slow query
+                    // for an older date does not overwrite a newer selection.
                     if (t != null && !t.IsCanceled && !t.IsCompleted && !t.IsFaulted)
                     {
 						tokenSource.Cancel ();
@@ -479,6 +478,7 @@ namespace DalveTia
 					// readers see the current one.
 					tokenSource = new CancellationTokenSource ();
 					token = tokenSource.Token;
+					var renderToken = token;
 					// The database reads run on a thread-pool thread. Every view and fragment
 					// change is marshalled back through RunOnUiThread.
 					t = Task.Factory.StartNew (() => {
@@ -486,16 +486,18 @@ namespace DalveTia
 						DbGoalValues values = DatabaseHelper.GetGoalValuesForDate (date);
 						dbProgress = DatabaseHelper.GetDailyProgress (date, values, null);
 						
-                        progress = new FlowerProgress (dbProgress);
+                        var dayProgress = new FlowerProgress (dbProgress);
+                        progress = dayProgress;
 
                         //  use this to ensure that after we return from our background thread, that it still has some place to render to
                         if (Activity != null && !Activity.IsFinishing && !Activity.IsDestroyed) {
 
                                 Activity.RunOnUiThread(()=> {
                                     //  ensure that the fragment manager is available
-                                    if(FragmentManager == null) {
+                                    if(FragmentManager == null || renderToken.IsCancellationRequested) {
                                         return;
                                     }
+                                    progress = dayProgress;
 
                                     // Fragments are looked up by tag first, so a re-render reuses
                                     // the existing panels instead of stacking duplicates. The
