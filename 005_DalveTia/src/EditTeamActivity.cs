@@ -332,6 +332,19 @@ namespace DalveTia
                             });
                         Finish();
                     }
+                    else
+                    {
+                        RunOnUiThread(() =>
+                        {
+                            var builder = new AlertDialog.Builder(this);
+                            builder.SetIcon(Android.Resource.Drawable.IcDialogAlert);
+                            builder.SetTitle("We have a problem");
+                            builder.SetMessage("The team could not be updated!");
+                            builder.SetPositiveButton("OK", (ss, ee) => { });
+                            AndHUD.Shared.Dismiss();
+                            builder.Show();
+                        });
+                    }
                 }
                 catch (Exception ex)
                 {
