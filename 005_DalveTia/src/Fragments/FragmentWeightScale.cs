@@ -261,8 +261,8 @@ namespace DalveTia.Fragments
                 bool isMetric = UserDefaultsHelper.GetMeasurementUnit() != "Imperial";
 
                 int height = (int)user.HeightMetric.Value;
-                // The weight is passed in hundredths, so 72.45 becomes 7245; Value throws if no
-                // weight is recorded for today.
+                // The weight is passed in hundredths, so 72.45 becomes 7245; with no weight
+                // recorded for today it falls back to the account weight.
                 int weight = (int)((DatabaseHelper.GetLastWeightForDate(DateTime.Now).Value) * 100);
                 if(weight == 0)
                 {
@@ -520,7 +520,7 @@ namespace DalveTia.Fragments
 					
 					Progress.WeightPercent = dailyProgress.WeightPercent;
 					wghtListNumber.Text = string.Format ("{0:0.0}", newValueInMetric) + measurementUnit;
-					GlobalBundle.localUser.WeightMetric = (decimal)newValueInMetric;
+					GlobalBundle.localUser.WeightMetric = (decimal)newWeightValue;
 					GlobalBundle.localUser.WeightImperial = (decimal)MeasurementsHelper.GetImperialWeightNumber (newWeightValue);
 					Progress.WeightValue = string.Format ("{0:0.0}", newValueInMetric);
 					fragment.RenderFlower (DateTime.Now, Progress);
@@ -540,8 +540,8 @@ namespace DalveTia.Fragments
 					
 					Progress.WeightPercent = dailyProgress.WeightPercent;
 					wghtListNumber.Text = string.Format ("{0:0.0}", newValueInMetric) + measurementUnit;
-					GlobalBundle.localUser.WeightMetric = (decimal)newValueInMetric;
-					GlobalBundle.localUser.WeightImperial = (decimal)MeasurementsHelper.GetImperialWeightNumber (((float)newValueInMetric));
+					GlobalBundle.localUser.WeightMetric = (decimal)newWeightValue;
+					GlobalBundle.localUser.WeightImperial = (decimal)MeasurementsHelper.GetImperialWeightNumber (newWeightValue);
 					Progress.WeightValue = string.Format ("{0:0.0}", newValueInMetric); 
 					fragment.RenderFlower (DateTime.Now, Progress);	
 					// insert to local db
