@@ -36,6 +36,8 @@ namespace DalveTia
 		const int MSG_ACCEPT_FRIEND = 1006;
 		const int MSG_ACCEPT_FRIEND_FAILED = 1007;
 		const int MSG_LOADING_DONE = 1008;
+		const int MSG_ACCEPT_FRIEND_DONE = 1009;
+		const int MSG_REMOVE_FRIEND_FAILED = 1010;
 		
 		private int friendId;
 		private int relationshipToUser;
@@ -243,11 +245,15 @@ namespace DalveTia
 		
 		/// <summary>
 		/// Copies the already-loaded friends or teams into parcelable items for
-		/// GenericListActivity. Requires profile to be non-null; the click handlers are attached
+		/// GenericListActivity. Does nothing while profile is null; the click handlers are attached
 		/// only after loading completes.
 		/// </summary>
 		private void LayoutOnClick(object sender, EventArgs e)
 		{
+			if (profile == null)
+			{
+				return;
+			}
 			bool isFriendLayout = true;
 			GenericTableItem[] tableItems = null;
 
@@ -299,14 +305,15 @@ namespace DalveTia
 		}
 
 		/// <summary>
-		/// Runs on a worker thread. Any failure is swallowed, and the screen still closes through
-		/// MSG_FRIENDS_UPDATED whether or not the removal succeeded.
+		/// Runs on a worker thread. The screen closes through MSG_FRIENDS_UPDATED only when the
+		/// removal succeeded; otherwise MSG_REMOVE_FRIEND_FAILED is sent.
 		/// </summary>
 		private void RemoveFriend()
 		{
+			bool isRemoved = false;
 			try
 			{
-				bool isRemoved = ServiceHandler.Instance.RemoveFriend(GlobalBundle.session.SessionId, friendId.ToString());
+				isRemoved = ServiceHandler.Instance.RemoveFriend(GlobalBundle.session.SessionId, friendId.ToString());
 				if (isRemoved)
 				{
 					// The local row is deleted by profile.UserId, not friendId, so this depends on
@@ -320,7 +327,7 @@ namespace DalveTia
 			// LOADING_DONE is queued before FRIENDS_UPDATED, so the HUD is dismissed before
 			// Finish.
 			handler.SendEmptyMessage (MSG_LOADING_DONE); 				
-			handler.SendEmptyMessage (MSG_FRIENDS_UPDATED); 				
+			handler.SendEmptyMessage (isRemoved ? MSG_FRIENDS_UPDATED : MSG_REMOVE_FRIEND_FAILED); 				
 		}
 
 		private void SendFriendRequestButtonClick (object sender, EventArgs e)
@@ -439,6 +446,7 @@ namespace DalveTia
 			if (isAccepted)
 			{
 				handler.SendEmptyMessage (MSG_LOADING_DONE); 				
+				handler.SendEmptyMessage (MSG_ACCEPT_FRIEND_DONE); 				
 			} 
 			else
 			{
@@ -690,8 +698,30 @@ namespace DalveTia
 				ThreadPool.QueueUserWorkItem (o => this.AcceptFriend ());
 				break;
 			case MSG_ACCEPT_FRIEND_FAILED:
-				// On a failed accept the button switches to the remove state, and the accept
-				// handler stays attached as well.
+				AndroidHUD.AndHUD.Shared.Dismiss();
+				try
+				{
+					AlertDialog d = HelperMethods.BuildAlertDialog (this, "Failed to accept friend request", "Failed to accept friend request!");
+					d.Show ();
+				} 
+				catch 
+				{
+				}
+				break;
+			case MSG_REMOVE_FRIEND_FAILED:
+				try
+				{
+					AlertDialog d = HelperMethods.BuildAlertDialog (this, "Failed to remove friend", "Failed to remove friend!");
+					d.Show ();
+				} 
+				catch 
+				{
+				}
+				break;
+			case MSG_ACCEPT_FRIEND_DONE:
+				// On a successful accept the button switches to the remove state, and the accept
+				// handler is detached.
+				unfriendButton.Click -= AcceptFriendRequestButtonClick;
 				unfriendButton.SetImageResource(Resource.Drawable.ic_action_remove);
 				unfriendButton.SetColorFilter(new Color(255,0,0));
 				unfriendText.Text = "Remove from friends";
