@@ -101,7 +101,7 @@ namespace DalveTia
                     intent.PutExtra("friendName", friends[e.Position].ProfileName);
                     intent.PutExtra("relationshipToUser", (int)friends[e.Position].RelationshipToUser.Value);
                     intent.PutExtra("userPicThumbnail", friends[e.Position].UserPicThumbnail);
-                    intent.PutExtra("score", (double)friends[e.Position].Score.Value);
+                    intent.PutExtra("score", (double)(friends[e.Position].Score ?? 0));
                     StartActivity(intent);
                 }
                 catch { }
@@ -249,7 +249,7 @@ namespace DalveTia
                         Heading = item.ProfileName,
                         SubHeading = item.About,
                         ImageResource = item.UserPicThumbnail,
-                        Percent = Math.Round(item.Score.Value * 100, 0).ToString() + "%"
+                        Percent = item.Score.HasValue ? Math.Round(item.Score.Value * 100, 0).ToString() + "%" : string.Empty
                     });
                 }
 
