@@ -1132,6 +1132,7 @@ namespace DalveTia
             // hides the per-day layout.
             if (switchView.Checked)
             {
+                dialySettingsLayout.Visibility = ViewStates.Visible;
                 settingsLayout.Visibility = ViewStates.Visible;
             }
             else
