@@ -591,13 +591,13 @@ namespace DalveTia
             if (GlobalBundle.localUser.WeightMetric.HasValue)
             {
                 // The reading is stored locally with subtype Scale, while the measurement sent to
-                // the server is built separately with subtype Body_Fat.
+                // the server is built separately, also with subtype Scale.
                 MeasurementsHelper.InsertWeightWithSubtype(Convert.ToDecimal(GlobalBundle.localUser.WeightMetric), start, end, 0, scale?.DeviceCode, DBEnums.MeasureSubtype.Scale);
                 DbMeasurement weightMeasurement = MeasurementsHelper.CreateWeightMeasurement(
                             (float)GlobalBundle.localUser.WeightMetric.Value,
                             DateTime.Now,
                             DateTime.Now,
-                            DBEnums.MeasureSubtype.Body_Fat);
+                            DBEnums.MeasureSubtype.Scale);
                 var serviceWeightMeasurement = Converter.ToServiceContract(weightMeasurement);
                 serviceWeightMeasurement.UserId = GlobalBundle.session.UserId;
                 weightList.Add(serviceWeightMeasurement);            
