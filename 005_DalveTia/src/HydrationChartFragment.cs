@@ -263,14 +263,12 @@ namespace DalveTia
                 var today = new DateTime(DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day, 00, 00, 00);
                 var regDay = new DateTime(regDate.Year, regDate.Month, regDate.Day, 00, 00, 01);
 
-                // A registration date in the future skips the rate, so daysUsed is always at least
-                // 1 and the division never divides by zero.
+                // A registration date in the future skips the rate.
                 if(today.Date >= regDay.Date){
-                    int daysUsed = (today.Date - regDay.Date).Days;
-                    daysUsed = daysUsed + 1;
-                    // Registration day counts as day one. Seven tracked days over ten days used
-                    // gives 70%.
-                    var trackRate = TrackRate * 100 / daysUsed;
+                    // TrackRate counts this week's tracked days, so the days used are the week's
+                    // days from registration through today.
+                    int daysUsed = WeekDisplayData.DisplayData.Count(dd => dd.dayOfWeek.Date >= regDay.Date && dd.dayOfWeek.Date <= today.Date);
+                    var trackRate = daysUsed == 0 ? 0 : TrackRate * 100 / daysUsed;
 
                     highestChartBottomValue.Text = trackRate.ToString () + "%";
                 }
