@@ -200,6 +200,7 @@ namespace DalveTia {
 
                 mHandler.ObtainMessage(MSG_UPDATE_LAYOUT_ON_ALARM, wrapper).SendToTarget();
             } catch (Exception ex) {
+                mHandler.SendEmptyMessage(MSG_NETWORK_NOT_AVAILABLE);
             }
       
         }
@@ -886,14 +887,14 @@ namespace DalveTia {
                 var hour = wakeUpTimePicker.CurrentHour;
                 // Refuses the save when the range is reversed, or when both features are on, the
                 // wake-up hour falls inside the reminder range, and they share a day. The
-                // shared-day test treats two matching every-day switches as a shared day. Because
+                // shared-day test treats both every-day switches being on as a shared day. Because
                 // && binds tighter than ||, the day test only qualifies the wake-up-hour part of
                 // the condition.
                 if (  // Active mode end is lower than active mode start
                        endTime < fromTime
                        // Wake up time is between active mode interval
                        || ((( int ) hour) >= fromTime && ((int) hour) <= endTime && wakeUpSwitch.Checked && activityReminderSwitch.Checked)
-                       && (everyDaySwitch.Checked == everyDayActivitySwitch.Checked
+                       && ((everyDaySwitch.Checked && everyDayActivitySwitch.Checked)
                            || (mondaySwitch.Checked && mondayActivitySwitch.Checked)
                            || (tuesdaySwitch.Checked && tuesdayActivitySwitch.Checked)
                            || (wednesdaySwitch.Checked && wednesdayActivitySwitch.Checked)
@@ -911,12 +912,12 @@ namespace DalveTia {
                     dialog.SetPositiveButton("OK", (ss, ee) => { });
                     dialog.Show();
                 } else {
-                    // A second overlap check covers the case the first one misses: the wake-up
-                    // alarm is every day while the reminders are on single days. The hour
+                    // A second overlap check covers the cases the first one misses: one feature
+                    // is every day while the other is on single days. The hour
                     // comparison is inclusive at both ends, so an alarm at exactly the end hour
                     // also counts as inside.
                     if ((((int)wakeUpTimePicker.CurrentHour) >= fromTime && ((int)wakeUpTimePicker.CurrentHour) <= endTime && wakeUpSwitch.Checked && activityReminderSwitch.Checked)
-                       && (everyDaySwitch.Checked == everyDayActivitySwitch.Checked
+                       && ((everyDayActivitySwitch.Checked && GetWakeUpDays() > 0)
                            || (everyDaySwitch.Checked && mondayActivitySwitch.Checked)
                            || (everyDaySwitch.Checked && tuesdayActivitySwitch.Checked)
                            || (everyDaySwitch.Checked && wednesdayActivitySwitch.Checked)
@@ -1108,11 +1109,13 @@ namespace DalveTia {
 
             // The HUD is dismissed and shown again with short sleeps in between, so the
             // "Saving..." overlay replaces the "Please wait." one from SaveSetting. The server
-            // call that follows is synchronous and holds up the UI thread until it returns.
+            // call that follows runs on a thread-pool thread, and the HUD and messages are
+            // posted back to the UI thread.
+            ThreadPool.QueueUserWorkItem(o => {
             try {
-                AndroidHUD.AndHUD.Shared.Dismiss();
+                RunOnUiThread(() => AndroidHUD.AndHUD.Shared.Dismiss());
                 Thread.Sleep(10);
-                AndroidHUD.AndHUD.Shared.Show(this, "Saving...", -1, AndroidHUD.MaskType.Clear);
+                RunOnUiThread(() => AndroidHUD.AndHUD.Shared.Show(this, "Saving...", -1, AndroidHUD.MaskType.Clear));
                 Thread.Sleep(50);
                 var alarmSettings = CreateAlarmSettings(lifetracker, lifetrackerSettings);
                 bool isAlarmSaved = ServiceHandler.Instance.SaveAlarmSetting(GlobalBundle.session.SessionId, alarmSettings);
@@ -1121,8 +1124,10 @@ namespace DalveTia {
                     DatabaseHelper.InsertOrUpdateLifeTracker(lifetracker);
                     DatabaseHelper.InsertOrUpdateLifeTrackerSettings(lifetrackerSettings);
 
+                    RunOnUiThread(() => {
                     AndroidHUD.AndHUD.Shared.Dismiss();
                     Toast.MakeText(this, "Settings successfully saved", ToastLength.Long).Show();
+                    });
                 } else {
                     RunOnUiThread(() => {
                         AlertDialog.Builder dialog = new AlertDialog.Builder(this);
@@ -1137,9 +1142,12 @@ namespace DalveTia {
                     return;
                 }
             } catch (Exception ex) {
-                AndroidHUD.AndHUD.Shared.Dismiss();
-                Toast.MakeText(this, "Settings successfully saved", ToastLength.Long).Show();
+                RunOnUiThread(() => {
+                    AndroidHUD.AndHUD.Shared.Dismiss();
+                    Toast.MakeText(this, "Settings are not saved. Please try again!", ToastLength.Long).Show();
+                });
             }
+            });
         }
 
         /// <summary>
