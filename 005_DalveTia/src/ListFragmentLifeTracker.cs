@@ -153,7 +153,7 @@ namespace DalveTia
 			bluetoothStatusChangeReceiver = new BluetoothStatusChange();
 			bluetoothStatusChangeReceiver.FragmentLifeTracker = this;
 			// Registered against the activity, so it must be unregistered from that same activity
-			// in OnDestroy.
+			// in OnDestroyView.
 			InitBluetoothBroadcastReceiver();
 			return root;
 		}
@@ -499,6 +499,7 @@ namespace DalveTia
 
 			// Each record can yield up to three measurements. A null return means that kind is
 			// skipped. Measurements build up in listMeasurements until an upload succeeds.
+			lock (listMeasurements)
 			foreach (MeasurementRecord data in measurementData)
 			{
 				DbMeasurement stepMeasurement = MeasurementsHelper.CreateMeasurementSteps(data.steps, data.start, data.end, userID, dev.DeviceCode, dev.DeviceId);
@@ -544,7 +545,19 @@ namespace DalveTia
 			GlobalBundle.isFirstSync = true;
 			try
 			{
-				SaveSyncDate(DateTime.Now.ToString(UserDefaultsHelper.DATA_FORMAT_IN_DASHBOADD));
+				string syncDate = DateTime.Now.ToString(UserDefaultsHelper.DATA_FORMAT_IN_DASHBOADD);
+				Task.Factory.StartNew(() =>
+				{
+					try
+					{
+						SaveSyncDate(syncDate);
+					}
+					catch (System.Exception saveEx)
+					{
+						HandleSync();
+						Console.WriteLine(saveEx.ToString());
+					}
+				});
 			}
 			catch (System.Exception ex)
 			{
@@ -644,7 +657,7 @@ namespace DalveTia
 		}
 
 		/// <summary>
-		/// Runs on the UI thread. The auto sync date is written first and cleared once the upload
+		/// Runs on a background thread. The auto sync date is written first and cleared once the upload
 		/// is settled either way, so a pending one marks an unfinished upload.
 		/// </summary>
 		private void SaveSyncDate(string date)
@@ -652,7 +665,12 @@ namespace DalveTia
 			UserDefaultsHelper.SetAutoServiceSyncDate(date);
 
 			// send to cloud
-			List<Measurement> contractMeasurements = MeasurementsHelper.GetMeasurementsFromLaseSyncDate(listMeasurements);
+			List<DbMeasurement> sentMeasurements;
+			lock (listMeasurements)
+			{
+				sentMeasurements = new List<DbMeasurement>(listMeasurements);
+			}
+			List<Measurement> contractMeasurements = MeasurementsHelper.GetMeasurementsFromLaseSyncDate(sentMeasurements);
 
 			// first time after login only
 			if (GlobalBundle.session == null)
@@ -739,14 +757,17 @@ namespace DalveTia
 							// kept for the next attempt.
 							if (ServiceHandler.Instance.RegisterMultipleMeasurements(GlobalBundle.session.SessionId, contractMeasurements))
 							{
-								if (DatabaseHelper.InsertMeasurements(listMeasurements))
+								if (DatabaseHelper.InsertMeasurements(sentMeasurements))
 								{
 									UserDefaultsHelper.SetServiceSyncDate(date);
 								}
 
-								// Cleared even when the local insert fails, since the server
+								// Removed even when the local insert fails, since the server
 								// already holds the data.
-								listMeasurements.Clear();
+								lock (listMeasurements)
+								{
+									listMeasurements.RemoveAll(m => sentMeasurements.Contains(m));
+								}
 
 								mActivity.RunOnUiThread(
 									() =>
@@ -867,6 +888,24 @@ namespace DalveTia
 		#endregion
 
 		#region destroy view
+
+		public override void OnDestroyView()
+		{
+			base.OnDestroyView();
+
+			try
+			{
+				if (bluetoothStatusChangeReceiver != null)
+				{
+					mActivity.UnregisterReceiver(bluetoothStatusChangeReceiver);
+					bluetoothStatusChangeReceiver = null;
+				}
+			}
+			catch (System.Exception ex)
+			{
+				Console.WriteLine(ex.ToString());
+			}
+		}
 
 		public override void OnDestroy()
 		{

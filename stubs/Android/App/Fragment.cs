@@ -50,6 +50,10 @@ namespace Android.App
 		{
 		}
 
+		public virtual void OnDestroyView ()
+		{
+		}
+
 		public virtual void OnDestroy ()
 		{
 		}
@@ -109,6 +113,7 @@ namespace Android.App
 					OnStop ();
 					break;
 				case FragmentHost.ActivityCreated:
+					OnDestroyView ();
 					host.DetachView (this);
 					View = null;
 					break;
