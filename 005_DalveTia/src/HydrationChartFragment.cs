@@ -149,10 +149,10 @@ namespace DalveTia
             {
                 backgroundChart = BackgroundChartFragment.NewInstance(fragment.MaxHydrationPerHour);
             }
-            // Both are placed in the same container and the second Replace removes the first.
+            // Both are placed in the same container, the small chart on top of the background.
             // Committing this way allows state loss so it does not throw after the state is saved.
             Activity.FragmentManager.BeginTransaction().Replace(Resource.Id.barchart_small_container_hydration, backgroundChart)
-                .Replace(Resource.Id.barchart_small_container_hydration, fragment).CommitAllowingStateLoss();
+                .Add(Resource.Id.barchart_small_container_hydration, fragment).CommitAllowingStateLoss();
             Setlabels();
         }
 

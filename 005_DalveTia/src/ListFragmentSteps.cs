@@ -75,7 +75,7 @@ namespace DalveTia
 
 			// Both charts go in one frame in a single transaction; state loss is allowed so this
 			// can run after state is saved.
-			Activity.FragmentManager.BeginTransaction ().Replace (Resource.Id.chartFrame, backgroundChart).Replace (Resource.Id.chartFrame, fragment).CommitAllowingStateLoss ();
+			Activity.FragmentManager.BeginTransaction ().Replace (Resource.Id.chartFrame, backgroundChart).Add (Resource.Id.chartFrame, fragment).CommitAllowingStateLoss ();
 
 			View.Click += ListFragmentClick;
 

@@ -139,11 +139,10 @@ namespace DalveTia
 
 			if (Activity.IsFinishing == false)
 			{
-				// Both fragments go into the same container, so the second Replace leaves only the
-				// small hourly chart there; the background chart is built only to size the scale
-				// from MaxStepsPerHour. CommitAllowingStateLoss is used because this runs during
+				// Both fragments go into the same container, the small hourly chart on top of the
+				// background chart. CommitAllowingStateLoss is used because this runs during
 				// activity creation and may happen after state has been saved.
-				Activity.FragmentManager.BeginTransaction().Replace(Resource.Id.chartArea, backgroundChart).Replace(Resource.Id.chartArea, smallStepsFragment).CommitAllowingStateLoss();
+				Activity.FragmentManager.BeginTransaction().Replace(Resource.Id.chartArea, backgroundChart).Add(Resource.Id.chartArea, smallStepsFragment).CommitAllowingStateLoss();
 			}else 
 			{
 				Log.Debug("Finished", "Activity finish");
