@@ -222,6 +222,8 @@ namespace DalveTia
 						// each such device, each time with that device's id.
 						if (d.DeviceTypeId == 2)
 						{ //Weight
+							measure = Converter.ToServiceContract(m);
+							measure.UserId = (int) GlobalBundle.localUser.UserId;
 							if (d != null)
 							{
 								measure.DeviceId = d.DeviceId;
