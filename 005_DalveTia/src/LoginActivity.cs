@@ -279,7 +279,15 @@ namespace DalveTia
                             GoogleAnalyticsHelper.SendUserEmail (this, "Fail", userEmail);
                             GoogleAnalyticsHelper.SendAppView (this); 
                             AndHUD.Shared.Dismiss();
-                            throw new Exception ("Please check that you typed your username and password correctly");
+                            RunOnUiThread (() => {
+                                var builder = new AlertDialog.Builder(this);
+                                builder.SetTitle("Login failed");
+                                builder.SetIcon(Android.Resource.Drawable.IcDialogAlert);
+                                builder.SetMessage("Please check that you typed your username and password correctly");
+                                builder.SetPositiveButton("OK", (ss, ee) => { });
+                                builder.Show();
+                            });
+                            return;
                         }
 
                         // Saving new session
