@@ -514,11 +514,16 @@ namespace DalveTia {
 						
 						var session = loginReturn.Session;
 						
-						// An incomplete response only records an analytics failure; the HUD stays
-						// visible and the buttons remain disabled.
+						// An incomplete response records an analytics failure, dismisses the HUD
+						// and re-enables the buttons.
 						if (session == null || session.SessionId == null || loginReturn.User == null) {
 							GoogleAnalyticsHelper.SendUserEmail(this, "Fail", userEmail);
 							GoogleAnalyticsHelper.SendAppView(this);
+							RunOnUiThread (() => {
+								AndHUD.Shared.Dismiss(null);
+								loginButton.Enabled = true;
+								registerButton.Enabled = true;
+							});
 							return;
 						}
 						
