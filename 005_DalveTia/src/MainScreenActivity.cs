@@ -1082,6 +1082,15 @@ namespace DalveTia
                                                       	  UserDefaultsHelper.SetAutoServiceSyncDate("");
 									                });
 								}
+								else if (isShowLoadingIndicator)
+								{
+									CloseProgressBar();
+									RunOnUiThread(() =>
+									{
+										AndHUD.Shared.Dismiss();
+										Toast.MakeText(this, "Measurements were not saved. Please try to synchronize again.", ToastLength.Long).Show();
+									});
+								}
 						    }
 						    catch (Exception ex)
 						    {
