@@ -999,9 +999,9 @@ namespace DalveTia
 				hour = hour % 12;
 				period = "PM";
 			}
-			var timeString = (hour < 12 ? "0" : string.Empty) + hour.ToString();
+			var timeString = (hour < 10 ? "0" : string.Empty) + hour.ToString();
 			if (showMinutes) {
-				timeString = timeString + ":" + (minute < 12 ? "0" : string.Empty) + minute.ToString();
+				timeString = timeString + ":" + (minute < 10 ? "0" : string.Empty) + minute.ToString();
 			}
 			return timeString + period;
 		}
