@@ -213,7 +213,7 @@ namespace DalveTia
 					// kept.
 					if (currentScrollX < leftGap) {
 						TextViewToChange.Text = string.Empty;
-						Counter = (int)currentWeight;
+						Counter = unit == "Metric" ? (int)currentWeight : (int)MeasurementsHelper.GetImperialWeightNumber((float)currentWeight);
 					} else {
 						uint newCounterValue = (uint)Math.Floor((double)((currentScrollX - leftGap) / sliderValueStep));
 						Counter = minAllowedValue + (int)newCounterValue;
