@@ -77,11 +77,12 @@ namespace DalveTia
 					string error = string.Empty;
 
 					registrationId = intent.GetStringExtra("registration_id");
+					unregistration = intent.GetStringExtra("unregistered");
+					error = intent.GetStringExtra("error");
 
-					// This compares against the empty string only, so a null registration_id also
-					// passes and is stored as the device token. The other branches test locals
-					// that never change.
-					if (registrationId != string.Empty)
+					// A missing or empty registration_id falls through to the unregistration and
+					// error extras.
+					if (!string.IsNullOrEmpty(registrationId))
 					{
 						UserDefaultsHelper.SetDeviceToken(registrationId);
 					}
@@ -89,7 +90,7 @@ namespace DalveTia
 					{
 						UserDefaultsHelper.SetDeviceToken(string.Empty);
 					}
-					else if (error != string.Empty)
+					else if (!string.IsNullOrEmpty(error))
 						HandleErrors(error);
 				}
 				else if (action.Equals("com.google.android.c2dm.intent.RECEIVE"))
@@ -188,9 +189,9 @@ namespace DalveTia
 					deatilsActivity.PutExtra ("title", inboxModel.Title);
 					deatilsActivity.PutExtra ("messageType", inboxModel.MessageType);
 					deatilsActivity.SetFlags (ActivityFlags.SingleTop|ActivityFlags.ClearTop);
-					// OneShot lets the tap fire only once. Request code 0 is shared, so intents
-					// from earlier notifications of this kind can collide with this one.
-					builder.SetContentIntent(PendingIntent.GetActivity(this, 0,deatilsActivity , PendingIntentFlags.OneShot));
+					// OneShot lets the tap fire only once. The request code is the notification id,
+					// so each message gets its own PendingIntent.
+					builder.SetContentIntent(PendingIntent.GetActivity(this, (int)inboxModel.NotificationId,deatilsActivity , PendingIntentFlags.OneShot));
 					var notification = builder.Build();
 					var manager = GetSystemService (NotificationService) as NotificationManager;
 					var generator = new System.Random();
@@ -356,7 +357,12 @@ namespace DalveTia
 				break;
 			}
 
-			AlertDialog.Builder dlgAlert=new AlertDialog.Builder(this);
+			var current = activity;
+			if (current == null || current.IsFinishing) {
+				Log.Error ("GCM", errorMessage);
+				return;
+			}
+			AlertDialog.Builder dlgAlert=new AlertDialog.Builder(current);
 			dlgAlert.SetTitle("Notification registration failed");
 			dlgAlert.SetIcon(Android.Resource.Drawable.IcDialogAlert);
 			dlgAlert.SetMessage(errorMessage);
@@ -364,7 +370,10 @@ namespace DalveTia
 				{
 					return;
 				});
-			dlgAlert.Show();
+			current.RunOnUiThread(() => {
+				if (!current.IsFinishing)
+					dlgAlert.Show();
+			});
 		}
 	}
 }
