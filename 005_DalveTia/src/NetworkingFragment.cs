@@ -186,8 +186,8 @@ namespace DalveTia
         {
             int notificationsCount = 0;
             var notifications = DatabaseHelper.GetNotifications();
-            // Deleted IDs are kept per user in one string, and matching uses a substring test, so
-            // an ID that appears inside a longer one is also treated as deleted.
+            // Deleted IDs are kept per user in one string, which is split into whole IDs before
+            // matching, so an ID that appears inside a longer one is not treated as deleted.
             string deletedNotifications = UserDefaultsHelper.GetStringForKey(UserDefaultsHelper.Delete_Notifications_Key + GlobalBundle.localUser.UserId.ToString());
 
             if(notifications != null)
@@ -196,7 +196,7 @@ namespace DalveTia
                 {
                     // Counts notifications that have not been deleted; with no notifications the
                     // count stays 0.
-                    if(deletedNotifications.Contains(notification.NotificationID.ToString()) == false)
+                    if(deletedNotifications.Split(';').Contains(notification.NotificationID.ToString()) == false)
                     {
                         notificationsCount++;
                     }

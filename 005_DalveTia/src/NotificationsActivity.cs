@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Threading;
 
 using Android.App;
@@ -142,13 +143,13 @@ namespace DalveTia
 
 			var notificationsDb = DatabaseHelper.GetNotifications ();
 
-			// Dismissed ids are stored per user as one string and matched with Contains, a
-			// substring test: an id of 1 also matches a stored 12.
+			// Dismissed ids are stored per user as one string, which is split into whole ids
+			// before matching, so an id of 1 does not match a stored 12.
 			var dismissedNotifciationsIds = UserDefaultsHelper.GetStringForKey (UserDefaultsHelper.Delete_Notifications_Key + GlobalBundle.localUser.UserId.ToString ());
 			foreach (var notification in notificationsDb) {
 				
 				string dateTime = notification.AddedOn;
-				if (!dismissedNotifciationsIds.Contains(notification.NotificationID.ToString()))
+				if (!Regex.Split(dismissedNotifciationsIds, @"\D+").Contains(notification.NotificationID.ToString()))
 				{
 					notificationsCurrent.Add (notification.ToServiceContract());
 					// itemsCurrent and notificationsCurrent are filled in the same order so one
@@ -335,10 +336,15 @@ namespace DalveTia
 						ObjectWrapper<int> wrapper = (ObjectWrapper<int>)msg.Obj;
 						int position = wrapper.Value;
 						// Deleting is posted to run after this message completes. RefreshData then
-						// calls the friends service on the UI thread.
+						// calls the friends service on the thread pool.
 						handler.Post (() => {
 							DeleteNotificationOnPosition (position);
-							RefreshData ();
+							ThreadPool.QueueUserWorkItem(o => {
+								try {
+									RefreshData ();
+								} catch {
+								}
+							});
 						}); 
 
 						AndHUD.Shared.Dismiss ();
