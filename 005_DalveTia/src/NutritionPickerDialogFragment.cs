@@ -27,6 +27,10 @@ namespace DalveTia
         string[] weights;
         string[] nums;
 
+        public NutritionPickerDialogFragment()
+        {
+        }
+
         /// <summary>
         /// The context must be a GoalSettingsActivity whenever isGoalSettings is true, because the
         /// Done handler casts to that type.
@@ -40,6 +44,10 @@ namespace DalveTia
 
         public override Dialog OnCreateDialog(Bundle savedInstanceState)
         {
+            if (context == null)
+            {
+                context = Activity;
+            }
             var inflater = (LayoutInflater)context.GetSystemService(Context.LayoutInflaterService);
             View view = inflater.Inflate(Resource.Layout.NutritionPickerDialogView, null);
             rootView = view;
