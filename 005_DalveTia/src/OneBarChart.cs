@@ -30,7 +30,7 @@ namespace DalveTia
                 
                 return MesurementValue / GoalValue;
             }
-            set { PercentageValue = value; }
+            set { MesurementValue = value * GoalValue; }
         }
     }
 }
