@@ -40,6 +40,9 @@ namespace DalveTia
 
         byte[] profileImageBytes = null;
 
+        string defaultPrivacyText;
+        Android.Graphics.Drawables.Drawable defaultPrivacyImage;
+
         View rootView;
 
         public ProfileFragment()
@@ -51,13 +54,21 @@ namespace DalveTia
             if (GlobalBundle.localUser == null && GlobalBundle.session != null)
             {
                 // Fetches the user in the background; the views built below may still see no user,
-                // and the result only appears after InitializeComponents runs again.
+                // so the result is stored and the views are filled again on the UI thread.
+                var activity = Activity;
                 Task.Factory.StartNew(() =>
                     {
                         try
                         {
                             User user = ServiceHandler.Instance.GetUser(GlobalBundle.session.SessionId);
-                            GlobalBundle.localUser = user;
+                            activity.RunOnUiThread(() =>
+                                {
+                                    GlobalBundle.localUser = user;
+                                    if (rootView != null)
+                                    {
+                                        InitializeComponents();
+                                    }
+                                });
                         }
                         catch (Exception ex)
                         {
@@ -87,6 +98,11 @@ namespace DalveTia
             UserLocation = rootView.FindViewById<TextView>(Resource.Id.UserLocation);
             UserPrivacy = rootView.FindViewById<TextView>(Resource.Id.UserPrivacy);
             UserPrivacyImage = rootView.FindViewById<ImageView>(Resource.Id.UserPrivacyImage);
+            if (defaultPrivacyText == null)
+            {
+                defaultPrivacyText = UserPrivacy.Text;
+                defaultPrivacyImage = UserPrivacyImage.Drawable;
+            }
             UserAbout = rootView.FindViewById<TextView>(Resource.Id.UserAbout);
             userPictureImageView = rootView.FindViewById<ImageView>(Resource.Id.imageViewUserPicture);
             userDescLayout = rootView.FindViewById<LinearLayout>(Resource.Id.UserDescriptionLayout);
@@ -128,15 +144,16 @@ namespace DalveTia
 
                 HelperMethods.DisplayImage(GlobalBundle.localUser.UserPic, userPictureImageView, false);
                 
-                // Only a public flag changes the label; false or null leaves the layout defaults.
-                if (GlobalBundle.localUser.IsPublic != null)
+                // Only a public flag changes the label; false or null shows the layout defaults.
+                if (GlobalBundle.localUser.IsPublic != null && GlobalBundle.localUser.IsPublic.Value == true)
                 {
-                    if (GlobalBundle.localUser.IsPublic.Value == true)
-                    {
                         UserPrivacy.Text = "Public";
                         UserPrivacyImage.SetImageResource(Resource.Drawable.status_public);
-                    }
-
+                }
+                else
+                {
+                    UserPrivacy.Text = defaultPrivacyText;
+                    UserPrivacyImage.SetImageDrawable(defaultPrivacyImage);
                 }
 
 
