@@ -295,7 +295,6 @@ namespace DalveTia
             barPaintOrigin.StrokeWidth = barWidth;
 
             //Rim paint is used to draw the background rim of the circle
-            rimPaint.Color = Resources.GetColor (Resource.Color.GRAY_BAYFRONT);
             rimPaint.AntiAlias = true;
             rimPaint.SetStyle (Paint.Style.Stroke);
             rimPaint.StrokeWidth = rimWidth;
@@ -321,7 +320,8 @@ namespace DalveTia
             rimWidth = (int)a.GetDimension (Resource.Styleable.ProgressCircle_wheelRimWidth, rimWidth);
             barColor = (int)a.GetColor (Resource.Styleable.ProgressCircle_wheelBarColor, barColor);
             barLength = (int)a.GetDimension (Resource.Styleable.ProgressCircle_wheelBarLength, barLength);
-            rimColor = (int)a.GetColor (Resource.Styleable.ProgressCircle_wheelRimColor, rimColor);
+            rimColor = (int)a.GetColor (Resource.Styleable.ProgressCircle_wheelRimColor, Resources.GetColor (Resource.Color.GRAY_BAYFRONT).ToArgb ());
+            rimPaint.Color = new Android.Graphics.Color (rimColor);
             circleColor = (int)a.GetColor (Resource.Styleable.ProgressCircle_wheelCircleColor, circleColor);
             contourColor = (int)a.GetColor (Resource.Styleable.ProgressCircle_wheelContourColor, contourColor);
             contourSize = a.GetDimension (Resource.Styleable.ProgressCircle_wheelContourSize, contourSize);
