@@ -189,6 +189,8 @@ namespace DalveTia
 						canvas.DrawArc(circleBounds, -90, 360, false, barPaint);
 
 					canvas.DrawArc(circleBounds, -90, progress, false, barPaintDarker);
+
+					barPaint.Color = barPaintOrigin.Color;
                 }
 				
             }
