@@ -270,7 +270,7 @@ namespace DalveTia
 				return (int)Math.Round (((MeasurementValue / GoalValue) * 100));
 			}
 			set {
-				GoalPercentage = value;
+				MeasurementValue = GoalValue * value / 100f;
 			}
 		}
 	}
