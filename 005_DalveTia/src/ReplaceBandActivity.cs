@@ -192,6 +192,13 @@ namespace DalveTia
                             Android.Widget.Toast.MakeText (this, "No band found. Please try again.", ToastLength.Long).Show ();
                         });
                     }
+                } else {
+                    retryCount = 0;
+                    if (timer != null) {
+                        timer.Dispose();
+                        timer = null;
+                    }
+                    pivotalTrackerTimeCount = 0;
                 }
 
             }
@@ -331,16 +338,21 @@ namespace DalveTia
                     ad.SetNegativeButton ("Yes", delegate {
                         deviceCodeField.Text = systemId;
                         bluetoothAddressField.Text = alternativeAddress;
-                        pivotalTrackerIdentifier.Disconnect ();
-                        pivotalTrackerIdentifier.Close();
+                        if (pivotalTrackerIdentifier != null) {
+                            pivotalTrackerIdentifier.Disconnect ();
+                            pivotalTrackerIdentifier.Close();
+                        }
                         listOfWrongDevices.Clear();
                     });
                     // Id is added before rescanning so this band is skipped on the next pass.
                     ad.SetNeutralButton ("NO", delegate {
                         deviceCodeField.Text = String.Empty;
                         bluetoothAddressField.Text = String.Empty;
-                        pivotalTrackerIdentifier.Disconnect ();
-                        pivotalTrackerIdentifier.Close();
+                        if (pivotalTrackerIdentifier != null) {
+                            pivotalTrackerIdentifier.Disconnect ();
+                            pivotalTrackerIdentifier.Close();
+                            pivotalTrackerIdentifier = null;
+                        }
                         listOfWrongDevices.Add(systemId);
                         ScanningDevice();
 
@@ -348,8 +360,10 @@ namespace DalveTia
                     ad.SetPositiveButton ("Cancel", delegate {
                         deviceCodeField.Text = String.Empty;
                         bluetoothAddressField.Text = String.Empty;
-                        pivotalTrackerIdentifier.Disconnect ();
-                        pivotalTrackerIdentifier.Close();
+                        if (pivotalTrackerIdentifier != null) {
+                            pivotalTrackerIdentifier.Disconnect ();
+                            pivotalTrackerIdentifier.Close();
+                        }
                         listOfWrongDevices.Clear();
                     });
                     ad.Show ();
@@ -367,6 +381,7 @@ namespace DalveTia
                         pivotalTrackerIdentifier.StopScanning ();
                         pivotalTrackerIdentifier.Disconnect ();
                         pivotalTrackerIdentifier.Close();
+                        pivotalTrackerIdentifier = null;
                         ScanningDevice();
                     }catch(Exception ee){
                         System.Console.WriteLine(ee.ToString());
@@ -556,6 +571,10 @@ namespace DalveTia
                                 });
                                 //UI
                                 AndroidHUD.AndHUD.Shared.Dismiss();
+                                if (progressDialog != null) {
+                                    progressDialog.Dismiss();
+                                    progressDialog=null;
+                                }
 
                                 ad.Show();
                                 return;
