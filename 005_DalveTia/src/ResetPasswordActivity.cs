@@ -160,10 +160,10 @@ namespace DalveTia
                 return;
             }
 
-            AndroidHUD.AndHUD.Shared.Show(this, "Loading...", -1, MaskType.Clear);
-
             if (userEmail != string.Empty)
             {
+                AndroidHUD.AndHUD.Shared.Show(this, "Loading...", -1, MaskType.Clear);
+
                 Task.Factory.StartNew(() =>
                 {
                     try
@@ -202,7 +202,7 @@ namespace DalveTia
                         //check whether the last user is the same as the current user
                         bool isLastUser = false;
                         var lastUser = DatabaseHelper.GetCurrentUser();
-                        if (lastUser != null && lastUser.Email == loginInformation.Email && lastUser.Password == loginInformation.OtherTruth)
+                        if (lastUser != null && lastUser.Email == loginInformation.Email)
                         {
                             GlobalBundle.isLastUser = true;
                             isLastUser = true;
