@@ -113,8 +113,9 @@ namespace DalveTia
 					}
 
 					if (this.currentValue >= 0 && this.currentValue <= MeasurementsHelper.MAX_METRIC_HEIGHT) {
-						var feetFraction = (int)(this.currentValue / 30.48f);
-						var inchesIndex = (int)((int)(this.currentValue % 30.48) / 2.54 + 1);
+						var totalInches = (int)(this.currentValue / 2.54f + 0.5f); // round to nearest inch
+						var feetFraction = totalInches / 12;
+						var inchesIndex = totalInches % 12;
 
 						value = feetFraction * 12 + inchesIndex;
 					}
