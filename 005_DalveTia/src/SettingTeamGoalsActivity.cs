@@ -498,6 +498,7 @@ namespace DalveTia
 				GalriVel.GoalSettings weightChangeGoal = editTeamsGoalList.FirstOrDefault (item => item.GoalTypeID == 5);
 				if (weightChangeGoal != null) {
 					weightSwitch.Checked = true;
+					targetMetricWeight = (float)weightChangeGoal.ValMetric [0];
 
 					weightGoalValue.Text = UserDefaultsHelper.GetMeasurementUnit () == "Metric" ? weightChangeGoal.ValMetric [0].ToString ("#.#") + " kg" : 
 						MeasurementsHelper.GetImperialWeightNumber (Convert.ToSingle (weightChangeGoal.ValMetric [0])).ToString ("#.#") + " lbs";
@@ -821,7 +822,8 @@ namespace DalveTia
 			if (weightSwitch.Checked) {
 				// The weight goal has no per-day form. The single target from the picker is
 				// repeated seven times so that it fits the seven-value layout AreTheSame compares.
-				// If the picker was never used, targetMetricWeight is still 0.
+				// If the picker was never used, targetMetricWeight holds the stored target, or 0
+				// when there was no weight goal before.
 				List<decimal> weightValues = new List<decimal> {
 					(decimal)targetMetricWeight,
 					(decimal)targetMetricWeight,
@@ -1016,6 +1018,7 @@ namespace DalveTia
 					} catch (Exception) {
 						RunOnUiThread (() => {
 							AndHUD.Shared.Dismiss ();
+							editTeamsGoalList = backupEditTeamsGoalList.Select (item => new GalriVel.GoalSettings (item)).ToList ();
 							AlertDialog.Builder builder = new AlertDialog.Builder (this);
 							builder.SetCancelable (false);
 							builder.SetTitle ("Save goal failed");
