@@ -145,13 +145,13 @@ namespace DalveTia
 						// used for the bar, so the two heights can differ.
 						if (chart.PhoneDataValue < chart.PercentageValue) {
 							// Abs keeps the margin non-negative when the phone value sits above
-							// the assumed 290 px line.
-							layout.TopMargin = chart.PercentageLayout.LayoutParameters.Height < 300
-								? System.Math.Abs (290 - Convert.ToInt32 (chart.PhoneDataValue / this.MaxStepsPerHour * this.MaxBarHeight))
+							// the bar-area line.
+							layout.TopMargin = chart.PercentageLayout.LayoutParameters.Height < this.MaxBarHeight
+								? System.Math.Abs (Convert.ToInt32 (this.MaxBarHeight) - 10 - Convert.ToInt32 (chart.PhoneDataValue / this.MaxStepsPerHour * this.MaxBarHeight))
 								: System.Math.Abs (chart.PercentageLayout.LayoutParameters.Height - Convert.ToInt32 (chart.PhoneDataValue / this.MaxStepsPerHour * this.MaxBarHeight));
 						} else {
-							// 290 weil das 300dp ist minus 10dp phone chart höhe/2
-							layout.TopMargin = System.Math.Abs (290 - Convert.ToInt32 (chart.PhoneDataValue / this.MaxStepsPerHour * this.MaxBarHeight));
+							// Balkenhöhe minus 10 phone chart höhe/2
+							layout.TopMargin = System.Math.Abs (Convert.ToInt32 (this.MaxBarHeight) - 10 - Convert.ToInt32 (chart.PhoneDataValue / this.MaxStepsPerHour * this.MaxBarHeight));
 						}
 
 						chart.PhoneDataLayout.LayoutParameters = layout;
