@@ -30,6 +30,9 @@ namespace DalveTia
         {
             var instance = new SmallHydrationChartFragment();
             instance.date = dt;
+            var args = new Bundle();
+            args.PutLong("date", dt.ToBinary());
+            instance.Arguments = args;
             instance.InitializeComponents();
             return instance;
         }
@@ -62,6 +65,11 @@ namespace DalveTia
         public override void OnActivityCreated(Bundle savedInstanceState)
         {
             base.OnActivityCreated(savedInstanceState);
+
+            if (hydrationLevels == null && Arguments != null) {
+                date = DateTime.FromBinary(Arguments.GetLong("date"));
+                InitializeComponents();
+            }
 
             // An empty hydration list draws all bars at zero height.
             var barChart = new SmallBarChart(this.View, hydrationLevels);

@@ -18,6 +18,7 @@ namespace Android.App
 		public bool IsHidden { get; internal set; }
 		public bool IsAdded => Activity != null && FragmentManager != null && state >= FragmentHost.Created;
 		public bool RetainInstance { get; set; }
+		public Bundle Arguments { get; set; }
 		public Android.Content.Res.Resources Resources => Activity.Resources;
 
 		string IHostedFragment.Tag { get => Tag; set => Tag = value; }

@@ -29,6 +29,8 @@ namespace Android.OS
 		public int GetInt (string key) => Get (key, 0);
 		public bool GetBoolean (string key) => Get (key, false);
 		public double GetDouble (string key) => Get (key, 0.0);
+		public long GetLong (string key) => Get (key, 0L);
+		public void PutLong (string key, long value) => Put (key, value);
 		public IList<Java.Lang.Integer> GetIntegerArrayList (string key) => Get<IList<Java.Lang.Integer>> (key, null);
 		public IList GetParcelableArrayList (string key) => Get<IList> (key, null);
 
