@@ -87,7 +87,8 @@ namespace DalveTia
 				}
 			}
 
-			phoneStepsLevels [DateTime.Now.Hour] = StepCounterSettingsHelper.CurrentDaySteps;
+			if (date.Date == DateTime.Today)
+				phoneStepsLevels [DateTime.Now.Hour] = StepCounterSettingsHelper.CurrentDaySteps;
         }
 
         /// <summary>
@@ -149,7 +150,8 @@ namespace DalveTia
 				}
 			}
 
-			phoneStepsLevels [DateTime.Now.Hour] = StepCounterSettingsHelper.CurrentDaySteps;
+			if (date.Date == DateTime.Today)
+				phoneStepsLevels [DateTime.Now.Hour] = StepCounterSettingsHelper.CurrentDaySteps;
 
             if (smallBarChart == null)
             {
