@@ -72,6 +72,11 @@ namespace DalveTia
         {
             var fragment_view = inflater.Inflate(Resource.Layout.ActivityChartFragment, container, false);
 
+            if (WeekDisplayData == null)
+            {
+                return fragment_view;
+            }
+
             var barChartFragment = ActivityBarFragment.NewInstance(WeekDisplayData);
             // The bar chart scale must fit both the tallest goal and the tallest day. With a goal
             // of 60 and a best day of 90, the scale is 90.

@@ -71,6 +71,11 @@ namespace DalveTia
 		{
 			base.OnActivityCreated(savedInstanceState);
 
+			if (WeekDisplayData == null)
+			{
+				return;
+			}
+
 			var chart = CaloriesBarFragment.NewInstance (WeekDisplayData);
 			// The bar chart is scaled to whichever is larger, the highest goal or the highest
 			// daily value, so no bar exceeds the background.

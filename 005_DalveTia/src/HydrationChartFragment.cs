@@ -94,6 +94,11 @@ namespace DalveTia
         {
             base.OnActivityCreated(savedInstanceState);
 
+            if (WeekDisplayData == null)
+            {
+                return;
+            }
+
             var barChartFragment = HydrationBarFragment.NewInstance(WeekDisplayData);
 
             var max = Math.Max(MaxGoal, MaxDaily);

@@ -124,6 +124,11 @@ namespace DalveTia
         {
             base.OnActivityCreated(savedInstanceState);
 
+            if (WeekDisplayData == null)
+            {
+                return;
+            }
+
             SleepBarFragment sleepBar = SleepBarFragment.NewInstance(WeekDisplayData);
             int maxVal = Math.Max(MaxGoal, MaxDaily);
             ChartHelper.ShowBarChartFragment(Activity, sleepBar, maxVal);

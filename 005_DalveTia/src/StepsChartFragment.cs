@@ -91,6 +91,11 @@ namespace DalveTia
 		{			
 			base.OnActivityCreated(savedInstanceState);
 
+			if (WeekDisplayData == null)
+			{
+				return;
+			}
+
 			var barFragment = StepsBarFragment.NewInstance(WeekDisplayData);
 			// The bar chart's scale must fit both the tallest goal and the tallest day, e.g. goals
 			// of 10,000 and a best day of 12,400 give 12,400.

@@ -111,6 +111,11 @@ namespace DalveTia
         {
             base.OnActivityCreated(savedInstanceState);
 
+            if (weekDisplayData == null)
+            {
+                return;
+            }
+
             //Progress Circles
             var weightStandInFragment = WeightBarFragment.NewInstance(weekDisplayData);
             // The bar chart scale must fit both the goal line and the heaviest day, so the larger
@@ -294,6 +299,10 @@ namespace DalveTia
         public override void OnResume()
         {
             base.OnResume();
+            if (weekDisplayData == null)
+            {
+                return;
+            }
             SetProgress();
             SetSinceLastSync();
         }
