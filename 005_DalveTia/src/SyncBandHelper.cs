@@ -314,6 +314,7 @@ namespace DalveTia
 							pivotalTrackerIdentifier.StopScanning ();
 							pivotalTrackerIdentifier.Disconnect ();
 							pivotalTrackerIdentifier.Close ();
+							pivotalTrackerIdentifier = null;
 							ScanningDevice ();
 						} catch (Exception ex) {
 							Console.WriteLine (ex.ToString ());
