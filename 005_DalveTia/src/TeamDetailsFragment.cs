@@ -85,6 +85,7 @@ namespace DalveTia
 							GlobalBundle.teamToEditPopulation = group;
 						} catch (System.Exception ex) {
 							System.Console.WriteLine (ex.Message);
+							GlobalBundle.teamToEditPopulation = null;
 						}
 					});
 
@@ -261,39 +262,43 @@ namespace DalveTia
 				teamDescriptionLine.Visibility = ViewStates.Visible;
 			}
 
+			// FillData runs on every OnResume, so the handler is removed before the loaded value
+			// is set and added after it: setting Checked sends no request, one toggle sends one.
+			notificationsSwitch.CheckedChange -= OnNotificationsCheckedChange;
 			if (GlobalBundle.teamToEditPopulation.UsersReceiveMsgNotfFlag.HasValue)
 				notificationsSwitch.Checked = GlobalBundle.teamToEditPopulation.UsersReceiveMsgNotfFlag.Value;
 
-			// This handler is added each time FillData runs, and FillData runs on every OnResume,
-			// so after several resumes one toggle sends several toggle requests.
-			notificationsSwitch.CheckedChange += delegate(object sender, CompoundButton.CheckedChangeEventArgs e) {
-				
-				ThreadPool.QueueUserWorkItem(new WaitCallback (v => {
+			notificationsSwitch.CheckedChange += OnNotificationsCheckedChange;
 
-					// Save toggle change every time the user toggles the switch
-					try
-					{
-					// The service call is a toggle, not a set, so the server state flips once per
-					// call regardless of the switch's Checked value; failures are dropped and the
-					// switch is not reverted.
-					ServiceHandler.Instance.ToggleReceiveNotifications (GlobalBundle.session.SessionId, group.PopulationId.ToString ());
-					} catch { }
-				
-				}));
-			};
-
-			// Admin is dereferenced without the null check used above, so a team with no admin
-			// throws here. The delete button handler is also added again on every resume.
-			if (group.Admin.UserId != GlobalBundle.localUser.UserId)
+			// A team with no admin hides the delete button. The delete button handler is removed
+			// before it is added, so one tap after several resumes asks once.
+			if (group.Admin == null || group.Admin.UserId != GlobalBundle.localUser.UserId)
 			{
 				deleteTeamLayout.Visibility = ViewStates.Gone;
 			}
 			else
 			{
+				deleteTeamImageView.Click -= OnDeleteGroupClick;
 				deleteTeamImageView.Click += OnDeleteGroupClick;
 			}
 
 			HelperMethods.DisplayImage (GlobalBundle.teamToEditPopulation.PopulationPic, teamPictureImageView, false);
+		}
+
+		void OnNotificationsCheckedChange(object sender, CompoundButton.CheckedChangeEventArgs e)
+		{
+			ThreadPool.QueueUserWorkItem(new WaitCallback (v => {
+
+				// Save toggle change every time the user toggles the switch
+				try
+				{
+				// The service call is a toggle, not a set, so the server state flips once per
+				// call regardless of the switch's Checked value; failures are dropped and the
+				// switch is not reverted.
+				ServiceHandler.Instance.ToggleReceiveNotifications (GlobalBundle.session.SessionId, group.PopulationId.ToString ());
+				} catch { }
+
+			}));
 		}
 
 
@@ -500,7 +505,7 @@ namespace DalveTia
 
 				try {
 					// A thrown exception leaves response false, so the button is not switched; on
-					// that path the HUD is not dismissed either.
+					// that path only the HUD is dismissed.
 					response = ServiceHandler.Instance.AcceptInvitation (GlobalBundle.session.SessionId, groupId.ToString () );
 				} catch {
 
@@ -517,8 +522,9 @@ namespace DalveTia
 						leaveGroup.Click += OnLeaveGroupClick;
 					});
 
-					// AdminId.Value throws if the loaded team has no admin id. goalTypes is only
-					// filled once FillGoals has run.
+					// The row is written only when the loaded team has an admin id. goalTypes is
+					// only filled once FillGoals has run.
+					if (group.AdminId.HasValue)
 					DatabaseHelper.InsertTeam (new DbMiniGroup {
 						GroupId = groupId,
 						AdminId = group.AdminId.Value,
@@ -527,6 +533,10 @@ namespace DalveTia
 						GroupPicThumbnail = group.PopulationPic,
 						GoalTypes = goalTypes,
 						IsMsgBoardLocked = (group.MsgBoardLocked)
+					});
+				} else {
+					Activity.RunOnUiThread (delegate {
+						AndHUD.Shared.Dismiss ();
 					});
 				}
 
@@ -588,8 +598,9 @@ namespace DalveTia
 				}
 
 				// The local team row is written before the UI switches to the leave state. On
-				// failure the HUD stays visible.
+				// failure only the HUD is dismissed.
 				if (isMember) {
+					if (group.AdminId.HasValue)
 					DatabaseHelper.InsertTeam (new DbMiniGroup {
 						GroupId = groupId,
 						AdminId = group.AdminId.Value,
@@ -610,6 +621,10 @@ namespace DalveTia
 						leaveGroup.Click -= OnJoinTeamClick;
 						leaveGroup.Click += OnLeaveGroupClick;
 					});
+				} else {
+					Activity.RunOnUiThread (delegate {
+						AndHUD.Shared.Dismiss ();
+					});
 				}
 			});
 			thread.Start ();
@@ -622,8 +637,8 @@ namespace DalveTia
 			var membersList = members.Select (member => (Integer)member.User.UserId).ToList ();
 
 			Intent intent = new Intent (Activity, typeof(AddFriendsToTeam));
-			// PopulationId.Value throws if the team data did not load.
-			intent.PutExtra ("groupId", group.PopulationId.Value);
+			// Falls back to the requested id if the team data did not load.
+			intent.PutExtra ("groupId", group.PopulationId ?? groupId);
 			intent.PutIntegerArrayListExtra ("membersList", membersList);
 			intent.PutExtra ("isRemoveFriends", false);
 			StartActivity (intent);
