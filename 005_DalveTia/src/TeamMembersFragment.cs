@@ -19,7 +19,7 @@ namespace DalveTia
 {
 	public class TeamMembersFragment : Fragment
 	{
-		List<UserGoalMiniStat> populationMembers = new List<UserGoalMiniStat>();
+		volatile List<UserGoalMiniStat> populationMembers = new List<UserGoalMiniStat>();
 		public int groupId;
 		public int userStatus;
 		public bool isPublic;
@@ -49,6 +49,9 @@ namespace DalveTia
 				var thread = new System.Threading.Thread (delegate () {
 					try {
 						populationMembers = ServiceHandler.Instance.GetPopulationMembersAvgScored (GlobalBundle.session.SessionId, groupId.ToString ());
+						var activity = Activity;
+						if (activity != null)
+							activity.RunOnUiThread (ShowMembers);
 
 					} catch (Exception ex) {
 
@@ -62,6 +65,23 @@ namespace DalveTia
 				if (GlobalBundle.session != null)
 					thread.Start ();
 			}
+		}
+
+		private void ShowMembers ()
+		{
+			var members = populationMembers;
+			if (listView == null || Activity == null || members == null || members.Count == 0)
+				return;
+			items = new List<FriendsTableItem> ();
+			foreach (var member in members) {
+				items.Add (new FriendsTableItem () {
+					Heading = member.User.ProfileName,
+					SubHeading = member.User.About,
+					ImageResource = member.User.UserPicThumbnail,
+					Percent = Math.Round (member.AverageScoreDay * 100).ToString () + "%"
+				});
+			}
+			listView.Adapter = new FriendsFragmentAdapter (Activity, items);
 		}
 
 		#region Fragment
