@@ -74,8 +74,10 @@ namespace DalveTia
 		/// </summary>
 		private void LoadData ()
 		{
-			if (!HelperMethods.IsNetworkConnectionOn (true))
+			if (!HelperMethods.IsNetworkConnectionOn (true)) {
+				Activity.RunOnUiThread (() => AndHUD.Shared.Dismiss (Activity));
 				return;
+			}
 
 
 			BoardMsgFilter searchBoardMessageFilter;
@@ -103,8 +105,10 @@ namespace DalveTia
 							ReloadUIData ();
 						});
 					}
-				}
-			}
+				} else
+					Activity.RunOnUiThread (() => AndHUD.Shared.Dismiss (Activity));
+			} else
+				Activity.RunOnUiThread (() => AndHUD.Shared.Dismiss (Activity));
 		}
 
 		private void ReloadData ()
@@ -157,6 +161,8 @@ namespace DalveTia
 
 				if (boardMsg != null)
 					ReloadData ();
+				else
+					throw new Exception ("Unable to post a message");
 
 			} catch (Exception ex) {
 				
@@ -200,6 +206,8 @@ namespace DalveTia
 
 			} catch (Exception ex) {
 				Activity.RunOnUiThread (() => {
+					AndHUD.Shared.Dismiss (Activity);
+
 					Android.App.AlertDialog.Builder alert = new Android.App.AlertDialog.Builder (Activity);
 					alert.SetTitle ("Unable to remove a message");
 					alert.SetIcon (Android.Resource.Drawable.IcDialogAlert);
