@@ -351,7 +351,7 @@ namespace DalveTia
                 float totalDiff = Math.Abs(weightGoal.MondayValue - (float)startWeight);
                 DbGoalSettings cloudgoal = GlobalBundle.dbAllGoalSettings;
                 int progress = 0;
-                if (cloudgoal.IsWeightGoalOn)
+                if (cloudgoal.IsWeightGoalOn && totalDiff > 0)
                 {
                     // Progress is the share of the start-to-goal distance covered so far. For
                     // example, start 90, goal 80 and current 85 give 5 / 10 = 50%, which is 180
