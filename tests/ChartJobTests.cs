@@ -22,6 +22,9 @@ public class ChartJobTests
 		AppDriver.SignInAsNewUser();
 		var lastWeek = DateTime.Today.AddDays(-7);
 		GlobalBundle.localUser.RegistrationDate = lastWeek.ToString(UserDefaultsHelper.DATE_FORMAT_FROM_SERVER);
+		var me = DatabaseHelper.GetCurrentUser();
+		me.RegistrationDate = lastWeek;
+		DatabaseHelper.InsertOrUpdateUser(me);
 		MeasurementsHelper.InsertHydration(500, lastWeek.AddHours(9), lastWeek.AddHours(9));
 		MeasurementsHelper.InsertHydration(1000, DateTime.Today.AddHours(8), DateTime.Today.AddHours(8));
 		HostShell.Settle();
@@ -32,6 +35,8 @@ public class ChartJobTests
 		Assert.Equal("Hydration", chart.chartNameFromExtra);
 		Assert.Equal(DateTime.Today, chart.selectedDate.Date);
 		Assert.Equal((DateTime.Today, 1000f), HydrationBars()[(int)DateTime.Today.DayOfWeek]);
+		// The track rate: the week's one tracked day over the week's days so far, all after the registration.
+		Assert.Equal(100 / ((int)DateTime.Today.DayOfWeek + 1) + "%", Host.RunOnUi(() => Host.Current.FindViewById<Android.Widget.TextView>(DalveTia.Resource.Id.UsersPercentageValue).Text));
 
 		HostShell.Execute("swipe chartPager right");
 		HostShell.Execute("tap " + lastWeek.DayOfWeek.ToString().Substring(0, 3).ToLowerInvariant());
@@ -39,6 +44,15 @@ public class ChartJobTests
 		Assert.Equal((lastWeek, 500f), HydrationBars()[(int)lastWeek.DayOfWeek]);
 		HostShell.Settle();
 		AppDriver.AssertNoCrashes();
+	}
+
+	// J13: a chart's scale reaches its highest goal or value, rounded up on its first two digits.
+	[Fact]
+	public void ChartScaleReachesTheHighestValue()
+	{
+		Assert.Equal(50, ChartHelper.GetMaxChartValue(45));
+		Assert.Equal(1000, ChartHelper.GetMaxChartValue(970));
+		Assert.Equal(2100, ChartHelper.GetMaxChartValue(2050));
 	}
 
 	// J14: a user whose water entries are on the service logs in (the entries come down) and logs water that

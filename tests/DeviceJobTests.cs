@@ -67,6 +67,12 @@ public class DeviceJobTests
 		Assert.Contains(ServerUser(user).User.Devices, d => d.DeviceTypeId == 2);
 
 		HostShell.Execute("tap removeBandButton");
+		AppDriver.WaitForDialog();
+		HostShell.Execute("back");
+		HostShell.Execute("dialog No");
+		Assert.True(Host.RunOnUi(() => Host.Current.FindViewById(Id.removeScaleButton).Enabled));
+
+		HostShell.Execute("tap removeBandButton");
 		Assert.Equal("Do you want to remove Band?", AppDriver.WaitForDialog());
 		HostShell.Execute("dialog Yes");
 		Assert.True(Host.WaitFor(() => Visible(Id.addBandButton), AppDriver.Timeout), Host.Describe());

@@ -49,4 +49,40 @@ public class InboxJobTests
 		Assert.True(stored.IsRead);
 		AppDriver.AssertNoCrashes();
 	}
+
+	// J26: each pushed message's notification opens that message.
+	[Fact]
+	public void EachNotificationOpensItsOwnMessage()
+	{
+		AppDriver.SignInAsNewUser();
+		HostShell.Execute("broadcast com.google.android.c2dm.intent.RECEIVE \"alert=Scale firmware ready\" \"miniNotification={NotificationID:4242,NotificationTypeID:2,Title:'Update'}\"");
+		HostShell.Execute("broadcast com.google.android.c2dm.intent.RECEIVE \"alert=Band firmware ready\" \"miniNotification={NotificationID:4243,NotificationTypeID:2,Title:'Update'}\"");
+		var screen = HostShell.Execute("notification " + Host.Notifications.Last().Id);
+		AppDriver.WaitFor<MessageDetailsActivity>();
+		Assert.Contains("#inboxContentLabel \"Band firmware ready\"", screen);
+		AppDriver.AssertNoCrashes();
+	}
+
+	// J26: offline the inbox opens empty, and its edit buttons change nothing.
+	[Fact]
+	public void OfflineInboxEditButtonsDoNothing()
+	{
+		AppDriver.SignInAsNewUser();
+		Android.Net.ConnectivityManager.NetworkAvailable = false;
+		try
+		{
+			HostShell.Execute("start InboxActivity");
+			AppDriver.WaitFor<InboxActivity>();
+			AppDriver.WaitForDialog();
+			HostShell.Execute("dialog OK");
+			HostShell.Execute("tap EditInboxButton");
+			HostShell.Execute("tap delButton");
+			HostShell.Execute("tap markButton");
+			AppDriver.AssertNoCrashes();
+		}
+		finally
+		{
+			Android.Net.ConnectivityManager.NetworkAvailable = true;
+		}
+	}
 }

@@ -25,6 +25,7 @@ public class ProfileJobTests
 		back.User.City = "Salem";
 		back.User.State = "Oregon";
 		back.User.About = "Runs every morning";
+		back.User.IsPublic = true;
 		ServiceHandler.Instance.UpdateProfile(back.Session.SessionId, back.User);
 		AppDriver.LogIn(user.Email, user.Password);
 		AppDriver.WaitFor<MainScreenActivity>();
@@ -55,6 +56,7 @@ public class ProfileJobTests
 		Assert.Equal(user.ProfileName, Text(Id.UserFullName));
 		Assert.Equal("Salem, Oregon", Text(Id.UserLocation));
 		Assert.Equal("Runs every morning", Text(Id.UserAbout));
+		Assert.Equal("Public", Text(Id.UserPrivacy));
 		Assert.Equal(UserDefaultsHelper.GetVersionNumber(), Text(Id.versionNumberInProfile));
 		AssertShowsPicture(user.UserPic);
 
@@ -88,6 +90,7 @@ public class ProfileJobTests
 		string photo = Path.Combine(Host.DataDirectory, "photo.png");
 		File.WriteAllBytes(photo, Photo);
 		HostShell.Execute("pick " + photo);
+		HostShell.Execute("check editProfilePublic off");
 		HostShell.Execute("menu menu_actions_save");
 		AppDriver.WaitFor<MainScreenActivity>();
 
@@ -96,6 +99,7 @@ public class ProfileJobTests
 		Assert.Equal("Salem", server.City);
 		Assert.NotEqual(user.UserPic, server.UserPic);
 		Assert.Equal(name, Text(Id.UserFullName));
+		Assert.NotEqual("Public", Text(Id.UserPrivacy));
 		AssertShowsPicture(server.UserPic);
 		AppDriver.AssertNoCrashes();
 	}

@@ -81,6 +81,7 @@ public class SignUpTests
 		// The weight goes up with type 0: Converter.ToMeasurementType has no case for weight.
 		var sent = ServiceHandler.Instance.GetFilteredMeasurements(server.Session.SessionId, new Filters.MeasurementsFilter { NoWindowFilter = true });
 		Assert.InRange(Assert.Single(sent).ValueMetric.Value, 72.4m, 72.7m);
+		Assert.Equal((short)DBEnums.MeasureSubtype.Scale, sent[0].MeasurementSubtypeId);
 		AppDriver.AssertNoCrashes();
 	}
 }

@@ -151,6 +151,29 @@ public class TeamAndIntroJobTests
 	static readonly byte[] Photo = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mP8z8BQDwAEhQGAhKmMIQAAAABJRU5ErkJggg==");
 
 	/// <summary>Another registered user who asked the signed-in user for friendship and was accepted.</summary>
+	// U6: the team's admin edits its goals (a steps goal on); the weight goal it had stays as it was.
+	[Fact]
+	public void EditingTeamGoalsKeepsTheWeightGoal()
+	{
+		SignIn();
+		string sid = GlobalBundle.session.SessionId;
+		int id = ServiceHandler.Instance.RegisterGroup(sid, new Population { Name = "Lifters " + GlobalBundle.localUser.UserId, PopulationAppId = 1, IsPublic = true });
+		ServiceHandler.Instance.RegisterGoal(sid, new Goal { GoalTypeId = (int)DBEnums.GoalType.Weight, PopulationId = id, ValueMetric = 70, GoalTrackingStart = DateTime.Now.ToString(UserDefaultsHelper.DATE_FORMAT_TO_SERVER) });
+		HostShell.Execute("start TeamDetailsActivity groupId=" + id + " isMsgBoardLocked=false adminId=" + GlobalBundle.localUser.UserId
+			+ " groupName=Lifters usersStatus=" + (int)DBEnums.MembershipStatus.Admin + " isPublic=true");
+		HostShell.Execute("menu EditTeam");
+		HostShell.Execute("tap teamGoalsRelativeLayout");
+		HostShell.Execute("check goal_settings_steps_switch on");
+		HostShell.Execute("type goal_settings_steps_everyday_value 8000");
+		HostShell.Execute("menu done_button");
+		AppDriver.WaitFor<EditTeamActivity>();
+		HostShell.Execute("tap doneButton");
+		AppDriver.WaitFor<TeamDetailsActivity>();
+		var weight = ServiceHandler.Instance.GetPopulationsGoalSettings(sid, id.ToString()).Single(g => g.GoalTypeID == (int)DBEnums.GoalType.Weight);
+		Assert.Equal(70m, weight.ValMetric[0]);
+		AppDriver.AssertNoCrashes();
+	}
+
 	static (int Id, string Name, string Sid) FriendOfTheUser()
 	{
 		var other = AppDriver.RegisterUser();

@@ -79,6 +79,7 @@ public class TrackingJobTests
 		Assert.True(Host.WaitFor(() => OnServer(DBEnums.MeasurementType.Fat).Length > 0, AppDriver.Timeout));
 		Assert.Contains("#weightNumber \"155.2\"", Screen("screen"));
 		Assert.Equal(70.4m, Math.Round(DatabaseHelper.GetLastWeightForDate(DateTime.Now).Value, 2));
+		Assert.Equal(70.4m, Math.Round(GlobalBundle.localUser.WeightMetric.Value, 2));
 		Assert.Equal(new[] { 70.4m }, OnServer(DBEnums.MeasurementType.Weight));
 		Assert.Equal(GlobalBundle.localUser.UserId, scale.Profile[5] << 8 | scale.Profile[6]);
 		AppDriver.AssertNoCrashes();
