@@ -47,31 +47,31 @@ namespace DalveTia
 				secondControlPoints[0].Y = 2 * firstControlPoints[0].Y - knots[0].Y;
 				return;
 			}
-			double [] xs = new double[n];
+			double [] rhs = new double[n];
 			// Calculate first Bezier control points
 			// Right hand side vector
 			for (int i = 1; i < n - 1; i++) {
-				xs [i] = 4 * knots [i].X + 2 * knots [i + 1].X;
+				rhs [i] = 4 * knots [i].X + 2 * knots [i + 1].X;
 			}
 			// Special case: First segment
-			xs [0] = knots [0].X + 2 * knots [1].X;
+			rhs [0] = knots [0].X + 2 * knots [1].X;
 			// Special case: Last segment
-			xs [n - 1] = (8 * knots [n - 1].X + knots [n].X) / 2.0;
-			double [] x = GetFirstControlPoints (xs);
+			rhs [n - 1] = (8 * knots [n - 1].X + knots [n].X) / 2.0;
+			double [] x = GetFirstControlPoints (rhs);
 
 			// Calculate second Bezier control points
 			// Right hand side vector
 			for (int i = 1; i < n - 1; i++) {
-				xs [i] = 4 * knots [i].Y + 2 * knots [i + 1].Y;
+				rhs [i] = 4 * knots [i].Y + 2 * knots [i + 1].Y;
 			}
 			// Special case: First segment
-			xs[0] = knots[0].Y + 2 * knots[1].Y;
+			rhs[0] = knots[0].Y + 2 * knots[1].Y;
 			// Special case: Last segment
-			xs[n - 1] = (8 * knots[n - 1].Y + knots[n].Y) / 2.0;
+			rhs[n - 1] = (8 * knots[n - 1].Y + knots[n].Y) / 2.0;
 
-			// xs is refilled for the Y pass. Every entry is rewritten and the solver returns a new
-			// array, so reusing xs leaves x untouched.
-			double[] y = GetFirstControlPoints (xs);
+			// rhs is refilled for the Y pass. Every entry is rewritten and the solver returns a new
+			// array, so reusing rhs leaves x untouched.
+			double[] y = GetFirstControlPoints (rhs);
 			// Fill output arrays.
 			firstControlPoints = new PointF[n];
 			secondControlPoints = new PointF[n];

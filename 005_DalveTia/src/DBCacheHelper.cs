@@ -355,27 +355,27 @@ namespace DalveTia
 				{
 					// First() throws when the settings turn a goal on but no DbGoal row has this
 					// type id; when several rows match, the first one returned wins.
-					var calorieGoal = goals.Where(item => item.GoalTypeId == goalTypeId).First();
+					var goal = goals.Where(item => item.GoalTypeId == goalTypeId).First();
 					if (!getDaySpecific)
 					{
 						for (int i = 0; i < 7; i++)
 						{
 							// When the goal is not day specific, the Monday value serves as the
 							// single target for all seven days.
-							result[i] = calorieGoal.MondayValue;
+							result[i] = goal.MondayValue;
 						}
 					}
 					else
 					{
 						// Index 0 is Sunday, so a day specific array runs Sunday to Saturday, and
 						// callers index it by the position of a day in the week.
-						result[0] = calorieGoal.SundayValue;
-						result[1] = calorieGoal.MondayValue;
-						result[2] = calorieGoal.TuesdayValue;
-						result[3] = calorieGoal.WednesdayValue;
-						result[4] = calorieGoal.ThursdayValue;
-						result[5] = calorieGoal.FridayValue;
-						result[6] = calorieGoal.SaturdayValue;
+						result[0] = goal.SundayValue;
+						result[1] = goal.MondayValue;
+						result[2] = goal.TuesdayValue;
+						result[3] = goal.WednesdayValue;
+						result[4] = goal.ThursdayValue;
+						result[5] = goal.FridayValue;
+						result[6] = goal.SaturdayValue;
 					}
 				}
 				else
@@ -392,14 +392,14 @@ namespace DalveTia
 
 				if (getGoal)
 				{
-					var calorieGoal = goals.Where(item => item.GoalTypeId == goalTypeId).First();
+					var goal = goals.Where(item => item.GoalTypeId == goalTypeId).First();
 
 					for (int i = 0; i < 7; i++)
 					{
 						// Weight has no day specific option, so its target is always the Monday
 						// value for every day. When the weight goal is off, the array keeps its
 						// default zeros.
-						result[i] = calorieGoal.MondayValue;
+						result[i] = goal.MondayValue;
 					}
 				}
 

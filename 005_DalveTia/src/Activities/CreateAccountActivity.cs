@@ -74,16 +74,16 @@ namespace DalveTia.Activities
                     // -1 is the fallback when the extra is absent; it matches neither On nor Off,
                     // so such a broadcast falls through with no effect.
                     int extraState = intent.GetIntExtra(BluetoothAdapter.ExtraState, -1);
-                    Android.Bluetooth.State scanMode = (Android.Bluetooth.State)extraState;
+                    Android.Bluetooth.State adapterState = (Android.Bluetooth.State)extraState;
 
-                    if (scanMode == Android.Bluetooth.State.On) // Bluetooth is turned on
+                    if (adapterState == Android.Bluetooth.State.On) // Bluetooth is turned on
                     {
                         if (Activity != null)
                         {
                             Activity.canUseBluetooth = true;
                         }
                     }
-                    else if (scanMode == Android.Bluetooth.State.Off) // Bluetooth is turned off
+                    else if (adapterState == Android.Bluetooth.State.Off) // Bluetooth is turned off
                     {
                         // condition to check the Bluetooth was restarted.
                         if (Activity.isAutoTurnOffBluetooth)
@@ -1090,16 +1090,16 @@ namespace DalveTia.Activities
 
                 // Obj must be the status type that matches What; a mismatched type throws an
                 // invalid cast on the UI thread.
-                var scaleStatusError = (ScaleStatus)msg.Obj;
+                var scaleStatus = (ScaleStatus)msg.Obj;
 
-                HandlerMessageForScaleStates(scaleStatusError);
+                HandlerMessageForScaleStates(scaleStatus);
                 break;
 
             case MSG_UPDATE_STATUS_BAND:
 
-                var bandStatusError = (BandStatus)msg.Obj;
+                var bandStatus = (BandStatus)msg.Obj;
 
-                HandlerMessageForBandStates(bandStatusError);
+                HandlerMessageForBandStates(bandStatus);
                 break;
 
             case MSG_CANCEL_ALERT_DIALOG:
