@@ -43,7 +43,7 @@ namespace DalveTia
 				StartActivity (intent);
 			} catch (Exception ex) {
 				System.Console.WriteLine(ex.ToString());
-				((Activity)this.Activity).RunOnUiThread(() => {
+				this.Activity.RunOnUiThread(() => {
 					AlertDialog.Builder alert = new AlertDialog.Builder(this.Activity);
 					alert.SetTitle("Can not open url");
 					alert.SetIcon(Android.Resource.Drawable.IcDialogAlert);

@@ -223,8 +223,7 @@ namespace DalveTia
 			else
 				DevidedByValue = dictionary.FirstOrDefault(div => div.Value == maxDivisible).Key;
 
-			var FindedDivisibleValue = FindNextDivisibleValue(value, DevidedByValue);
-			return FindedDivisibleValue;
+			return FindNextDivisibleValue(value, DevidedByValue);
 		}
 
 		/// <summary>

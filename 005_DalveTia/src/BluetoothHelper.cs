@@ -209,8 +209,7 @@ namespace DalveTia
                 checksum += valueArray[i];
             }
 
-            var checksumSetting = (byte)(checksum % 256);
-            return checksumSetting;
+            return (byte)(checksum % 256);
         }
 
         /// <summary>

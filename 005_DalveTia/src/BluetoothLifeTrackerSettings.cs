@@ -86,8 +86,7 @@ namespace DalveTia
 			writeDoneInvoked = false;
 			connectedFlag = false;
 
-			int distance = HelperMethods.calculateStepDistance(height);
-			DistanceValue = distance;
+			DistanceValue = HelperMethods.calculateStepDistance(height);
 
 			// A scan left running from an earlier screen is stopped before the manager is reset.
 			if (BluetoothLEManager.Current.IsScanning) {

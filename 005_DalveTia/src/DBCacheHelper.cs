@@ -128,11 +128,9 @@ namespace DalveTia
 					});
 				}
 
-				var nullResult = new WeeklyDisplayData{
+				return new WeeklyDisplayData{
 					DisplayData = dailys
 				};
-
-				return nullResult;
 			}
 
 
@@ -208,10 +206,10 @@ namespace DalveTia
 				{
 					// This week uses int casts where the current week uses float casts, so
 					// fractional sums are truncated here before they reach the display objects.
-					thisDay.Activity = new DailyActivity(activityGoals[i], (int)filterByDay.Where(item => item.MeasurementTypeId == 4).Count(item => item.Value >= Global.MigStepsPerTimeEpoch) * 20);
+					thisDay.Activity = new DailyActivity(activityGoals[i], filterByDay.Where(item => item.MeasurementTypeId == 4).Count(item => item.Value >= Global.MigStepsPerTimeEpoch) * 20);
 					thisDay.Calories = new DailyCalories(caloriesGoals[i], (int)filterByDay.Where(item => item.MeasurementTypeId == 6).Sum(x => x.Value));
 					thisDay.Hydration = new DailyHydration(hydrationGoals[i], (int)filterByDay.Where(item => item.MeasurementTypeId == 2).Sum(x => x.Value));
-					thisDay.Sleep = new DailySleep(sleepGoals[i], (int)filterByDay.Where(item => item.MeasurementTypeId == 3 && item.Value != -1).Count() * 20);
+					thisDay.Sleep = new DailySleep(sleepGoals[i], filterByDay.Where(item => item.MeasurementTypeId == 3 && item.Value != -1).Count() * 20);
 					thisDay.Steps = new DailySteps(stepsGoals[i], (int)filterByDay.Where(item => item.MeasurementTypeId == 4).Sum(x => x.Value));
 					thisDay.Weight = new DailyWeight(weightGoals[i], (float)filterByDay.Where(item => item.MeasurementTypeId == 5).Sum(x => x.Value));
 				}
