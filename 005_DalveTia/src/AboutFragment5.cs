@@ -19,9 +19,7 @@ namespace DalveTia
 		public override View OnCreateView (LayoutInflater inflater, ViewGroup container,
 			Bundle savedInstanceState)
 		{
-			var view = inflater.Inflate (Resource.Layout.AboutFragment5, container, false);
-
-			return view;
+			return inflater.Inflate (Resource.Layout.AboutFragment5, container, false);
 		}
 
 		/// <summary>

@@ -23,8 +23,7 @@ namespace DalveTia
 		/// after a configuration change has WeekDisplayData null.
 		/// </summary>
 		public static SleepBarFragment NewInstance (WeeklyDisplayData weekDispData) {
-			var fragment = new SleepBarFragment { WeekDisplayData = weekDispData };
-			return fragment;
+			return new SleepBarFragment { WeekDisplayData = weekDispData };
 		}
 
 		public override Android.Views.View OnCreateView (Android.Views.LayoutInflater inflater, Android.Views.ViewGroup container, Bundle savedInstanceState)
@@ -64,8 +63,7 @@ namespace DalveTia
 		/// As with the other fragments, the data does not survive recreation by the system.
 		/// </summary>
 		public static StepsBarFragment NewInstance (WeeklyDisplayData weekDispData) {
-			var fragment = new StepsBarFragment { WeekDisplayData = weekDispData };
-			return fragment;
+			return new StepsBarFragment { WeekDisplayData = weekDispData };
 		}
 
 		public override Android.Views.View OnCreateView (Android.Views.LayoutInflater inflater, Android.Views.ViewGroup container, Bundle savedInstanceState)
@@ -93,8 +91,7 @@ namespace DalveTia
 		}
 
 		public static WeightBarFragment NewInstance (WeeklyDisplayData weekDispData) {
-			var fragment = new WeightBarFragment { WeekDisplayData = weekDispData };
-			return fragment;
+			return new WeightBarFragment { WeekDisplayData = weekDispData };
 		}
 
 		public override Android.Views.View OnCreateView (Android.Views.LayoutInflater inflater, Android.Views.ViewGroup container, Bundle savedInstanceState)
@@ -121,8 +118,7 @@ namespace DalveTia
 		}
 
 		public static CaloriesBarFragment NewInstance (WeeklyDisplayData weekDispData) {
-			var fragment = new CaloriesBarFragment { WeekDisplayData = weekDispData };
-			return fragment;
+			return new CaloriesBarFragment { WeekDisplayData = weekDispData };
 		}
 
 		public override Android.Views.View OnCreateView (Android.Views.LayoutInflater inflater, Android.Views.ViewGroup container, Bundle savedInstanceState)
@@ -149,8 +145,7 @@ namespace DalveTia
 		}
 
 		public static HydrationBarFragment NewInstance (WeeklyDisplayData weekDispData) {
-			var fragment = new HydrationBarFragment { WeekDisplayData = weekDispData };
-			return fragment;
+			return new HydrationBarFragment { WeekDisplayData = weekDispData };
 		}
 
 		public override Android.Views.View OnCreateView (Android.Views.LayoutInflater inflater, Android.Views.ViewGroup container, Bundle savedInstanceState)
@@ -177,8 +172,7 @@ namespace DalveTia
 		}
 
 		public static ActivityBarFragment NewInstance (WeeklyDisplayData weekDispData) {
-			var fragment = new ActivityBarFragment { WeekDisplayData = weekDispData };
-			return fragment;
+			return new ActivityBarFragment { WeekDisplayData = weekDispData };
 		}
 
 		public override Android.Views.View OnCreateView (Android.Views.LayoutInflater inflater, Android.Views.ViewGroup container, Bundle savedInstanceState)

@@ -55,12 +55,11 @@ namespace DalveTia
 		public static DbDevice ToDBContract (this Device device)
 		{
 			// Unlike the user overload there is no null check, so a null device throws here.
-			DbDevice d = new DbDevice () {
+			return new DbDevice () {
 				DeviceCode = device.DeviceCode,
 				DeviceTypeId = device.DeviceTypeId,
 				IsActive = device.IsActive
 			};
-			return d;
 		}
 
 		// Measurements
@@ -236,7 +235,7 @@ namespace DalveTia
 
 		public static Measurement ToServiceContract (this DbMeasurement measurement)
 		{
-			Measurement m = new Measurement {
+			return new Measurement {
 				GPSLatitude = measurement.GPSLatitude,
 				GPSLongitute = measurement.GPSLongitute,
 				MeasurementEnd = measurement.MeasurementEnd.ToString (UserDefaultsHelper.DATE_FORMAT_TO_SERVER),
@@ -247,7 +246,6 @@ namespace DalveTia
 				ValueMetric = measurement.Value,
 				ValueImperial = measurement.Value,
 			};
-			return m;
 		}
 
 		/// <summary>
@@ -274,7 +272,7 @@ namespace DalveTia
 
 		public static Notification ToServiceContract (this DbNotification not)
 		{
-			Notification n = new Notification {
+			return new Notification {
 				TimeText = not.TimeText,
 				NotificationID = not.NotificationID,
 				AddedOn = not.AddedOn,
@@ -291,7 +289,6 @@ namespace DalveTia
 				TargetAll = not.TargetAll,
 				TargetApp = not.TargetApp
 			};
-			return n;
 		}
 
 		/// <summary>
@@ -303,7 +300,7 @@ namespace DalveTia
 
 		public static DbNotification ToDbContract (this Notification not)
 		{
-			DbNotification n = new DbNotification {
+			return new DbNotification {
 				TimeText = not.TimeText,
 				NotificationID = not.NotificationID,
 				AddedOn = not.AddedOn,
@@ -320,7 +317,6 @@ namespace DalveTia
 				TargetAll = not.TargetAll,
 				TargetApp = not.TargetApp
 			};
-			return n;
 		}
 
 		/// <summary>
@@ -328,7 +324,7 @@ namespace DalveTia
 		/// </summary>
 		public static DbNotification ToDbNotification (this Notification not)
 		{
-			DbNotification n = new DbNotification {
+			return new DbNotification {
 				TimeText = not.TimeText,
 				NotificationID = not.NotificationID,
 				AddedOn = not.AddedOn,
@@ -345,12 +341,11 @@ namespace DalveTia
 				TargetAll = not.TargetAll,
 				TargetApp = not.TargetApp				
 			};
-			return n;
 		}
 
 		public static DbNotificationMessage ToDbContract (this NotificationMessage message)
 		{
-			DbNotificationMessage n = new DbNotificationMessage {
+			return new DbNotificationMessage {
 				TimeText = message.TimeText,
 				NotificationID = message.NotificationID,
 				AddedOn = message.AddedOn,
@@ -369,12 +364,11 @@ namespace DalveTia
 				Title = message.Title,
 				IsRead = message.IsRead	
 			};
-			return n;
 		}
 		
 		public static NotificationMessage ToServiceContract (this DbNotificationMessage message)
 		{
-			NotificationMessage n = new NotificationMessage {
+			return new NotificationMessage {
 				TimeText = message.TimeText,
 				NotificationID = message.NotificationID,
 				AddedOn = message.AddedOn,
@@ -393,14 +387,13 @@ namespace DalveTia
 				Title = message.Title,
 				IsRead = message.IsRead	
 			};
-			return n;
 		}
 
 		public static DbGoal ToDbContract (this Goal goal)
 		{
 			// The goal's target is taken from ValueImperial only, 0 when null, and narrowed from
 			// decimal to float.
-			DbGoal g = new DbGoal ((float)(goal.ValueImperial != null ? (decimal)goal.ValueImperial : 0)) {
+			return new DbGoal ((float)(goal.ValueImperial != null ? (decimal)goal.ValueImperial : 0)) {
 				// DateTime.Parse throws on a null or malformed start, and the GoalId cast throws
 				// when GoalId is null.
 				GoalTrackingStart = DateTime.Parse (goal.GoalTrackingStart),
@@ -408,7 +401,6 @@ namespace DalveTia
 				GoalSubtypeId = 0,
 				GoalTypeId = goal.GoalTypeId
 			};
-			return g;
 		}
 
 		public static DbMiniGroup ToDbContract (this MiniGroup team)
@@ -425,7 +417,7 @@ namespace DalveTia
 			if (goalTypes != string.Empty) {
 				goalTypes = goalTypes.Substring (0, goalTypes.Length - 1);
 			}
-			DbMiniGroup db = new DbMiniGroup {
+			return new DbMiniGroup {
 				GroupId = team.GroupId,
 				Name = team.Name,
 				MembersCount = team.MembersCount,
@@ -434,7 +426,6 @@ namespace DalveTia
 				IsMsgBoardLocked = team.MsgBoardLocked,
 				AdminId = team.Leader.UserId
 			};
-			return db;
 		}
 
 		/// <summary>
@@ -486,7 +477,7 @@ namespace DalveTia
 				}
 			}
 			// The leader is not rebuilt, so AdminId stored on the way in does not come back.
-			MiniGroup m = new MiniGroup {
+			return new MiniGroup {
 				GroupId = miniGroup.GroupId,
 				Name = miniGroup.Name,
 				MembersCount = miniGroup.MembersCount,
@@ -494,7 +485,6 @@ namespace DalveTia
 				GoalTypes = goals,
 				MsgBoardLocked = miniGroup.IsMsgBoardLocked
 			};
-			return m;
 		}
 	}
 }

@@ -23,8 +23,7 @@ namespace DalveTia.Activities
         {
              // The view is inflated with attachToRoot false because the pager adds it to container
              // itself.
-             View view = inflater.Inflate(Resource.Layout.OverlayWeightDetailLayout1, container, false);
-            return view;
+             return inflater.Inflate(Resource.Layout.OverlayWeightDetailLayout1, container, false);
         }
 
         /// <summary>
@@ -56,8 +55,7 @@ namespace DalveTia.Activities
 
         public override Android.Views.View OnCreateView(Android.Views.LayoutInflater inflater, Android.Views.ViewGroup container, Android.OS.Bundle savedInstanceState)
         {
-            View view = inflater.Inflate(Resource.Layout.OverlayWeightDetailLayout2, container, false);
-            return view;
+            return inflater.Inflate(Resource.Layout.OverlayWeightDetailLayout2, container, false);
         }
 
         public override void SetMenuVisibility(bool menuVisible)
@@ -84,8 +82,7 @@ namespace DalveTia.Activities
 
         public override Android.Views.View OnCreateView(Android.Views.LayoutInflater inflater, Android.Views.ViewGroup container, Android.OS.Bundle savedInstanceState)
         {
-            View view = inflater.Inflate(Resource.Layout.OverlayWeightDetailLayout3, container, false);
-            return view;
+            return inflater.Inflate(Resource.Layout.OverlayWeightDetailLayout3, container, false);
         }
         public override void SetMenuVisibility(bool menuVisible)
         {
@@ -111,8 +108,7 @@ namespace DalveTia.Activities
 
         public override Android.Views.View OnCreateView(Android.Views.LayoutInflater inflater, Android.Views.ViewGroup container, Android.OS.Bundle savedInstanceState)
         {
-            View view = inflater.Inflate(Resource.Layout.OverlayWeightDetailLayout4, container, false);
-            return view;
+            return inflater.Inflate(Resource.Layout.OverlayWeightDetailLayout4, container, false);
         }
        
         /// <summary>

@@ -126,8 +126,7 @@ namespace DalveTia.Activities
 
         public override View OnCreateView (LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
-            View view =  inflater.Inflate (Resource.Layout.OverlayMainScreenView1, container, false);
-            return view;
+            return inflater.Inflate (Resource.Layout.OverlayMainScreenView1, container, false);
         }
 
         /// <summary>
@@ -156,8 +155,7 @@ namespace DalveTia.Activities
 
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
-            View view = inflater.Inflate(Resource.Layout.OverlayMainScreenView2, container, false);
-            return view;
+            return inflater.Inflate(Resource.Layout.OverlayMainScreenView2, container, false);
         }
 
         /// <summary>
