@@ -121,8 +121,8 @@ namespace DalveTia
 
             // The dialog is built here because it needs the host Activity as its context.
             dialog = new Dialog(Activity);
-            // Feature id 1 is Window.FEATURE_NO_TITLE, so the dialog has no title bar.
-            dialog.RequestWindowFeature (1);
+            // The dialog has no title bar.
+            dialog.RequestWindowFeature ((int)WindowFeatures.NoTitle);
             dialog.SetContentView (Resource.Layout.BuyDeviceLayout);
             // Touches outside the dialog do not close it, so it closes only through its two
             // buttons.
@@ -159,9 +159,9 @@ namespace DalveTia
             // Showing a dialog on a finishing Activity can throw, so this check runs first.
             if (Activity != null && !Activity.IsFinishing)
             {
-                // The prompt shows only when the user has no device of type id 1 and the saved
+                // The prompt shows only when the user has no band and the saved
                 // flag is exactly "true".
-                var device = GlobalBundle.loginReturn.User.Devices.FirstOrDefault(i => i.DeviceTypeId == 1);
+                var device = GlobalBundle.loginReturn.User.Devices.FirstOrDefault(i => i.DeviceTypeId == (int)DBEnums.DeviceType.Band);
 
                 // The comparison is called on the stored value, so this line relies on the key
                 // always holding a string.

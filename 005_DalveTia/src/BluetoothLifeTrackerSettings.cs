@@ -134,7 +134,7 @@ namespace DalveTia
 		}
 
 		/// <summary>
-		/// Builds the settings and unit payloads and picks the last registered device of type 1,
+		/// Builds the settings and unit payloads and picks the last registered band,
 		/// but writes nothing itself; with no devices the code becomes empty.
 		/// </summary>
 		public void ScanAndWrite(bool reset=false)
@@ -154,7 +154,7 @@ namespace DalveTia
 
 			var devices = GlobalBundle.loginReturn.User.Devices;
 			if (devices != null && devices.Count > 0) {
-				var device = devices.LastOrDefault (i => i.DeviceTypeId == 1);
+				var device = devices.LastOrDefault (i => i.DeviceTypeId == (int)DBEnums.DeviceType.Band);
 				if (device != null)
 					ownDeviceCode = device.DeviceCode;
 			} else {

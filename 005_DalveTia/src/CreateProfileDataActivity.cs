@@ -435,7 +435,7 @@ namespace DalveTia
                 {
                     foreach (GalriVel.Device device in devices)
                     {
-                        if (device != null && device.DeviceTypeId == 2)
+                        if (device != null && device.DeviceTypeId == (int)DBEnums.DeviceType.Scale)
                         {
                             GalriVel.User user = GlobalBundle.localUser;
 
@@ -510,7 +510,7 @@ namespace DalveTia
             {
                 GlobalBundle.newUser.AppAccessDeviceToken = tokenId;
             }
-            GlobalBundle.newUser.AppAccessDeviceType = (byte)2; // DeviceType.ANDROID;
+            GlobalBundle.newUser.AppAccessDeviceType = (byte)Device.DeviceAccessType.Android;
 
             Task.Factory.StartNew(() =>
             {

@@ -623,14 +623,14 @@ namespace DalveTia.Activities
                                     {
                                         // Drops any earlier scale entry so the list keeps one
                                         // scale. DeviceId 0 marks a device with no stored id yet.
-                                        if (listDevice.Any(i => i.DeviceTypeId == 2))
+                                        if (listDevice.Any(i => i.DeviceTypeId == (int)DBEnums.DeviceType.Scale))
                                         {
-                                            listDevice = listDevice.Where(i => i.DeviceTypeId != 2).ToList();
-                                            listDevice.Add(new Device { DeviceId = 0, DeviceCode = deviceCode, DeviceTypeId = 2 });
+                                            listDevice = listDevice.Where(i => i.DeviceTypeId != (int)DBEnums.DeviceType.Scale).ToList();
+                                            listDevice.Add(new Device { DeviceId = 0, DeviceCode = deviceCode, DeviceTypeId = (int)DBEnums.DeviceType.Scale });
                                         }
                                         else
                                         {
-                                            listDevice.Add(new Device { DeviceId = 0, DeviceCode = deviceCode, DeviceTypeId = 2 });
+                                            listDevice.Add(new Device { DeviceId = 0, DeviceCode = deviceCode, DeviceTypeId = (int)DBEnums.DeviceType.Scale });
                                         }
                                     }
                                     catch (Exception ex)
@@ -858,16 +858,15 @@ namespace DalveTia.Activities
                                         mHandler.ObtainMessage(MSG_UPDATE_STATUS_BAND, bandStatus).SendToTarget();
                                         addScaleButton.Enabled = true;
 
-                                        // Keeps a single band entry, mirroring the scale branch
-                                        // with type id 1.
-                                        if (listDevice.Any(i => i.DeviceTypeId == 1))
+                                        // Keeps a single band entry, mirroring the scale branch.
+                                        if (listDevice.Any(i => i.DeviceTypeId == (int)DBEnums.DeviceType.Band))
                                         {
-                                            listDevice = listDevice.Where(i => i.DeviceTypeId != 1).ToList();
-                                            listDevice.Add(new Device { DeviceId = 0, DeviceCode = deviceCode, DeviceTypeId = 1 });
+                                            listDevice = listDevice.Where(i => i.DeviceTypeId != (int)DBEnums.DeviceType.Band).ToList();
+                                            listDevice.Add(new Device { DeviceId = 0, DeviceCode = deviceCode, DeviceTypeId = (int)DBEnums.DeviceType.Band });
                                         }
                                         else
                                         {
-                                            listDevice.Add(new Device { DeviceId = 0, DeviceCode = deviceCode, DeviceTypeId = 1 });
+                                            listDevice.Add(new Device { DeviceId = 0, DeviceCode = deviceCode, DeviceTypeId = (int)DBEnums.DeviceType.Band });
                                         }
                                     }
                                     catch (Exception ex)
