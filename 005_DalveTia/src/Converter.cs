@@ -22,14 +22,14 @@ namespace DalveTia
 			// MeasurementUnit starts at 2 and switches to 1 below only when a metric weight or
 			// height arrives, so a user with neither keeps 2.
 			DBUser dBser = new DBUser {
-				MeasurementUnit = 2,										//currently the UserHeigth and Weight is sent in imperial system from the Web API.
+				MeasurementUnit = (int)DBEnums.MeasurementUnit.Imperial,										//currently the UserHeigth and Weight is sent in imperial system from the Web API.
 				Age = age,
 				Email = user.Email,
 				FirstName = user.FirstName,
 				LastName = user.LastName,
 				BirthDate = HelperMethods.StringToDateTime(user.DateOfBirth),
 				ProfileName = user.ProfileName,
-				Gender = (user.Gender != null ? (bool)(user.Gender) : false) ? 1 : 2,
+				Gender = (user.Gender != null ? (bool)(user.Gender) : false) ? (int)DBEnums.Gender.Male : (int)DBEnums.Gender.Female,
 				State = user.State,
 				City = user.City,
 				RegistrationDate = HelperMethods.StringToDateTime(user.RegistrationDate),
@@ -43,11 +43,11 @@ namespace DalveTia
 			// default.
 			if (user.WeightMetric != null) {
 				dBser.Weight = (user.WeightMetric != null) ? (decimal)user.WeightMetric : 0;
-				dBser.MeasurementUnit = 1;
+				dBser.MeasurementUnit = (int)DBEnums.MeasurementUnit.Metric;
 			}
 			if (user.HeightMetric != null) {
 				dBser.Height = (user.HeightMetric != null) ? (decimal)user.HeightMetric : 0;
-				dBser.MeasurementUnit = 1;
+				dBser.MeasurementUnit = (int)DBEnums.MeasurementUnit.Metric;
 			}
 			return dBser;
 		}

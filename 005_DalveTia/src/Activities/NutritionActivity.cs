@@ -262,8 +262,8 @@ namespace DalveTia.Activities
 
                     // 360 is a full circle. The two large grey rings are drawn as complete
                     // backgrounds behind the coloured group rings.
-                    bigNutritionCircle.SetProgress(360);
-                    bigDairyCircle.SetProgress(360);
+                    bigNutritionCircle.SetProgress(UserDefaultsHelper.CIRCLE_DEGREE);
+                    bigDairyCircle.SetProgress(UserDefaultsHelper.CIRCLE_DEGREE);
                 });
 
                 this.RunOnUiThread(InitUI);
@@ -605,10 +605,10 @@ namespace DalveTia.Activities
             if (user != null)
             {
                 int age = user.Age;
-                bool gender = user.Gender == 1;
+                bool gender = user.Gender == (int)DBEnums.Gender.Male;
 
                 // Default targets are derived from the user's age, and from gender where the
-                // method takes it (Gender 1 maps to true). Dairy uses age only.
+                // method takes it (Male maps to true). Dairy uses age only.
                 float targetGrain = CommonBusiness.GrainsTarget(gender, age);
                 float targetVegetable = CommonBusiness.VegetablesTarget(gender, age);
                 float targetDairy = CommonBusiness.DairyTarget(age);
@@ -926,7 +926,7 @@ namespace DalveTia.Activities
                 return 0;
             }
 
-            return (int)(value * 360f / target);
+            return (int)(value * UserDefaultsHelper.CIRCLE_DEGREE / target);
         }
 
         /// <summary>
