@@ -357,9 +357,9 @@ namespace DalveTia
         }
 
         /// <summary>
-        /// Registers each selected goal against the new team. Type 5 carries its single value on
-        /// the goal itself; other types get their values set afterwards, either one per weekday or
-        /// one shared value.
+        /// Registers each selected goal against the new team. The weight goal carries its single
+        /// value on the goal itself; other types get their values set afterwards, either one per
+        /// weekday or one shared value.
         /// </summary>
         private void SaveGoals(int populationID)
         {
@@ -393,14 +393,14 @@ namespace DalveTia
                         PopulationId = populationID
                     };
 
-                    if (goal.GoalTypeId == 5)
+                    if (goal.GoalTypeId == (int)DBEnums.GoalType.Weight)
                     {
                         goal.ValueMetric = item.ValMetric[0];
                     }
 
                     GoalSettings goalSetting = ServiceHandler.Instance.RegisterGoal(GlobalBundle.session.SessionId, goal);
 
-                    if (goal.GoalTypeId != 5)
+                    if (goal.GoalTypeId != (int)DBEnums.GoalType.Weight)
                     {
                         if (item.IsDaySpecific)
                         {

@@ -158,16 +158,16 @@ namespace DalveTia
 
 				if (filterByDay.Any())
 				{
-					// Activity counts type 4 readings that reach Global.MigStepsPerTimeEpoch and
+					// Activity counts Steps readings that reach Global.MigStepsPerTimeEpoch and
 					// multiplies by 20. For example, 9 qualifying readings give 180.
-					thisDay.Activity = new DailyActivity(activityGoals[i], (float)filterByDay.Where(item => item.MeasurementTypeId == 4).Count(item => item.Value >= Global.MigStepsPerTimeEpoch) * 20);
-					thisDay.Calories = new DailyCalories(caloriesGoals[i], (float)filterByDay.Where(item => item.MeasurementTypeId == 6).Sum(x => x.Value));
-					thisDay.Hydration = new DailyHydration(hydrationGoals[i], (float)filterByDay.Where(item => item.MeasurementTypeId == 2).Sum(x => x.Value));
-					// Sleep counts type 3 readings other than the -1 marker and multiplies by 20.
+					thisDay.Activity = new DailyActivity(activityGoals[i], (float)filterByDay.Where(item => item.MeasurementTypeId == (int)DBEnums.MeasurementType.Steps).Count(item => item.Value >= Global.MigStepsPerTimeEpoch) * 20);
+					thisDay.Calories = new DailyCalories(caloriesGoals[i], (float)filterByDay.Where(item => item.MeasurementTypeId == (int)DBEnums.MeasurementType.Calories).Sum(x => x.Value));
+					thisDay.Hydration = new DailyHydration(hydrationGoals[i], (float)filterByDay.Where(item => item.MeasurementTypeId == (int)DBEnums.MeasurementType.Hydration).Sum(x => x.Value));
+					// Sleep counts Sleep readings other than the -1 marker and multiplies by 20.
 					// For example, 24 such readings give 480.
-					thisDay.Sleep = new DailySleep(sleepGoals[i], (float)filterByDay.Where(item => item.MeasurementTypeId == 3 && item.Value != -1).Count() * 20);
-					thisDay.Steps = new DailySteps(stepsGoals[i], (float)filterByDay.Where(item => item.MeasurementTypeId == 4).Sum(x => x.Value));
-					thisDay.Weight = new DailyWeight(weightGoals[i], (float)filterByDay.Where(item => item.MeasurementTypeId == 5).Sum(x => x.Value));
+					thisDay.Sleep = new DailySleep(sleepGoals[i], (float)filterByDay.Where(item => item.MeasurementTypeId == (int)DBEnums.MeasurementType.Sleep && item.Value != -1).Count() * 20);
+					thisDay.Steps = new DailySteps(stepsGoals[i], (float)filterByDay.Where(item => item.MeasurementTypeId == (int)DBEnums.MeasurementType.Steps).Sum(x => x.Value));
+					thisDay.Weight = new DailyWeight(weightGoals[i], (float)filterByDay.Where(item => item.MeasurementTypeId == (int)DBEnums.MeasurementType.Weight).Sum(x => x.Value));
 
 
 
@@ -206,12 +206,12 @@ namespace DalveTia
 				{
 					// This week uses int casts where the current week uses float casts, so
 					// fractional sums are truncated here before they reach the display objects.
-					thisDay.Activity = new DailyActivity(activityGoals[i], filterByDay.Where(item => item.MeasurementTypeId == 4).Count(item => item.Value >= Global.MigStepsPerTimeEpoch) * 20);
-					thisDay.Calories = new DailyCalories(caloriesGoals[i], (int)filterByDay.Where(item => item.MeasurementTypeId == 6).Sum(x => x.Value));
-					thisDay.Hydration = new DailyHydration(hydrationGoals[i], (int)filterByDay.Where(item => item.MeasurementTypeId == 2).Sum(x => x.Value));
-					thisDay.Sleep = new DailySleep(sleepGoals[i], filterByDay.Where(item => item.MeasurementTypeId == 3 && item.Value != -1).Count() * 20);
-					thisDay.Steps = new DailySteps(stepsGoals[i], (int)filterByDay.Where(item => item.MeasurementTypeId == 4).Sum(x => x.Value));
-					thisDay.Weight = new DailyWeight(weightGoals[i], (float)filterByDay.Where(item => item.MeasurementTypeId == 5).Sum(x => x.Value));
+					thisDay.Activity = new DailyActivity(activityGoals[i], filterByDay.Where(item => item.MeasurementTypeId == (int)DBEnums.MeasurementType.Steps).Count(item => item.Value >= Global.MigStepsPerTimeEpoch) * 20);
+					thisDay.Calories = new DailyCalories(caloriesGoals[i], (int)filterByDay.Where(item => item.MeasurementTypeId == (int)DBEnums.MeasurementType.Calories).Sum(x => x.Value));
+					thisDay.Hydration = new DailyHydration(hydrationGoals[i], (int)filterByDay.Where(item => item.MeasurementTypeId == (int)DBEnums.MeasurementType.Hydration).Sum(x => x.Value));
+					thisDay.Sleep = new DailySleep(sleepGoals[i], filterByDay.Where(item => item.MeasurementTypeId == (int)DBEnums.MeasurementType.Sleep && item.Value != -1).Count() * 20);
+					thisDay.Steps = new DailySteps(stepsGoals[i], (int)filterByDay.Where(item => item.MeasurementTypeId == (int)DBEnums.MeasurementType.Steps).Sum(x => x.Value));
+					thisDay.Weight = new DailyWeight(weightGoals[i], (float)filterByDay.Where(item => item.MeasurementTypeId == (int)DBEnums.MeasurementType.Weight).Sum(x => x.Value));
 				}
 				else
 				{
