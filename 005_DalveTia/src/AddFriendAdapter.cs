@@ -154,7 +154,7 @@ namespace DalveTia
 		{
 			var filter = new NotificationsFilter () {
 				UserId = GlobalBundle.localUser.UserId.Value,
-				CallerApp = 1,
+				CallerApp = (byte)CallerApps.ObbeTec,
 				LastSyncTime = DateTime.UtcNow.AddMinutes (-1).ToString(),
 				NoWindowFilter = true
 			};

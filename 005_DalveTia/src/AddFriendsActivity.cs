@@ -161,7 +161,7 @@ namespace DalveTia
 						int requestId = ++searchRequestId;
 						Task.Factory.StartNew (() => {
 							try {
-								var filter = new ProfileFilter { ExcludedUserID = GlobalBundle.localUser.UserId.Value, TheString = searchEditText.Text, CallerApp = 1, WindowSize = windowSize, WindowOffset = offset };
+								var filter = new ProfileFilter { ExcludedUserID = GlobalBundle.localUser.UserId.Value, TheString = searchEditText.Text, CallerApp = (byte)GalriVel.CallerApps.ObbeTec, WindowSize = windowSize, WindowOffset = offset };
 								var resultSearchTemp = GalriVel.ServiceHandler.Instance.SearchProfiles (GlobalBundle.session.SessionId, filter);
 								if (resultSearchTemp != null) {
 									RunOnUiThread (() => {
@@ -212,7 +212,7 @@ namespace DalveTia
 				int requestId = ++searchRequestId;
 				Task.Factory.StartNew (() => {
 					try {
-						var filter = new ProfileFilter { ExcludedUserID = GlobalBundle.localUser.UserId.Value, TheString = searchEditText.Text, CallerApp = 1, WindowSize = windowSize, WindowOffset = offset };
+						var filter = new ProfileFilter { ExcludedUserID = GlobalBundle.localUser.UserId.Value, TheString = searchEditText.Text, CallerApp = (byte)GalriVel.CallerApps.ObbeTec, WindowSize = windowSize, WindowOffset = offset };
 						var resultSearchTemp = GalriVel.ServiceHandler.Instance.SearchProfiles (GlobalBundle.session.SessionId, filter);
 						if (resultSearchTemp != null) {
 							RunOnUiThread (() => {
@@ -272,9 +272,9 @@ namespace DalveTia
 			// Rows are still collected when the query has been cleared, but the list is not
 			// redrawn.
 			if (searchEditText.Text.Length > 0) {
-				// A full page of 10 is taken to mean more may exist and shows Load more; a shorter
-				// page leaves it as it was.
-				if(list.Count >= 10)
+				// A full page (windowSize results) is taken to mean more may exist and shows Load
+				// more; a shorter page leaves it as it was.
+				if(list.Count >= windowSize)
 				{
 					loadMoreLinearLayout.Visibility = ViewStates.Visible;
 					line.Visibility = ViewStates.Visible;

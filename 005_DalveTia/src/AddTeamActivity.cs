@@ -180,7 +180,7 @@ namespace DalveTia
 								GroupFilter groupFilter = new GroupFilter()
 								{
                                     TheString = searchEditText.Text,
-                                    CallerApp = 1,
+                                    CallerApp = (byte)CallerApps.ObbeTec,
                                     WindowOffset = offset,
                                     WindowSize = windowSize,
                                     IsPublic = 2,
@@ -234,7 +234,7 @@ namespace DalveTia
 						GroupFilter groupFilter = new GroupFilter()
 						{
 							TheString = searchEditText.Text,
-                            CallerApp = 1,
+                            CallerApp = (byte)CallerApps.ObbeTec,
 							WindowOffset = offset,
 							WindowSize = windowSize,
                             IsPublic = 2,

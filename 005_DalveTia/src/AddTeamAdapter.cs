@@ -179,7 +179,7 @@ namespace DalveTia
 	            NotificationsFilter notificationsFilter = new NotificationsFilter()
 	            {
 	                UserId = GlobalBundle.localUser.UserId.Value,
-	                CallerApp = 1,
+	                CallerApp = (byte)CallerApps.ObbeTec,
 	                LastSyncTime = DateTime.UtcNow.AddMinutes(-1).ToString(),
 	                NoWindowFilter = true
 	            };

@@ -299,7 +299,7 @@ namespace DalveTia
                         {
                             Email = user.Email,
                             OtherTruth = user.Password,
-                            CallerApp = 1.ToString(),
+                            CallerApp = ((int)CallerApps.ObbeTec).ToString(),
                             AppAccessDeviceType = (byte)Device.DeviceAccessType.Android
                         };
                         if (UserDefaultsHelper.GetDeviceToken() != string.Empty)
