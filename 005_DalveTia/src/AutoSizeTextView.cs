@@ -29,8 +29,8 @@ namespace DalveTia
 		}
 
 		/// <summary>
-		/// Sets the largest size, in scaled pixels as TextView's own setter takes it, and fits the
-		/// current text.
+		/// Sets the largest size in density-independent pixels (multiplied by DisplayMetrics.Density,
+		/// without the user's font scale), and fits the current text.
 		/// </summary>
 		public void SetTextSize(float size)
 		{
@@ -54,8 +54,8 @@ namespace DalveTia
 		}
 
 		/// <summary>
-		/// Steps down one pixel at a time from the largest size. Before the view has a width, or
-		/// before a largest size was set, the size is left as it is.
+		/// Steps down one pixel at a time from the largest size. Before a largest size was set the
+		/// size is left as it is; before the view has a width (or with no text) the largest size is used.
 		/// </summary>
 		void FitText(int viewWidth)
 		{

@@ -237,7 +237,7 @@ namespace DalveTia
 		}
 
 		/// <summary>
-		/// Multiplies by 10 until the value has as many digits as the goal, e.g. 8 with length 4
+		/// Multiplies by 10 until the value has length digits, e.g. 8 with length 4
 		/// becomes 8000. A value that is already long enough is returned unchanged.
 		/// </summary>
 		private int MaxValue(int value, int length)

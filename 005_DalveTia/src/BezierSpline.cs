@@ -59,7 +59,7 @@ namespace DalveTia
 			rhs [n - 1] = (8 * knots [n - 1].X + knots [n].X) / 2.0;
 			double [] x = GetFirstControlPoints (rhs);
 
-			// Calculate second Bezier control points
+			// Calculate the Y values of the first Bezier control points
 			// Right hand side vector
 			for (int i = 1; i < n - 1; i++) {
 				rhs [i] = 4 * knots [i].Y + 2 * knots [i + 1].Y;

@@ -138,8 +138,8 @@ namespace DalveTia
 
 		public static DbMeasurement ToDBContract (this Measurement measurement)
 		{
-			// Missing type or subtype ids become 0 before mapping, which lands on the same 0 as an
-			// unknown id.
+			// Missing type or subtype ids become 0 before mapping. 0 has no case in either table and stays
+			// 0; an unknown subtype id also maps to 0, while an unknown type id passes through unchanged.
 			int mt = (measurement.MeasurementTypeId != null) ? (int)measurement.MeasurementTypeId : 0;
 			int mst = (measurement.MeasurementSubtypeId != null) ? (int)measurement.MeasurementSubtypeId : 0;
 			DbMeasurement m = new DbMeasurement {

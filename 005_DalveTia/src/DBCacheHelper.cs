@@ -282,7 +282,7 @@ namespace DalveTia
 
 
 			var weightList = currentWeek.DisplayData.Select(ddd => ddd.Weight.MeasurementValue).ToList().DefaultIfEmpty(0).DefaultIfEmpty(0).ToList();
-			// For weight, WeekAverage starts as the lowest daily value, which can be 0 on a day
+			// For weight, WeekAverage is the lowest daily value, which can be 0 on a day
 			// with no reading.
 			result.AvgWeight.WeekAverage = (int)weightList.DefaultIfEmpty(0).Min();
 			result.AvgWeight.PersonalAverage = (int)weightList.Sum() / weightList.Count();

@@ -23,8 +23,8 @@ namespace DalveTia.Activities
         private ListView listview;
         private NutritionHistoryAdapter adapter;
         /// <summary>
-        /// Shared with the adapter, so the click handlers clear and refill this same list rather
-        /// than replacing it before SetData is called.
+        /// Shared with the adapter. The click handlers clear it first; the time-of-day handler then
+        /// replaces it with a sorted copy (SetDataInPeriod), which reaches the adapter through SetData.
         /// </summary>
         private IList<INutritionHistoryItem> items = new List<INutritionHistoryItem>();
         private LinearLayout btnTime, btnType;
@@ -274,7 +274,7 @@ namespace DalveTia.Activities
         
             if (adapter != null)
             {
-                // hasHeader is false here, while the time-of-day list passes true.
+                // showIcon is false here, while the time-of-day list passes true.
                 adapter.SetData(items, showIcon: false);
             }
         }
