@@ -963,10 +963,10 @@ namespace DalveTia
 
 				// A goal whose switch is off is swapped for an empty goal, so its target reads as
 				// 0 and callers skip the percentage.
-				var now = (settings.IsSleepGoalOn) ? slp : new DbGoal {  GoalTypeId = (byte)DBEnums.GoalType.Sleep, GoalTrackingStart = DateTime.Now };
+				var sleepGoal = (settings.IsSleepGoalOn) ? slp : new DbGoal {  GoalTypeId = (byte)DBEnums.GoalType.Sleep, GoalTrackingStart = DateTime.Now };
 				// This array is in DayOfWeek order with Sunday at index 0, so DayOfWeek indexes it
 				// directly.
-				goals.SleepTimeGoal = (int)(new[] { now.SundayValue, now.MondayValue, now.TuesdayValue, now.WednesdayValue, now.ThursdayValue, now.FridayValue, now.SaturdayValue })[(int)date.DayOfWeek];
+				goals.SleepTimeGoal = (int)(new[] { sleepGoal.SundayValue, sleepGoal.MondayValue, sleepGoal.TuesdayValue, sleepGoal.WednesdayValue, sleepGoal.ThursdayValue, sleepGoal.FridayValue, sleepGoal.SaturdayValue })[(int)date.DayOfWeek];
 
 				var s = (settings.IsStepsGoalOn) ? stp : new DbGoal {  GoalTypeId=(byte)DBEnums.GoalType.Steps, GoalTrackingStart=DateTime.Now };
 				goals.StepsGoal = (int)(new[] { s.SundayValue, s.MondayValue, s.TuesdayValue, s.WednesdayValue, s.ThursdayValue, s.FridayValue, s.SaturdayValue })[(int)date.DayOfWeek];
@@ -1773,7 +1773,7 @@ namespace DalveTia
 		/// Does the same work as GetSleepMeasurements but without the try/catch, so an exception
 		/// reaches the caller.
 		/// </summary>
-		public static List<DbDailyMeasurement> GetSomething(List<DbMeasurement> measurements, List<DbMeasurement> todaysMeasurements, DateTime currentDate, bool useStartTime = true)
+		public static List<DbDailyMeasurement> GetSleepMeasurementsUnguarded(List<DbMeasurement> measurements, List<DbMeasurement> todaysMeasurements, DateTime currentDate, bool useStartTime = true)
 		{
 			List<DbDailyMeasurement> dailyMeasurements = new List<DbDailyMeasurement>();
 			var measurementsToday = todaysMeasurements.OrderBy(item => item.MeasurementEnd).ToList();
@@ -2478,8 +2478,8 @@ namespace DalveTia
 		{
 			try{
 				var db  = new SQLiteConnection(connectionString);
-				var measurementFromDb = db.Query<DbFriend>("SELECT * FROM DbFriend");
-				if (measurementFromDb != null)
+				var friendsFromDb = db.Query<DbFriend>("SELECT * FROM DbFriend");
+				if (friendsFromDb != null)
 				{
 					db.DeleteAll<DbFriend>();
 				}
@@ -2617,8 +2617,8 @@ namespace DalveTia
 		{
 			try{
 				var db  = new SQLiteConnection(connectionString);
-				var measurementFromDb = db.Query<DbMiniGroup>("SELECT * FROM DbMiniGroup");
-				if (measurementFromDb != null)
+				var teamsFromDb = db.Query<DbMiniGroup>("SELECT * FROM DbMiniGroup");
+				if (teamsFromDb != null)
 				{
 					db.DeleteAll<DbMiniGroup>();
 				}
@@ -2723,8 +2723,8 @@ namespace DalveTia
 			try
 			{
 				var db = new SQLiteConnection(connectionString);
-				var measurementFromDb = db.Query<DbNotification>("SELECT * FROM DbNotification");
-				if (measurementFromDb != null)
+				var notificationsFromDb = db.Query<DbNotification>("SELECT * FROM DbNotification");
+				if (notificationsFromDb != null)
 				{
 					db.DeleteAll<DbNotification>();
 				}
@@ -2736,14 +2736,12 @@ namespace DalveTia
 			}
 		}
 
-		public static void DeleteNotification(int position)
+		public static void DeleteNotification(int notifId)
 		{
 			try{
 				var db  = new SQLiteConnection(connectionString);
 
-				// Despite the parameter name, this matches the NotifId column, not a list
-				// position.
-				var result = db.Query<DbNotification>("SELECT * FROM DbNotification WHERE NotifId = ?", position.ToString()).ToList();
+				var result = db.Query<DbNotification>("SELECT * FROM DbNotification WHERE NotifId = ?", notifId.ToString()).ToList();
 				var notificationToDelete = result.FirstOrDefault();
 				if (notificationToDelete != null)
 				{
