@@ -109,8 +109,8 @@ namespace DalveTia
             // a bitmap.
             if (GlobalBundle.teamToEditPopulation.PopulationPic != string.Empty && GlobalBundle.teamToEditPopulation.PopulationPic != null)
             {
-                Bitmap m_igogo = HelperMethods.GetBitmap(GlobalBundle.teamToEditPopulation.PopulationPic);
-                SetProfileBitmap(m_igogo);
+                Bitmap storedPicture = HelperMethods.GetBitmap(GlobalBundle.teamToEditPopulation.PopulationPic);
+                SetProfileBitmap(storedPicture);
                 rotateLeftImage.Visibility = ViewStates.Visible;
                 rotateRightImage.Visibility = ViewStates.Visible;
             }

@@ -1323,7 +1323,7 @@ namespace DalveTia
 		{
 			try {
 				var svcIntent = new Intent (this, typeof(StepService));
-				var ifoo = StartService (svcIntent);
+				StartService (svcIntent);
 			}
 			catch(Exception) {
 			}
@@ -1348,11 +1348,11 @@ namespace DalveTia
 					int state = intent.GetIntExtra (BluetoothAdapter.ExtraState, -1);
 					// An unknown state defaults to -1 and matches neither On nor Off, so it is
 					// ignored.
-					global::Android.Bluetooth.State foo = (global::Android.Bluetooth.State)state;
-					if (foo == global::Android.Bluetooth.State.On) {
+					global::Android.Bluetooth.State bluetoothState = (global::Android.Bluetooth.State)state;
+					if (bluetoothState == global::Android.Bluetooth.State.On) {
 						if (Activity != null)
 							Activity.EnableSyncing();
-					} else if (foo == global::Android.Bluetooth.State.Off && Activity.isAutoTurnOffBluetooth == true) {
+					} else if (bluetoothState == global::Android.Bluetooth.State.Off && Activity.isAutoTurnOffBluetooth == true) {
 						Activity.EnableBluetooth();
 						Activity.isAutoTurnOffBluetooth = false;
 					}
@@ -1472,16 +1472,16 @@ namespace DalveTia
 				// The scan timeout dialog is built and shown right in the receiver, which runs on
 				// the main thread.
 				case "ACTION_BLUETOOTHSCAN_TIMEOUT":
-					var alertBuilder2 = new Android.App.AlertDialog.Builder(activity);
-					alertBuilder2.SetTitle("Band not found");
-					alertBuilder2.SetIcon(Android.Resource.Drawable.IcDialogAlert);
-					alertBuilder2.SetMessage("No band found. Please try again.");
-					alertBuilder2.SetPositiveButton("OK", delegate
+					var alertBuilder = new Android.App.AlertDialog.Builder(activity);
+					alertBuilder.SetTitle("Band not found");
+					alertBuilder.SetIcon(Android.Resource.Drawable.IcDialogAlert);
+					alertBuilder.SetMessage("No band found. Please try again.");
+					alertBuilder.SetPositiveButton("OK", delegate
 						{
 						});
 
 					AndHUD.Shared.Dismiss();
-					alertBuilder2.Show();
+					alertBuilder.Show();
 					break;
 				}
 			}

@@ -27,8 +27,6 @@ namespace DalveTia
 
 		private static Context _context;
 
-		private static EventHandler<DialogClickEventArgs> bao;
-
 		public MyIntentService ()
 		{
 		}
