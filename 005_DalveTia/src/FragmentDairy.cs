@@ -196,10 +196,10 @@ namespace DalveTia
                 return;
             });
         }
-        public void SetCurrentValue(double grainValue)
+        public void SetCurrentValue(double value)
         {
 
-            double addedValue = grainValue;
+            double addedValue = value;
             // The total is raised at once, before the save below runs, so the display sums and the
             // stored rows can differ until the next SetValues.
             currentValue += addedValue;

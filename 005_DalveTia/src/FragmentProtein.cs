@@ -166,10 +166,10 @@ namespace DalveTia
 		/// Adds to the shown total at once, then stores the entry off the UI thread, stamped now
 		/// with user id 0, whatever day is selected.
 		/// </summary>
-		public void SetCurrentValue (double fruitValue)
+		public void SetCurrentValue (double value)
 		{
            
-			double addedValue = fruitValue;
+			double addedValue = value;
 			currentValue = currentValue + addedValue;
 
 			var start = DateTime.Now;

@@ -176,10 +176,10 @@ namespace DalveTia
 	/// <summary>
 	/// Updates the total at once, then saves off the UI thread with the current time and user id 0.
 	/// </summary>
-	public void SetCurrentValue (double fruitValue)
+	public void SetCurrentValue (double value)
         {
 
-            var addedValue = fruitValue;
+            var addedValue = value;
             currentValue = currentValue + addedValue;
 
     		var start = DateTime.Now;

@@ -1236,9 +1236,9 @@ namespace DalveTia
         /// <summary>
         /// The two parts are joined as they are; "0" and ".0" give "0.0".
         /// </summary>
-        public void UpdateNutritionGoalSettings(string hours, string minutes, TextView toUpdate)
+        public void UpdateNutritionGoalSettings(string wholePart, string fractionPart, TextView toUpdate)
         {
-            toUpdate.Text = hours + minutes;
+            toUpdate.Text = wholePart + fractionPart;
 
             // A zero serving is raised to 0.5, so a nutrition target is never saved as 0 from this
             // dialog.
@@ -1263,7 +1263,7 @@ namespace DalveTia
                 new CommunicationServiceConnection(this);
             // Started as well as bound, so the service keeps running after this activity unbinds
             // or finishes.
-            var type = StartService(commSvcIntent);
+            StartService(commSvcIntent);
 
             // AutoCreate creates the service if needed. The binding completes asynchronously
             // through CommunicationServiceConnection.
