@@ -209,17 +209,17 @@ namespace DalveTia
             }
 
             if(HelperMethods.isSameDay(SelectedDate, DateTime.Now)){
-                int ouncesCount;
+                int goalCups;
 
                 if(measurementUnit == "Imperial") {
                     // The goal is rounded first and then divided by whole numbers. A 64 oz goal
                     // gives 8 cups.
-                    ouncesCount = Convert.ToInt32((int)Math.Round((double)goal) / ozToCup);
+                    goalCups = Convert.ToInt32((int)Math.Round((double)goal) / ozToCup);
                 } else {
-                    ouncesCount = Convert.ToInt32((int)Math.Round((double)goal) / MeasurementsHelper.GetMetricHydrationNumber(ozToCup));
+                    goalCups = Convert.ToInt32((int)Math.Round((double)goal) / MeasurementsHelper.GetMetricHydrationNumber(ozToCup));
                 }
 
-                var cupsLeft = ouncesCount - Convert.ToInt32(cups);
+                var cupsLeft = goalCups - Convert.ToInt32(cups);
                 // Drinking past the goal shows 0 cups left, never a negative number.
                 if (cupsLeft < 0)
                 {

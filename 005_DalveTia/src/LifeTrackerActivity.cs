@@ -731,8 +731,8 @@ namespace DalveTia {
         }
 
         private void OnToNumberPickerValueChanged(object sender, EventArgs e) {
-            var fromNumberPicker = (NumberPicker)sender;
-            endTime = fromNumberPicker.Value;
+            var toPicker = (NumberPicker)sender;
+            endTime = toPicker.Value;
             toLabel.Text = toNumberPicker.GetDisplayedValues()[endTime];
         }
 
@@ -796,9 +796,9 @@ namespace DalveTia {
                     activityIntervalPicker.Value = i;
             }
 
-            string[] displayedValues1 = intelligentWakeupIntervalPicker.GetDisplayedValues();
-            for (int i = 0; i < displayedValues1.Length; i++) {
-                string item = displayedValues1[i];
+            string[] intelligentWakeupValues = intelligentWakeupIntervalPicker.GetDisplayedValues();
+            for (int i = 0; i < intelligentWakeupValues.Length; i++) {
+                string item = intelligentWakeupValues[i];
                 string val = item.Split(' ')[0];
                 if (intelligentWakeupInterval == Convert.ToInt32(val))
                     intelligentWakeupIntervalPicker.Value = i;

@@ -54,13 +54,13 @@ namespace DalveTia
 
 		private void ListFragmentClick(object sender, EventArgs e)
 		{
-			var fragment = new Intent(Activity,  typeof(ChartActivity));
+			var intent = new Intent(Activity,  typeof(ChartActivity));
 			// The date goes as its default string form, so the receiver must parse the same
 			// format.
-			fragment.PutExtra("dayOfWeek",""+ dyOfWeek);
-			fragment.PutExtra("chartName","Activity");
+			intent.PutExtra("dayOfWeek",""+ dyOfWeek);
+			intent.PutExtra("chartName","Activity");
 
-			StartActivity(fragment);
+			StartActivity(intent);
 
 			GoogleAnalyticsHelper.SendUXClickEvent(Activity, "ListFragmentActivityClick");
 		}

@@ -84,11 +84,11 @@ namespace DalveTia
 
 		private void ListFragmentClick(object sender, EventArgs e)
 		{
-			var fragment = new Intent(Activity,  typeof(ChartActivity));
-			fragment.PutExtra("dayOfWeek",""+ dyOfWeek);
-			fragment.PutExtra("chartName","Steps");
+			var intent = new Intent(Activity,  typeof(ChartActivity));
+			intent.PutExtra("dayOfWeek",""+ dyOfWeek);
+			intent.PutExtra("chartName","Steps");
 
-			StartActivity(fragment);
+			StartActivity(intent);
 
 			GoogleAnalyticsHelper.SendUXClickEvent(Activity, "ListFragmentStepsClick");
 		}

@@ -85,9 +85,9 @@ namespace DalveTia
 
         private void NetworkingButtonClick(object sender, EventArgs e)
         {
-            LinearLayout imageView = (LinearLayout)sender;
+            LinearLayout tabButton = (LinearLayout)sender;
 
-            switch ((imageView).Id)
+            switch (tabButton.Id)
             {
                 case Resource.Id.friendsButton:
                     {
