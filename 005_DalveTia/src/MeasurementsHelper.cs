@@ -838,9 +838,9 @@ namespace DalveTia
 		/// </summary>
 		public static string GetHoursValueString(int value)
 		{
-			int minutes = value / 60;
-			int hours = value % 60;
-			return minutes + "h" + hours;
+			int hours = value / 60;
+			int minutes = value % 60;
+			return hours + "h" + minutes;
 		}
 		
 		/// <summary>
@@ -887,9 +887,9 @@ namespace DalveTia
 		{
 			// The result is in feet. For example, 180 cm gives 5.905 ft, which is 5 whole feet and
 			// 10.86 inches, shown as 5'11".
-			double totalInches = cm / 2.54 / 12;
-			var parts = (int)totalInches;
-			double remainder = (totalInches - parts) * 12;
+			double totalFeet = cm / 2.54 / 12;
+			var parts = (int)totalFeet;
+			double remainder = (totalFeet - parts) * 12;
 			return parts.ToString ("0") + "'" + remainder.ToString ("0") +
 				"\""; 
 		}
@@ -919,11 +919,11 @@ namespace DalveTia
 		{
 			// A "#" format gives an empty string for values that round to zero, so "0" is
 			// substituted. The same applies to the "#.#" formats below.
-			var weightDouble = (2.20462f * kg).ToString("#");
-			if (weightDouble == string.Empty) {
-				weightDouble = "0";
+			var formatted = (2.20462f * kg).ToString("#");
+			if (formatted == string.Empty) {
+				formatted = "0";
 			}
-			return weightDouble + " lbs";
+			return formatted + " lbs";
 		}
 
 		public static int GetImperialWeightRound(float kg)
@@ -939,11 +939,11 @@ namespace DalveTia
 
 		public static string GetMetricWeight(float lbs)
 		{
-			var weightDouble = (0.453592f * lbs).ToString("#.#");
-			if (weightDouble == string.Empty) {
-				weightDouble = "0";
+			var formatted = (0.453592f * lbs).ToString("#.#");
+			if (formatted == string.Empty) {
+				formatted = "0";
 			}
-			return weightDouble + " kg";
+			return formatted + " kg";
 		}
 		
 		public static float GetMetricWeightNumber(float lbs)
@@ -953,11 +953,11 @@ namespace DalveTia
 
 		public static string GetImperialHydration(float ml)
 		{
-			var weightDouble = (0.03381f * ml).ToString("#.#");
-			if (weightDouble == string.Empty) {
-				weightDouble = "0";
+			var formatted = (0.03381f * ml).ToString("#.#");
+			if (formatted == string.Empty) {
+				formatted = "0";
 			}
-			return weightDouble + " oz";
+			return formatted + " oz";
 		}
 		
 		public static float GetImperialHydrationNumber(float ml)
@@ -975,11 +975,11 @@ namespace DalveTia
 		
 		public static string GetMetricHydration(float oz)
 		{
-			var weightDouble = (29.573f * oz).ToString("#.#");
-			if (weightDouble == string.Empty) {
-				weightDouble = "0";
+			var formatted = (29.573f * oz).ToString("#.#");
+			if (formatted == string.Empty) {
+				formatted = "0";
 			}
-			return weightDouble + " ml";
+			return formatted + " ml";
 		}
 		
 		public static float GetMetricHydrationNumber(float oz)
@@ -1599,19 +1599,19 @@ namespace DalveTia
 		public static List<Measurement> GetAllMeasurementToSync()
 		{
 			string lastSyncDate = UserDefaultsHelper.GetServiceSyncDate();
-			var yesterday = new DateTime(DateTime.Now.Year,DateTime.Now.Month,DateTime.Now.Day,0,0,0);
+			var syncFrom = new DateTime(DateTime.Now.Year,DateTime.Now.Month,DateTime.Now.Day,0,0,0);
 			if (!String.IsNullOrEmpty (lastSyncDate)) {
 				var sync = DateTime.Parse (lastSyncDate);
 				if (sync > DateTime.Now) {
-					yesterday = new DateTime(DateTime.Now.Year,DateTime.Now.Month,DateTime.Now.Day,0,0,0).AddDays(-3);
+					syncFrom = new DateTime(DateTime.Now.Year,DateTime.Now.Month,DateTime.Now.Day,0,0,0).AddDays(-3);
 				} else {
-					yesterday = Converter.parseDateTimeForSync (lastSyncDate);
+					syncFrom = Converter.parseDateTimeForSync (lastSyncDate);
 				}
 			}
-			var start = MeasurementsHelper.GetStartTime(yesterday);
-			var measurementsContract = DatabaseHelper.GetMeasurementsFromStartDate(start);
+			var start = MeasurementsHelper.GetStartTime(syncFrom);
+			var storedMeasurements = DatabaseHelper.GetMeasurementsFromStartDate(start);
 			var measurements = new List<Measurement>();
-			foreach (var measurement in measurementsContract) 
+			foreach (var measurement in storedMeasurements) 
 			{
 				var m = Converter.ToServiceContract(measurement);
 				if (measurement.MeasurementTypeId == 0) {
@@ -1644,49 +1644,49 @@ namespace DalveTia
 		public static List<Measurement> GetMeasurementsFromLaseSyncDate(List<DbMeasurement> newMeasurements) 
 		{
 			string lastSyncDate = UserDefaultsHelper.GetServiceSyncDate();
-			var yesterday = new DateTime(DateTime.Now.Year,DateTime.Now.Month,DateTime.Now.Day,0,0,0);
+			var syncFrom = new DateTime(DateTime.Now.Year,DateTime.Now.Month,DateTime.Now.Day,0,0,0);
 			if (!String.IsNullOrEmpty (lastSyncDate)) {
 				var sync = DateTime.Parse (lastSyncDate);
 				if (sync > DateTime.Now) {
-					yesterday = new DateTime(DateTime.Now.Year,DateTime.Now.Month,DateTime.Now.Day,0,0,0).AddDays(-3);
+					syncFrom = new DateTime(DateTime.Now.Year,DateTime.Now.Month,DateTime.Now.Day,0,0,0).AddDays(-3);
 				} else {
-					yesterday = Converter.parseDateTimeForSync (lastSyncDate);
+					syncFrom = Converter.parseDateTimeForSync (lastSyncDate);
 				}
 			}
-			var start = MeasurementsHelper.GetStartTime(yesterday);
-			var measurementsContract = DatabaseHelper.GetMeasurementsFromStartDate(start);
+			var start = MeasurementsHelper.GetStartTime(syncFrom);
+			var storedMeasurements = DatabaseHelper.GetMeasurementsFromStartDate(start);
 			var measurements = new List<Measurement>();
 			var allMeasurements = new List<DbMeasurement>();
-			if(newMeasurements.Count > 0 && measurementsContract.Count > 0)
+			if(newMeasurements.Count > 0 && storedMeasurements.Count > 0)
 			{
-				int length = measurementsContract.Count;
+				int length = storedMeasurements.Count;
 				foreach(var newMeasurement in newMeasurements)
 				{
-					bool isNeedAdd = false;
+					bool isMatched = false;
 					for(int i = 0;i < length; i ++)
 					{
-						var oldMeasurement = measurementsContract[i];
+						var oldMeasurement = storedMeasurements[i];
 						if(oldMeasurement.MeasurementStart == newMeasurement.MeasurementStart && oldMeasurement.MeasurementEnd == newMeasurement.MeasurementEnd && oldMeasurement.MeasurementTypeId == newMeasurement.MeasurementTypeId)
 						{
-							isNeedAdd = true;
+							isMatched = true;
 							oldMeasurement.Value = newMeasurement.Value;
 							oldMeasurement.SynchronizationTime = newMeasurement.SynchronizationTime;
 							break;
 						}
 					}
-					if(!isNeedAdd)
+					if(!isMatched)
 					{
-						measurementsContract.Add(newMeasurement);
+						storedMeasurements.Add(newMeasurement);
 					}
 				}
-				allMeasurements = measurementsContract;
+				allMeasurements = storedMeasurements;
 			}
 			else if(newMeasurements.Count > 0)
 			{
 				allMeasurements = newMeasurements;
 			}
 			else {
-				allMeasurements = measurementsContract;
+				allMeasurements = storedMeasurements;
 			}
 			foreach (var measurement in allMeasurements) 
 			{
