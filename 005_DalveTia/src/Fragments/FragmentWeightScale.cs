@@ -65,14 +65,12 @@ namespace DalveTia.Fragments
 
 		public static FragmentWeightScale NewInstance (DateTime day, FlowerProgress prog, DatePickerFragment frag)
 		{
-			var f = new FragmentWeightScale { dayOfWeek = day, Progress = prog, fragment = frag };
-			return f;
+			return new FragmentWeightScale { dayOfWeek = day, Progress = prog, fragment = frag };
 		}
 
 		public override View OnCreateView (LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
 		{
-			var fragment = inflater.Inflate (Resource.Layout.FragmentWeightDevice, container, false);
-			return fragment;
+			return inflater.Inflate (Resource.Layout.FragmentWeightDevice, container, false);
 		}
 
 		public override void OnActivityCreated (Bundle savedInstanceState)
@@ -91,8 +89,8 @@ namespace DalveTia.Fragments
 			// "DashboardFragment" already in the manager; without that fragment the cast result is
 			// null and the next line throws.
 			var fragmentMain = (DashboardFragment)mActivity.FragmentManager.FindFragmentByTag ("DashboardFragment");
-			var unit = fragmentMain.rootView.FindViewById <FrameLayout> (Resource.Id.weightListProgress);
-			wghtListNumber = unit.FindViewById<TextView> (Resource.Id.wghtListNumber);
+			var weightListFrame = fragmentMain.rootView.FindViewById <FrameLayout> (Resource.Id.weightListProgress);
+			wghtListNumber = weightListFrame.FindViewById<TextView> (Resource.Id.wghtListNumber);
 		}
 
 		public override void OnAttach (Activity activity)
@@ -241,8 +239,8 @@ namespace DalveTia.Fragments
             {
                 User user = GlobalBundle.localUser;
                 // An age of 1 is the fallback when the birth date is missing or unparseable;
-                // otherwise age is the difference in calendar years, so a birth date of 1990-12-31
-                // gives 35 in 2025.
+                // otherwise age is the completed years, so a birth date of 1990-12-31 gives 34 in
+                // 2025 until Dec 31.
                 int age = 1;
                 //default
                 if (!string.IsNullOrEmpty(user.DateOfBirth))
@@ -362,9 +360,9 @@ namespace DalveTia.Fragments
 							
 							int height = (int)user.HeightMetric.Value;
 							// A zero weight falls back to the account weight, also in hundredths.
-							int weight2 = (int)weightValue;
-							if (weight2 == 0) {
-								weight2 = (int)(GlobalBundle.loginReturn.User.WeightMetric * 100).Value;
+							int weight = weightValue;
+							if (weight == 0) {
+								weight = (int)(GlobalBundle.loginReturn.User.WeightMetric * 100).Value;
 							}
 							// prefer the height stored in the local database
 							DBUser localUser = DatabaseHelper.GetCurrentUser ();
@@ -372,7 +370,7 @@ namespace DalveTia.Fragments
 								height = (int)localUser.Height;
 							}
 							// Use user settings
-							byte[] setupData = CommonBusiness.GetDataToSetupScale ((int)user.UserId, height, user.Gender.Value, age, 90, 90, weight2, isMetric);
+							byte[] setupData = CommonBusiness.GetDataToSetupScale ((int)user.UserId, height, user.Gender.Value, age, 90, 90, weight, isMetric);
 						
 							BluetoothHelper.GlobalBandBluetoothManager.DeviceId = device.DeviceCode;
 							BluetoothHelper.GlobalBandBluetoothManager.SetSettingOnScale (setupData, null);
@@ -427,10 +425,10 @@ namespace DalveTia.Fragments
 							List<Measurement> lstSyncMeasurements = MeasurementsHelper.GetAllMeasurementToSync ();
 							var response_sync = ServiceHandler.Instance.RegisterMultipleMeasurements (GlobalBundle.session.SessionId, lstSyncMeasurements);
 							if (response_sync) {
-								var scaledevice = GlobalBundle.loginReturn.User.Devices.LastOrDefault (i => i.DeviceTypeId == (int)DBEnums.DeviceType.Band);
+								var bandDevice = GlobalBundle.loginReturn.User.Devices.LastOrDefault (i => i.DeviceTypeId == (int)DBEnums.DeviceType.Band);
 								// The service sync date is only updated here when no fitness band
 								// is registered.
-								if (scaledevice == null) {
+								if (bandDevice == null) {
 									// if user does not have a fitness band, update the service sync date
 									var now = DateTime.Now;
 									UserDefaultsHelper.SetServiceSyncDate (now.ToString (UserDefaultsHelper.DATA_FORMAT_IN_DASHBOADD));
@@ -563,7 +561,7 @@ namespace DalveTia.Fragments
 		private void ShowUpsellPopup ()
 		{
 			dialog = new Dialog (this.Activity);
-			dialog.RequestWindowFeature (1);
+			dialog.RequestWindowFeature ((int)WindowFeatures.NoTitle);
 			dialog.SetContentView (Resource.Layout.UpsellTrackingDialog);
 			dialog.SetCanceledOnTouchOutside (false);
 			TextView txtInfo = dialog.FindViewById<TextView> (Resource.Id.txtInfo);
