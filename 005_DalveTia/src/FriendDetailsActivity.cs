@@ -603,11 +603,11 @@ namespace DalveTia
 							CaloriesPercent = (calorieBurnGoalMet) ? 100 : 0,
 							CaloriesBurnedValue = (calorieBurnGoalMet) ? (int)(goals.CalorieBurnMetric ?? 0): 0};
 
-					Fragment frag2 = FlowerFragment.NewInstance(new FlowerProgress(progress));
+					Fragment flowerFragment = FlowerFragment.NewInstance(new FlowerProgress(progress));
 
 					// CommitAllowingStateLoss lets the replacement happen even if the message
 					// arrives after state was saved.
-					FragmentManager.BeginTransaction().Replace(Resource.Id.FriendimageFragment, frag2).CommitAllowingStateLoss();
+					FragmentManager.BeginTransaction().Replace(Resource.Id.FriendimageFragment, flowerFragment).CommitAllowingStateLoss();
 				}
 				catch
 				{

@@ -17,7 +17,7 @@ namespace DalveTia
 		FrameLayout daySleepChart;
 		TextView sleepListNumber;
 		TextView sleepListPercentage;
-		TextView textView1,textView3;
+		TextView sleepStartText,sleepEndText;
 		Context parent;
 		SleepChartView sleepChartView;
 		List<DbDailyMeasurement> dailyBasedMeasurements;
@@ -66,8 +66,8 @@ namespace DalveTia
 
 			sleepListNumber = view.FindViewById<TextView> (Resource.Id.SleepListNumber);
 			sleepListPercentage = view.FindViewById<TextView> (Resource.Id.SleepListPercentage);
-			textView1 = view.FindViewById<TextView> (Resource.Id.textView1);
-			textView3 = view.FindViewById<TextView> (Resource.Id.textView3);
+			sleepStartText = view.FindViewById<TextView> (Resource.Id.textView1);
+			sleepEndText = view.FindViewById<TextView> (Resource.Id.textView3);
 
 			if (sleepListBackgroundChart == null) {
 				sleepListBackgroundChart = BackgroundChartFragment.NewInstance(0);
@@ -100,11 +100,11 @@ namespace DalveTia
 				if (dailyBasedMeasurements.Count == 1) {
 					sleepEndTime = sleepEndTime.AddMinutes (20);
 				}
-				textView3.Text = sleepEndTime.ToString ("hh:mm tt");
-				textView1.Text = dailyBasedMeasurements.ElementAt (0).SyncTime.ToString ("hh:mm tt");
+				sleepEndText.Text = sleepEndTime.ToString ("hh:mm tt");
+				sleepStartText.Text = dailyBasedMeasurements.ElementAt (0).SyncTime.ToString ("hh:mm tt");
 			} else {
-				textView3.Text = string.Empty;
-				textView1.Text = string.Empty;
+				sleepEndText.Text = string.Empty;
+				sleepStartText.Text = string.Empty;
 			}
 			SetValues ();
 		}

@@ -296,10 +296,10 @@ namespace DalveTia
 					int notTypeId = itemsCurrent[position].NotificationTypeID;
 					// The first ';' part carries the group id and the second carries the roster
 					// id, each after a ':'.
-					var array1 = itemsCurrent[position].CallbackParams.ToString().Split(new char[]{';'})[0].Split(new char[]{':'});
-					string groupId = array1[1];
-					var array2 = itemsCurrent[position].CallbackParams.ToString().Split(new char[]{';'})[1].Split(new char[]{':'});
-					string rosterId = array2[1];
+					var groupIdParts = itemsCurrent[position].CallbackParams.ToString().Split(new char[]{';'})[0].Split(new char[]{':'});
+					string groupId = groupIdParts[1];
+					var rosterIdParts = itemsCurrent[position].CallbackParams.ToString().Split(new char[]{';'})[1].Split(new char[]{':'});
+					string rosterId = rosterIdParts[1];
 					
 					var wasAccepted = ServiceHandler.Instance.ConfirmMembership(GlobalBundle.session.SessionId, groupId, rosterId);
 					// This service call returns a string, and only the exact text "True" counts as
@@ -339,10 +339,10 @@ namespace DalveTia
 					var position = (int) ((View)sender).Tag;
 					long notID = itemsCurrent[position].NotificationID.Value;
 					int notTypeId = itemsCurrent[position].NotificationTypeID;
-					var array1 = itemsCurrent[position].CallbackParams.ToString().Split(new char[]{';'})[0].Split(new char[]{':'});
-					string groupId = array1[1];
-					var array2 = itemsCurrent[position].CallbackParams.ToString().Split(new char[]{';'})[1].Split(new char[]{':'});
-					string rosterId = array2[1];
+					var groupIdParts = itemsCurrent[position].CallbackParams.ToString().Split(new char[]{';'})[0].Split(new char[]{':'});
+					string groupId = groupIdParts[1];
+					var rosterIdParts = itemsCurrent[position].CallbackParams.ToString().Split(new char[]{';'})[1].Split(new char[]{':'});
+					string rosterId = rosterIdParts[1];
 					
 					var wasAccepted = ServiceHandler.Instance.DeclineMembership(GlobalBundle.session.SessionId, groupId, rosterId);
 					if(wasAccepted == "True") {
