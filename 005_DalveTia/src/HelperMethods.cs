@@ -89,9 +89,7 @@ namespace DalveTia
                 // Sends one ping and waits for it to finish. An exit code of 0 means reachable.
                 // This blocks the calling thread, so keep it off the UI thread.
                 Java.Lang.Process process = Java.Lang.Runtime.GetRuntime().Exec("ping -c 1 www.google.com");
-                int x = process.WaitFor();
-                var _isNetworkReachable = x == 0;
-                return _isNetworkReachable;
+                return process.WaitFor() == 0;
             }
             catch (Exception)
             { }
@@ -473,9 +471,8 @@ namespace DalveTia
         {
             var goalValues = DatabaseHelper.GetGoalValuesForDate(date);
             // Passing null as the third argument lets the helper pick its own default.
-            var dailyMeasurement = DatabaseHelper.GetDailyProgress(date, goalValues, null);
-            var flowerProgress = new FlowerProgress(dailyMeasurement);
-            return flowerProgress;
+            var dailyProgress = DatabaseHelper.GetDailyProgress(date, goalValues, null);
+            return new FlowerProgress(dailyProgress);
         }
 
         /// <summary>
