@@ -598,13 +598,13 @@ namespace DalveTia
                 stepsSundayValue.Text = stepsEverydayValueEditText.Text;
             }
 
-            stepsGoal.MondayValue = (float)HelperMethods.GetNumberRepresentation(stepsMondayValue.Text);
-            stepsGoal.TuesdayValue = (float)HelperMethods.GetNumberRepresentation(stepsTuesdayValue.Text);
-            stepsGoal.WednesdayValue = (float)HelperMethods.GetNumberRepresentation(stepsWednesdayValue.Text);
-            stepsGoal.ThursdayValue = (float)HelperMethods.GetNumberRepresentation(stepsThursdayValue.Text);
-            stepsGoal.FridayValue = (float)HelperMethods.GetNumberRepresentation(stepsFridayValue.Text);
-            stepsGoal.SaturdayValue = (float)HelperMethods.GetNumberRepresentation(stepsSaturdayValue.Text);
-            stepsGoal.SundayValue = (float)HelperMethods.GetNumberRepresentation(stepsSundayValue.Text);
+            stepsGoal.MondayValue = HelperMethods.GetNumberRepresentation(stepsMondayValue.Text);
+            stepsGoal.TuesdayValue = HelperMethods.GetNumberRepresentation(stepsTuesdayValue.Text);
+            stepsGoal.WednesdayValue = HelperMethods.GetNumberRepresentation(stepsWednesdayValue.Text);
+            stepsGoal.ThursdayValue = HelperMethods.GetNumberRepresentation(stepsThursdayValue.Text);
+            stepsGoal.FridayValue = HelperMethods.GetNumberRepresentation(stepsFridayValue.Text);
+            stepsGoal.SaturdayValue = HelperMethods.GetNumberRepresentation(stepsSaturdayValue.Text);
+            stepsGoal.SundayValue = HelperMethods.GetNumberRepresentation(stepsSundayValue.Text);
 
             // Hydration is compared as display text rather than parsed, because the displayed
             // value may be rounded from the stored ml. A field that still shows the stored value's
@@ -625,25 +625,25 @@ namespace DalveTia
             // An untouched day keeps its exact stored value instead of being reconverted from
             // rounded text.
             if (GetHydrationValueString((int)hydrationGoal.MondayValue) != hydrationMondayValue.Text)
-                hydrationGoal.MondayValue = GetHydrationValue((float)HelperMethods.GetNumberRepresentation(hydrationMondayValue.Text));
+                hydrationGoal.MondayValue = GetHydrationValue(HelperMethods.GetNumberRepresentation(hydrationMondayValue.Text));
 
             if (GetHydrationValueString((int)hydrationGoal.TuesdayValue) != hydrationTuesdayValue.Text)
-                hydrationGoal.TuesdayValue = GetHydrationValue((float)HelperMethods.GetNumberRepresentation(hydrationTuesdayValue.Text));
+                hydrationGoal.TuesdayValue = GetHydrationValue(HelperMethods.GetNumberRepresentation(hydrationTuesdayValue.Text));
 
             if (GetHydrationValueString((int)hydrationGoal.WednesdayValue) != hydrationWednesdayValue.Text)
-                hydrationGoal.WednesdayValue = GetHydrationValue((float)HelperMethods.GetNumberRepresentation(hydrationWednesdayValue.Text));
+                hydrationGoal.WednesdayValue = GetHydrationValue(HelperMethods.GetNumberRepresentation(hydrationWednesdayValue.Text));
 
             if (GetHydrationValueString((int)hydrationGoal.ThursdayValue) != hydrationThursdayValue.Text)
-                hydrationGoal.ThursdayValue = GetHydrationValue((float)HelperMethods.GetNumberRepresentation(hydrationThursdayValue.Text));
+                hydrationGoal.ThursdayValue = GetHydrationValue(HelperMethods.GetNumberRepresentation(hydrationThursdayValue.Text));
 
             if (GetHydrationValueString((int)hydrationGoal.FridayValue) != hydrationFridayValue.Text)
-                hydrationGoal.FridayValue = GetHydrationValue((float)HelperMethods.GetNumberRepresentation(hydrationFridayValue.Text));
+                hydrationGoal.FridayValue = GetHydrationValue(HelperMethods.GetNumberRepresentation(hydrationFridayValue.Text));
 
             if (GetHydrationValueString((int)hydrationGoal.SaturdayValue) != hydrationSaturdayValue.Text)
-                hydrationGoal.SaturdayValue = GetHydrationValue((float)HelperMethods.GetNumberRepresentation(hydrationSaturdayValue.Text));
+                hydrationGoal.SaturdayValue = GetHydrationValue(HelperMethods.GetNumberRepresentation(hydrationSaturdayValue.Text));
 
             if (GetHydrationValueString((int)hydrationGoal.SundayValue) != hydrationSundayValue.Text)
-                hydrationGoal.SundayValue = GetHydrationValue((float)HelperMethods.GetNumberRepresentation(hydrationSundayValue.Text));
+                hydrationGoal.SundayValue = GetHydrationValue(HelperMethods.GetNumberRepresentation(hydrationSundayValue.Text));
 
             if (!goalSettings.IsCaloriesDaySpecific)
             {
@@ -656,13 +656,13 @@ namespace DalveTia
                 caloriesSundayValue.Text = caloriesEverydayValueEditText.Text;
             }
 
-            caloriesGoal.MondayValue = (float)HelperMethods.GetNumberRepresentation(caloriesMondayValue.Text);
-            caloriesGoal.TuesdayValue = (float)HelperMethods.GetNumberRepresentation(caloriesTuesdayValue.Text);
-            caloriesGoal.WednesdayValue = (float)HelperMethods.GetNumberRepresentation(caloriesWednesdayValue.Text);
-            caloriesGoal.ThursdayValue = (float)HelperMethods.GetNumberRepresentation(caloriesThursdayValue.Text);
-            caloriesGoal.FridayValue = (float)HelperMethods.GetNumberRepresentation(caloriesFridayValue.Text);
-            caloriesGoal.SaturdayValue = (float)HelperMethods.GetNumberRepresentation(caloriesSaturdayValue.Text);
-            caloriesGoal.SundayValue = (float)HelperMethods.GetNumberRepresentation(caloriesSundayValue.Text);
+            caloriesGoal.MondayValue = HelperMethods.GetNumberRepresentation(caloriesMondayValue.Text);
+            caloriesGoal.TuesdayValue = HelperMethods.GetNumberRepresentation(caloriesTuesdayValue.Text);
+            caloriesGoal.WednesdayValue = HelperMethods.GetNumberRepresentation(caloriesWednesdayValue.Text);
+            caloriesGoal.ThursdayValue = HelperMethods.GetNumberRepresentation(caloriesThursdayValue.Text);
+            caloriesGoal.FridayValue = HelperMethods.GetNumberRepresentation(caloriesFridayValue.Text);
+            caloriesGoal.SaturdayValue = HelperMethods.GetNumberRepresentation(caloriesSaturdayValue.Text);
+            caloriesGoal.SundayValue = HelperMethods.GetNumberRepresentation(caloriesSundayValue.Text);
 
             if (!goalSettings.IsSleepDaySpecific)
             {
@@ -708,23 +708,23 @@ namespace DalveTia
             // days.
             grainGoalDB.MondayValue = grainGoalDB.TuesdayValue = grainGoalDB.WednesdayValue = grainGoalDB.ThursdayValue =
                                       grainGoalDB.FridayValue = grainGoalDB.SaturdayValue = grainGoalDB.SundayValue =
-                                      (float)HelperMethods.GetNumberRepresentation(grainGoal.Text);
+                                      HelperMethods.GetNumberRepresentation(grainGoal.Text);
 
             fruitGoalDB.MondayValue = fruitGoalDB.TuesdayValue = fruitGoalDB.WednesdayValue = fruitGoalDB.ThursdayValue =
                                       fruitGoalDB.FridayValue = fruitGoalDB.SaturdayValue = fruitGoalDB.SundayValue =
-                                      (float)HelperMethods.GetNumberRepresentation(fruitGoal.Text);
+                                      HelperMethods.GetNumberRepresentation(fruitGoal.Text);
             
             dairyGoalDB.MondayValue = dairyGoalDB.TuesdayValue = dairyGoalDB.WednesdayValue = dairyGoalDB.ThursdayValue =
                                       dairyGoalDB.FridayValue = dairyGoalDB.SaturdayValue = dairyGoalDB.SundayValue =
-                                      (float)HelperMethods.GetNumberRepresentation(dairyGoal.Text);
+                                      HelperMethods.GetNumberRepresentation(dairyGoal.Text);
             
             vegatableGoalDB.MondayValue = vegatableGoalDB.TuesdayValue = vegatableGoalDB.WednesdayValue = vegatableGoalDB.ThursdayValue =
                                           vegatableGoalDB.FridayValue = vegatableGoalDB.SaturdayValue = vegatableGoalDB.SundayValue =
-                                          (float)HelperMethods.GetNumberRepresentation(vegetableGoal.Text);
+                                          HelperMethods.GetNumberRepresentation(vegetableGoal.Text);
             
             proteinGoalDB.MondayValue = proteinGoalDB.TuesdayValue = proteinGoalDB.WednesdayValue = proteinGoalDB.ThursdayValue =
                                         proteinGoalDB.FridayValue = proteinGoalDB.SaturdayValue = proteinGoalDB.SundayValue =
-                                        (float)HelperMethods.GetNumberRepresentation(proteinGoal.Text);
+                                        HelperMethods.GetNumberRepresentation(proteinGoal.Text);
 
             //update last date of goal tracking
             stepsGoal.GoalTrackingStart = activityGoal.GoalTrackingStart = sleepGoal.GoalTrackingStart = caloriesGoal.GoalTrackingStart = hydrationGoal.GoalTrackingStart = DateTime.Now;

@@ -104,7 +104,7 @@ namespace DalveTia
             var max = Math.Max(MaxGoal, MaxDaily);
             // The bar scale is computed in metric and converted only for the imperial display.
             if(measurementUnit == "Imperial") {
-                ChartHelper.ShowBarChartFragment(Activity, barChartFragment, (int)Math.Round((double)MeasurementsHelper.GetImperialHydrationNumber((int)max)));
+                ChartHelper.ShowBarChartFragment(Activity, barChartFragment, (int)Math.Round((double)MeasurementsHelper.GetImperialHydrationNumber(max)));
             } else {
                 ChartHelper.ShowBarChartFragment(Activity, barChartFragment, max);
             }
