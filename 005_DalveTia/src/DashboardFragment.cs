@@ -68,9 +68,7 @@ namespace DalveTia
         {
             // The context is kept only as a fallback; if it is null, OnActivityCreated uses the
             // hosting activity instead.
-            DashboardFragment dashboardFragment = new DashboardFragment{parent = context};
-
-            return dashboardFragment;
+            return new DashboardFragment{parent = context};
         }
 
         public override void OnAttach(Activity activity)

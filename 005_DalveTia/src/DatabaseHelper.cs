@@ -2089,9 +2089,7 @@ namespace DalveTia
 		{
 			var goals = GetGoalValuesForDate (date);
 
-			var progress = GetDailyProgress (date, goals);
-
-			return progress;
+			return GetDailyProgress (date, goals);
 		}
 
 		/// <summary>
@@ -2889,8 +2887,7 @@ namespace DalveTia
 							}
 						);   							
 					}
-					var weekly = new WeeklyDisplayData() { DisplayData = displayDatas };
-					return weekly;
+					return new WeeklyDisplayData() { DisplayData = displayDatas };
 				}
 
 				var dates = new List<DateTime>();
@@ -3020,9 +3017,7 @@ namespace DalveTia
 						}
 					);   							
 				}
-				var weekly = new WeeklyDisplayData() { DisplayData = displayDatas };
-
-				return weekly;
+				return new WeeklyDisplayData() { DisplayData = displayDatas };
 			}
 
 			return weeklyData;

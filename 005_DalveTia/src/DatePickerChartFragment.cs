@@ -60,8 +60,7 @@ namespace DalveTia
 
 		public override View OnCreateView (LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
 		{
-			View view = inflater.Inflate (Resource.Layout.DatepickerChart, container, false);
-			return view;
+			return inflater.Inflate (Resource.Layout.DatepickerChart, container, false);
 		}
 		/// <summary>
 		/// Needs a parent context; when built through the parameterless constructor, parent is null

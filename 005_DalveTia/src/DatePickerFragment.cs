@@ -514,7 +514,7 @@ namespace DalveTia
                                         // These Add transactions are built but never committed.
                                         // Only the transaction in the steps branch below is
                                         // committed.
-                                        var x = FragmentManager
+                                        FragmentManager
                                             .BeginTransaction ()
                                             .Add (flowerFragment, "DashboardFlower");
 

@@ -56,9 +56,7 @@ namespace DalveTia
         /// </summary>
         public static int GetDayPosition(DateTime date, DatePickerWeek week)
         {
-            var pos = week.days.FindIndex (dt => DateTime.Compare (date.Date, dt.Date) == 0);
-
-            return pos;
+            return week.days.FindIndex (dt => DateTime.Compare (date.Date, dt.Date) == 0);
         }
     }
 }

@@ -138,8 +138,7 @@ namespace DalveTia
 		{
 			// A full ring is 360 degrees, so each percent is 3.6 degrees; 50 percent gives 180 and
 			// 25 percent gives 90. Values above 100 give more than a full turn.
-			int value = Convert.ToInt32 (3.6 * mesurementValue);
-			return value;
+			return Convert.ToInt32 (3.6 * mesurementValue);
 		}
 		/// <summary>
 		/// Gets the arc percentage, so it fits into the IndivValue view. This time using the float instead of the int to calculate it
@@ -148,8 +147,7 @@ namespace DalveTia
 		/// <param name="mesurementValue">Mesurement value.</param>
 		private int GetArcPercentage(float mesurementValue)
 		{
-			int value = Convert.ToInt32 (3.6 * mesurementValue);
-			return value;
+			return Convert.ToInt32 (3.6 * mesurementValue);
 		}
 
 		/// <summary>

@@ -51,8 +51,7 @@ namespace DalveTia
         {
             // Fields are set straight on the instance, not through arguments, so they hold only
             // while RetainInstance keeps this object alive.
-            var fragment = new FragmentDairy { dyOfWeek = day, progress = prog, fragment = frag };
-            return fragment;
+            return new FragmentDairy { dyOfWeek = day, progress = prog, fragment = frag };
         }
         public void resetValues (DateTime day, FlowerProgress prog, DatePickerFragment frag)
         {

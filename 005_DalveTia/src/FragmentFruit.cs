@@ -48,8 +48,7 @@ namespace DalveTia
         public FragmentFruit() { }
         public static FragmentFruit NewInstance(DateTime day, FlowerProgress prog, DatePickerFragment frag)
         {
-            var fragment = new FragmentFruit { dyOfWeek = day, progress = prog, fragment = frag };
-            return fragment;
+            return new FragmentFruit { dyOfWeek = day, progress = prog, fragment = frag };
         }
         public void resetValues(DateTime day, FlowerProgress prog, DatePickerFragment frag)
         {

@@ -49,8 +49,7 @@ namespace DalveTia
         public FragmentGrain() { }
         public static FragmentGrain NewInstance(DateTime day, FlowerProgress prog, DatePickerFragment frag)
         {
-            var fragment = new FragmentGrain { dyOfWeek = day, progress = prog, fragment = frag };
-            return fragment;
+            return new FragmentGrain { dyOfWeek = day, progress = prog, fragment = frag };
         }
         public void ResetValues(DateTime day, FlowerProgress prog, DatePickerFragment frag)
         {

@@ -42,8 +42,7 @@ namespace DalveTia
 
         public static FriendsFragment NewInstance()
         {
-            var fragmentDemo = new FriendsFragment { };
-            return fragmentDemo;
+            return new FriendsFragment();
         }
 
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container,

@@ -166,8 +166,7 @@ namespace DalveTia
 		{
 			// Arguments in C# are evaluated left to right, so the first string read is Heading and
 			// the second is ImageResource, matching the write order.
-			GenericTableItem item = new GenericTableItem(source.ReadString(), source.ReadString());
-			return item;
+			return new GenericTableItem(source.ReadString(), source.ReadString());
 		}
 		public Java.Lang.Object[] NewArray(int size)
 		{

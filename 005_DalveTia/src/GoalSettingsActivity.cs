@@ -867,8 +867,7 @@ namespace DalveTia
         {
             if (unit != "Metric")
             {
-                float result = (float)Math.Round(MeasurementsHelper.GetMetricHydrationNumber(value));
-                return result;
+                return (float)Math.Round(MeasurementsHelper.GetMetricHydrationNumber(value));
             }
 
             return value;
@@ -1149,7 +1148,7 @@ namespace DalveTia
         /// </summary>
         private DbGoalSettings GetGoalSettings()
         {
-            DbGoalSettings goalSettings = new DbGoalSettings
+            return new DbGoalSettings
             {
                 IsActivityDaySpecific = activityDailySwitch.Checked,
                 IsActivityGoalOn = activitySwitch.Checked,
@@ -1164,7 +1163,6 @@ namespace DalveTia
                 IsWeightGoalOn = weightSwitch.Checked
 
             };
-            return goalSettings;
         }
 
         void OnWeightGoalChangeClick(object sender, EventArgs e)

@@ -129,8 +129,7 @@ namespace DalveTia
         /// </summary>
         static string GetUrl(string guid)
         {
-            var _url = GlobalBundle.PROFILE_PICTURE_URL + guid + ".jpg";
-            return _url;
+            return GlobalBundle.PROFILE_PICTURE_URL + guid + ".jpg";
         }
 
         public static void DisplayImage(string imageName, int imageResourceId, View parent, bool clearCache = false)
@@ -283,8 +282,7 @@ namespace DalveTia
         public static string encode(string text)
         {
             var bytes = System.Text.Encoding.UTF8.GetBytes(text);
-            var returntext = System.Convert.ToBase64String(bytes);
-            return returntext;
+            return System.Convert.ToBase64String(bytes);
         }
 
 
@@ -504,8 +502,7 @@ namespace DalveTia
             }
             // The false argument turns off filtering, which is faster but gives lower quality when
             // downscaling.
-            Bitmap resizedBitmap = Bitmap.CreateScaledBitmap(bm, (int)(width * scaleRatio), (int)(height * scaleRatio), false);
-            return resizedBitmap;
+            return Bitmap.CreateScaledBitmap(bm, (int)(width * scaleRatio), (int)(height * scaleRatio), false);
         }
 
         /// <summary>
@@ -548,8 +545,7 @@ namespace DalveTia
             builder.SetPositiveButton("OK", (sender,ea) =>{});
             // Any AndHUD overlay is dismissed first so the dialog is not shown behind the spinner.
             AndHUD.Shared.Dismiss(null);
-            var alert = builder.Show();
-            return alert;
+            return builder.Show();
         }
 
         public static bool isExit = false;
@@ -624,8 +620,7 @@ namespace DalveTia
         {
             // The product is truncated to a whole pixel before it is returned as a float. For
             // example, 10 dp at density 1.5 gives 15, and 3 dp at 1.5 gives 4.
-            var pixVal = (float)(int)(dpValue * context.Resources.DisplayMetrics.Density);
-            return pixVal;
+            return (float)(int)(dpValue * context.Resources.DisplayMetrics.Density);
         }
     }
 }

@@ -1043,9 +1043,7 @@ namespace DalveTia {
             // both sets are never applied together.
             if (everyDaySwitch.Checked) binaryString = "01111111";
 
-            var actualDays = Convert.ToInt32(binaryString, 2);
-
-            return actualDays;
+            return Convert.ToInt32(binaryString, 2);
         }
 
         /// <summary>
@@ -1080,9 +1078,7 @@ namespace DalveTia {
 
             if (everyDayActivitySwitch.Checked) binaryString = "01111111";
 
-            var actualDays = Convert.ToInt32(binaryString, 2);
-
-            return actualDays;
+            return Convert.ToInt32(binaryString, 2);
         }
 
         /// <summary>

@@ -29,8 +29,7 @@ namespace DalveTia
 		/// </summary>
 		public static ListFragmentActivity NewInstance(DateTime day, FlowerProgress prog){
 
-			var fragment = new ListFragmentActivity {dyOfWeek = day, progress = prog};
-			return fragment;
+			return new ListFragmentActivity {dyOfWeek = day, progress = prog};
 		}
 
 		public void resetValues(DateTime day, FlowerProgress prog){

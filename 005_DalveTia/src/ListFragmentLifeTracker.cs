@@ -193,13 +193,12 @@ namespace DalveTia
 		/// </summary>
 		public static ListFragmentLifeTracker NewInstance(DateTime day, FlowerProgress prog, DatePickerFragment frag)
 		{
-			ListFragmentLifeTracker fragment = new ListFragmentLifeTracker()
+			return new ListFragmentLifeTracker()
 			{
 				dayOfWeek = day,
 				Progress = prog,
 				fragment = frag
 			};
-			return fragment;
 		}
 
 		public void ResetValues(DateTime day, FlowerProgress prog, DatePickerFragment frag)

@@ -20,8 +20,7 @@ namespace DalveTia
 
 		public static ListFragmentSteps NewInstance(DateTime day, FlowerProgress prog){
 
-			var fragment = new ListFragmentSteps {dyOfWeek = day, progress = prog};
-			return fragment;
+			return new ListFragmentSteps {dyOfWeek = day, progress = prog};
 		}
 
 		/// <summary>
@@ -43,9 +42,7 @@ namespace DalveTia
 
 		public override View OnCreateView (LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
 		{
-			View view = inflater.Inflate(Resource.Layout.Fragmnet_Steps_List, container, false);			
-
-			return view;
+			return inflater.Inflate(Resource.Layout.Fragmnet_Steps_List, container, false);
 		}
 
 		public override void OnActivityCreated (Bundle savedInstanceState)

@@ -1013,8 +1013,7 @@ namespace DalveTia
 		public static float GetTotalDistance(int steps, int height)
 		{
 			float stepDistance = HelperMethods.calculateStepDistance(height);
-			float totalDistance = steps * stepDistance / 100000f;
-			return totalDistance;
+			return steps * stepDistance / 100000f;
 		}
 		
 		//Beigin SaveGoalsOnCloud
@@ -1496,7 +1495,7 @@ namespace DalveTia
 				{
 					sleepSubTypeId = (int)DBEnums.MeasureSubtype.Medium;
 				}
-				var m = new DbMeasurement
+				return new DbMeasurement
 				{
 					MeasurementTypeId = (int)DBEnums.MeasurementType.Sleep,
 					MeasurementSubtypeId = (short)sleepSubTypeId,
@@ -1508,7 +1507,6 @@ namespace DalveTia
 					DeviceCode = identifier,
 					DeviceId = deviceId,	
 				};
-				return m;
 			}
 			return null;
 		}
@@ -1519,7 +1517,7 @@ namespace DalveTia
 			// handle null.
 			if (steps != 0) 
 			{
-				var m = new DbMeasurement {
+				return new DbMeasurement {
 					MeasurementTypeId = (int)DBEnums.MeasurementType.Steps,
 					SynchronizationTime = DateTime.Now,
 					Value = steps,
@@ -1529,7 +1527,6 @@ namespace DalveTia
 					DeviceCode = identifier,
 					DeviceId = deviceId
 				};
-				return m;
 			}
 			return null;
 		}
@@ -1538,7 +1535,7 @@ namespace DalveTia
 		{
 			if (calories != 0) 
 			{
-				var m = new DbMeasurement
+				return new DbMeasurement
 				{
 					MeasurementTypeId = (int)DBEnums.MeasurementType.Calories,
 					SynchronizationTime = DateTime.Now,
@@ -1548,7 +1545,6 @@ namespace DalveTia
 					MeasurementEnd = end,
 					DeviceId = deviceId
 				};
-				return m;
 			}
 			return null;
 		}
@@ -1557,7 +1553,7 @@ namespace DalveTia
 		{
 			if (weight != 0) 
 			{
-				var m = new DbMeasurement
+				return new DbMeasurement
 				{
 					MeasurementTypeId = (int)DBEnums.MeasurementType.Weight,
 					SynchronizationTime = DateTime.Now,
@@ -1568,7 +1564,6 @@ namespace DalveTia
 					MeasurementSubtypeId = (short)subtype,
 					DeviceId = deviceId
 				};
-				return m;
 			}
 			return null;
 		}
@@ -1578,7 +1573,7 @@ namespace DalveTia
 		/// </summary>
 		public static DbMeasurement CreateFatMeasurement(float fat, DateTime start, DateTime end, string identifier = null, int? deviceId = null)
 		{
-			var m = new DbMeasurement 
+			return new DbMeasurement 
 			{
 				MeasurementTypeId = (int)DBEnums.MeasurementType.Fat,
 				SynchronizationTime = DateTime.Now,
@@ -1587,7 +1582,6 @@ namespace DalveTia
 				MeasurementEnd = end,
 				DeviceId = deviceId
 			};
-			return m;
 		}
 
 		/// <summary>

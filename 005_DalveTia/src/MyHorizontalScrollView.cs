@@ -379,15 +379,12 @@ namespace DalveTia
 		}
 
 		private int ConvertPixelsToDp(float pixelValue) {
-			var metrics = Resources.DisplayMetrics;
-			var dp = (int)((pixelValue) / Resources.DisplayMetrics.Density);
-			return dp;
+			return (int)((pixelValue) / Resources.DisplayMetrics.Density);
 		}
 
 		private float ConvertDpToPixels(int dpValue) {
 			// The result is truncated to whole pixels before it is returned as a float.
-			float pixels = (int) (dpValue * Resources.DisplayMetrics.Density);
-			return pixels;
+			return (int) (dpValue * Resources.DisplayMetrics.Density);
 		}
 	}
 }
