@@ -638,7 +638,7 @@ namespace DalveTia
 				var availableDevices = db.Query<DbDevice>("SELECT * FROM DbDevice");
 				if (availableDevices.Count > 0)
 				{
-					devices = availableDevices.Where(item => item.DeviceTypeId == 1).ToList();
+					devices = availableDevices.Where(item => item.DeviceTypeId == (int)DBEnums.DeviceType.Band).ToList();
 				}
 				db.Close();
 			}
@@ -657,7 +657,7 @@ namespace DalveTia
 				var availableDevices = db.Query<DbDevice>("SELECT * FROM DbDevice");
 				if (availableDevices.Count > 0)
 				{
-					devices = availableDevices.Where(item => item.IsActive && item.DeviceTypeId == 2).ToList();
+					devices = availableDevices.Where(item => item.IsActive && item.DeviceTypeId == (int)DBEnums.DeviceType.Scale).ToList();
 				}
 				db.Close();
 			}

@@ -34,7 +34,7 @@ namespace DalveTia
 			view.FindViewById<TextView> (Android.Resource.Id.Text1).Text = "Device number: " + items [position].DeviceId.ToString();
 			// Only type id 1 is labelled a band; every other id, including unknown ones, shows as
 			// "Other".
-			view.FindViewById<TextView> (Android.Resource.Id.Text2).Text = "Device type: " + (items [position].DeviceTypeId == 1 ? "Band" : "Other");
+			view.FindViewById<TextView> (Android.Resource.Id.Text2).Text = "Device type: " + (items [position].DeviceTypeId == (int)DBEnums.DeviceType.Band ? "Band" : "Other");
 			view.FindViewById<TextView> (Android.Resource.Id.Text1).Gravity = Android.Views.GravityFlags.CenterHorizontal; 
 			view.FindViewById<TextView> (Android.Resource.Id.Text2).Gravity = Android.Views.GravityFlags.CenterHorizontal; 
 

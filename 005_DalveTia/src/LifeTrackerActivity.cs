@@ -157,7 +157,7 @@ namespace DalveTia {
             this.FindViewById<TextView>(Resource.Id.tvHeading).Text = "Band";
 
             if (GlobalBundle.localUser != null && GlobalBundle.localUser.Devices != null && GlobalBundle.localUser.Devices.Count > 0) {
-                Device deviceLifeTracker = GlobalBundle.localUser.Devices.LastOrDefault(i => i.DeviceTypeId == 1);
+                Device deviceLifeTracker = GlobalBundle.localUser.Devices.LastOrDefault(i => i.DeviceTypeId == (int)DBEnums.DeviceType.Band);
                 if (deviceLifeTracker != null && deviceLifeTracker.DeviceId.HasValue) 
                     deviceId = deviceLifeTracker.DeviceId;
                 else 
@@ -272,7 +272,7 @@ namespace DalveTia {
             if (GlobalBundle.loginReturn != null && GlobalBundle.loginReturn.User != null &&
                 GlobalBundle.loginReturn.User.Devices != null) {
                 Device deviceLifeTracker =
-                    GlobalBundle.loginReturn.User.Devices.LastOrDefault(i => i.DeviceTypeId == 1);
+                    GlobalBundle.loginReturn.User.Devices.LastOrDefault(i => i.DeviceTypeId == (int)DBEnums.DeviceType.Band);
 
                 if (deviceLifeTracker != null) 
                     ownDeviceCode = deviceLifeTracker.DeviceCode;
@@ -944,7 +944,7 @@ namespace DalveTia {
                     deviceMac = string.Empty;
 
                     if (devices != null && devices.Count > 0) {
-                        Device deviceLifeTracker = devices.LastOrDefault(i => i.DeviceTypeId == 1);
+                        Device deviceLifeTracker = devices.LastOrDefault(i => i.DeviceTypeId == (int)DBEnums.DeviceType.Band);
 
                         if (deviceLifeTracker != null) {
                             ownDeviceCode = deviceLifeTracker.DeviceCode;

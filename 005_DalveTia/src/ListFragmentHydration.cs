@@ -220,7 +220,7 @@ namespace DalveTia
 
             int userId = 0;
 
-            Device device = GlobalBundle.localUser.Devices.LastOrDefault(i => i.DeviceTypeId == 1);
+            Device device = GlobalBundle.localUser.Devices.LastOrDefault(i => i.DeviceTypeId == (int)DBEnums.DeviceType.Band);
 
             // Stored values are always metric and rounded to whole millilitres. In imperial mode
             // the ounces are converted first.

@@ -236,9 +236,8 @@ namespace DalveTia
 			catch (System.Exception ex)
 			{
 			}
-			// DeviceTypeId 1 is the band type used throughout this class. Without such a device
-			// the tap does nothing.
-			if (GlobalBundle.loginReturn.User.Devices.Count((i) => i.DeviceTypeId == 1) > 0)
+			// Without a band the tap does nothing.
+			if (GlobalBundle.loginReturn.User.Devices.Count((i) => i.DeviceTypeId == (int)DBEnums.DeviceType.Band) > 0)
 			{
 				Intent intent = new Intent(Activity, typeof(LifeTrackerActivity));
 				StartActivity(intent);
@@ -353,7 +352,7 @@ namespace DalveTia
 							// If the user has several bands, the most recently listed one is
 							// synced. With none, nothing starts and the "press button" panel stays
 							// up.
-							Device dev = devs.LastOrDefault(c => c.DeviceTypeId == 1);
+							Device dev = devs.LastOrDefault(c => c.DeviceTypeId == (int)DBEnums.DeviceType.Band);
 							if (dev != null)
 							{
 								BluetoothHelper.GlobalBandBluetoothManager.DeviceId = dev.DeviceCode;
@@ -492,7 +491,7 @@ namespace DalveTia
 			System.Collections.Generic.List<Device> devs = GlobalBundle.loginReturn.User.Devices;
 			// Last() throws when no band is listed. The caller relies on a band having been
 			// present when the sync started.
-			Device dev = devs.Last(i => i.DeviceTypeId == 1);
+			Device dev = devs.Last(i => i.DeviceTypeId == (int)DBEnums.DeviceType.Band);
 			int userID = GlobalBundle.loginReturn.Session.UserId;
 			int battery = 0;
 

@@ -218,9 +218,9 @@ namespace DalveTia
 				{
 					foreach (Device d in GlobalBundle.loginReturn.User.Devices)
 					{
-						// Only type 2 devices are weight devices. A measurement is added once for
+						// Only scales are weight devices. A measurement is added once for
 						// each such device, each time with that device's id.
-						if (d.DeviceTypeId == 2)
+						if (d.DeviceTypeId == (int)DBEnums.DeviceType.Scale)
 						{ //Weight
 							measure = Converter.ToServiceContract(m);
 							measure.UserId = (int) GlobalBundle.localUser.UserId;
@@ -263,7 +263,7 @@ namespace DalveTia
 			// path.
 			DateTime end = DateTime.Now.AddSeconds(1);
 			int userId = 0;
-			Device device = GlobalBundle.localUser.Devices.LastOrDefault(i => i.DeviceTypeId == 2);
+			Device device = GlobalBundle.localUser.Devices.LastOrDefault(i => i.DeviceTypeId == (int)DBEnums.DeviceType.Scale);
 
 			if ((start - startTemp).TotalSeconds == 0 && (end - endTemp).TotalSeconds == 0)
 			{

@@ -484,7 +484,7 @@ namespace DalveTia
 					dashboardFragment.syncDeviceBtn.Enabled = true;
 					dashboardFragment.syncDeviceBtn.SetTextColor (Color.White);
 
-					var device = GlobalBundle.loginReturn.User.Devices.LastOrDefault (i => i.DeviceTypeId == 1);
+					var device = GlobalBundle.loginReturn.User.Devices.LastOrDefault (i => i.DeviceTypeId == (int)DBEnums.DeviceType.Band);
 					if (device != null)
 						ownDeviceCode = device.DeviceCode;
 				}
