@@ -1016,7 +1016,7 @@ namespace DalveTia
 		{
 			DbMeasurement newMeasurement = new DbMeasurement
 			{
-				MeasurementTypeId = 5,
+				MeasurementTypeId = (byte)DBEnums.MeasurementType.Weight,
 				MeasurementSubtypeId = null,
 				SynchronizationTime = date,
 				Value = 0
@@ -1024,7 +1024,7 @@ namespace DalveTia
 			try
 			{
 				var db = new SQLiteConnection(connectionString);
-				var measurements = db.Query<DbMeasurement>("SELECT * FROM DbMeasurement Where MeasurementTypeId=?",5);
+				var measurements = db.Query<DbMeasurement>("SELECT * FROM DbMeasurement Where MeasurementTypeId=?",(int)DBEnums.MeasurementType.Weight);
 				// The date.Date <= today test does not depend on the item: for a future date it
 				// turns every row away.
 				var items = measurements.Where(item => item.SynchronizationTime.Date == date.Date && date.Date <= DateTime.Now.Date).OrderByDescending(item => item.SynchronizationTime).ToList();
@@ -1064,14 +1064,14 @@ namespace DalveTia
 		{
 			DbMeasurement newMeasurement = new DbMeasurement
 			{
-				MeasurementTypeId = 5,
+				MeasurementTypeId = (byte)DBEnums.MeasurementType.Weight,
 				SynchronizationTime = date,
 				Value = 0
 			};
 			try
 			{
 				var db = new SQLiteConnection(connectionString); 
-				var measurements = db.Query<DbMeasurement>("SELECT * FROM DbMeasurement Where MeasurementTypeId=?",5);
+				var measurements = db.Query<DbMeasurement>("SELECT * FROM DbMeasurement Where MeasurementTypeId=?",(int)DBEnums.MeasurementType.Weight);
 				var items = measurements.Where(item => item.SynchronizationTime <= date && date.Date <= DateTime.Now.Date).ToList().OrderByDescending(item => item.SynchronizationTime).ToList();
 				if(items.Count() > 0)
 				{
@@ -1411,10 +1411,10 @@ namespace DalveTia
 
 					// Sleep is written only for 0 to 254, since 255 means no data. Subtype by
 					// value: below 10 is Deep, 10 to 49 is Medium, and anything from 50 up keeps
-					// subtype 1 (Light).
+					// Light.
 					if (item.Sleep >= 0 && item.Sleep < 255)
 					{
-						var subType = 1;
+						var subType = (int)DBEnums.MeasureSubtype.Light;
 						if (item.Sleep < 10) {
 							subType = (int)DBEnums.MeasureSubtype.Deep;
 						} else if (item.Sleep >= 10 &&
@@ -1481,7 +1481,7 @@ namespace DalveTia
 				db.BeginTransaction();
 				foreach(var newMeasurement in newMeasurements)
 				{
-					if (newMeasurement.MeasurementTypeId == 9) {
+					if (newMeasurement.MeasurementTypeId == (byte)DBEnums.MeasurementType.Fat) {
 						Android.Util.Log.Debug ("fat", "insert fat");
 					}
 
@@ -3434,7 +3434,7 @@ namespace DalveTia
 		{        
 			var fat = new DbMeasurement
 			{
-				MeasurementTypeId = 9,
+				MeasurementTypeId = (int)DBEnums.MeasurementType.Fat,
 				SynchronizationTime = date,
 				Value = 0
 			};

@@ -229,7 +229,7 @@ namespace DalveTia
 								measure.DeviceId = d.DeviceId;
 							}
 							// Zero is sent as null, meaning no subtype.
-							if (measure.MeasurementSubtypeId == 0)
+							if (measure.MeasurementSubtypeId == (int)DBEnums.MeasureSubtype.NotEstablished)
 								measure.MeasurementSubtypeId = null;
 							if(measure.MeasurementTypeId != 0) 
 								measurementList.Add(measure);
