@@ -135,8 +135,8 @@ namespace DalveTia
             currentValue = (float)(from m in measurments select m.Value).Sum();
             _fruitValue.Text = NutritionHelper.GetDisplayValueToC(currentValue);
             age = DatabaseHelper.GetCurrentUser().Age;
-            // Only Gender == 1 counts as male. Every other value is treated as not male.
-            isMale = (DatabaseHelper.GetCurrentUser().Gender == 1) ? true : false;
+            // Only Gender.Male counts as male. Every other value is treated as not male.
+            isMale = (DatabaseHelper.GetCurrentUser().Gender == (int)DBEnums.Gender.Male) ? true : false;
             var goal = DatabaseHelper.GetGoalsFromMemory(DBEnums.GoalType.NutritionFruit);
             if (!GlobalBundle.IsNutritionGoalsSet)
             {

@@ -140,7 +140,7 @@ namespace DalveTia
             var user = DatabaseHelper.GetCurrentUser();
             age = user.Age;
 
-            isMale = (user.Gender == 1) ? true : false;
+            isMale = (user.Gender == (int)DBEnums.Gender.Male) ? true : false;
             var goal = DatabaseHelper.GetGoalsFromMemory(DBEnums.GoalType.NutritionGrain);
             if (!GlobalBundle.IsNutritionGoalsSet)
             {

@@ -140,7 +140,7 @@ namespace DalveTia
            _proteinValue.Text = NutritionHelper.GetDisplayValueToOz(currentValue);
 
             age = DatabaseHelper.GetCurrentUser().Age;
-            isMale = DatabaseHelper.GetCurrentUser().Gender == 1 ? true : false;
+            isMale = DatabaseHelper.GetCurrentUser().Gender == (int)DBEnums.Gender.Male ? true : false;
 
             DbGoal goal = DatabaseHelper.GetGoalsFromMemory(DBEnums.GoalType.NutritionProtein);
             // Without user goals a target from sex and age is used; with goals, Monday's value

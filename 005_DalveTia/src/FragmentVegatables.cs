@@ -152,7 +152,7 @@ namespace DalveTia
             _vegetableValue.Text = NutritionHelper.GetDisplayValueToC(currentValue);
 
             age = DatabaseHelper.GetCurrentUser().Age;
-            isMale = DatabaseHelper.GetCurrentUser().Gender == 1 ? true : false;
+            isMale = DatabaseHelper.GetCurrentUser().Gender == (int)DBEnums.Gender.Male ? true : false;
 
             DbGoal goal = DatabaseHelper.GetGoalsFromMemory(DBEnums.GoalType.NutritionVegetable);
             // Without user goals the target comes from sex and age; with goals, Monday's value

@@ -1018,8 +1018,8 @@ namespace DalveTia
                 {
                     DBUser user = DatabaseHelper.GetCurrentUser();
                     int userAge = user.Age;
-                    // Gender code 1 is treated as male; any other value uses the female targets.
-                    bool isMaleUser = user.Gender == 1 ? true : false;
+                    // Only Gender.Male is treated as male; any other value uses the female targets.
+                    bool isMaleUser = user.Gender == (int)DBEnums.Gender.Male ? true : false;
                     float grainTarget = GalriVel.CommonBusiness.GrainsTarget(isMaleUser, userAge);
                     float vegetableTarget = GalriVel.CommonBusiness.VegetablesTarget(isMaleUser, userAge);
                     float dairyTarget = GalriVel.CommonBusiness.DairyTarget(userAge);
