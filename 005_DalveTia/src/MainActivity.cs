@@ -170,10 +170,9 @@ namespace DalveTia {
 			// Alarms are only re-armed when the main screen has already created the alarm manager
 			// and pending intent in this process.
 			if (MainScreenActivity.alarmManager != null) {
-                // Option codes: 102 both reminders, 100 hydration only, 101 weight only;
-                // preferences are stored as the strings "true" and "false".
+                // The preferences are stored as the strings "true" and "false".
                 if (UserDefaultsHelper.GetIsDailyHydrationNotification() == "true" && UserDefaultsHelper.GetIsDailyWeightNotification() == "true") {
-                    UserDefaultsHelper.SetNotificationOption(102.ToString());
+                    UserDefaultsHelper.SetNotificationOption(((int)GlobalStrings.NotificationOption.Both).ToString());
                     // After the first notification, the repeating alarm starts from the next-day
                     // trigger time instead of today's.
                     if (UserDefaultsHelper.GetIsFirstNotification() == "false")
@@ -190,7 +189,7 @@ namespace DalveTia {
                         MainScreenActivity.pendingIntent);
                 } else {
                     if (UserDefaultsHelper.GetIsDailyHydrationNotification() == "true" && UserDefaultsHelper.GetIsDailyWeightNotification() == "false") {
-                        UserDefaultsHelper.SetNotificationOption(100.ToString());
+                        UserDefaultsHelper.SetNotificationOption(((int)GlobalStrings.NotificationOption.Hydration).ToString());
                         if (UserDefaultsHelper.GetIsFirstNotification() == "false")
                             MainScreenActivity.alarmManager.SetRepeating(
                             AlarmType.Rtc,
@@ -205,7 +204,7 @@ namespace DalveTia {
                             MainScreenActivity.pendingIntent);
 					} else {
                         if (UserDefaultsHelper.GetIsDailyHydrationNotification() == "false" && UserDefaultsHelper.GetIsDailyWeightNotification() == "true") {
-                            UserDefaultsHelper.SetNotificationOption(101.ToString());
+                            UserDefaultsHelper.SetNotificationOption(((int)GlobalStrings.NotificationOption.Weight).ToString());
                             if (UserDefaultsHelper.GetIsFirstNotification() == "false")
                                 MainScreenActivity.alarmManager.SetRepeating(
                                 AlarmType.Rtc,
@@ -416,9 +415,9 @@ namespace DalveTia {
 			var userEmail = UserDefaultsHelper.GetUserEmail();
 			var userPass = UserDefaultsHelper.GetUserPassword();
 			
-			// The password travels in the OtherTruth field; CallerApp "1" and device type 2 are
+			// The password travels in the OtherTruth field; the caller app and device type are
 			// fixed values sent with every login.
-			var login = new GalriVel.Login{Email = userEmail, OtherTruth = userPass, CallerApp = 1.ToString(), AppAccessDeviceType = (byte)2};
+			var login = new GalriVel.Login{Email = userEmail, OtherTruth = userPass, CallerApp = ((int)GalriVel.CallerApps.ObbeTec).ToString(), AppAccessDeviceType = (byte)GalriVel.Device.DeviceAccessType.Android};
 			
 			if(UserDefaultsHelper.GetDeviceToken() != string.Empty)
 			{
