@@ -415,7 +415,7 @@ namespace DalveTia
 						RelationshipToUser = 2});
 					
 					List<DbNotification> allNotifications = DatabaseHelper.GetNotifications();
-					List<DbNotification> notifications = allNotifications.Where(item => item.NotificationTypeID == 11).ToList();
+					List<DbNotification> notifications = allNotifications.Where(item => item.NotificationTypeID == (int)GalriVel.NotificationAction.FriendAcceptsMyFriendRequest).ToList();
 
 					// The Where call never returns null, so only the count test matters.
 					if (notifications != null && notifications.Count > 0)

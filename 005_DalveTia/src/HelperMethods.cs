@@ -332,8 +332,8 @@ namespace DalveTia
                 {
                     Email = dbUser.Email,
                     OtherTruth = dbUser.Password,
-                    CallerApp = "1",
-                    AppAccessDeviceType = 2
+                    CallerApp = ((int)GalriVel.CallerApps.ObbeTec).ToString(),
+                    AppAccessDeviceType = (byte)GalriVel.Device.DeviceAccessType.Android
                 };
                 var registrationId = UserDefaultsHelper.GetDeviceToken();
                 // The device token is only sent when one is stored.

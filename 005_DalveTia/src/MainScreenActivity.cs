@@ -992,7 +992,7 @@ namespace DalveTia
 
 					// Get new session
 					var dbUser = DatabaseHelper.GetCurrentUser();
-					var login = new Login() { Email = dbUser.Email, OtherTruth = dbUser.Password, CallerApp = "1", AppAccessDeviceType = 2 };
+					var login = new Login() { Email = dbUser.Email, OtherTruth = dbUser.Password, CallerApp = ((int)GalriVel.CallerApps.ObbeTec).ToString(), AppAccessDeviceType = (byte)GalriVel.Device.DeviceAccessType.Android };
 					if (UserDefaultsHelper.GetDeviceToken() != string.Empty)
 					{
 						login.AppAccessDeviceToken = UserDefaultsHelper.GetDeviceToken();
