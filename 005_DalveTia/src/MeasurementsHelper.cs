@@ -1019,12 +1019,12 @@ namespace DalveTia
 		//Beigin SaveGoalsOnCloud
 		private static bool SaveGoalOnCloud(GoalSettings serviceGoal, DbGoal currentGoal, bool isGoalOn, bool isDaySpecific, int type)
 		{
-			const int WEIGHT_GOAL_ID = 5;
-			const int FRUIT_GOAL_ID = 8;
-			const int DAIRY_GOAL_ID = 9;
-			const int VEGETABLE_GOAL_ID = 10;
-			const int GRAIN_GOAL_ID = 7;
-			const int PROTEIN_GOAL_ID = 11;
+			const int WEIGHT_GOAL_ID = (int)DBEnums.GoalType.Weight;
+			const int FRUIT_GOAL_ID = (int)DBEnums.GoalType.NutritionFruit;
+			const int DAIRY_GOAL_ID = (int)DBEnums.GoalType.NutritionDairy;
+			const int VEGETABLE_GOAL_ID = (int)DBEnums.GoalType.NutritionVegetable;
+			const int GRAIN_GOAL_ID = (int)DBEnums.GoalType.NutritionGrain;
+			const int PROTEIN_GOAL_ID = (int)DBEnums.GoalType.NutritionProtein;
 
 			if (serviceGoal != null) 
 			{
@@ -1213,42 +1213,42 @@ namespace DalveTia
 					DatabaseHelper.InsertOrUpdateDirtyFlags(flags);
 					
 					var isGoalSaved = true;
-					int stepsGoalId = 4;
+					int stepsGoalId = (int)DBEnums.GoalType.Steps;
 					GoalSettings serviceStepsGoal = serviceGoals.Where(item => item.GoalTypeID == stepsGoalId).FirstOrDefault();
 					isGoalSaved = SaveGoalOnCloud(serviceStepsGoal, stepsGoal, goalSettings.IsStepsGoalOn, goalSettings.IsStepsDaySpecific, stepsGoalId);
 					if (!isGoalSaved) {
 						return false;
 					}
 					
-					int activityGoalId = 6;
+					int activityGoalId = (int)DBEnums.GoalType.Activity;
 					GoalSettings serviceActivityGoal = serviceGoals.Where(item => item.GoalTypeID == activityGoalId).FirstOrDefault();
 					isGoalSaved = SaveGoalOnCloud(serviceActivityGoal, activityGoal, goalSettings.IsActivityGoalOn, goalSettings.IsActivityDaySpecific, activityGoalId);
 					if (!isGoalSaved) {
 						return false;
 					}
 					
-					int caloriesGoalId = 1;
+					int caloriesGoalId = (int)DBEnums.GoalType.CalorieBurn;
 					GoalSettings serviceCaloriesGoal = serviceGoals.Where (item => item.GoalTypeID == caloriesGoalId).FirstOrDefault();
 					isGoalSaved = SaveGoalOnCloud(serviceCaloriesGoal, caloriesGoal, goalSettings.IsCaloriesGoalOn, goalSettings.IsCaloriesDaySpecific, caloriesGoalId);
 					if (!isGoalSaved) {
 						return false;
 					}
 					
-					int sleepGoalId = 3;
+					int sleepGoalId = (int)DBEnums.GoalType.Sleep;
 					GoalSettings serviceSleepGoal = serviceGoals.Where (item => item.GoalTypeID == sleepGoalId).FirstOrDefault();
 					isGoalSaved = SaveGoalOnCloud(serviceSleepGoal, sleepGoal, goalSettings.IsSleepGoalOn, goalSettings.IsSleepDaySpecific, sleepGoalId);
 					if (!isGoalSaved) {
 						return false;
 					}
 					
-					int hydrationGoalId = 2;
+					int hydrationGoalId = (int)DBEnums.GoalType.Hydration;
 					GoalSettings serviceHydrationGoal = serviceGoals.Where (item => item.GoalTypeID == hydrationGoalId).FirstOrDefault();
 					isGoalSaved = SaveGoalOnCloud(serviceHydrationGoal, hydrationGoal, goalSettings.IsHydrationGoalOn, goalSettings.IsHydrationDaySpecific, hydrationGoalId);
 					if (!isGoalSaved) {
 						return false;
 					}
 					
-					int weightGoalId = 5;
+					int weightGoalId = (int)DBEnums.GoalType.Weight;
 					GoalSettings serviceWeightGoal = serviceGoals.Where (item => item.GoalTypeID == weightGoalId).FirstOrDefault();
 					// Weight and nutrition goals are never saved per day. Nutrition goals share
 					// the single isNutritionOn switch.
@@ -1257,35 +1257,35 @@ namespace DalveTia
 						return false;
 					}
 					
-					int grainGoalId = 7;
+					int grainGoalId = (int)DBEnums.GoalType.NutritionGrain;
 					GoalSettings serviceGrainGoal = serviceGoals.Where (item => item.GoalTypeID == grainGoalId).FirstOrDefault();
 					isGoalSaved = SaveGoalOnCloud(serviceGrainGoal, grainGoal, isNutritionOn, false, grainGoalId);
 					if (!isGoalSaved) {
 						return false;
 					}
 					
-					int fruitGoalId = 8;
+					int fruitGoalId = (int)DBEnums.GoalType.NutritionFruit;
 					GoalSettings serviceFruitGoal = serviceGoals.Where (item => item.GoalTypeID == fruitGoalId).FirstOrDefault();
 					isGoalSaved = SaveGoalOnCloud(serviceFruitGoal, fruitGoal, isNutritionOn, false, fruitGoalId);
 					if (!isGoalSaved) {
 						return false;
 					}
 					
-					int dairyGoalId = 9;
+					int dairyGoalId = (int)DBEnums.GoalType.NutritionDairy;
 					GoalSettings serviceDairyGoal = serviceGoals.Where (item => item.GoalTypeID == dairyGoalId).FirstOrDefault();
 					isGoalSaved = SaveGoalOnCloud(serviceDairyGoal, dairyGoal, isNutritionOn, false, dairyGoalId);
 					if (!isGoalSaved) {
 						return false;
 					}
 					
-					int veggyGoalId = 10;
+					int veggyGoalId = (int)DBEnums.GoalType.NutritionVegetable;
 					GoalSettings serviceVeggieGoal = serviceGoals.Where (item => item.GoalTypeID == veggyGoalId).FirstOrDefault();
 					isGoalSaved = SaveGoalOnCloud(serviceVeggieGoal, vegatableGoal, isNutritionOn, false, veggyGoalId);
 					if (!isGoalSaved) {
 						return false;
 					}
 					
-					int proteinGoalId = 11;
+					int proteinGoalId = (int)DBEnums.GoalType.NutritionProtein;
 					GoalSettings serviceProteinGoal = serviceGoals.Where (item => item.GoalTypeID == proteinGoalId).FirstOrDefault();
 					isGoalSaved = SaveGoalOnCloud(serviceProteinGoal, proteinGoal, isNutritionOn, false, proteinGoalId);
 					if (!isGoalSaved) {
@@ -1333,7 +1333,7 @@ namespace DalveTia
 				if (goalSetting.ValMetric.Count > 0) {
 					switch (goalSetting.GoalTypeID) 
 					{
-	                    case 6:
+	                    case (byte)DBEnums.GoalType.Activity:
 							decimal activityGoalValue = goalSetting.ValMetric [0];
 							DbGoal activityGoal = new DbGoal((float)activityGoalValue);
 							if (goalSetting.IsDaySpecific) {
@@ -1351,7 +1351,7 @@ namespace DalveTia
 							activityGoal.GoalTypeId = (int)DBEnums.GoalType.Activity;
 	                        DatabaseHelper.InsertOrUpdateGoal(activityGoal);
 	                        break;
-	                    case 1:
+	                    case (byte)DBEnums.GoalType.CalorieBurn:
 							decimal caloriesGoalValue = goalSetting.ValMetric[0];
 							DbGoal caloriesGoal = new DbGoal((float)caloriesGoalValue);
 							if (goalSetting.IsDaySpecific) {
@@ -1368,7 +1368,7 @@ namespace DalveTia
 							caloriesGoal.GoalTypeId = (int)DBEnums.GoalType.CalorieBurn;
 							DatabaseHelper.InsertOrUpdateGoal (caloriesGoal);
 	                        break;
-	                    case 2:
+	                    case (byte)DBEnums.GoalType.Hydration:
 							decimal hydrationGoalValue = goalSetting.ValMetric[0];
 							DbGoal hydrationGoal = new DbGoal((float)hydrationGoalValue);
 							if (goalSetting.IsDaySpecific) {
@@ -1385,7 +1385,7 @@ namespace DalveTia
 							hydrationGoal.GoalTypeId = (int)DBEnums.GoalType.Hydration;
 	                        DatabaseHelper.InsertOrUpdateGoal (hydrationGoal);
 	                        break;
-	                    case 3:
+	                    case (byte)DBEnums.GoalType.Sleep:
 							decimal sleepGoalValue = goalSetting.ValMetric[0];
 							DbGoal sleepGoal = new DbGoal((float)sleepGoalValue);
 							if (goalSetting.IsDaySpecific) {
@@ -1402,7 +1402,7 @@ namespace DalveTia
 							sleepGoal.GoalTypeId = (int)DBEnums.GoalType.Sleep;
 	                        DatabaseHelper.InsertOrUpdateGoal(sleepGoal);
 	                        break;
-	                    case 5:
+	                    case (byte)DBEnums.GoalType.Weight:
 							decimal weightGoalValue = goalSetting.ValMetric[0];
 							DbGoal weightGoal = new DbGoal ((float)weightGoalValue);
 							weightGoal.GoalTrackingStart = HelperMethods.StringToDateTime (goalSetting.GoalTrackingStart);
@@ -1417,7 +1417,7 @@ namespace DalveTia
 							dgSettings.IsWeightGoalOn = true;
 							DatabaseHelper.InsertOrUpdateGoal(weightGoal);
 	                        break;
-	                    case 4:
+	                    case (byte)DBEnums.GoalType.Steps:
 							decimal stepsgGoalValue = goalSetting.ValMetric[0];
 							DbGoal stepsGoal = new DbGoal((float)stepsgGoalValue);
 							if (goalSetting.IsDaySpecific) {
@@ -1434,7 +1434,7 @@ namespace DalveTia
 							stepsGoal.GoalTypeId = (int)DBEnums.GoalType.Steps;
 							DatabaseHelper.InsertOrUpdateGoal (stepsGoal);
 	                        break;
-	                    case 7:
+	                    case (byte)DBEnums.GoalType.NutritionGrain:
 							decimal grainGoalValue = goalSetting.ValMetric[0];
 							DbGoal grainGoal = new DbGoal((float)grainGoalValue);
 							// Any nutrition goal present sets the shared nutrition flag.
@@ -1443,7 +1443,7 @@ namespace DalveTia
 							grainGoal.GoalTypeId = (int)DBEnums.GoalType.NutritionGrain;
 							DatabaseHelper.InsertOrUpdateGoal (grainGoal);
 	                        break;
-	                    case 10:
+	                    case (byte)DBEnums.GoalType.NutritionVegetable:
 							decimal vegatableGoalValue = goalSetting.ValMetric[0];
 							DbGoal vegatableGoal = new DbGoal((float)vegatableGoalValue);
 							GlobalBundle.IsNutritionGoalsSet = true;
@@ -1451,7 +1451,7 @@ namespace DalveTia
 							vegatableGoal.GoalTypeId = (int)DBEnums.GoalType.NutritionVegetable;
 							DatabaseHelper.InsertOrUpdateGoal (vegatableGoal);
 	                        break;
-	                    case 8:
+	                    case (byte)DBEnums.GoalType.NutritionFruit:
 							decimal fruitGoalValue = goalSetting.ValMetric [0];
 							DbGoal fruitGoal = new DbGoal ((float)fruitGoalValue);
 							GlobalBundle.IsNutritionGoalsSet = true;
@@ -1459,7 +1459,7 @@ namespace DalveTia
 							fruitGoal.GoalTypeId = (int)DBEnums.GoalType.NutritionFruit;
 							DatabaseHelper.InsertOrUpdateGoal (fruitGoal);
 	                        break;
-	                    case 9:
+	                    case (byte)DBEnums.GoalType.NutritionDairy:
 							decimal dairyGoalValue = goalSetting.ValMetric [0];
 							DbGoal dairyGoal = new DbGoal ((float)dairyGoalValue);
 							GlobalBundle.IsNutritionGoalsSet = true;
@@ -1467,7 +1467,7 @@ namespace DalveTia
 							dairyGoal.GoalTypeId = (int)DBEnums.GoalType.NutritionDairy;
 							DatabaseHelper.InsertOrUpdateGoal(dairyGoal);
 	                        break;
-	                    case 11:
+	                    case (byte)DBEnums.GoalType.NutritionProtein:
 							decimal proteinGoalValue = goalSetting.ValMetric [0];
 							DbGoal proteinGoal = new DbGoal ((float)proteinGoalValue);
 							GlobalBundle.IsNutritionGoalsSet = true;
