@@ -31,8 +31,6 @@ namespace DalveTia
 			// Weight is always shown with one decimal place, after conversion to imperial when
 			// that unit is selected.
 			WeightValue = UserDefaultsHelper.GetMeasurementUnit() == "Imperial" ? string.Format("{0:0.0}", MeasurementsHelper.GetImperialWeightNumber(dbProgress.WeightValue)) : string.Format("{0:0.0}", dbProgress.WeightValue);
-			// Hydration is truncated to an int before the imperial rounding, while metric keeps
-			// the stored value's own formatting.
 			HydrationValue = UserDefaultsHelper.GetMeasurementUnit() == "Imperial" ? MeasurementsHelper.GetImperialHydrationRound(Convert.ToInt32(dbProgress.HydrationValue)).ToString () : dbProgress.HydrationValue.ToString();
 			SleepTimeValue = MeasurementsHelper.GetHoursValueString(dbProgress.SleepTimeValue);
 			// Activity minutes are written as hours and minutes, for example 125 minutes gives
@@ -66,8 +64,8 @@ namespace DalveTia
 				ActivityPercent = dailyData.Activity.GoalPercentage;
 				StepsValue = Convert.ToInt32 (dailyData.Steps.MeasurementValue).ToString ();
 				CaloriesBurnedValue = Convert.ToInt32 (dailyData.Calories.MeasurementValue).ToString ();
-				// Weight is truncated to a whole number here, unlike the one decimal place used by
-				// the other constructor.
+				// Weight is rounded to a whole number here (Convert.ToInt32 rounds half to even),
+				// unlike the one decimal place used by the other constructor.
 				WeightValue = Convert.ToInt32 (dailyData.Weight.MeasurementValue).ToString ();
 				HydrationValue = Convert.ToInt32 (dailyData.Hydration.MeasurementValue).ToString ();
 				SleepTimeValue = GetProgressHoursFromInt ((int) dailyData.Sleep.MeasurementValue);

@@ -115,7 +115,7 @@ namespace DalveTia
 
             myScrollView.TextViewToChange = dummyTextView;
             myScrollView.RootFragment = this;
-            // Only this fragment sets IsGrain to true. Dairy and fruit leave it false.
+            // Grain and protein set IsGrain to true (ounce display); the cup fragments leave it false.
             myScrollView.IsGrain = true;
             myScrollView.IsToday = DateTime.Now.Date == dyOfWeek.Date;
 

@@ -91,8 +91,8 @@ namespace DalveTia
         {
             if (HelperMethods.IsNetworkConnectionOn(this.Activity, false))
             {
-                // Score and RelationshipToUser are read with .Value, so a friend with either of
-                // them null throws here and no details screen opens.
+                // RelationshipToUser is read with .Value, so a friend with it null throws here and
+                // no details screen opens.
                 try
                 {
                     Intent intent = new Intent(this.Activity, typeof(FriendDetailsActivity));

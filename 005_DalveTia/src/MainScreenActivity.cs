@@ -822,7 +822,7 @@ namespace DalveTia
 
 		}
 
-		// Position 1 marks the dashboard tab and 2 the profile tab; any other value leaves the tab
+		// 0, 1 and 2 each set a tab style (1 dashboard, 2 profile); any other value leaves the tab
 		// styles unchanged.
 		public void SetCurrentViewPagerItem(int position)
 		{

@@ -34,9 +34,8 @@ namespace DalveTia
 		private static List<TwoWeeks> stackWeek = new List<TwoWeeks> ();
 
 		/// <summary>
-		/// Sleep readings map the movement count to a subtype: below 10 is SleepingState3, 10 to 49
-		/// is SleepingState2, 50 to 254 is SleepingState1. Out-of-range values are dropped without
-		/// inserting.
+		/// Sleep readings map the movement count to a subtype: below 10 is Deep, 10 to 49 is Medium,
+		/// 50 to 254 is Light. Out-of-range values are dropped without inserting.
 		/// </summary>
 		public static void InsertSleepMovements(int sleepMovement, DateTime start, DateTime end,int userId = 0, string identifier = null, bool setDailyScore = false)
 		{
