@@ -49,8 +49,8 @@ namespace DalveTia
 		bool dontWait = false;
         Activity mActivity;
 
-		Task A;
-		Task B;
+		Task groupLoadTask;
+		Task goalsLoadTask;
 
 		public TeamDetailsFragment ()
 		{
@@ -76,7 +76,7 @@ namespace DalveTia
 					// Started from NewInstance, before the fragment is attached, so the team data
 					// loads while the activity sets up the fragment; OnCreateView blocks on this
 					// task.
-					A = Task.Factory.StartNew (delegate {
+					groupLoadTask = Task.Factory.StartNew (delegate {
 						try {
 							group = ServiceHandler.Instance.GetPopulationData (GlobalBundle.session.SessionId, groupId.ToString ());
 							// FillData reads most fields from this shared copy, while the admin
@@ -90,13 +90,13 @@ namespace DalveTia
 					});
 
 					// Goals are fetched only when the team is public or the user is admin,
-					// approved member or approved from a suggestion; otherwise B stays null and
+					// approved member or approved from a suggestion; otherwise goalsLoadTask stays null and
 					// goals stays an empty list.
 					if (isPublic || (byte)userStatus == (byte)DBEnums.MembershipStatus.Admin || userStatus == (int)DBEnums.MembershipStatus.Confirmed || userStatus == (int)DBEnums.MembershipStatus.Creator) {
-						// A failed goals fetch sets dontWait so OnCreate skips waiting on B; the
+						// A failed goals fetch sets dontWait so OnCreate skips waiting on goalsLoadTask; the
 						// flag is written on a pool thread and read without synchronization, so it
 						// is only seen if the fetch has already failed.
-						B = Task.Factory.StartNew (delegate {
+						goalsLoadTask = Task.Factory.StartNew (delegate {
 							try {
 								goals = ServiceHandler.Instance.GetPopulationAllGoalData (GlobalBundle.session.SessionId, groupId.ToString (), DateTime.Now.ToString ());
 							} catch(System.Exception) {
@@ -114,7 +114,7 @@ namespace DalveTia
 			base.OnCreate (savedInstanceState);
 
 			// This member-status test leaves out the isPublic case used in InitializeComponents,
-			// so for a public team viewed by a non-member B can exist but is not waited on here.
+			// so for a public team viewed by a non-member goalsLoadTask can exist but is not waited on here.
 			if ((byte)userStatus == (byte)DBEnums.MembershipStatus.Admin || userStatus == (int)DBEnums.MembershipStatus.Confirmed || userStatus == (int)DBEnums.MembershipStatus.Creator)
 			{
 				// Members are loaded in the background and never awaited; OnInviteFriendsClick
@@ -142,11 +142,11 @@ namespace DalveTia
 					}
 				});
 
-				// B is only created for the statuses tested in this same condition, and
-				// InitializeComponents only creates it when a session exists; without a session, B
+				// goalsLoadTask is only created for the statuses tested in this same condition, and
+				// InitializeComponents only creates it when a session exists; without a session, goalsLoadTask
 				// is null here.
 				if(!dontWait)
-					B.Wait ();
+					goalsLoadTask.Wait ();
 			}
 		}
 
@@ -167,7 +167,7 @@ namespace DalveTia
 
 			// Blocks the UI thread until the team data request finishes; without this, FillData
 			// could run against the empty Population created at field initialization.
-			A.Wait ();
+			groupLoadTask.Wait ();
 
 			// Viewers who are neither on a public team nor admin or approved members lose the
 			// goals, invite and notification rows with their divider lines.
