@@ -117,7 +117,7 @@ namespace DalveTia
             }
 
             //Progress Circles
-            var weightStandInFragment = WeightBarFragment.NewInstance(weekDisplayData);
+            var weightBarFragment = WeightBarFragment.NewInstance(weekDisplayData);
             // The bar chart scale must fit both the goal line and the heaviest day, so the larger
             // of the two is used. For imperial users it is converted to pounds so it matches the
             // bars.
@@ -125,11 +125,11 @@ namespace DalveTia
             if (measurementUnit == "Imperial")
             {
                 var imperialMax = (int)Math.Round(MeasurementsHelper.GetImperialWeightNumber(barMaxValue));
-                ChartHelper.ShowBarChartFragment(Activity, weightStandInFragment, imperialMax);
+                ChartHelper.ShowBarChartFragment(Activity, weightBarFragment, imperialMax);
             }
             else
             {
-                ChartHelper.ShowBarChartFragment(Activity, weightStandInFragment, barMaxValue);
+                ChartHelper.ShowBarChartFragment(Activity, weightBarFragment, barMaxValue);
             }
             ChartHelper.AddDaysToCalendar(View, weekDisplayData);
             chartProgressBarMain = View.FindViewById<ProgressCircleSmall>(Resource.Id.progressBarCenter);
@@ -539,31 +539,28 @@ namespace DalveTia
                     maxWeightDayData = listOfWeightDays.OrderBy(p => p.Weight.MeasurementValue).LastOrDefault();
                 }
 
-                // This value comes from the heaviest day and feeds the highest-weight labels
-                // below.
-                var minWeightValue = maxWeightDayData != null ? maxWeightDayData.Weight.MeasurementValue : 0;
-                var minWeightDayText = maxWeightDayData != null
+                var maxWeightValue = maxWeightDayData != null ? maxWeightDayData.Weight.MeasurementValue : 0;
+                var maxWeightDayText = maxWeightDayData != null
                     ? maxWeightDayData.dayOfWeek.ToString("MMM d yyyy")
-                    : "Not available yet";
-                var minWeightValueMeasurementText = UserDefaultsHelper.GetMeasurementUnit() == "Metric"
-                    ? minWeightValue.ToString("0") + " kg"
-                    : MeasurementsHelper.GetImperialWeightNumber(minWeightValue).ToString("0") + " lbs";
-
-                // This value comes from the lightest day and feeds the lowest-weight labels below.
-                var maxWeightValue = minWeightDayData != null ? minWeightDayData.Weight.MeasurementValue : 0;
-                var maxWeightDayText = minWeightDayData != null
-                    ? minWeightDayData.dayOfWeek.ToString("MMM d yyyy")
                     : "Not available yet";
                 var maxWeightValueMeasurementText = UserDefaultsHelper.GetMeasurementUnit() == "Metric"
                     ? maxWeightValue.ToString("0") + " kg"
                     : MeasurementsHelper.GetImperialWeightNumber(maxWeightValue).ToString("0") + " lbs";
 
-                // A value that rounds to 0 means no data and is shown as "N/A" in either unit.
-                highestWeightBottomValue.Text = minWeightValueMeasurementText == "0 kg" || minWeightValueMeasurementText == "0 lbs" ? "N/A" : minWeightValueMeasurementText;
-                highestWeightBottomValue2.Text = minWeightDayText;
+                var minWeightValue = minWeightDayData != null ? minWeightDayData.Weight.MeasurementValue : 0;
+                var minWeightDayText = minWeightDayData != null
+                    ? minWeightDayData.dayOfWeek.ToString("MMM d yyyy")
+                    : "Not available yet";
+                var minWeightValueMeasurementText = UserDefaultsHelper.GetMeasurementUnit() == "Metric"
+                    ? minWeightValue.ToString("0") + " kg"
+                    : MeasurementsHelper.GetImperialWeightNumber(minWeightValue).ToString("0") + " lbs";
 
-                lowestWeightBottomValue.Text = maxWeightValueMeasurementText == "0 kg" || maxWeightValueMeasurementText == "0 lbs" ? "N/A" : maxWeightValueMeasurementText;
-                lowestWeightBottomValue2.Text = maxWeightDayText;
+                // A value that rounds to 0 means no data and is shown as "N/A" in either unit.
+                highestWeightBottomValue.Text = maxWeightValueMeasurementText == "0 kg" || maxWeightValueMeasurementText == "0 lbs" ? "N/A" : maxWeightValueMeasurementText;
+                highestWeightBottomValue2.Text = maxWeightDayText;
+
+                lowestWeightBottomValue.Text = minWeightValueMeasurementText == "0 kg" || minWeightValueMeasurementText == "0 lbs" ? "N/A" : minWeightValueMeasurementText;
+                lowestWeightBottomValue2.Text = minWeightDayText;
 
                 // bmi
                 bodyMassIndexValue.Text = String.Format("{0:0.0}", bmiValue);
@@ -579,14 +576,14 @@ namespace DalveTia
                 chartBodyFatProgressBar.SetProgress(bfProgress);
 
                 var formattedStartingWeightValue = "Not set";
-                var special_sdbGoal = DatabaseHelper.GetGoalsFromMemory(DBEnums.GoalType.Weight);
+                var weightGoal = DatabaseHelper.GetGoalsFromMemory(DBEnums.GoalType.Weight);
 
                 // Without a weight goal the starting weight keeps the text "Not set".
-                if (special_sdbGoal != null)
+                if (weightGoal != null)
                 {
                     // The starting weight is the last weight recorded before goal tracking began,
                     // rounded to one decimal.
-                    var startWeightValue = DatabaseHelper.GetLastWeightBeforeDate(special_sdbGoal.GoalTrackingStart).Value;
+                    var startWeightValue = DatabaseHelper.GetLastWeightBeforeDate(weightGoal.GoalTrackingStart).Value;
                     if (UserDefaultsHelper.GetMeasurementUnit() == "Imperial")
                     {
                        formattedStartingWeightValue = Math.Round((double)MeasurementsHelper.GetImperialWeightNumber((float)startWeightValue), 1).ToString();
