@@ -233,10 +233,7 @@ namespace DalveTia
                                 }
                             }
 
-                            // The flag is true when the stored unit is not "Imperial", so metric
-                            // users send true to the scale setup; the name does not match the
-                            // test.
-                            bool isImperialUnit = UserDefaultsHelper.GetMeasurementUnit() != "Imperial";
+                            bool isMetric = UserDefaultsHelper.GetMeasurementUnit() != "Imperial";
                             int userHeight = (int)localUser.HeightMetric.Value;
 
                             // Weight is sent in hundredths: 72.5 becomes 7250. A null last weight
@@ -259,7 +256,7 @@ namespace DalveTia
 
                             // The two 90 arguments are passed as they stand with no derivation
                             // here.
-                            byte[] scaleData = CommonBusiness.GetDataToSetupScale(localUser.UserId.Value, userHeight, localUser.Gender.Value, userAge, 90, 90, userWeight, isImperialUnit);
+                            byte[] scaleData = CommonBusiness.GetDataToSetupScale(localUser.UserId.Value, userHeight, localUser.Gender.Value, userAge, 90, 90, userWeight, isMetric);
                             BluetoothHelper.GlobalBandBluetoothManager.DeviceId = device.DeviceCode;
                             BluetoothHelper.GlobalBandBluetoothManager.SetSettingOnScale(scaleData, null);
 
@@ -432,8 +429,8 @@ namespace DalveTia
 
         private void RefreshView()
         {
-            string strDeviceWristBandCode = null;
-            string bluetoothAddress = null;
+            string scaleDeviceCode = null;
+            string bandDeviceCode = null;
             // Devices is read without a null check here, unlike the other device loops.
             if (GlobalBundle.loginReturn.User != null && GlobalBundle.loginReturn.User.Devices.Count > 0)
             {
@@ -441,21 +438,19 @@ namespace DalveTia
                 for (int i = 0; i < devices.Count; i++)
                 {
                     Device device = devices[i];
-                    // The scale code goes into the variable named for the wristband, so the
-                    // replace button is enabled by a scale and the reset time button by a
-                    // wristband.
+                    // A scale enables the replace (scale reset) button, a band the reset time button.
                     if (device.DeviceTypeId == DBEnums.DeviceType.Scale.GetHashCode())
                     {
-                        strDeviceWristBandCode = device.DeviceCode;
+                        scaleDeviceCode = device.DeviceCode;
                     }
                     if (device.DeviceTypeId == DBEnums.DeviceType.Band.GetHashCode())
                     {
-                        bluetoothAddress = device.DeviceCode;
+                        bandDeviceCode = device.DeviceCode;
                     }
                 }
             }
 
-            if (bluetoothAddress == null)
+            if (bandDeviceCode == null)
             {
                 resetTimeButton.Enabled = false;
                 resetTimeButton.SetTextColor(Android.Graphics.Color.Gray);
@@ -466,7 +461,7 @@ namespace DalveTia
                 resetTimeButton.SetTextColor(Resources.GetColor(Resource.Color.appMainColorRevive));
             }
 
-            if (strDeviceWristBandCode == null)
+            if (scaleDeviceCode == null)
             {
                 replaceBandButton.Enabled = false;
                 replaceBandButton.SetTextColor(Android.Graphics.Color.Gray);
@@ -1039,8 +1034,8 @@ namespace DalveTia
             {
                 if (intent.Action == "android.bluetooth.adapter.action.STATE_CHANGED")
                 {
-                    var extras = intent.GetIntExtra ("android.bluetooth.adapter.extra.STATE", -1);
-                    var state = (Android.Bluetooth.State)extras;
+                    var btState = intent.GetIntExtra ("android.bluetooth.adapter.extra.STATE", -1);
+                    var state = (Android.Bluetooth.State)btState;
 
                     if (state == Android.Bluetooth.State.On)
                     {
@@ -1129,7 +1124,7 @@ namespace DalveTia
             isShowToastResetTimeSuccess = true;
 
             List<Device> devices = GlobalBundle.loginReturn.User.Devices;
-            string strDeviceWristBandCode = string.Empty;
+            string scaleDeviceCode = string.Empty;
             if (devices != null && devices.Count > 0)
             {
                 foreach (Device device in devices)
@@ -1137,7 +1132,7 @@ namespace DalveTia
                     if (device.DeviceTypeId == DBEnums.DeviceType.Scale.GetHashCode())
                     {
                         ownDeviceCode = device.DeviceCode;
-                        strDeviceWristBandCode = device.DeviceCode;
+                        scaleDeviceCode = device.DeviceCode;
                         break;
                     }
                 }
