@@ -18,14 +18,14 @@ namespace DalveTia
         Context context;
         View rootView;
 
-        private NumberPicker loseGainPicker, weightPicker;
+        private NumberPicker wholePortionPicker, halfPortionPicker;
         Button cancelButton, doneButton;
 
         bool isGoalSettings;
         TextView editTextToEdit;
 
-        string[] weights;
-        string[] nums;
+        string[] wholeLabels;
+        string[] halfLabels;
 
         public NutritionPickerDialogFragment()
         {
@@ -62,30 +62,30 @@ namespace DalveTia
 
         void InitializeVariablesAndEvents()
         {
-            loseGainPicker = rootView.FindViewById<NumberPicker>(Resource.Id.weightGoalPicker);
-            weightPicker = rootView.FindViewById<NumberPicker>(Resource.Id.weightPicker);
+            wholePortionPicker = rootView.FindViewById<NumberPicker>(Resource.Id.weightGoalPicker);
+            halfPortionPicker = rootView.FindViewById<NumberPicker>(Resource.Id.weightPicker);
 
             cancelButton = rootView.FindViewById<Button>(Resource.Id.btnCancel);
             doneButton = rootView.FindViewById<Button>(Resource.Id.btnDone);
 
-            weightPicker.MinValue = 0;
-            // Picker range 0-1 indexes the nums array, so its values map to ".0" and ".5".
-            weightPicker.MaxValue = 1; 
-            loseGainPicker.MinValue = 0;
-            loseGainPicker.MaxValue = 99; 
+            halfPortionPicker.MinValue = 0;
+            // Picker range 0-1 indexes the halfLabels array, so its values map to ".0" and ".5".
+            halfPortionPicker.MaxValue = 1; 
+            wholePortionPicker.MinValue = 0;
+            wholePortionPicker.MaxValue = 99; 
 
-            nums = new String[] { ".0", ".5" };
-            weightPicker.SetDisplayedValues(nums);
+            halfLabels = new String[] { ".0", ".5" };
+            halfPortionPicker.SetDisplayedValues(halfLabels);
 
-            weights = new string[100];
-            // Display strings equal their index, so loseGainPicker.Value's text matches the number
+            wholeLabels = new string[100];
+            // Display strings equal their index, so wholePortionPicker.Value's text matches the number
             // shown.
             for (int i = 0; i <= 99; i++)
             {
-                weights[i] = i.ToString();
+                wholeLabels[i] = i.ToString();
             }
 
-            loseGainPicker.SetDisplayedValues(weights);
+            wholePortionPicker.SetDisplayedValues(wholeLabels);
 
             cancelButton.Click += (sender, e) =>
             {
@@ -102,7 +102,7 @@ namespace DalveTia
         {
             if (isGoalSettings)
             {
-                ((GoalSettingsActivity)context).UpdateNutritionGoalSettings(loseGainPicker.Value.ToString(), nums[weightPicker.Value], editTextToEdit);
+                ((GoalSettingsActivity)context).UpdateNutritionGoalSettings(wholePortionPicker.Value.ToString(), halfLabels[halfPortionPicker.Value], editTextToEdit);
             }
 
             this.Dismiss();

@@ -1130,12 +1130,12 @@ namespace DalveTia
 			targetMetricWeight = (loseGainWeightProperty == 0 ? (float)realCurrentWeightInKg.Value - realWeightProperty : (float)realCurrentWeightInKg.Value + realWeightProperty);
 			weightStartDate.Text = DateTime.Now.ToString ("yyyy-MM-dd");
 			weightGoalValue.Text = (UserDefaultsHelper.GetMeasurementUnit () == "Metric") ? (targetMetricWeight.ToString ("#.#") + " kg") : (MeasurementsHelper.GetImperialWeightNumber (targetMetricWeight).ToString ("#.#") + " lbs");
-			string value1 = (loseGainWeightProperty == 0) ? "lose " : "gain ";
+			string changeText = (loseGainWeightProperty == 0) ? "lose " : "gain ";
 			// The change is shown as a whole number in the display unit, while the goal value
 			// above keeps one decimal.
-			value1 += weightProperty.ToString ("0");
-			value1 += (UserDefaultsHelper.GetMeasurementUnit () == "Imperial") ? " lbs" : " kg";
-			weightGoalChange.Text = value1;
+			changeText += weightProperty.ToString ("0");
+			changeText += (UserDefaultsHelper.GetMeasurementUnit () == "Imperial") ? " lbs" : " kg";
+			weightGoalChange.Text = changeText;
 		}
 
 

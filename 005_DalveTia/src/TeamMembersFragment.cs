@@ -36,9 +36,9 @@ namespace DalveTia
 
 		public static TeamMembersFragment NewInstance (int _groupId, int _userStatus, bool _isPublic)
 		{
-			var fragment5 = new TeamMembersFragment () { groupId = _groupId, userStatus = _userStatus, isPublic = _isPublic };
-			fragment5.InitializeComponents ();
-			return fragment5;
+			var fragment = new TeamMembersFragment () { groupId = _groupId, userStatus = _userStatus, isPublic = _isPublic };
+			fragment.InitializeComponents ();
+			return fragment;
 		}
 		
 		public void InitializeComponents ()
