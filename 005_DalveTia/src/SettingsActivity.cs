@@ -211,7 +211,7 @@ namespace DalveTia
                 {
                     foreach (Device device in devices)
                     {
-                        if (device != null && device.DeviceTypeId == DBEnums.DeviceType.Scale.GetHashCode())
+                        if (device != null && device.DeviceTypeId == (int)DBEnums.DeviceType.Scale)
                         {
                             
                             User localUser = GlobalBundle.localUser;
@@ -439,11 +439,11 @@ namespace DalveTia
                 {
                     Device device = devices[i];
                     // A scale enables the replace (scale reset) button, a band the reset time button.
-                    if (device.DeviceTypeId == DBEnums.DeviceType.Scale.GetHashCode())
+                    if (device.DeviceTypeId == (int)DBEnums.DeviceType.Scale)
                     {
                         scaleDeviceCode = device.DeviceCode;
                     }
-                    if (device.DeviceTypeId == DBEnums.DeviceType.Band.GetHashCode())
+                    if (device.DeviceTypeId == (int)DBEnums.DeviceType.Band)
                     {
                         bandDeviceCode = device.DeviceCode;
                     }
@@ -629,7 +629,7 @@ namespace DalveTia
             {
                 foreach (Device device in devices)
                 {
-                    if (device.DeviceTypeId == DBEnums.DeviceType.Band.GetHashCode())
+                    if (device.DeviceTypeId == (int)DBEnums.DeviceType.Band)
                     {
                         ownDeviceCode = device.DeviceCode;
                         deviceMac = device.bluetoothAddress;
@@ -819,7 +819,7 @@ namespace DalveTia
             if (devices != null && devices.Count > 0)
             {
                 // The last wristband in the list is the one excluded from the search.
-                Device device = devices.LastOrDefault(i => i.DeviceTypeId == DBEnums.DeviceType.Band.GetHashCode());
+                Device device = devices.LastOrDefault(i => i.DeviceTypeId == (int)DBEnums.DeviceType.Band);
                 if (device != null)
                 {
                     ownDeviceCode = device.DeviceCode;
@@ -1129,7 +1129,7 @@ namespace DalveTia
             {
                 foreach (Device device in devices)
                 {
-                    if (device.DeviceTypeId == DBEnums.DeviceType.Scale.GetHashCode())
+                    if (device.DeviceTypeId == (int)DBEnums.DeviceType.Scale)
                     {
                         ownDeviceCode = device.DeviceCode;
                         scaleDeviceCode = device.DeviceCode;
