@@ -69,7 +69,7 @@ namespace DalveTia
 			{
 				if (GlobalBundle.localUser.WeightImperial.HasValue) 
 				{
-					weightSeekBar.Progress = (int)Math.Round((Decimal)GlobalBundle.localUser.WeightImperial.Value);
+					weightSeekBar.Progress = (int)Math.Round(GlobalBundle.localUser.WeightImperial.Value);
 				}
 			}
 		}
@@ -253,7 +253,7 @@ namespace DalveTia
 			// to a whole number, turns off automatic weight. Moving it back does not turn it on
 			// again.
 			if (GlobalBundle.localUser != null && GlobalBundle.localUser.WeightImperial.HasValue) {
-				if (weight != (int)Math.Round ((Decimal)GlobalBundle.localUser.WeightImperial.Value)) {
+				if (weight != (int)Math.Round (GlobalBundle.localUser.WeightImperial.Value)) {
 					GlobalBundle.IsGetWeightAuto = false;
 				}
 			}
@@ -265,7 +265,7 @@ namespace DalveTia
 			int heightProgress = e.SeekBar.Progress;
 			// Progress is total inches: 70 shows as 5'10". The value stored in HeightImperial is
 			// inches as well.
-			string height = ((int)(heightProgress / 12)).ToString () + "'" + (heightProgress % 12).ToString () + "\"";
+			string height = (heightProgress / 12).ToString () + "'" + (heightProgress % 12).ToString () + "\"";
 			heightTextView.Text = height;
 			GlobalBundle.newUser.HeightImperial = (decimal)heightProgress;
 

@@ -977,9 +977,9 @@ namespace DalveTia
 							// only when DatabaseHelper.enable_daily_specific_goal is false;
 							// otherwise they rely on the update calls below.
 							if (newGoal.GoalTypeId == 5) {
-								newGoal.ValueMetric = (Decimal)goal.ValMetric [0];
+								newGoal.ValueMetric = goal.ValMetric [0];
 							} else if (!DatabaseHelper.enable_daily_specific_goal)
-								newGoal.ValueMetric = (Decimal)goal.ValMetric [0];
+								newGoal.ValueMetric = goal.ValMetric [0];
 							
 							GalriVel.GoalSettings returnObject = GalriVel.ServiceHandler.Instance.RegisterGoal (GlobalBundle.session.SessionId, newGoal);
 

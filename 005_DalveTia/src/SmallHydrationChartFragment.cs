@@ -57,9 +57,7 @@ namespace DalveTia
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container,
                                           Bundle savedInstanceState)
         {
-            var view = inflater.Inflate(Resource.Layout.SmallHydrationChart, container, false);
-
-            return view;
+            return inflater.Inflate(Resource.Layout.SmallHydrationChart, container, false);
         }
 
         public override void OnActivityCreated(Bundle savedInstanceState)

@@ -106,7 +106,7 @@ namespace DalveTia
 
 			chart_progressBarMain = (ProgressCircle)View.FindViewById(Resource.Id.chart_progressBarMain);
 			chart_progressBarMain.SetMainColor(Resources.GetColor(Resource.Color.Green1));
-			stepsIcon = (ImageView)View.FindViewById<ImageView>(Resource.Id.chartStepsGoalsIcon);
+			stepsIcon = View.FindViewById<ImageView>(Resource.Id.chartStepsGoalsIcon);
 			stepsLabel = (TextView)View.FindViewById(Resource.Id.chartStepsLabel);
 
 

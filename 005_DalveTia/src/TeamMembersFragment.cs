@@ -93,8 +93,7 @@ namespace DalveTia
 
 		public override View OnCreateView (LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
 		{
-			View view = inflater.Inflate (Resource.Layout.TeamMemberView, null);
-			return view;
+			return inflater.Inflate (Resource.Layout.TeamMemberView, null);
 		}
 
 		public override void OnActivityCreated (Bundle savedInstanceState)

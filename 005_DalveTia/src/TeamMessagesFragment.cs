@@ -35,8 +35,7 @@ namespace DalveTia
 
 		public static TeamMessagesFragment NewInstance (int groupId, bool isMsgBoardLocked, int adminId, int userStatus, bool isPublic)
 		{
-			var fragment4 = new TeamMessagesFragment{ groupId = groupId, isMsgBoardLocked = isMsgBoardLocked, adminId = adminId, userStatus = userStatus, isPublic = isPublic };
-			return fragment4;
+			return new TeamMessagesFragment{ groupId = groupId, isMsgBoardLocked = isMsgBoardLocked, adminId = adminId, userStatus = userStatus, isPublic = isPublic };
 		}
 
 		public override void OnCreate (Bundle savedInstanceState)

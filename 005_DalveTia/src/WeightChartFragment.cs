@@ -334,8 +334,7 @@ namespace DalveTia
         /// </summary>
         public static int GetArcPercentage(int mesurementValue)
         {
-            var value = (int)(CIRCLE_ARC * mesurementValue);
-            return value;
+            return (int)(CIRCLE_ARC * mesurementValue);
         }
 
         void SetProgress()
@@ -403,7 +402,7 @@ namespace DalveTia
                 var dbgoal = DatabaseHelper.GetGoalValuesForDate(selectedDate);
 
                 var valueToSetInMainCircleGoalsLabel = measurementUnit == "Imperial"
-                    ? MeasurementsHelper.GetImperialWeightNumber((float)dbgoal.WeightGoal)
+                    ? MeasurementsHelper.GetImperialWeightNumber(dbgoal.WeightGoal)
                     : dbgoal.WeightGoal;
 
                 // The goal label is rounded to a whole number, for example 80.4 -> 80.
