@@ -182,7 +182,7 @@ namespace DalveTia
 		}
 		public DailyWeight (float goalVal, float mesurementVal, int subType) : base (goalVal,mesurementVal)
 		{
-			// The weight chart marks every bar whose subtype is not 4 with a different background.
+			// The weight chart marks every bar whose subtype is not Scale (4) with a different background.
 			MeasurementSubType = subType;
 		}
 	}

@@ -493,13 +493,12 @@ namespace DalveTia
                                     DeviceId = 0,
                                     DeviceCode = deviceCodeField.Text,
                                     bluetoothAddress = bluetoothAddressField.Text,
-                                    DeviceTypeId = 1, // BOLT
+                                    DeviceTypeId = (int)DBEnums.DeviceType.Band,
                                     IsActive = true
                                 };
 
-                                // Keeps only type-2 devices, so every other entry, including any
-                                // earlier type-1 band, is replaced by the new one.
-                                var listOfDevices = GlobalBundle.localUser.Devices.Where (i => i.DeviceTypeId == 2).ToList ();
+                                // Keeps only scales, so every other entry, including any earlier band, is replaced by the new one.
+                                var listOfDevices = GlobalBundle.localUser.Devices.Where (i => i.DeviceTypeId == (int)DBEnums.DeviceType.Scale).ToList ();
 
                                 if (listOfDevices == null) {
                                     listOfDevices = new List<Device> ();

@@ -188,7 +188,7 @@ namespace DalveTia
             SetProgress();
 			
 			dialog = new Dialog(this.Activity);
-			dialog.RequestWindowFeature(1);
+			dialog.RequestWindowFeature((int)WindowFeatures.NoTitle);
 			dialog.SetContentView(Resource.Layout.dialog_buy_band);
 			dialog.SetCanceledOnTouchOutside(false);
 

@@ -39,7 +39,7 @@ namespace DalveTia
 
         public void InitializeComponents()
         {
-            List<DbDailyMeasurement> dailyMeasurements = DatabaseHelper.GetDailyBasedMeasurements(2, date);
+            List<DbDailyMeasurement> dailyMeasurements = DatabaseHelper.GetDailyBasedMeasurements((int)DBEnums.MeasurementType.Hydration, date);
 			hydrationLevels = new List<float>();
 			foreach (DbDailyMeasurement entry in dailyMeasurements) {
 				// Imperial users see converted values, so the chart peak and scale are in the same

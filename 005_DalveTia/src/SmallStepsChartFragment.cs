@@ -67,7 +67,7 @@ namespace DalveTia
         /// <param name="dt">DateTime Date</param>
         public void InitializeComponents(DateTime dt)
         {
-            var smallSteps = DatabaseHelper.GetDailyBasedMeasurements(4, date);
+            var smallSteps = DatabaseHelper.GetDailyBasedMeasurements((int)DBEnums.MeasurementType.Steps, date);
             stepsLevels = new List<float>();
             foreach (DbDailyMeasurement step in smallSteps)
             {
@@ -132,7 +132,7 @@ namespace DalveTia
         {
             date = dt;
 
-            var smallSteps = DatabaseHelper.GetDailyBasedMeasurements(4, date);
+            var smallSteps = DatabaseHelper.GetDailyBasedMeasurements((int)DBEnums.MeasurementType.Steps, date);
             stepsLevels = new List<float>();
             foreach (DbDailyMeasurement step in smallSteps)
             {

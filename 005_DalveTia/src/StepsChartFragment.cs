@@ -186,8 +186,8 @@ namespace DalveTia
 
 			if (Activity != null && !Activity.IsFinishing) 
 			{
-				var bandId = GlobalBundle.loginReturn.User.Devices.FirstOrDefault (i => i.DeviceTypeId == 1);
-				// The offer appears only when the user has no device with DeviceTypeId 1 and the
+				var bandId = GlobalBundle.loginReturn.User.Devices.FirstOrDefault (i => i.DeviceTypeId == (int)DBEnums.DeviceType.Band);
+				// The offer appears only when the user has no band and the
 				// stored flag still reads "true". GetStringForKey must not return null here, or
 				// Equals throws.
 				if (bandId == null && UserDefaultsHelper.GetStringForKey(UserDefaultsHelper.NeedToShowActivityDialog).Equals("true")) 

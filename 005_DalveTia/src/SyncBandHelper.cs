@@ -360,9 +360,9 @@ namespace DalveTia
 				GalriVel.Device bluetooth = null;
 				List<GalriVel.Device> listOfDevices = GlobalBundle.localUser.Devices;
 				if (listOfDevices != null && listOfDevices.Count > 0) {
-					// The last device with DeviceTypeId 1 is updated in place; if there is none, a
+					// The last device of type Band is updated in place; if there is none, a
 					// new device with DeviceId 0 is created.
-					bluetooth = listOfDevices.LastOrDefault (i => i.DeviceTypeId == 1);
+					bluetooth = listOfDevices.LastOrDefault (i => i.DeviceTypeId == (int)DBEnums.DeviceType.Band);
 					if (bluetooth != null) {
 						bluetooth.DeviceCode = systemId;
 						bluetooth.bluetoothAddress = alternativeAddress;

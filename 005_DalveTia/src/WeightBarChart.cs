@@ -27,7 +27,7 @@ namespace DalveTia
 				bar.MesurementValue = bar.DailyData.Weight.MeasurementValue;
 				System.Console.WriteLine("subtype ne : "+bar.DailyData.Weight.MeasurementSubType);
 				System.Console.WriteLine("value ne : "+bar.DailyData.Weight.MeasurementValue);
-				if (bar.DailyData.Weight.MeasurementSubType != 4) {
+				if (bar.DailyData.Weight.MeasurementSubType != (int)DBEnums.MeasureSubtype.Scale) {
 					// Layouts are looked up by name, "value1" upward, in the same order as the
 					// bars, so that order must match the layout.
 					LinearLayout linearLayoutOne = rootView.FindViewById<LinearLayout> (rootView.Context.Resources.GetIdentifier ("value"+count.ToString(), "id", rootView.Context.PackageName));

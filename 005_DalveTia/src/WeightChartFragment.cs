@@ -226,9 +226,8 @@ namespace DalveTia
             // finishing activity would fail.
             if (Activity != null && !Activity.IsFinishing)
             {
-                // Device type 2 marks a linked scale. Without one, the summaries are dimmed and
-                // the buy-a-scale dialog is offered.
-                var device = GlobalBundle.loginReturn.User.Devices.FirstOrDefault(i => i.DeviceTypeId == 2);
+                // Without a linked scale, the summaries are dimmed and the buy-a-scale dialog is offered.
+                var device = GlobalBundle.loginReturn.User.Devices.FirstOrDefault(i => i.DeviceTypeId == (int)DBEnums.DeviceType.Scale);
                 if (device == null)
                 {
                     contentCircleLayout.Alpha = 0.3f;
@@ -474,7 +473,7 @@ namespace DalveTia
                     localWeight = (float)user.Weight;
                 }
                 var height = user.Height;
-                var isMale = user.Gender == 1;
+                var isMale = user.Gender == (int)DBEnums.Gender.Male;
                 var age = user.Age;
                 // body fat data
                 var fatData = DatabaseHelper.GetLastFatForDate(selectedDate);
