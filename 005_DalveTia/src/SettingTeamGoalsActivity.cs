@@ -289,9 +289,7 @@ namespace DalveTia
 			sleepDailySwitch.CheckedChange += GoalSettingDailySwitchOnClickEvent;
 
 			if (isEditing) {
-				// Goal type ids used on this screen: 1 calories, 2 hydration, 3 sleep, 4 steps, 5
-				// weight, 6 activity.
-				GalriVel.GoalSettings sleepingGoal = editTeamsGoalList.FirstOrDefault (item => item.GoalTypeID == 3);
+				GalriVel.GoalSettings sleepingGoal = editTeamsGoalList.FirstOrDefault (item => item.GoalTypeID == (byte)DBEnums.GoalType.Sleep);
 				if (sleepingGoal != null) {
 					// Setting Checked raises the CheckedChange handlers attached above, which show
 					// the matching layouts. For that reason the handlers are attached before these
@@ -361,7 +359,7 @@ namespace DalveTia
 
 			if (isEditing) {
 				// This local variable hides the hydrationGoal field, which is never assigned here.
-				GalriVel.GoalSettings hydrationGoal = editTeamsGoalList.FirstOrDefault (item => item.GoalTypeID == 2);
+				GalriVel.GoalSettings hydrationGoal = editTeamsGoalList.FirstOrDefault (item => item.GoalTypeID == (byte)DBEnums.GoalType.Hydration);
 				if (hydrationGoal != null) {
 					hydrationSwitch.Checked = true;
 					if (hydrationGoal.IsDaySpecific) {
@@ -411,7 +409,7 @@ namespace DalveTia
 			activityDailySwitch.CheckedChange += GoalSettingDailySwitchOnClickEvent;
 
 			if (isEditing) {
-				GalriVel.GoalSettings activityGoal = editTeamsGoalList.FirstOrDefault (item => item.GoalTypeID == 6);
+				GalriVel.GoalSettings activityGoal = editTeamsGoalList.FirstOrDefault (item => item.GoalTypeID == (byte)DBEnums.GoalType.Activity);
 				if (activityGoal != null) {
 					activitySwitch.Checked = true;
 					if (activityGoal.IsDaySpecific) {
@@ -453,7 +451,7 @@ namespace DalveTia
 			stepsDailySwitch.CheckedChange += GoalSettingDailySwitchOnClickEvent;
 
 			if (isEditing) {
-				GalriVel.GoalSettings stepsGoal = editTeamsGoalList.FirstOrDefault (item => item.GoalTypeID == 4);
+				GalriVel.GoalSettings stepsGoal = editTeamsGoalList.FirstOrDefault (item => item.GoalTypeID == (byte)DBEnums.GoalType.Steps);
 				if (stepsGoal != null) {
 					stepsSwitch.Checked = true;
 					if (stepsGoal.IsDaySpecific) {
@@ -495,7 +493,7 @@ namespace DalveTia
 			weightSettings.Click += OnWeightGoalChangeClick;
 
 			if (isEditing) {
-				GalriVel.GoalSettings weightChangeGoal = editTeamsGoalList.FirstOrDefault (item => item.GoalTypeID == 5);
+				GalriVel.GoalSettings weightChangeGoal = editTeamsGoalList.FirstOrDefault (item => item.GoalTypeID == (byte)DBEnums.GoalType.Weight);
 				if (weightChangeGoal != null) {
 					weightSwitch.Checked = true;
 					targetMetricWeight = (float)weightChangeGoal.ValMetric [0];
@@ -554,7 +552,7 @@ namespace DalveTia
 			caloriesDailySwitch.CheckedChange += GoalSettingDailySwitchOnClickEvent;
 
 			if (isEditing) {
-				GalriVel.GoalSettings calorieGoal = editTeamsGoalList.FirstOrDefault (item => item.GoalTypeID == 1);
+				GalriVel.GoalSettings calorieGoal = editTeamsGoalList.FirstOrDefault (item => item.GoalTypeID == (byte)DBEnums.GoalType.CalorieBurn);
 				if (calorieGoal != null) {
 					caloriesSwitch.Checked = true;
 					if (calorieGoal.IsDaySpecific) {
@@ -589,7 +587,7 @@ namespace DalveTia
 			//Steps
 			if (stepsSwitch.Checked) {
 				GalriVel.GoalSettings newStepGoalSetting = new GalriVel.GoalSettings () {
-					GoalTypeID = 4,
+					GoalTypeID = (byte)DBEnums.GoalType.Steps,
 					GoalTrackingStart = DateTime.Now.ToString (UserDefaultsHelper.DATE_FORMAT_TO_SERVER)
 				};
 				List<decimal> stepValues = new List<decimal> ();
@@ -616,33 +614,33 @@ namespace DalveTia
 				// A goal is sent only when this goal type did not exist before or its ValMetric
 				// differs. A change that only flips IsDaySpecific while keeping the same seven
 				// values is not sent, although the flag is still copied below.
-				if (editTeamsGoalList.FirstOrDefault (item => item.GoalTypeID == 4) == null || 
-					!AreTheSame (editTeamsGoalList.FirstOrDefault (item => item.GoalTypeID == 4).ValMetric, newStepGoalSetting.ValMetric)) {
+				if (editTeamsGoalList.FirstOrDefault (item => item.GoalTypeID == (byte)DBEnums.GoalType.Steps) == null || 
+					!AreTheSame (editTeamsGoalList.FirstOrDefault (item => item.GoalTypeID == (byte)DBEnums.GoalType.Steps).ValMetric, newStepGoalSetting.ValMetric)) {
 					teamsGoalList.Add (newStepGoalSetting);
 				}
 
-				if (editTeamsGoalList.FirstOrDefault (item => item.GoalTypeID == 4) == null) {
+				if (editTeamsGoalList.FirstOrDefault (item => item.GoalTypeID == (byte)DBEnums.GoalType.Steps) == null) {
 					editTeamsGoalList.Add (newStepGoalSetting);
 				} else {
 					// Both ValMetric and ValImperial of the new setting hold the same list
 					// instance, so it is assigned here without a copy.
-					editTeamsGoalList.FirstOrDefault (item => item.GoalTypeID == 4).ValMetric = newStepGoalSetting.ValMetric;
-					editTeamsGoalList.FirstOrDefault (item => item.GoalTypeID == 4).IsDaySpecific = newStepGoalSetting.IsDaySpecific;
+					editTeamsGoalList.FirstOrDefault (item => item.GoalTypeID == (byte)DBEnums.GoalType.Steps).ValMetric = newStepGoalSetting.ValMetric;
+					editTeamsGoalList.FirstOrDefault (item => item.GoalTypeID == (byte)DBEnums.GoalType.Steps).IsDaySpecific = newStepGoalSetting.IsDaySpecific;
 				}
 			} else if (!stepsSwitch.Checked && editTeamsGoalList != null && editTeamsGoalList.Count > 0 && isEditing) {
-				if (editTeamsGoalList.FirstOrDefault (item1 => item1.GoalTypeID == 4) != null) {
+				if (editTeamsGoalList.FirstOrDefault (item1 => item1.GoalTypeID == (byte)DBEnums.GoalType.Steps) != null) {
 					// First is used after the FirstOrDefault null check above, so it cannot throw
 					// here. RemoveAll drops every entry of this type, so a repeated type is
 					// removed whole while only the first id is queued.
-					targetGoalsToDeleteId.Add (editTeamsGoalList.First (item1 => item1.GoalTypeID == 4).GoalID);
-					editTeamsGoalList.RemoveAll (item => item.GoalTypeID == 4);
+					targetGoalsToDeleteId.Add (editTeamsGoalList.First (item1 => item1.GoalTypeID == (byte)DBEnums.GoalType.Steps).GoalID);
+					editTeamsGoalList.RemoveAll (item => item.GoalTypeID == (byte)DBEnums.GoalType.Steps);
 				}
 			}
 
 			//Calories
 			if (caloriesSwitch.Checked) {
 				GalriVel.GoalSettings newCaloriesGoalSetting = new GalriVel.GoalSettings () {
-					GoalTypeID = 1,
+					GoalTypeID = (byte)DBEnums.GoalType.CalorieBurn,
 					GoalTrackingStart = DateTime.Now.ToString (UserDefaultsHelper.DATE_FORMAT_TO_SERVER)
 				};
 
@@ -664,28 +662,28 @@ namespace DalveTia
 				newCaloriesGoalSetting.ValImperial = calorieValues;
 				newCaloriesGoalSetting.ValMetric = calorieValues;
 
-				if (editTeamsGoalList.FirstOrDefault (item => item.GoalTypeID == 1) == null || 
-					!AreTheSame (editTeamsGoalList.FirstOrDefault (item => item.GoalTypeID == 1).ValMetric, newCaloriesGoalSetting.ValMetric)) {
+				if (editTeamsGoalList.FirstOrDefault (item => item.GoalTypeID == (byte)DBEnums.GoalType.CalorieBurn) == null || 
+					!AreTheSame (editTeamsGoalList.FirstOrDefault (item => item.GoalTypeID == (byte)DBEnums.GoalType.CalorieBurn).ValMetric, newCaloriesGoalSetting.ValMetric)) {
 					teamsGoalList.Add (newCaloriesGoalSetting);
 				}
 
-				if (editTeamsGoalList.FirstOrDefault (item => item.GoalTypeID == 1) == null) {
+				if (editTeamsGoalList.FirstOrDefault (item => item.GoalTypeID == (byte)DBEnums.GoalType.CalorieBurn) == null) {
 					editTeamsGoalList.Add (newCaloriesGoalSetting);
 				} else {
-					editTeamsGoalList.FirstOrDefault (item => item.GoalTypeID == 1).ValMetric = newCaloriesGoalSetting.ValMetric;
-					editTeamsGoalList.FirstOrDefault (item => item.GoalTypeID == 1).IsDaySpecific = newCaloriesGoalSetting.IsDaySpecific;
+					editTeamsGoalList.FirstOrDefault (item => item.GoalTypeID == (byte)DBEnums.GoalType.CalorieBurn).ValMetric = newCaloriesGoalSetting.ValMetric;
+					editTeamsGoalList.FirstOrDefault (item => item.GoalTypeID == (byte)DBEnums.GoalType.CalorieBurn).IsDaySpecific = newCaloriesGoalSetting.IsDaySpecific;
 				}
 			} else if (!caloriesSwitch.Checked && teamsGoalList != null && editTeamsGoalList.Count > 0 && isEditing) {
-				if (editTeamsGoalList.FirstOrDefault (item1 => item1.GoalTypeID == 1) != null) {
-					targetGoalsToDeleteId.Add (editTeamsGoalList.First (item1 => item1.GoalTypeID == 1).GoalID); 
-					editTeamsGoalList.RemoveAll (item => item.GoalTypeID == 1);
+				if (editTeamsGoalList.FirstOrDefault (item1 => item1.GoalTypeID == (byte)DBEnums.GoalType.CalorieBurn) != null) {
+					targetGoalsToDeleteId.Add (editTeamsGoalList.First (item1 => item1.GoalTypeID == (byte)DBEnums.GoalType.CalorieBurn).GoalID); 
+					editTeamsGoalList.RemoveAll (item => item.GoalTypeID == (byte)DBEnums.GoalType.CalorieBurn);
 				}
 			}
 
 			//Hydration
 			if (hydrationSwitch.Checked) {
 				GalriVel.GoalSettings newHydrationGoalSetting = new GalriVel.GoalSettings () {
-					GoalTypeID = 2,
+					GoalTypeID = (byte)DBEnums.GoalType.Hydration,
 					GoalTrackingStart = DateTime.Now.ToString (UserDefaultsHelper.DATE_FORMAT_TO_SERVER)
 				};
 
@@ -709,28 +707,28 @@ namespace DalveTia
 				newHydrationGoalSetting.ValImperial = hydrationValues;
 				newHydrationGoalSetting.ValMetric = hydrationValues;
 
-				if (editTeamsGoalList.FirstOrDefault (item => item.GoalTypeID == 2) == null || 
-					!AreTheSame (editTeamsGoalList.FirstOrDefault (item => item.GoalTypeID == 2).ValMetric, newHydrationGoalSetting.ValMetric)) {
+				if (editTeamsGoalList.FirstOrDefault (item => item.GoalTypeID == (byte)DBEnums.GoalType.Hydration) == null || 
+					!AreTheSame (editTeamsGoalList.FirstOrDefault (item => item.GoalTypeID == (byte)DBEnums.GoalType.Hydration).ValMetric, newHydrationGoalSetting.ValMetric)) {
 					teamsGoalList.Add (newHydrationGoalSetting);
 				}
 
-				if (editTeamsGoalList.FirstOrDefault (item => item.GoalTypeID == 2) == null) {
+				if (editTeamsGoalList.FirstOrDefault (item => item.GoalTypeID == (byte)DBEnums.GoalType.Hydration) == null) {
 					editTeamsGoalList.Add (newHydrationGoalSetting);
 				} else {
-					editTeamsGoalList.FirstOrDefault (item => item.GoalTypeID == 2).ValMetric = newHydrationGoalSetting.ValMetric;
-					editTeamsGoalList.FirstOrDefault (item => item.GoalTypeID == 2).IsDaySpecific = newHydrationGoalSetting.IsDaySpecific;
+					editTeamsGoalList.FirstOrDefault (item => item.GoalTypeID == (byte)DBEnums.GoalType.Hydration).ValMetric = newHydrationGoalSetting.ValMetric;
+					editTeamsGoalList.FirstOrDefault (item => item.GoalTypeID == (byte)DBEnums.GoalType.Hydration).IsDaySpecific = newHydrationGoalSetting.IsDaySpecific;
 				}
 			} else if (!hydrationSwitch.Checked && editTeamsGoalList != null && editTeamsGoalList.Count > 0 && isEditing) {
-				if (editTeamsGoalList.FirstOrDefault (item1 => item1.GoalTypeID == 2) != null) {
-					targetGoalsToDeleteId.Add (editTeamsGoalList.First (item1 => item1.GoalTypeID == 2).GoalID);
-					editTeamsGoalList.RemoveAll (item => item.GoalTypeID == 2);
+				if (editTeamsGoalList.FirstOrDefault (item1 => item1.GoalTypeID == (byte)DBEnums.GoalType.Hydration) != null) {
+					targetGoalsToDeleteId.Add (editTeamsGoalList.First (item1 => item1.GoalTypeID == (byte)DBEnums.GoalType.Hydration).GoalID);
+					editTeamsGoalList.RemoveAll (item => item.GoalTypeID == (byte)DBEnums.GoalType.Hydration);
 				}
 			}
 
 			//Sleep
 			if (sleepSwitch.Checked) {
 				GalriVel.GoalSettings newSleepGoalSetting = new GalriVel.GoalSettings () {
-					GoalTypeID = 3,
+					GoalTypeID = (byte)DBEnums.GoalType.Sleep,
 					GoalTrackingStart = DateTime.Now.ToString (UserDefaultsHelper.DATE_FORMAT_TO_SERVER)
 				};
 
@@ -756,28 +754,28 @@ namespace DalveTia
 				newSleepGoalSetting.ValImperial = sleepMinutesValues;
 				newSleepGoalSetting.ValMetric = sleepMinutesValues;
 
-				if (editTeamsGoalList.FirstOrDefault (item => item.GoalTypeID == 3) == null || 
-					!AreTheSame(editTeamsGoalList.FirstOrDefault (item => item.GoalTypeID == 3).ValMetric, newSleepGoalSetting.ValMetric)) {
+				if (editTeamsGoalList.FirstOrDefault (item => item.GoalTypeID == (byte)DBEnums.GoalType.Sleep) == null || 
+					!AreTheSame(editTeamsGoalList.FirstOrDefault (item => item.GoalTypeID == (byte)DBEnums.GoalType.Sleep).ValMetric, newSleepGoalSetting.ValMetric)) {
 					teamsGoalList.Add (newSleepGoalSetting);
 				}
 
-				if (editTeamsGoalList.FirstOrDefault (item => item.GoalTypeID == 3) == null) {
+				if (editTeamsGoalList.FirstOrDefault (item => item.GoalTypeID == (byte)DBEnums.GoalType.Sleep) == null) {
 					editTeamsGoalList.Add (newSleepGoalSetting);
 				} else {
-					editTeamsGoalList.FirstOrDefault (item => item.GoalTypeID == 3).ValMetric = newSleepGoalSetting.ValMetric;
-					editTeamsGoalList.FirstOrDefault (item => item.GoalTypeID == 3).IsDaySpecific = newSleepGoalSetting.IsDaySpecific;
+					editTeamsGoalList.FirstOrDefault (item => item.GoalTypeID == (byte)DBEnums.GoalType.Sleep).ValMetric = newSleepGoalSetting.ValMetric;
+					editTeamsGoalList.FirstOrDefault (item => item.GoalTypeID == (byte)DBEnums.GoalType.Sleep).IsDaySpecific = newSleepGoalSetting.IsDaySpecific;
 				}
 			} else if (!sleepSwitch.Checked && editTeamsGoalList != null && editTeamsGoalList.Count > 0 && isEditing) {
-				if (editTeamsGoalList.FirstOrDefault (item1 => item1.GoalTypeID == 3) != null) {
-					targetGoalsToDeleteId.Add (editTeamsGoalList.First (item1 => item1.GoalTypeID == 3).GoalID); 
-					editTeamsGoalList.RemoveAll (item => item.GoalTypeID == 3);
+				if (editTeamsGoalList.FirstOrDefault (item1 => item1.GoalTypeID == (byte)DBEnums.GoalType.Sleep) != null) {
+					targetGoalsToDeleteId.Add (editTeamsGoalList.First (item1 => item1.GoalTypeID == (byte)DBEnums.GoalType.Sleep).GoalID); 
+					editTeamsGoalList.RemoveAll (item => item.GoalTypeID == (byte)DBEnums.GoalType.Sleep);
 				}
 			}
 
 			//Activity
 			if (activitySwitch.Checked) {
 				GalriVel.GoalSettings newActivityGoalSetting = new GalriVel.GoalSettings () {
-					GoalTypeID = 6,
+					GoalTypeID = (byte)DBEnums.GoalType.Activity,
 					GoalTrackingStart = DateTime.Now.ToString (UserDefaultsHelper.DATE_FORMAT_TO_SERVER)
 				};
 
@@ -800,21 +798,21 @@ namespace DalveTia
 				newActivityGoalSetting.ValImperial = activityMinutesValues;
 				newActivityGoalSetting.ValMetric = activityMinutesValues;
 
-				if (editTeamsGoalList.FirstOrDefault (item => item.GoalTypeID == 6) == null || 
-					!AreTheSame (editTeamsGoalList.FirstOrDefault (item => item.GoalTypeID == 6).ValMetric, newActivityGoalSetting.ValMetric)) {
+				if (editTeamsGoalList.FirstOrDefault (item => item.GoalTypeID == (byte)DBEnums.GoalType.Activity) == null || 
+					!AreTheSame (editTeamsGoalList.FirstOrDefault (item => item.GoalTypeID == (byte)DBEnums.GoalType.Activity).ValMetric, newActivityGoalSetting.ValMetric)) {
 					teamsGoalList.Add (newActivityGoalSetting);
 				}
 
-				if (editTeamsGoalList.FirstOrDefault (item => item.GoalTypeID == 6) == null) {
+				if (editTeamsGoalList.FirstOrDefault (item => item.GoalTypeID == (byte)DBEnums.GoalType.Activity) == null) {
 					editTeamsGoalList.Add (newActivityGoalSetting);
 				} else {
-					editTeamsGoalList.FirstOrDefault (item => item.GoalTypeID == 6).ValMetric = newActivityGoalSetting.ValMetric;
-					editTeamsGoalList.FirstOrDefault (item => item.GoalTypeID == 6).IsDaySpecific = newActivityGoalSetting.IsDaySpecific;
+					editTeamsGoalList.FirstOrDefault (item => item.GoalTypeID == (byte)DBEnums.GoalType.Activity).ValMetric = newActivityGoalSetting.ValMetric;
+					editTeamsGoalList.FirstOrDefault (item => item.GoalTypeID == (byte)DBEnums.GoalType.Activity).IsDaySpecific = newActivityGoalSetting.IsDaySpecific;
 				}
 			} else if (!activitySwitch.Checked && editTeamsGoalList != null && editTeamsGoalList.Count > 0 && isEditing) {
-				if (editTeamsGoalList.FirstOrDefault (item1 => item1.GoalTypeID == 6) != null) {
-					targetGoalsToDeleteId.Add (editTeamsGoalList.First (item1 => item1.GoalTypeID == 6).GoalID);
-					editTeamsGoalList.RemoveAll (item => item.GoalTypeID == 6);
+				if (editTeamsGoalList.FirstOrDefault (item1 => item1.GoalTypeID == (byte)DBEnums.GoalType.Activity) != null) {
+					targetGoalsToDeleteId.Add (editTeamsGoalList.First (item1 => item1.GoalTypeID == (byte)DBEnums.GoalType.Activity).GoalID);
+					editTeamsGoalList.RemoveAll (item => item.GoalTypeID == (byte)DBEnums.GoalType.Activity);
 				}
 			}
 
@@ -835,27 +833,27 @@ namespace DalveTia
 				};
 
 				GalriVel.GoalSettings newWeightGoalSetting = new GalriVel.GoalSettings () {
-					GoalTypeID = 5,
+					GoalTypeID = (byte)DBEnums.GoalType.Weight,
 					GoalTrackingStart = DateTime.Now.ToString (UserDefaultsHelper.DATE_FORMAT_TO_SERVER),
 					ValMetric = weightValues
 				};
 
-				if (editTeamsGoalList.FirstOrDefault (item => item.GoalTypeID == 5) == null || 
-					!AreTheSame (editTeamsGoalList.FirstOrDefault (item => item.GoalTypeID == 5).ValMetric, newWeightGoalSetting.ValMetric)) {
+				if (editTeamsGoalList.FirstOrDefault (item => item.GoalTypeID == (byte)DBEnums.GoalType.Weight) == null || 
+					!AreTheSame (editTeamsGoalList.FirstOrDefault (item => item.GoalTypeID == (byte)DBEnums.GoalType.Weight).ValMetric, newWeightGoalSetting.ValMetric)) {
 					teamsGoalList.Add (newWeightGoalSetting);
 				}
 
-				if (editTeamsGoalList.FirstOrDefault (item => item.GoalTypeID == 5) == null) {
+				if (editTeamsGoalList.FirstOrDefault (item => item.GoalTypeID == (byte)DBEnums.GoalType.Weight) == null) {
 					editTeamsGoalList.Add (newWeightGoalSetting);
 				} else {
 					// Only ValMetric is updated here; the weight goal never changes IsDaySpecific,
 					// and ValImperial is left unset on the new setting.
-					editTeamsGoalList.FirstOrDefault (item => item.GoalTypeID == 5).ValMetric = newWeightGoalSetting.ValMetric;
+					editTeamsGoalList.FirstOrDefault (item => item.GoalTypeID == (byte)DBEnums.GoalType.Weight).ValMetric = newWeightGoalSetting.ValMetric;
 				}
 			} else if (!weightSwitch.Checked && editTeamsGoalList != null && editTeamsGoalList.Count > 0 && isEditing) {
-				if (editTeamsGoalList.FirstOrDefault (item1 => item1.GoalTypeID == 5) != null) {
-					targetGoalsToDeleteId.Add (editTeamsGoalList.First (item1 => item1.GoalTypeID == 5).GoalID);
-					editTeamsGoalList.RemoveAll (item => item.GoalTypeID == 5);
+				if (editTeamsGoalList.FirstOrDefault (item1 => item1.GoalTypeID == (byte)DBEnums.GoalType.Weight) != null) {
+					targetGoalsToDeleteId.Add (editTeamsGoalList.First (item1 => item1.GoalTypeID == (byte)DBEnums.GoalType.Weight).GoalID);
+					editTeamsGoalList.RemoveAll (item => item.GoalTypeID == (byte)DBEnums.GoalType.Weight);
 				}
 			}
 		}
@@ -976,14 +974,14 @@ namespace DalveTia
 							// gets no per-day update afterwards. Other goals send a value here
 							// only when DatabaseHelper.enable_daily_specific_goal is false;
 							// otherwise they rely on the update calls below.
-							if (newGoal.GoalTypeId == 5) {
+							if (newGoal.GoalTypeId == (int)DBEnums.GoalType.Weight) {
 								newGoal.ValueMetric = goal.ValMetric [0];
 							} else if (!DatabaseHelper.enable_daily_specific_goal)
 								newGoal.ValueMetric = goal.ValMetric [0];
 							
 							GalriVel.GoalSettings returnObject = GalriVel.ServiceHandler.Instance.RegisterGoal (GlobalBundle.session.SessionId, newGoal);
 
-							if (newGoal.GoalTypeId != 5) {
+							if (newGoal.GoalTypeId != (int)DBEnums.GoalType.Weight) {
 								if (goal.IsDaySpecific) {
 									List<string> tempValues = new List<string> {
 										goal.ValMetric [0].ToString (),

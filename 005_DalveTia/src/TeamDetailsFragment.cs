@@ -311,22 +311,22 @@ namespace DalveTia
 			{
 				// Goal type ids are appended in the fixed order 6, 1, 4, 3, 5, 2; only the first
 				// goal of each type is used, and a zero ValueMetric counts as no goal.
-				var activityGoal = goals.FirstOrDefault (item => item.GoalTypeID == 6);
+				var activityGoal = goals.FirstOrDefault (item => item.GoalTypeID == (byte)DBEnums.GoalType.Activity);
 				if(activityGoal != null && activityGoal.ValueMetric != 0)
 					goalTypes += "6,";
-				var caloriesGoal = goals.FirstOrDefault (item => item.GoalTypeID == 1);
+				var caloriesGoal = goals.FirstOrDefault (item => item.GoalTypeID == (byte)DBEnums.GoalType.CalorieBurn);
 				if(caloriesGoal != null && caloriesGoal.ValueMetric != 0)
 					goalTypes += "1,";
-				var stepsGoal = goals.FirstOrDefault (item => item.GoalTypeID == 4);
+				var stepsGoal = goals.FirstOrDefault (item => item.GoalTypeID == (byte)DBEnums.GoalType.Steps);
 				if(stepsGoal != null && stepsGoal.ValueMetric != 0)
 					goalTypes += "4,";
-				var sleepGoal = goals.FirstOrDefault (item => item.GoalTypeID == 3);
+				var sleepGoal = goals.FirstOrDefault (item => item.GoalTypeID == (byte)DBEnums.GoalType.Sleep);
 				if(sleepGoal != null && sleepGoal.ValueMetric != 0)
 					goalTypes += "3,";
-				var weightGoal = goals.FirstOrDefault (item => item.GoalTypeID == 5);
+				var weightGoal = goals.FirstOrDefault (item => item.GoalTypeID == (byte)DBEnums.GoalType.Weight);
 				if(weightGoal != null && weightGoal.ValueMetric != 0)
 					goalTypes += "5,";
-				var waterGoal = goals.FirstOrDefault (item => item.GoalTypeID == 2);
+				var waterGoal = goals.FirstOrDefault (item => item.GoalTypeID == (byte)DBEnums.GoalType.Hydration);
 				if(waterGoal != null && waterGoal.ValueMetric != 0)
 					goalTypes += "2,";
 
