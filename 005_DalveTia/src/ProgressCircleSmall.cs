@@ -301,19 +301,17 @@ namespace DalveTia
 
         private void ParseAttributes(TypedArray a) 
         {
-			// Styleable indexes are used as raw numbers and must match the order of attributes in
-			// the ProgressCircle declaration.
-			barWidth = (int) a.GetDimension (5, barWidth);
+			barWidth = (int) a.GetDimension (Resource.Styleable.ProgressCircle_wheelBarWidth, barWidth);
 			orgBarWidth = barWidth;
-			rimWidth = (int) a.GetDimension (2, rimWidth);
-            barColor = (int)a.GetColor(0, barColor);
-            barLength = (int) a.GetDimension (6,barLength);
-            rimColor = (int)a.GetColor(1, rimColor);
-            circleColor = (int)a.GetColor(3, circleColor);
-            contourColor = (int) a.GetColor(7, contourColor);
-            contourSize = a.GetDimension (8, contourSize);
+			rimWidth = (int) a.GetDimension (Resource.Styleable.ProgressCircle_wheelRimWidth, rimWidth);
+            barColor = (int)a.GetColor(Resource.Styleable.ProgressCircle_wheelBarColor, barColor);
+            barLength = (int) a.GetDimension (Resource.Styleable.ProgressCircle_wheelBarLength,barLength);
+            rimColor = (int)a.GetColor(Resource.Styleable.ProgressCircle_wheelRimColor, rimColor);
+            circleColor = (int)a.GetColor(Resource.Styleable.ProgressCircle_wheelCircleColor, circleColor);
+            contourColor = (int) a.GetColor(Resource.Styleable.ProgressCircle_wheelContourColor, contourColor);
+            contourSize = a.GetDimension (Resource.Styleable.ProgressCircle_wheelContourSize, contourSize);
 
-            var drawValueString = a.GetString(11);
+            var drawValueString = a.GetString(Resource.Styleable.ProgressCircle_drawValueOnly);
             if (!string.IsNullOrEmpty(drawValueString))
             {
                 // Only the exact lowercase text "true" turns this mode on; a missing value leaves
