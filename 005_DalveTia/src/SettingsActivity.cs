@@ -181,7 +181,7 @@ namespace DalveTia
 
             if (notificationSettings != null)
             {
-                // The server uses 1 for imperial; any other value is stored as metric.
+                // The server uses 2 (MeasurementUnit.Imperial) for imperial; any other value is stored as metric.
                 UserDefaultsHelper.SetMeasurementUnit(notificationSettings.UnitSystemType == (int)DBEnums.MeasurementUnit.Imperial ? "Imperial" : "Metric");
                 UserDefaultsHelper.SetIsDailyHydrationNotification(notificationSettings.IsHydration ? "true" : "false");
                 UserDefaultsHelper.SetIsDailyWeightNotification(notificationSettings.IsWeight ? "true" : "false");

@@ -90,7 +90,7 @@ namespace DalveTia
 					});
 
 					// Goals are fetched only when the team is public or the user is admin,
-					// approved member or approved from a suggestion; otherwise goalsLoadTask stays null and
+					// confirmed member or creator; otherwise goalsLoadTask stays null and
 					// goals stays an empty list.
 					if (isPublic || (byte)userStatus == (byte)DBEnums.MembershipStatus.Admin || userStatus == (int)DBEnums.MembershipStatus.Confirmed || userStatus == (int)DBEnums.MembershipStatus.Creator) {
 						// A failed goals fetch sets dontWait so OnCreate skips waiting on goalsLoadTask; the

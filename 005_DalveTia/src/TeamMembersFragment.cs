@@ -44,7 +44,7 @@ namespace DalveTia
 		public void InitializeComponents ()
 		{
 			// Members load only when the group is public or the user's status is Public, Admin or
-			// Connected; otherwise the list stays empty.
+			// Confirmed; otherwise the list stays empty.
 			if (isPublic || userStatus == (int)DBEnums.MembershipStatus.Public || userStatus == (int)DBEnums.MembershipStatus.Admin || userStatus == (int)DBEnums.MembershipStatus.Confirmed) {
 				var thread = new System.Threading.Thread (delegate () {
 					try {

@@ -87,7 +87,7 @@ namespace DalveTia
 			//	Messages
 			if (GlobalBundle.session != null) {
 				// Reading the board follows the same access rule as the members list: a public
-				// group, or a Public, Admin or Connected status.
+				// group, or a Public, Admin or Confirmed status.
 				if (isPublic || userStatus == (int)DBEnums.MembershipStatus.Public || userStatus == (int)DBEnums.MembershipStatus.Admin || userStatus == (int)DBEnums.MembershipStatus.Confirmed) {
 					
 					try {
@@ -226,7 +226,7 @@ namespace DalveTia
 			sendButton = rootView.FindViewById<Button> (Resource.Id.sendButton);
 
 			// The composer appears only when the board is unlocked or the user is the admin, and
-			// the status is Public, Admin or Connected. isPublic alone does not allow posting.
+			// the status is Public, Admin or Confirmed. isPublic alone does not allow posting.
 			if (((!isMsgBoardLocked ||
 			    (adminId == GlobalBundle.localUser.UserId)) && (userStatus == (int)DBEnums.MembershipStatus.Public || userStatus == (int)DBEnums.MembershipStatus.Admin || userStatus == (int)DBEnums.MembershipStatus.Confirmed)) == false) {
 			
