@@ -254,11 +254,11 @@ namespace Pivotal.Core.Droid
 			if (arrValue.Length == 17 && arrValue[1] == 0x82 && !isDoneTask) {
 
 
-				// Byte 1 is already known to be 0x82 here, so issue is always 130.
-				uint issue = uint.Parse(arrValue[1].ToString());
+				// Byte 1 is already known to be 0x82 here, so frameType is always 130.
+				uint frameType = uint.Parse(arrValue[1].ToString());
 				int weight = 0;
 				weight = (arrValue[11] << 8) + arrValue[12];
-				if (issue == 0x82)//130
+				if (frameType == 0x82)//130
 				{
 					// Set before the callbacks so that later notifications and the disconnect
 					// handler do not report this reading a second time.
@@ -425,11 +425,11 @@ namespace Pivotal.Core.Droid
 
 		public void SetNotifyTrue(string _deviceName)
 		{
-			var uPrepare_Uuid_Service = BLEGlobal.GetMesurementServiceUuid(_deviceName);
-			var uPrepare_Uuid_Characteristic = BLEGlobal.GetMesurementCharacteristicUuid(_deviceName);
-			var uuid_descriptor = BLEGlobal.GetDescriptiorUuid(_deviceName);
-			SetCharactoristicNotifyAndWriteDescriptor(uPrepare_Uuid_Service, uPrepare_Uuid_Characteristic,
-				uuid_descriptor);
+			var serviceUuid = BLEGlobal.GetMesurementServiceUuid(_deviceName);
+			var characteristicUuid = BLEGlobal.GetMesurementCharacteristicUuid(_deviceName);
+			var descriptorUuid = BLEGlobal.GetDescriptiorUuid(_deviceName);
+			SetCharactoristicNotifyAndWriteDescriptor(serviceUuid, characteristicUuid,
+				descriptorUuid);
 		}
 
 

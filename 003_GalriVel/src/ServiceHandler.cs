@@ -2462,12 +2462,12 @@ namespace GalriVel
                     string jsonString = dataString.ToString();
 
                     JObject returnObject = JObject.Parse(jsonString);
-                    List<string> options = JsonConvert.DeserializeObject<List<string>>(returnObject.SelectToken("InviteUsersResult").ToString());
+                    List<string> results = JsonConvert.DeserializeObject<List<string>>(returnObject.SelectToken("InviteUsersResult").ToString());
 
                     // Each entry maps to true only when it is exactly "True". The order follows
                     // the service's list, which is meant to match pUserIds. A null result throws
                     // when Select runs.
-                    List<bool> returnList = options.Select(item => (item == "True") ? true : false).ToList();
+                    List<bool> returnList = results.Select(item => (item == "True") ? true : false).ToList();
 
                     return returnList;
                 }

@@ -160,10 +160,10 @@ namespace Pivotal.Core
 
 			// Any partial 20-minute block counts as a whole epoch; only the Minutes component is
 			// tested, not the hour.
-			int mInt = ((int)ts.Minutes % 20) > 0? 1 : 0;
+			int partialEpoch = (ts.Minutes % 20) > 0? 1 : 0;
 			// Three extra epochs are added as a margin. For 65 minutes ago: 65/20 = 3, plus 1 for
 			// the remainder, plus 3, gives 7.
-			int numberOfEpochs = ((int)ts.TotalMinutes / 20) + mInt + 3;
+			int numberOfEpochs = ((int)ts.TotalMinutes / 20) + partialEpoch + 3;
 
 			// A lastSyncDate in the future gives a negative count, which falls back to 72 epochs;
 			// any count above 216 is capped at 216.
