@@ -630,8 +630,7 @@ namespace Pivotal.Core.Droid
 		{
 			if (mBluetoothGattService != null)
 			{
-				var mBluetoothGattCharacteristic = mBluetoothGattService.GetCharacteristic(UUID_CHARACTERISTIC);
-				return (mBluetoothGattCharacteristic);
+				return (mBluetoothGattService.GetCharacteristic(UUID_CHARACTERISTIC));
 			}
 			return (null);
 		}
@@ -659,8 +658,7 @@ namespace Pivotal.Core.Droid
 				return string.Empty;
 			}
 			ISharedPreferences sharedPref = Application.Context.GetSharedPreferences("ObbeTec", FileCreationMode.Private);
-			string data = sharedPref.GetString(key, string.Empty);
-			return data;
+			return sharedPref.GetString(key, string.Empty);
 		}
 		private BluetoothGattCharacteristic settingsCharacteristic;
 		private bool isConnectedDevice = false;

@@ -462,8 +462,7 @@ namespace Com.Obbetec.Android.Ble
 			// caller keeps ownership of native_p0.
 			string p0 = JNIEnv.GetString (native_p0, JniHandleOwnership.DoNotTransfer);
 			// The connect result is returned to Java as a JNI boolean.
-			bool __ret = __this.Connect (p0);
-			return __ret;
+			return __this.Connect (p0);
 		}
 
 		[Register ("connect", "(Ljava/lang/String;)Z", "GetConnect_Ljava_lang_String_Handler")]
