@@ -107,9 +107,7 @@ namespace GalriVel
                     // registration failure.
                     JToken resultJson = returnObject.SelectToken("AppUserRegistrationResult");
 
-                    LoginReturn loginReturn = JsonConvert.DeserializeObject<LoginReturn>(resultJson.ToString());
-
-                    return loginReturn;
+                    return JsonConvert.DeserializeObject<LoginReturn>(resultJson.ToString());
                 }
                 else {
 
@@ -196,9 +194,7 @@ namespace GalriVel
 
                     JToken resultJson = returnObject.SelectToken("GetUserDataResult");
 
-                    User user = JsonConvert.DeserializeObject<User>(resultJson.ToString());
-
-                    return user;
+                    return JsonConvert.DeserializeObject<User>(resultJson.ToString());
                 }
                 else
                 {
@@ -322,9 +318,7 @@ namespace GalriVel
 
                     JToken resultJson = returnObject.SelectToken("ResetPasswordResult");
 
-                    LoginReturn loginReturn = JsonConvert.DeserializeObject<LoginReturn>(resultJson.ToString());
-
-                    return loginReturn;
+                    return JsonConvert.DeserializeObject<LoginReturn>(resultJson.ToString());
                 }
                 else
                 {
@@ -429,9 +423,7 @@ namespace GalriVel
 
                     // The explicit bool cast throws when the key is missing or holds a non-boolean
                     // value. The catch turns that into the assignment failure message.
-                    bool responseValue = (bool)returnObject.SelectToken("RegisterDeviceResult");
-
-                    return responseValue;
+                    return (bool)returnObject.SelectToken("RegisterDeviceResult");
                 }
                 else
                 {
@@ -473,9 +465,7 @@ namespace GalriVel
 
                     // The result key is spelled "UnregisterDeviceResult" here, different from the
                     // route name. A missing or non-boolean token throws on the cast.
-                    bool responseValue = (bool)returnObject.SelectToken("UnregisterDeviceResult");
-
-                    return responseValue;
+                    return (bool)returnObject.SelectToken("UnregisterDeviceResult");
                 }
                 else
                 {
@@ -521,9 +511,7 @@ namespace GalriVel
 
                     // The int cast throws if the token is absent or not numeric. -1 below signals
                     // a rejected request.
-                    int responseValue = (int)returnObject.SelectToken("UpdateUserContactInfoResult");
-
-                    return responseValue;
+                    return (int)returnObject.SelectToken("UpdateUserContactInfoResult");
                 }
                 else
                 {
@@ -560,9 +548,7 @@ namespace GalriVel
 
                     JObject returnObject = JObject.Parse(jsonString);
 
-                    User user = JsonConvert.DeserializeObject<User>(returnObject.SelectToken("GetProfileDataResult").ToString());
-
-                    return user;
+                    return JsonConvert.DeserializeObject<User>(returnObject.SelectToken("GetProfileDataResult").ToString());
                 }
                 else
                 {
@@ -608,9 +594,7 @@ namespace GalriVel
 
                     // The response key is "UpdateProfileV2Result" even though the route has no V2.
                     // It must match what the service returns.
-                    int responseValue = (int)returnObject.SelectToken("UpdateProfileV2Result");
-
-                    return responseValue;
+                    return (int)returnObject.SelectToken("UpdateProfileV2Result");
                 }
                 else if ((int)resp.StatusCode == 409)
                 {
@@ -804,9 +788,7 @@ namespace GalriVel
 
                     JObject returnObject = JObject.Parse(jsonString);
 
-                    string responseValue = (string)returnObject.SelectToken("SetPictureResult");
-
-                    return responseValue;
+                    return (string)returnObject.SelectToken("SetPictureResult");
                 }
                 else
                 {
@@ -1065,9 +1047,7 @@ namespace GalriVel
 
                     // A JSON null result deserializes to null, not to an empty list. Callers must
                     // handle both.
-                    List<MiniUser> friends = JsonConvert.DeserializeObject<List<MiniUser>>(returnObject.SelectToken("GetFriendsResult").ToString());
-
-                    return friends;
+                    return JsonConvert.DeserializeObject<List<MiniUser>>(returnObject.SelectToken("GetFriendsResult").ToString());
                 }
                 else
                 {
@@ -1170,9 +1150,7 @@ namespace GalriVel
 
                     JObject returnObject = JObject.Parse(jsonString);
 
-                    int responseValue = (int)returnObject.SelectToken("UpdatePopulationResult");
-
-                    return responseValue;
+                    return (int)returnObject.SelectToken("UpdatePopulationResult");
                 }
                 else if ((int)resp.StatusCode == 409)
                 {
@@ -1422,9 +1400,7 @@ namespace GalriVel
 
                     JObject returnObject = JObject.Parse(jsonString);
 
-                    List<UserGoalMiniStat> usersGoalScore = JsonConvert.DeserializeObject<List<UserGoalMiniStat>>(returnObject.SelectToken("GetPopulationMembersAvgScoredResult").ToString());
-
-                    return usersGoalScore;
+                    return JsonConvert.DeserializeObject<List<UserGoalMiniStat>>(returnObject.SelectToken("GetPopulationMembersAvgScoredResult").ToString());
                 }
                 else
                 {
@@ -1474,9 +1450,7 @@ namespace GalriVel
 
                     // The result key is "GetPopulationsAllGoalDataResult", with "Populations"
                     // plural, unlike the method name.
-                    List<GoalDisplay> groupGoals = JsonConvert.DeserializeObject<List<GoalDisplay>>(returnObject.SelectToken("GetPopulationsAllGoalDataResult").ToString());
-
-                    return groupGoals;
+                    return JsonConvert.DeserializeObject<List<GoalDisplay>>(returnObject.SelectToken("GetPopulationsAllGoalDataResult").ToString());
                 }
                 else
                 {
@@ -1522,9 +1496,7 @@ namespace GalriVel
 
                     JObject returnObject = JObject.Parse(jsonString);
 
-                    List<GoalSettings> groupGoals = JsonConvert.DeserializeObject<List<GoalSettings>>(returnObject.SelectToken("GetPopulationsGoalSettingsResult").ToString());
-
-                    return groupGoals;
+                    return JsonConvert.DeserializeObject<List<GoalSettings>>(returnObject.SelectToken("GetPopulationsGoalSettingsResult").ToString());
                 }
                 else
                 {
@@ -1564,9 +1536,7 @@ namespace GalriVel
 
                     JObject returnObject = JObject.Parse(jsonString);
 
-                    List<MiniGroup> myGroups = JsonConvert.DeserializeObject<List<MiniGroup>>(returnObject.SelectToken("GetMyGroupsResult").ToString());
-
-                    return myGroups;
+                    return JsonConvert.DeserializeObject<List<MiniGroup>>(returnObject.SelectToken("GetMyGroupsResult").ToString());
                 }
                 else
                 {
@@ -1606,9 +1576,7 @@ namespace GalriVel
 
                     JToken resultJson = returnObject.SelectToken("GetPopulationDataResult");
 
-                    Population group = JsonConvert.DeserializeObject<Population>(resultJson.ToString());
-
-                    return group;
+                    return JsonConvert.DeserializeObject<Population>(resultJson.ToString());
                 }
                 else
                 {
@@ -1655,9 +1623,7 @@ namespace GalriVel
 
                     JObject returnObject = JObject.Parse(jsonString);
 
-                    List<MiniGroup> groups = JsonConvert.DeserializeObject<List<MiniGroup>>(returnObject.SelectToken("SearchGroupsResult").ToString());
-
-                    return groups;
+                    return JsonConvert.DeserializeObject<List<MiniGroup>>(returnObject.SelectToken("SearchGroupsResult").ToString());
                 }
                 else
                 {
@@ -1700,9 +1666,7 @@ namespace GalriVel
 
                     JObject returnObject = JObject.Parse(jsonString);
 
-                    BoardPost boardMsg = JsonConvert.DeserializeObject<BoardPost>(returnObject.SelectToken("PostBoardMessageResult").ToString());
-
-                    return boardMsg;
+                    return JsonConvert.DeserializeObject<BoardPost>(returnObject.SelectToken("PostBoardMessageResult").ToString());
                 }
                 else
                 {
@@ -1801,9 +1765,7 @@ namespace GalriVel
 
                     JObject returnObject = JObject.Parse(jsonString);
 
-                    List<BoardPost> boardMsgs = JsonConvert.DeserializeObject<List<BoardPost>>(returnObject.SelectToken("SearchBoardMessagesResult").ToString());
-
-                    return boardMsgs;
+                    return JsonConvert.DeserializeObject<List<BoardPost>>(returnObject.SelectToken("SearchBoardMessagesResult").ToString());
                 }
                 else
                 {
@@ -1847,9 +1809,7 @@ namespace GalriVel
                     // ToString is called on the null token.
                     string resultJsonString = GetReturnObjectFromResponse(resp, "RegisterGoalResult").ToString();
 
-                    GoalSettings goalSettings = JsonConvert.DeserializeObject<GoalSettings>(resultJsonString);
-
-                    return goalSettings;
+                    return JsonConvert.DeserializeObject<GoalSettings>(resultJsonString);
                 }
                 else
                 {
@@ -1940,9 +1900,7 @@ namespace GalriVel
 
                     JToken resultJson = returnObject.SelectToken("GetGoalsOverviewForUserResult");
 
-                    GoalOverview goalsOverviewForUser = JsonConvert.DeserializeObject<GoalOverview>(resultJson.ToString());
-
-                    return goalsOverviewForUser;
+                    return JsonConvert.DeserializeObject<GoalOverview>(resultJson.ToString());
                 }
                 else
                 {
@@ -2152,7 +2110,6 @@ namespace GalriVel
         public List<Measurement> GetMeasurementsLastSynceDateFromDate(string sessionId, List<SyncDate> filter)
         {
             HttpClient client = null;
-            List<Measurement> measurements = null;
 
             try
             {
@@ -2178,9 +2135,7 @@ namespace GalriVel
 
                     string resultjsonString = returnObject.SelectToken("CheckAndReturnIfAnyMeasurementsChangeResult").ToString();
 
-                    measurements = JsonConvert.DeserializeObject<List<Measurement>>(resultjsonString);
-
-                    return measurements;
+                    return JsonConvert.DeserializeObject<List<Measurement>>(resultjsonString);
                 }
                 else
                 {
@@ -2227,9 +2182,7 @@ namespace GalriVel
 
                     string resultjsonString = returnObject.SelectToken("GetFilteredMeasurementsResult").ToString();
 
-                    List<Measurement> measurements = JsonConvert.DeserializeObject<List<Measurement>>(resultjsonString);
-
-                    return measurements;
+                    return JsonConvert.DeserializeObject<List<Measurement>>(resultjsonString);
                 }
                 else
                 {
@@ -2272,9 +2225,7 @@ namespace GalriVel
 
                     JObject returnObject = JObject.Parse(jsonString);
 
-                    List<MiniUser> friends = JsonConvert.DeserializeObject<List<MiniUser>>(returnObject.SelectToken("SearchProfilesResult").ToString());
-
-                    return friends;
+                    return JsonConvert.DeserializeObject<List<MiniUser>>(returnObject.SelectToken("SearchProfilesResult").ToString());
                 }
                 else
                 {
@@ -2317,9 +2268,7 @@ namespace GalriVel
 
                     JObject returnObject = JObject.Parse(jsonString);
 
-                    List<Notification> notifications = JsonConvert.DeserializeObject<List<Notification>>(returnObject.SelectToken("GetFilteredNotificationsResult").ToString());
-
-                    return notifications;
+                    return JsonConvert.DeserializeObject<List<Notification>>(returnObject.SelectToken("GetFilteredNotificationsResult").ToString());
                 }
                 else
                 {
@@ -2366,9 +2315,7 @@ namespace GalriVel
 
                     // The key read is "GetInboxNotificationsResult", which differs from the method
                     // name.
-                    List<NotificationMessage> notifications = JsonConvert.DeserializeObject<List<NotificationMessage>>(returnObject.SelectToken("GetInboxNotificationsResult").ToString());
-
-                    return notifications;
+                    return JsonConvert.DeserializeObject<List<NotificationMessage>>(returnObject.SelectToken("GetInboxNotificationsResult").ToString());
                 }
                 else
                 {
@@ -2467,9 +2414,7 @@ namespace GalriVel
                     // Each entry maps to true only when it is exactly "True". The order follows
                     // the service's list, which is meant to match pUserIds. A null result throws
                     // when Select runs.
-                    List<bool> returnList = results.Select(item => (item == "True") ? true : false).ToList();
-
-                    return returnList;
+                    return results.Select(item => (item == "True") ? true : false).ToList();
                 }
                 else
                 {
@@ -2511,9 +2456,7 @@ namespace GalriVel
                 {
                     // The result is returned as the service's string without interpretation. A
                     // missing key gives null.
-                    string res = (string)GetReturnObjectFromResponse(resp, "ConfirmMembershipResult");
-
-                    return res;
+                    return (string)GetReturnObjectFromResponse(resp, "ConfirmMembershipResult");
                 }
                 else
                 {
@@ -2551,9 +2494,7 @@ namespace GalriVel
 
                 if (resp.IsSuccessStatusCode)
                 {
-                    string res = (string)GetReturnObjectFromResponse(resp, "DeclineMembershipResult");
-
-                    return res;
+                    return (string)GetReturnObjectFromResponse(resp, "DeclineMembershipResult");
                 }
                 else
                 {
@@ -2707,9 +2648,7 @@ namespace GalriVel
 
                     JObject returnObject = JObject.Parse(jsonString);
 
-                    string responseValue = (string)returnObject.SelectToken("SetPopulationPictureResult");
-
-                    return responseValue;
+                    return (string)returnObject.SelectToken("SetPopulationPictureResult");
                 }
                 else
                 {
@@ -2794,9 +2733,7 @@ namespace GalriVel
 
             // SelectToken takes a JSON path, so a name containing "." or "[" would be read as a
             // path rather than a key.
-            JToken resultJson = returnObject.SelectToken(returnParamName);
-
-            return resultJson;
+            return returnObject.SelectToken(returnParamName);
         }
         #endregion
 
@@ -3078,9 +3015,7 @@ namespace GalriVel
 
                     // A JSON null result deserializes to null, which looks the same as a failure
                     // to callers.
-                    NotificationSetting alarmSetting = JsonConvert.DeserializeObject<NotificationSetting>(resultJson.ToString());
-
-                    return alarmSetting;
+                    return JsonConvert.DeserializeObject<NotificationSetting>(resultJson.ToString());
                 }
                 else
                 {
