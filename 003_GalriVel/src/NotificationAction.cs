@@ -5,7 +5,7 @@ namespace GalriVel
     /// with accept and decline: a friend request received (AcceptFriend/DeclineFriend on "k:&lt;user&gt;"),
     /// an invitation to a team (AcceptInvitation/DeclineInvitation on "a:&lt;group&gt;;b:&lt;invitation&gt;") and
     /// a request to join a team I lead (ConfirmMembership/DeclineMembership on "a:&lt;group&gt;;b:&lt;user&gt;").
-    /// The names are those the first commit reads (as GalriVel.Action); each value is the type whose
+    /// The names are those NotificationsActivity reads; each value is the type whose
     /// notification the handlers wired to that name's flag answer.
     /// </summary>
     public enum NotificationAction

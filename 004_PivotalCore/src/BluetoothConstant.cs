@@ -9,8 +9,8 @@ namespace Pivotal.Core
 			FAILED,
 			BLUETOOTH_OFF,
 			VALUE_CHANGE,
-			// The names 005 uses. 004 reports a device not found as FAILED, so NotFound and its
-			// aliases never arrive.
+			// The names the app uses. BandBluetoothManager reports a device not found as FAILED, so
+			// NotFound and its aliases never arrive.
 			Success = SUCCESS, Successful = SUCCESS, Done = SUCCESS, Connected = SUCCESS, Found = SUCCESS,
 			Failed = FAILED, Fail = FAILED, Failure = FAILED, Error = FAILED, TurnOnBluetooth = BLUETOOTH_OFF,
 			InProgress = STATE_CHANGE, ReadingData = STATE_CHANGE, Progress = VALUE_CHANGE,
