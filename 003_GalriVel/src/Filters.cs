@@ -34,9 +34,6 @@ namespace GalriVel
 			public bool			NoWindowFilter;
 		}
 
-		/// <summary>
-		/// KnownType lets a serializer expecting the base GenericFilter accept this derived type.
-		/// </summary>
 		[DataContract]
 		[KnownType ( typeof ( GenericFilter ) )]
 		public class MeasurementsFilter :GenericFilter

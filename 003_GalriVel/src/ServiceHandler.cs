@@ -339,7 +339,7 @@ namespace GalriVel
         }
         
         /// <summary>
-        /// This is the only method that disposes the client on every path, through finally. It
+        /// This method disposes the client on every path, through finally (as GetAlarmSetting does). It
         /// returns false on a non-success status or when the result is anything but the exact
         /// string "True".
         /// </summary>
@@ -764,7 +764,7 @@ namespace GalriVel
             try
             {
                 HttpClient client = new HttpClient();
-                // 240 seconds gives room for a large base64 body on slow links. Other calls use
+                // 240 seconds gives room for a large base64 body on slow links. Most other calls use
                 // the 100-second default.
                 client.Timeout = System.TimeSpan.FromSeconds(240);
 
@@ -1111,8 +1111,7 @@ namespace GalriVel
                     //Proceed
                     if ((int)resp.StatusCode == 403)
                     {
-                        // This returns before the client is disposed, which differs from the other
-                        // 403 branches.
+                        // This returns before the client is disposed.
                         return 403;
                     }
 
