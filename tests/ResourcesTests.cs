@@ -3,8 +3,7 @@ using Xunit;
 
 public class ResourcesTests
 {
-	// ProgressCircleSmall reads the ProgressCircle styleable by number, so attrs.xml keeps its attributes in
-	// the order of those numbers.
+	// attrs.xml declares the ProgressCircle styleable's attributes in this order, so these are their indexes.
 	[Fact]
 	public void ProgressCircleAttributesKeepTheOrderProgressCircleSmallReads()
 	{

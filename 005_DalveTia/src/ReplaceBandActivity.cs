@@ -493,7 +493,7 @@ namespace DalveTia
                                     DeviceId = 0,
                                     DeviceCode = deviceCodeField.Text,
                                     bluetoothAddress = bluetoothAddressField.Text,
-                                    DeviceTypeId = (int)DBEnums.DeviceType.Band,
+                                    DeviceTypeId = (int)DBEnums.DeviceType.Band, // BOLT
                                     IsActive = true
                                 };
 
