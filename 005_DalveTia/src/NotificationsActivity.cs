@@ -113,7 +113,7 @@ namespace DalveTia
 		{
 			// NoWindowFilter asks the service for every notification; dismissed ones are filtered
 			// out locally in FillLists.
-			NotificationsFilter filter = new NotificationsFilter { CallerApp = 1, UserId = GlobalBundle.session.UserId, NoWindowFilter = true };        // to get all the notifications (Not ignoring any notification)
+			NotificationsFilter filter = new NotificationsFilter { CallerApp = (byte)GalriVel.CallerApps.ObbeTec, UserId = GlobalBundle.session.UserId, NoWindowFilter = true };        // to get all the notifications (Not ignoring any notification)
 
 			try
 			{

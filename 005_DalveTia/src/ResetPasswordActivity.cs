@@ -195,8 +195,8 @@ namespace DalveTia
                         {
                             Email = userEmail,
                             OtherTruth = newPassword.Text,
-                            CallerApp = 1.ToString(),
-                            AppAccessDeviceType = (byte)2
+                            CallerApp = ((int)CallerApps.ObbeTec).ToString(),
+                            AppAccessDeviceType = (byte)Device.DeviceAccessType.Android
                         };
 
                         //check whether the last user is the same as the current user
