@@ -19,7 +19,7 @@ service=stubs/PivotalService/bin/Debug/net10.0/PivotalService.dll
 mkdir -p .run/home/Documents
 
 # Build first when a source is newer than the build.
-if [ ! -f "$runner" ] || [ ! -f "$service" ] || [ -n "$(find 00* stubs Directory.Build.props -newer "$runner" -type f \
+if [ ! -f "$runner" ] || [ ! -f "$service" ] || [ -n "$(find PivotalCoreDroid Com.Obbetec.Android.Ble GalriVel PivotalCore DalveTia stubs Directory.Build.props -newer "$runner" -type f \
 		\( -name '*.cs' -o -name '*.csproj' -o -name '*.axml' -o -name '*.xml' -o -name '*.targets' -o -name '*.props' \) \
 		-not -path '*/obj/*' -not -path '*/bin/*' -print -quit)" ]; then
 	echo "building..." >&2

@@ -5,7 +5,7 @@ using Android.Bluetooth;
 using Com.Obbetec.Android.Ble;
 using Xunit;
 
-// 005's way of finding a band (ReplaceBandActivity, SupportRequestActivity, SyncBandHelper): the binding
+// DalveTia's way of finding a band (ReplaceBandActivity, SupportRequestActivity, SyncBandHelper): the binding
 // reaches the Java library through JNIEnv, the library reaches the simulated band over Android.Bluetooth,
 // and calls the app's callback back.
 [Collection("Android host")]

@@ -9,7 +9,7 @@ using Pivotal.Core.Droid;
 using Xunit;
 using static Pivotal.Core.BluetoothConstant;
 
-// BandBluetoothManager over DroidDeviceBluetooth, as 005's BluetoothHelper.GlobalBandBluetoothManager builds it,
+// BandBluetoothManager over DroidDeviceBluetooth, as DalveTia's BluetoothHelper.GlobalBandBluetoothManager builds it,
 // against the simulated band and scale of the Android stand-in.
 [Collection("Android host")]
 public class BluetoothTests
