@@ -150,7 +150,6 @@ public class TeamAndIntroJobTests
 	// A 1x1 PNG: the team's picture in the gallery.
 	static readonly byte[] Photo = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mP8z8BQDwAEhQGAhKmMIQAAAABJRU5ErkJggg==");
 
-	/// <summary>Another registered user who asked the signed-in user for friendship and was accepted.</summary>
 	// U6: the team's admin edits its goals (a steps goal on); the weight goal it had stays as it was.
 	[Fact]
 	public void EditingTeamGoalsKeepsTheWeightGoal()
@@ -174,6 +173,7 @@ public class TeamAndIntroJobTests
 		AppDriver.AssertNoCrashes();
 	}
 
+	/// <summary>Another registered user who asked the signed-in user for friendship and was accepted.</summary>
 	static (int Id, string Name, string Sid) FriendOfTheUser()
 	{
 		var other = AppDriver.RegisterUser();

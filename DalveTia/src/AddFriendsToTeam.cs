@@ -108,42 +108,42 @@ namespace DalveTia
                 {
                     try
                     {
-                    if (friendsToAddToTheTeam != null && friendsToAddToTheTeam.Count > 0 && !isRemoveFriends)
-                    {
-                        ServiceHandler.Instance.InviteUsers(GlobalBundle.session.SessionId, friendsToAddToTheTeam, this.groupId.ToString());
-                    }
-                    else if (friendsToAddToTheTeam != null && friendsToAddToTheTeam.Count > 0 && isRemoveFriends)
-					{
-						var numberMebersToRemove = 0;
-
-						// Members are removed one by one, and only confirmed removals are counted
-						// and dropped from the cached team state.
-						foreach(var member in friendsToAddToTheTeam)
+                        if (friendsToAddToTheTeam != null && friendsToAddToTheTeam.Count > 0 && !isRemoveFriends)
+                        {
+                            ServiceHandler.Instance.InviteUsers(GlobalBundle.session.SessionId, friendsToAddToTheTeam, this.groupId.ToString());
+                        }
+                        else if (friendsToAddToTheTeam != null && friendsToAddToTheTeam.Count > 0 && isRemoveFriends)
 						{
-                            bool removed = ServiceHandler.Instance.RemoveMember(GlobalBundle.session.SessionId, member, groupId.ToString());
-                            if (removed)
-                            {
-								numberMebersToRemove ++;
+							var numberMebersToRemove = 0;
 
-								GlobalBundle.teamToEditUserGoalMiniStat.RemoveAll(itemMember => itemMember.User.UserId.ToString() == member);
+							// Members are removed one by one, and only confirmed removals are counted
+							// and dropped from the cached team state.
+							foreach(var member in friendsToAddToTheTeam)
+							{
+                                bool removed = ServiceHandler.Instance.RemoveMember(GlobalBundle.session.SessionId, member, groupId.ToString());
+                                if (removed)
+                                {
+									numberMebersToRemove ++;
 
-								// The cached population count goes down once for each confirmed
-								// removal, to match the server.
-								GlobalBundle.teamToEditPopulation.MemberCount --;
-                            }
-						}
+									GlobalBundle.teamToEditUserGoalMiniStat.RemoveAll(itemMember => itemMember.User.UserId.ToString() == member);
 
-						// The local database is updated in a single step for the total, for
-						// example 3 removed gives a count reduced by 3.
-						if(numberMebersToRemove > 0)
-						{
-							DatabaseHelper.ReduceTeamMemberCount(groupId, numberMebersToRemove);
-						}
-                    }
+									// The cached population count goes down once for each confirmed
+									// removal, to match the server.
+									GlobalBundle.teamToEditPopulation.MemberCount --;
+                                }
+							}
 
-					// Finish is called from the worker thread before the HUD dismiss is posted to
-					// the UI thread.
-					Finish ();
+							// The local database is updated in a single step for the total, for
+							// example 3 removed gives a count reduced by 3.
+							if(numberMebersToRemove > 0)
+							{
+								DatabaseHelper.ReduceTeamMemberCount(groupId, numberMebersToRemove);
+							}
+                        }
+
+						// Finish is called from the worker thread before the HUD dismiss is posted to
+						// the UI thread.
+						Finish ();
                     }
                     catch (Exception)
                     {

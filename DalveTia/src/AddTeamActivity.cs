@@ -365,7 +365,7 @@ namespace DalveTia
                 intent.PutExtra("isMsgBoardLocked", resultSearch[e.Position].MsgBoardLocked);
 				intent.PutExtra("adminId", resultSearch[e.Position].Leader.UserId);
                 intent.PutExtra("groupName", resultSearch[e.Position].Name);
-                // A null UsersStatus is sent as the default value, which the join check treats alike.
+                // A null UsersStatus is sent as 0 (MembershipStatus.Public), which TeamDetailsActivity treats as not a member.
                 intent.PutExtra("usersStatus", (int)resultSearch[e.Position].UsersStatus.GetValueOrDefault());
                 intent.PutExtra("isPublic", resultSearch[e.Position].IsPublic);
                 StartActivity(intent);

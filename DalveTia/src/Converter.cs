@@ -27,7 +27,7 @@ namespace DalveTia
 				Email = user.Email,
 				FirstName = user.FirstName,
 				LastName = user.LastName,
-				BirthDate = HelperMethods.StringToDateTime(user.DateOfBirth),
+				BirthDate = birthDate,
 				ProfileName = user.ProfileName,
 				Gender = (user.Gender != null ? (bool)(user.Gender) : false) ? (int)DBEnums.Gender.Male : (int)DBEnums.Gender.Female,
 				State = user.State,

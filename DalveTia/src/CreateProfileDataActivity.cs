@@ -642,8 +642,7 @@ namespace DalveTia
                         DatabaseHelper.InsertOrUpdateUser(dbUser);
 
                         var devices = loginReturn.User.Devices;
-                        if (devices != null)
-                        foreach (var device in devices)
+                        foreach (var device in devices ?? new List<GalriVel.Device>())
                         {
                             var dbDevice = Converter.ToDBContract(device);
                             DatabaseHelper.InsertOrUpdateDevice(dbDevice,address);

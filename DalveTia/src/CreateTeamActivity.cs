@@ -200,7 +200,7 @@ namespace DalveTia
                     int populationID = ServiceHandler.Instance.RegisterGroup(GlobalBundle.session.SessionId, population);
 
 
-                    if (populationID == -1)
+                    if (populationID == -1 || populationID == 403)
                     {
                         // Thrown so the catch below shows the message in an error dialog and
                         // dismisses the HUD.
@@ -227,11 +227,6 @@ namespace DalveTia
                         });
 
                         return;
-                    }
-                    
-                    if (populationID == 403)
-                    {
-                        throw new Exception("Service error, team can not saved!");
                     }
 
                     // Picture upload and goal saving only run once the team id is known, since

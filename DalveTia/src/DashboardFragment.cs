@@ -66,8 +66,8 @@ namespace DalveTia
 
         public static DashboardFragment NewInstance(Context context)
         {
-            // The context is kept only as a fallback; if it is null, OnActivityCreated uses the
-            // hosting activity instead.
+            // OnActivityCreated replaces a null or Activity context with the current hosting
+            // activity, so a destroyed activity is never kept.
             return new DashboardFragment{parent = context};
         }
 

@@ -487,7 +487,6 @@ namespace DalveTia
 						dbProgress = DatabaseHelper.GetDailyProgress (date, values, null);
 						
                         var dayProgress = new FlowerProgress (dbProgress);
-                        progress = dayProgress;
 
                         //  use this to ensure that after we return from our background thread, that it still has some place to render to
                         if (Activity != null && !Activity.IsFinishing && !Activity.IsDestroyed) {

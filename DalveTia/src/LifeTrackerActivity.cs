@@ -1108,41 +1108,41 @@ namespace DalveTia {
             // call that follows runs on a thread-pool thread, and the HUD and messages are
             // posted back to the UI thread.
             ThreadPool.QueueUserWorkItem(o => {
-            try {
-                RunOnUiThread(() => AndroidHUD.AndHUD.Shared.Dismiss());
-                Thread.Sleep(10);
-                RunOnUiThread(() => AndroidHUD.AndHUD.Shared.Show(this, "Saving...", -1, AndroidHUD.MaskType.Clear));
-                Thread.Sleep(50);
-                var alarmSettings = CreateAlarmSettings(lifetracker, lifetrackerSettings);
-                bool isAlarmSaved = ServiceHandler.Instance.SaveAlarmSetting(GlobalBundle.session.SessionId, alarmSettings);
+                try {
+                    RunOnUiThread(() => AndroidHUD.AndHUD.Shared.Dismiss());
+                    Thread.Sleep(10);
+                    RunOnUiThread(() => AndroidHUD.AndHUD.Shared.Show(this, "Saving...", -1, AndroidHUD.MaskType.Clear));
+                    Thread.Sleep(50);
+                    var alarmSettings = CreateAlarmSettings(lifetracker, lifetrackerSettings);
+                    bool isAlarmSaved = ServiceHandler.Instance.SaveAlarmSetting(GlobalBundle.session.SessionId, alarmSettings);
 
-                if (isAlarmSaved) {
-                    DatabaseHelper.InsertOrUpdateLifeTracker(lifetracker);
-                    DatabaseHelper.InsertOrUpdateLifeTrackerSettings(lifetrackerSettings);
+                    if (isAlarmSaved) {
+                        DatabaseHelper.InsertOrUpdateLifeTracker(lifetracker);
+                        DatabaseHelper.InsertOrUpdateLifeTrackerSettings(lifetrackerSettings);
 
+                        RunOnUiThread(() => {
+                            AndroidHUD.AndHUD.Shared.Dismiss();
+                            Toast.MakeText(this, "Settings successfully saved", ToastLength.Long).Show();
+                        });
+                    } else {
+                        RunOnUiThread(() => {
+                            AlertDialog.Builder dialog = new AlertDialog.Builder(this);
+                            dialog.SetTitle("We have a problem");
+                            dialog.SetIcon(Android.Resource.Drawable.IcDialogAlert);
+                            dialog.SetMessage("Settings are not saved. Please try again!");
+                            dialog.SetPositiveButton("OK", (ss, ee) => { });
+                            AndroidHUD.AndHUD.Shared.Dismiss();
+                            dialog.Show();
+                        });
+
+                        return;
+                    }
+                } catch (Exception ex) {
                     RunOnUiThread(() => {
-                    AndroidHUD.AndHUD.Shared.Dismiss();
-                    Toast.MakeText(this, "Settings successfully saved", ToastLength.Long).Show();
-                    });
-                } else {
-                    RunOnUiThread(() => {
-                        AlertDialog.Builder dialog = new AlertDialog.Builder(this);
-                        dialog.SetTitle("We have a problem");
-                        dialog.SetIcon(Android.Resource.Drawable.IcDialogAlert);
-                        dialog.SetMessage("Settings are not saved. Please try again!");
-                        dialog.SetPositiveButton("OK", (ss, ee) => { });
                         AndroidHUD.AndHUD.Shared.Dismiss();
-                        dialog.Show();
+                        Toast.MakeText(this, "Settings are not saved. Please try again!", ToastLength.Long).Show();
                     });
-
-                    return;
                 }
-            } catch (Exception ex) {
-                RunOnUiThread(() => {
-                    AndroidHUD.AndHUD.Shared.Dismiss();
-                    Toast.MakeText(this, "Settings are not saved. Please try again!", ToastLength.Long).Show();
-                });
-            }
             });
         }
 

@@ -498,30 +498,32 @@ namespace DalveTia
 			// Each record can yield up to three measurements. A null return means that kind is
 			// skipped. Measurements build up in listMeasurements until an upload succeeds.
 			lock (listMeasurements)
-			foreach (MeasurementRecord data in measurementData)
 			{
-				DbMeasurement stepMeasurement = MeasurementsHelper.CreateMeasurementSteps(data.steps, data.start, data.end, userID, dev.DeviceCode, dev.DeviceId);
-				if (stepMeasurement != null)
+				foreach (MeasurementRecord data in measurementData)
 				{
-					listMeasurements.Add(stepMeasurement);
-				}
+					DbMeasurement stepMeasurement = MeasurementsHelper.CreateMeasurementSteps(data.steps, data.start, data.end, userID, dev.DeviceCode, dev.DeviceId);
+					if (stepMeasurement != null)
+					{
+						listMeasurements.Add(stepMeasurement);
+					}
 
-				DbMeasurement sleepMeasurement = MeasurementsHelper.CreateSleepMovements(data.sleeps, data.start, data.end, userID, dev.DeviceCode, dev.DeviceId);
-				if (sleepMeasurement != null)
-				{
-					listMeasurements.Add(sleepMeasurement);
-				}
+					DbMeasurement sleepMeasurement = MeasurementsHelper.CreateSleepMovements(data.sleeps, data.start, data.end, userID, dev.DeviceCode, dev.DeviceId);
+					if (sleepMeasurement != null)
+					{
+						listMeasurements.Add(sleepMeasurement);
+					}
 
-				DbMeasurement caloriesMeasurement = MeasurementsHelper.CreateCalories(data.calories, data.start, data.end, userID, dev.DeviceCode, dev.DeviceId);
-				if (caloriesMeasurement != null)
-				{
-					listMeasurements.Add(caloriesMeasurement);
-				}
+					DbMeasurement caloriesMeasurement = MeasurementsHelper.CreateCalories(data.calories, data.start, data.end, userID, dev.DeviceCode, dev.DeviceId);
+					if (caloriesMeasurement != null)
+					{
+						listMeasurements.Add(caloriesMeasurement);
+					}
 
-				// Battery comes only from the record marked as the end. Without one, 0 is stored.
-				if (data.isEnd)
-				{
-					battery = data.battery;
+					// Battery comes only from the record marked as the end. Without one, 0 is stored.
+					if (data.isEnd)
+					{
+						battery = data.battery;
+					}
 				}
 			}
 
@@ -552,17 +554,12 @@ namespace DalveTia
 					}
 					catch (System.Exception saveEx)
 					{
+						// A failure while saving still ends in HandleSync, so the UI is reset and
+						// the busy flag cleared.
 						HandleSync();
 						Console.WriteLine(saveEx.ToString());
 					}
 				});
-			}
-			catch (System.Exception ex)
-			{
-				// A failure while saving still ends in HandleSync, so the UI is reset and the busy
-				// flag cleared.
-				HandleSync();
-				Console.WriteLine(ex.ToString());
 			}
 			finally
 			{
@@ -897,23 +894,6 @@ namespace DalveTia
 				{
 					mActivity.UnregisterReceiver(bluetoothStatusChangeReceiver);
 					bluetoothStatusChangeReceiver = null;
-				}
-			}
-			catch (System.Exception ex)
-			{
-				Console.WriteLine(ex.ToString());
-			}
-		}
-
-		public override void OnDestroy()
-		{
-			base.OnDestroy();
-
-			try
-			{
-				if (bluetoothStatusChangeReceiver != null)
-				{
-					mActivity.UnregisterReceiver(bluetoothStatusChangeReceiver);
 				}
 			}
 			catch (System.Exception ex)

@@ -212,8 +212,6 @@ namespace DalveTia
                  new System.Collections.Generic.List<GalriVel.Measurement>();
 			foreach (DbMeasurement m in measurementsList)
 			{
-				GalriVel.Measurement measure = Converter.ToServiceContract(m);
-			    measure.UserId = (int) GlobalBundle.localUser.UserId;
 				if (GlobalBundle.loginReturn != null && GlobalBundle.loginReturn.User != null && GlobalBundle.loginReturn.User.Devices != null)
 				{
 					foreach (Device d in GlobalBundle.loginReturn.User.Devices)
@@ -222,7 +220,7 @@ namespace DalveTia
 						// each such device, each time with that device's id.
 						if (d.DeviceTypeId == (int)DBEnums.DeviceType.Scale)
 						{ //Weight
-							measure = Converter.ToServiceContract(m);
+							GalriVel.Measurement measure = Converter.ToServiceContract(m);
 							measure.UserId = (int) GlobalBundle.localUser.UserId;
 							if (d != null)
 							{

@@ -296,7 +296,7 @@ namespace DalveTia
                         GlobalBundle.localUser = loginReturn.User;
                         GlobalBundle.localUser.Password = passwordEditText.Text;
 
-                        UserDefaultsHelper.SetUserEmail (emailEditText.Text.Trim().ToLower());
+                        UserDefaultsHelper.SetUserEmail (userEmail);
                         UserDefaultsHelper.SetUserPassword (passwordEditText.Text);
 
                         // If new login there is nothing to loose
@@ -426,7 +426,7 @@ namespace DalveTia
                                 if (loginReturn.IsSucessWithTempPassword)
                                 {
                                     var resetPassActivityIntent = new Intent(this, typeof(ResetPasswordActivity));
-                                    resetPassActivityIntent.PutExtra("resetPasswordUserEmail", emailEditText.Text.Trim().ToLower());
+                                    resetPassActivityIntent.PutExtra("resetPasswordUserEmail", userEmail);
                                     resetPassActivityIntent.PutExtra("resetPasswordUserTempPass", passwordEditText.Text.Trim());
                                     AndHUD.Shared.Dismiss();
                                     Finish();
@@ -466,7 +466,7 @@ namespace DalveTia
                             GlobalBundle.localUser = loginReturn.User;
                             GlobalBundle.localUser.Password = passwordEditText.Text;
 
-                            UserDefaultsHelper.SetUserEmail (emailEditText.Text.Trim().ToLower());
+                            UserDefaultsHelper.SetUserEmail (userEmail);
                             UserDefaultsHelper.SetUserPassword (passwordEditText.Text);
 
                             // new user - nothing lost if not last

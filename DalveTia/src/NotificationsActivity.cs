@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Text.RegularExpressions;
 using System.Threading;
 
 using Android.App;
@@ -149,7 +148,7 @@ namespace DalveTia
 			foreach (var notification in notificationsDb) {
 				
 				string dateTime = notification.AddedOn;
-				if (!Regex.Split(dismissedNotifciationsIds, @"\D+").Contains(notification.NotificationID.ToString()))
+				if (!dismissedNotifciationsIds.Split(';').Contains(notification.NotificationID.ToString()))
 				{
 					notificationsCurrent.Add (notification.ToServiceContract());
 					// itemsCurrent and notificationsCurrent are filled in the same order so one

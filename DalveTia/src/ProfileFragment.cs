@@ -147,8 +147,8 @@ namespace DalveTia
                 // Only a public flag changes the label; false or null shows the layout defaults.
                 if (GlobalBundle.localUser.IsPublic != null && GlobalBundle.localUser.IsPublic.Value == true)
                 {
-                        UserPrivacy.Text = "Public";
-                        UserPrivacyImage.SetImageResource(Resource.Drawable.status_public);
+                    UserPrivacy.Text = "Public";
+                    UserPrivacyImage.SetImageResource(Resource.Drawable.status_public);
                 }
                 else
                 {

@@ -497,7 +497,8 @@ namespace DalveTia
                                     IsActive = true
                                 };
 
-                                // Keeps only scales, so every other entry, including any earlier band, is replaced by the new one.
+                                // Keeps only scales, so every other entry, including any earlier band, is
+                                // replaced by the new one.
                                 var listOfDevices = GlobalBundle.localUser.Devices.Where (i => i.DeviceTypeId == (int)DBEnums.DeviceType.Scale).ToList ();
 
                                 if (listOfDevices == null) {

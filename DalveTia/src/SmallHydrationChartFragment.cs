@@ -64,7 +64,8 @@ namespace DalveTia
         {
             base.OnActivityCreated(savedInstanceState);
 
-            if (hydrationLevels == null && Arguments != null) {
+            if (hydrationLevels == null && Arguments != null)
+            {
                 date = DateTime.FromBinary(Arguments.GetLong("date"));
                 InitializeComponents();
             }

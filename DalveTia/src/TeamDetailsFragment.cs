@@ -524,16 +524,17 @@ namespace DalveTia
 
 					// The row is written only when the loaded team has an admin id. goalTypes is
 					// only filled once FillGoals has run.
-					if (group.AdminId.HasValue)
-					DatabaseHelper.InsertTeam (new DbMiniGroup {
-						GroupId = groupId,
-						AdminId = group.AdminId.Value,
-						Name = group.Name,
-						MembersCount = group.MemberCount,
-						GroupPicThumbnail = group.PopulationPic,
-						GoalTypes = goalTypes,
-						IsMsgBoardLocked = (group.MsgBoardLocked)
-					});
+					if (group.AdminId.HasValue) {
+						DatabaseHelper.InsertTeam (new DbMiniGroup {
+							GroupId = groupId,
+							AdminId = group.AdminId.Value,
+							Name = group.Name,
+							MembersCount = group.MemberCount,
+							GroupPicThumbnail = group.PopulationPic,
+							GoalTypes = goalTypes,
+							IsMsgBoardLocked = (group.MsgBoardLocked)
+						});
+					}
 				} else {
 					Activity.RunOnUiThread (delegate {
 						AndHUD.Shared.Dismiss ();
@@ -600,16 +601,17 @@ namespace DalveTia
 				// The local team row is written before the UI switches to the leave state. On
 				// failure only the HUD is dismissed.
 				if (isMember) {
-					if (group.AdminId.HasValue)
-					DatabaseHelper.InsertTeam (new DbMiniGroup {
-						GroupId = groupId,
-						AdminId = group.AdminId.Value,
-						Name = group.Name,
-						MembersCount = group.MemberCount,
-						GroupPicThumbnail = group.PopulationPic,
-						GoalTypes = goalTypes,
-						IsMsgBoardLocked = (group.MsgBoardLocked)
-					});
+					if (group.AdminId.HasValue) {
+						DatabaseHelper.InsertTeam (new DbMiniGroup {
+							GroupId = groupId,
+							AdminId = group.AdminId.Value,
+							Name = group.Name,
+							MembersCount = group.MemberCount,
+							GroupPicThumbnail = group.PopulationPic,
+							GoalTypes = goalTypes,
+							IsMsgBoardLocked = (group.MsgBoardLocked)
+						});
+					}
 
 					Activity.RunOnUiThread (delegate {
 

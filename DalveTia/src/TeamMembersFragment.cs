@@ -70,10 +70,12 @@ namespace DalveTia
 		private void ShowMembers ()
 		{
 			var members = populationMembers;
+			// If the list is null or empty, no adapter is set and the list view stays blank.
 			if (listView == null || Activity == null || members == null || members.Count == 0)
 				return;
 			items = new List<FriendsTableItem> ();
 			foreach (var member in members) {
+				// AverageScoreDay is a fraction, so 0.756 is shown as "76%".
 				items.Add (new FriendsTableItem () {
 					Heading = member.User.ProfileName,
 					SubHeading = member.User.About,
@@ -106,24 +108,7 @@ namespace DalveTia
 
 			listView = View.FindViewById<ListView> (Resource.Id.listView1);
 
-			// If the list is null or empty, no adapter is set and the list view stays blank.
-			if (populationMembers != null && populationMembers.Count > 0) {
-
-				foreach (var member in populationMembers) {
-					// AverageScoreDay is a fraction, so 0.756 is shown as "76%".
-					items.Add (new FriendsTableItem () {
-						Heading = member.User.ProfileName,
-						SubHeading = member.User.About,
-						ImageResource = member.User.UserPicThumbnail,
-						Percent = Math.Round (member.AverageScoreDay * 100).ToString () + "%"
-
-					});
-				}
-
-				listView.Adapter = new FriendsFragmentAdapter (Activity, items); 
-
-
-			}
+			ShowMembers ();
 
 		}
 		#endregion

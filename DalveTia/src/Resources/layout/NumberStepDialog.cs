@@ -113,11 +113,7 @@ namespace DalveTia
 					}
 
 					if (this.currentValue >= 0 && this.currentValue <= MeasurementsHelper.MAX_METRIC_HEIGHT) {
-						var totalInches = (int)(this.currentValue / 2.54f + 0.5f); // round to nearest inch
-						var feetFraction = totalInches / 12;
-						var inchesIndex = totalInches % 12;
-
-						value = feetFraction * 12 + inchesIndex;
+						value = (int)(this.currentValue / 2.54f + 0.5f); // round to nearest inch
 					}
 
 				} else {
