@@ -98,7 +98,7 @@ public class AccountJobTests
 	}
 
 	// J21: Profile -> Settings -> Delete account -> OK: the server drops the user, the local data goes,
-	// and the launcher shows with nobody to log in.
+	// and the launcher shows with nobody to log in. A delete the server fails keeps the local data.
 	[Fact]
 	public void DeleteAccountRemovesTheUserEverywhere()
 	{
@@ -107,6 +107,18 @@ public class AccountJobTests
 		AppDriver.Tap(Id.settingsButton);
 		AppDriver.WaitFor<SettingsActivity>();
 		AppDriver.Settle();
+		string endpoint = ServiceHandler.Instance.endpoint;
+		ServiceHandler.Instance.endpoint = endpoint + "unavailable/";
+		try {
+			AppDriver.Tap(Id.deleteAccountButton);
+			AppDriver.WaitForDialog();
+			Host.PressDialogButton("OK");
+			Assert.True(Host.WaitFor(() => Host.Dialogs.Any(d => (d as AlertDialog)?.Message == "Unable to deactivate!"), AppDriver.Timeout), Host.Describe());
+		} finally {
+			ServiceHandler.Instance.endpoint = endpoint;
+		}
+		Host.PressDialogButton("OK");
+		Assert.Equal(user.Email, DatabaseHelper.GetCurrentUser().Email);
 		AppDriver.Tap(Id.deleteAccountButton);
 		Assert.Equal("Are you sure you want to delete your Revive account?", AppDriver.WaitForDialog());
 		Host.PressDialogButton("OK");

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using Android.App;
 using DalveTia;
@@ -27,6 +28,14 @@ public class StepsJobTests
 		Assert.Equal(100, service.StepsToday);
 		Assert.Equal(1, raised);
 		Assert.Equal(new[] { (hour.AddHours(-1), 40L) }, DatabaseHelper.GetAllStepEntriesForDate(hour.AddHours(-1)).Select(e => (e.Date, e.Steps)));
+		// A phone set to German finds the same hour.
+		var culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+		try {
+			Assert.Equal(new[] { 40L }, DatabaseHelper.GetAllStepEntriesForDate(hour.AddHours(-1)).Select(e => e.Steps));
+		} finally {
+			CultureInfo.CurrentCulture = culture;
+		}
 
 		var screen = HostShell.Execute("tap progressBarSteps");
 		Assert.Contains("#txtmeasurement_name \"Steps\"", screen);

@@ -67,7 +67,7 @@ public class TrackingJobTests
 	}
 
 	// J10: the scale card's sync weighs the user on the scale, stores weight and fat, writes the profile to
-	// the scale and sends the measurements.
+	// the scale and sends the measurements. Yesterday's weight stays.
 	[Fact]
 	public void ScaleSyncStoresAndSendsTheWeighIn()
 	{
@@ -75,6 +75,8 @@ public class TrackingJobTests
 		scale.StandingWeight = 70.4f;
 		BluetoothAdapter.DefaultAdapter.SetDevicesInRange(scale);
 		SignInWithDevices((DBEnums.DeviceType.Scale, scale.Address));
+		var yesterday = DateTime.Now.AddDays(-1);
+		MeasurementsHelper.InsertWeightWithSubtype(72m, MeasurementsHelper.GetStartTime(yesterday), MeasurementsHelper.GetEndTime(yesterday));
 		Screen("tap buttonSynWeightScale");
 		Assert.True(Host.WaitFor(() => OnServer(DBEnums.MeasurementType.Fat).Length > 0, AppDriver.Timeout));
 		Assert.Contains("#weightNumber \"155.2\"", Screen("screen"));
@@ -82,6 +84,8 @@ public class TrackingJobTests
 		Assert.Equal(70.4m, Math.Round(GlobalBundle.localUser.WeightMetric.Value, 2));
 		Assert.Equal(new[] { 70.4m }, OnServer(DBEnums.MeasurementType.Weight));
 		Assert.Equal(GlobalBundle.localUser.UserId, scale.Profile[5] << 8 | scale.Profile[6]);
+		Assert.Equal(new[] { 72m }, DatabaseHelper.GetMeasurementsFromStartDate(yesterday.Date)
+			.Where(m => m.MeasurementTypeId == (byte)DBEnums.MeasurementType.Weight && m.MeasurementEnd.Date == yesterday.Date).Select(m => m.Value));
 		AppDriver.AssertNoCrashes();
 	}
 

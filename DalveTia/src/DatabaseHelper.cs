@@ -1664,14 +1664,13 @@ namespace DalveTia
 		public static void DeleteMeasurementByType(DBEnums.MeasurementType measurementType, DateTime date)
 		{
 			var currentDate = date.Date;
-			var dayAfter = currentDate.AddDays(1).Date;
-			var dayBefore = currentDate.Subtract(TimeSpan.FromDays(1)).Date;
 
 			try
 			{
 				var db = new SQLiteConnection(connectionString);
+				// Both bounds are the given day, so only that day's readings are deleted.
 				var measurements = db.Query<DbMeasurement>("SELECT * FROM DbMeasurement Where MeasurementTypeId=? and strftime('%Y-%m-%d',MeasurementEnd)>=? and strftime('%Y-%m-%d',MeasurementEnd)<=?",  
-					((byte)measurementType).ToString(),dayBefore.ToString ("yyyy-MM-dd"), dayAfter.ToString ("yyyy-MM-dd")).ToList();
+					((byte)measurementType).ToString(),currentDate.ToString ("yyyy-MM-dd"), currentDate.ToString ("yyyy-MM-dd")).ToList();
 				if (measurements != null)
 				{
 					foreach (var measurement in measurements)
@@ -3210,10 +3209,7 @@ namespace DalveTia
 			try
 			{
 				var db = new SQLiteConnection(connectionString);
-				// Compares against the date-only part of DateTime.ToString(). That string depends
-				// on the current culture, so this only finds a match when the culture gives an
-				// M/d/yyyy form with zero-padding.
-				result = db.Query<DbStepEntry>("SELECT * FROM DbStepEntry WHERE strftime('%m/%d/%Y',Date)=?", date.ToString().Split(' ')[0]);
+				result = db.Query<DbStepEntry>("SELECT * FROM DbStepEntry WHERE strftime('%m/%d/%Y',Date)=?", date.ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture));
 				db.Close();
 			}
 			catch (Exception e)

@@ -17,8 +17,8 @@ namespace DalveTia
 	public class FlowerFragment : Fragment
 	{
 		/// <summary>
-		/// Must be set before the view is created, since OnCreateView and OnResume read it without
-		/// a null check. NewInstance sets it.
+		/// Must be set before the view is created; without it OnCreateView and OnResume draw
+		/// nothing. NewInstance sets it.
 		/// </summary>
 		public FlowerProgress progress;
 		
@@ -64,6 +64,12 @@ namespace DalveTia
 		public override Android.Views.View OnCreateView (Android.Views.LayoutInflater inflater, Android.Views.ViewGroup container, Android.OS.Bundle savedInstanceState)
 		{
 			rootView = inflater.Inflate (Resource.Layout.Flower, container, false);
+			// A fragment the system recreated with the bare constructor has no progress; its
+			// bare layout is returned.
+			if (progress == null)
+			{
+				return rootView;
+			}
 			
 			progressBarSleep = rootView.FindViewById<ProgressCircleSmall>(Resource.Id.progressBarSleep);
 			progressBarSleep.SetMainColor(Resources.GetColor(Resource.Color.color_progress_circle_progress_sleep));
@@ -115,6 +121,10 @@ namespace DalveTia
 		public override void OnResume ()
 		{
 			base.OnResume ();
+			if (progress == null)
+			{
+				return;
+			}
 			progressBarSleep.SetMainColor(Resources.GetColor(Resource.Color.color_progress_circle_progress_sleep));
 			progressBarSleep.SetProgress(progress.SleepTimeAngle);
 			

@@ -91,6 +91,11 @@ namespace DalveTia
 
 		void UpdateUiValue()
 		{
+			// Before OnCreateView has looked up the text views, nothing is drawn; OnCreateView
+			// calls this again once they exist.
+			if (sleepStartText == null) {
+				return;
+			}
 			if (dailyBasedMeasurements.Count > 0) {
 				// Measurements are taken in list order: the first gives the start time, the last
 				// the end time.
@@ -125,9 +130,9 @@ namespace DalveTia
 
 		public void SetValues()
 		{
-			// Returns early while the fragment is detached, since the text views may not exist
-			// yet.
-			if (this.IsAdded == false) {
+			// Returns early while the fragment is detached or its text views were not looked up,
+			// since they may not exist yet.
+			if (this.IsAdded == false || sleepListNumber == null) {
 				return;
 			}
 			// Without progress the fragment falls back to today and also moves dyOfWeek to now.

@@ -118,7 +118,7 @@ namespace DalveTia
 
 		public static void InsertWeightWithSubtype(decimal weight, DateTime start, DateTime end,int userId = 0, string identifier = null,DBEnums.MeasureSubtype subtype = DBEnums.MeasureSubtype.Scale)
 		{
-			// Any weight already stored for this start is deleted before the check below. A zero
+			// Any weight already stored for the start's day is deleted before the check below. A zero
 			// weight therefore clears the existing entry without adding a new one.
 			DatabaseHelper.DeleteMeasurementByType (DBEnums.MeasurementType.Weight, start);
 			if (weight != 0) 

@@ -753,8 +753,11 @@ namespace DalveTia
                                 return;
                             }
 
-                            // Session and user globals are cleared only after the server delete
-                            // succeeded; on failure the method returns before this.
+                            // Local data, session and user globals are cleared only after the server
+                            // delete succeeded; on failure the method returns before this.
+                            DatabaseHelper.DeleteDatabaseIfItAlreadyExists ();
+                            UserDefaultsHelper.ResetAllDefaults ();
+                            DatabaseHelper.CreateDatabase ();
                             GlobalBundle.session = null;
                             GlobalBundle.deviceType = DBEnums.DeviceType.None;
                             GlobalBundle.newUser = null;
@@ -770,11 +773,6 @@ namespace DalveTia
                     } catch (Exception ex) {
                         Console.WriteLine (ex.Message);
                     }
-
-                    // Delete all localy data
-                    DatabaseHelper.DeleteDatabaseIfItAlreadyExists ();
-                    UserDefaultsHelper.ResetAllDefaults ();
-                    DatabaseHelper.CreateDatabase ();
                 });
                 alertDelete.SetNegativeButton ("Cancel", (ss, ee) => {
                 });
