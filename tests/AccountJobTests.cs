@@ -109,12 +109,15 @@ public class AccountJobTests
 		AppDriver.Settle();
 		string endpoint = ServiceHandler.Instance.endpoint;
 		ServiceHandler.Instance.endpoint = endpoint + "unavailable/";
-		try {
+		try
+		{
 			AppDriver.Tap(Id.deleteAccountButton);
 			AppDriver.WaitForDialog();
 			Host.PressDialogButton("OK");
 			Assert.True(Host.WaitFor(() => Host.Dialogs.Any(d => (d as AlertDialog)?.Message == "Unable to deactivate!"), AppDriver.Timeout), Host.Describe());
-		} finally {
+		}
+		finally
+		{
 			ServiceHandler.Instance.endpoint = endpoint;
 		}
 		Host.PressDialogButton("OK");

@@ -31,9 +31,12 @@ public class StepsJobTests
 		// A phone set to German finds the same hour.
 		var culture = CultureInfo.CurrentCulture;
 		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
-		try {
+		try
+		{
 			Assert.Equal(new[] { 40L }, DatabaseHelper.GetAllStepEntriesForDate(hour.AddHours(-1)).Select(e => e.Steps));
-		} finally {
+		}
+		finally
+		{
 			CultureInfo.CurrentCulture = culture;
 		}
 
